@@ -1,0 +1,54 @@
+using System;
+using System.Diagnostics;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace Hardware;
+
+internal static class PnpUtilRunner
+{
+	/// <summary>
+	/// Never throws. A start or run failure returns exit code -1 with the exception message as the
+	/// error text.
+	/// </summary>
+	public static async Task<PnpUtilResult> RunAsync(params string[] arguments)
+	{
+		try
+		{
+			using Process process = new()
+			{
+				StartInfo = new ProcessStartInfo
+				{
+					FileName = "pnputil.exe",
+					UseShellExecute = false,
+					RedirectStandardOutput = true,
+					RedirectStandardError = true,
+					CreateNoWindow = true,
+				},
+			};
+			foreach (string argument in arguments)
+			{
+				// ArgumentList passes each entry as its own argument, so values containing spaces
+				// are not split.
+				process.StartInfo.ArgumentList.Add(argument);
+			}
+
+			StringBuilder output = new();
+			StringBuilder error = new();
+			// Both streams are read asynchronously, so neither pipe can fill and stall pnputil
+			// while this waits.
+			process.OutputDataReceived += (_, e) => { if (e.Data is not null) output.AppendLine(e.Data); };
+			process.ErrorDataReceived += (_, e) => { if (e.Data is not null) error.AppendLine(e.Data); };
+			process.Start();
+			process.BeginOutputReadLine();
+			process.BeginErrorReadLine();
+			await process.WaitForExitAsync();
+			// Command joins the arguments with plain spaces for display only.
+			return new PnpUtilResult(process.ExitCode == 0, process.ExitCode, output.ToString().Trim(), error.ToString().Trim(), string.Join(" ", arguments));
+		}
+		catch (Exception exception)
+		{
+			return new PnpUtilResult(false, -1, "", exception.Message, string.Join(" ", arguments));
+		}
+	}
+}

@@ -1,0 +1,198 @@
+using LibreHardwareMonitor.Hardware;
+using Microsoft.UI;
+using Microsoft.UI.Text;
+using Microsoft.UI.Xaml.Controls;
+using Microsoft.UI.Xaml.Media;
+using Microsoft.UI.Xaml.Media.Imaging;
+using Microsoft.Win32;
+using WinUpdates;
+using WinUpdates.WinApi;
+
+namespace SysDiagWinUI3Preview;
+
+public sealed partial class MainWindow : Window
+{
+    private void BatteryUrgentApplyButton_OnClick(object sender, RoutedEventArgs e)
+    {
+        // Only a Button whose Tag is a BatteryUrgentAction acts; any other sender is ignored.
+        if (sender is Button { Tag: BatteryUrgentAction action })
+        {
+            ApplyBatteryUrgentAction(action);
+        }
+    }
+
+    private async Task RefreshBatteryUrgentActionStateAsync()
+    {
+        try
+        {
+            // On any failure, the message is shown and the info bars are reset from
+            // GraphicsSettings.
+            batteryUrgentState = await Task.Run(GetBatteryUrgentActionState);
+            ApplyBatteryUrgentActionStateToUi(batteryUrgentState);
+        }
+        catch (Exception exception)
+        {
+            BatteryUrgentStatusText.Text = "Status: SysDiag could not read this controlled power-policy value.";
+            BatteryUrgentDetailText.Text = exception.Message;
+            SetBatteryUrgentNotApplied();
+        }
+    }
+
+    private async Task ApplyBatteryUrgentActionAsync(BatteryUrgentAction action)
+    {
+        // The warning dialog appears only when "batterybarLevel" resolves to Informational;
+        // Warning is passed as the fallback. Declining it leaves every control untouched.
+        InfoBarLevel batteryUrgentBreachLevel = ReadInfoBarLevel(GraphicsSettings, "batterybarLevel", InfoBarLevel.Warning);
+
+        if (batteryUrgentBreachLevel == InfoBarLevel.Informational)
+        {
+            ContentDialogResult warningResult = await ShowNonDismissWarningDialogAsync(
+                "Warning",
+                "Lowering urgent battery levels below 10% may risk data loss. SysDiag will not automatically reapply the setting if you exit the app; run the command in Admin PowerShell for more.");
+            if (warningResult != ContentDialogResult.Primary)
+            {
+                return;
+            }
+        }
+
+        // True means the success path already re-enabled the button, so the finally block leaves
+        // it alone.
+        bool restoreButtonState = false;
+        try
+        {
+            BatteryUrgentApplyButton.IsEnabled = false;
+            BatteryUrgentProgress.IsActive = true;
+            BatteryUrgentProgress.Visibility = Visibility.Visible;
+            // OnAc is checked first, so an action for both AC and DC shows the AC wording.
+            BatteryUrgentStatusText.Text = action.OnAc
+                ? "Status: Not applied to AC/plugged in; applying this policy change..."
+                : action.OnDc
+                    ? "Status: Not applied to DC/on battery; applying this policy change..."
+                    : "Status: Not applied to either AC/plugged in or DC/on battery; removing this policy setting...";
+
+            // Baseline actions remove the overrides; all other actions write values through the
+            // active scheme.
+            BatteryUrgentCommandResult result = action.IsBaseline
+                ? await Task.Run(RemoveUrgentBatteryPolicyOverrides)
+                : await Task.Run(() => ApplyBatteryUrgentActionValuesByActiveScheme(action));
+
+            BatteryUrgentStatusText.Text = result.Success
+                ? "Status: The control-plane registry change completed."
+                : "Status: SysDiag made no further control-plane changes after the command failed.";
+            BatteryUrgentDetailText.Text = result.Output;
+            AppendNotificationOutput("Battery urgent policy", result.Output);
+
+            if (!result.Success)
+            {
+                await ShowBatteryUrgentApplyFailedDialogAsync(result.Output);
+            }
+
+            if (!result.Success)
+            {
+                BatteryUrgentApplyButton.IsEnabled = true;
+                // Only a DC-targeting action under a Warning breach level gets Warning; every
+                // other case is Hidden. The refresh below ends in SetBatteryUrgentNotApplied,
+                // which sets both bars again.
+                InfoBarLevel batteryUrgentActionLevel = batteryUrgentBreachLevel == InfoBarLevel.Warning
+                    ? action.OnDc
+                        ? InfoBarLevel.Warning
+                        : InfoBarLevel.Hidden
+                    : InfoBarLevel.Hidden;
+
+                if (action.OnAc)
+                {
+                    InfoBarService.SetLevel(AcBatteryUrgentWarningInfoBar, batteryUrgentActionLevel);
+                }
+
+                if (action.OnDc)
+                {
+                    InfoBarService.SetLevel(DcBatteryUrgentWarningInfoBar, batteryUrgentActionLevel);
+                }
+
+                await RefreshBatteryUrgentActionStateAsync();
+                return;
+            }
+
+            // Waits one second after a successful change before the policy state is read back.
+            await Task.Delay(1000);
+            restoreButtonState = true;
+            BatteryUrgentApplyButton.IsEnabled = true;
+
+            batteryUrgentState = await Task.Run(GetBatteryUrgentActionState);
+            ApplyBatteryUrgentActionStateToUi(batteryUrgentState);
+        }
+        catch (Exception exception)
+        {
+            BatteryUrgentStatusText.Text = "Status: SysDiag made no further control-plane changes after the failure.";
+            BatteryUrgentDetailText.Text = exception.Message;
+            AppendNotificationOutput("Battery urgent policy failed", exception.Message);
+            SetBatteryUrgentNotApplied();
+            BatteryUrgentApplyButton.IsEnabled = true;
+        }
+        finally
+        {
+            BatteryUrgentProgress.IsActive = false;
+            BatteryUrgentProgress.Visibility = Visibility.Collapsed;
+            if (!restoreButtonState)
+            {
+                BatteryUrgentApplyButton.IsEnabled = true;
+            }
+        }
+    }
+
+    private void ApplyBatteryUrgentActionStateToUi(BatteryUrgentActionState state)
+    {
+        currentBatteryUrgentValueText.Text =
+            $"AC / plugged in: {FormatBatteryUrgentValue(state.AcPolicy)}\n" +
+            $"DC / on battery: {FormatBatteryUrgentValue(state.DcPolicy)}";
+
+        if (state.GuidanceApplied)
+        {
+            // When guidance is met, the wording depends on whether the platform default is in use
+            // or fallback policies remain.
+            BatteryUrgentStatusText.Text = state.PlatformDefaultInUse
+                ? "Status: No state change."
+                : "Status: Guidance already achieved; some fallback policies are still present.";
+            BatteryUrgentDetailText.Text = "Target policy already matches the TechNet guidance for this command.";
+        }
+        else
+        {
+            BatteryUrgentStatusText.Text = "Status: Not applied to all target power schemes.";
+            BatteryUrgentDetailText.Text = "Run the TechNet command to set the active scheme policy overrides.";
+        }
+
+        // Both branches end with the bars reset from the configured level.
+        SetBatteryUrgentNotApplied();
+    }
+
+    private void SetBatteryUrgentNotApplied()
+    {
+        // The default is Informational when the key is absent. Only the exact string "Warning"
+        // shows the bars; any other value hides both.
+        InfoBarLevel batteryUrgentBreachLevel = InfoBarLevel.Informational;
+
+        if (GraphicsSettings.TryGetValue("batterybarLevel", out string? configuredBatteryBarLevel))
+        {
+            batteryUrgentBreachLevel =
+                configuredBatteryBarLevel == "Warning" ? InfoBarLevel.Warning : InfoBarLevel.Informational;
+        }
+
+        InfoBarService.SetLevel(DcBatteryUrgentWarningInfoBar, batteryUrgentBreachLevel == InfoBarLevel.Warning ? batteryUrgentBreachLevel : InfoBarLevel.Hidden);
+        InfoBarService.SetLevel(AcBatteryUrgentWarningInfoBar, batteryUrgentBreachLevel == InfoBarLevel.Warning ? batteryUrgentBreachLevel : InfoBarLevel.Hidden);
+    }
+
+    private bool IsBatteryPowerCheckNotApplied()
+    {
+        // Only direct Border children whose child is a StackPanel tagged BatteryUrgentWarningTag
+        // count.
+        foreach (Border border in NotificationContainer.Children.OfType<Border>())
+        {
+            if (border.Child is StackPanel { Tag: BatteryUrgentWarningTag })
+            {
+                return true;
+            }
+        }
+
+        return false;
+    }
+}
