@@ -1,17 +1,17 @@
 using System;
+using System.Diagnostics;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Media;
 using Microsoft.UI.Windowing;
+using Microsoft.UI.Xaml.Markup;
+using Microsoft.UI.Xaml.XamlTypeInfo;
 
 namespace SysDiagWinUI3Preview;
 
-public partial class App : Application
+public partial class App : Application, IXamlMetadataProvider
 {
-    public App()
-    {
-        InitializeComponent();
-    }
+    private XamlControlsXamlMetaDataProvider? xamlMetaDataProvider;
 
     public Window? MainWindow
     {
@@ -41,4 +41,32 @@ public partial class App : Application
     /// </summary>
     internal static bool IsPerformanceOverlayLaunch()
         => global::SysDiagWinUI3Preview.MainWindow.IsPerformanceOverlayStartupArgument(Environment.GetCommandLineArgs());
+
+    /// <summary>
+    /// What the XAML compiler generates from an App.xaml that merges XamlControlsResources: the
+    /// WinUI control styles become the application's resources.
+    /// </summary>
+    private void InitializeComponent()
+    {
+        Resources.MergedDictionaries.Add(new XamlControlsResources());
+    }
+
+    /// <summary>
+    /// Writes a handled exception with the operation it interrupted to the debug output.
+    /// </summary>
+    internal static void LogException(string operation, Exception exception)
+    {
+        Debug.WriteLine($"{operation} failed: {exception}");
+    }
+
+    /// <summary>
+    /// XAML type lookups hand on to the WinUI controls' own metadata provider.
+    /// </summary>
+    public IXamlType GetXamlType(Type type) => XamlMetaDataProvider.GetXamlType(type);
+
+    public IXamlType GetXamlType(string fullName) => XamlMetaDataProvider.GetXamlType(fullName);
+
+    public XmlnsDefinition[] GetXmlnsDefinitions() => XamlMetaDataProvider.GetXmlnsDefinitions();
+
+    private XamlControlsXamlMetaDataProvider XamlMetaDataProvider => xamlMetaDataProvider ??= new XamlControlsXamlMetaDataProvider();
 }

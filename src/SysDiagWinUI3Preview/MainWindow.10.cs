@@ -1,3 +1,4 @@
+using Microsoft.UI.Xaml;
 using WinUpdates;
 
 namespace SysDiagWinUI3Preview;

@@ -1,5 +1,6 @@
+using Microsoft.UI.Xaml;
+using Microsoft.UI.Xaml.Controls;
 using WinUpdates;
-using WinUpdates.WinApi;
 
 namespace SysDiagWinUI3Preview;
 

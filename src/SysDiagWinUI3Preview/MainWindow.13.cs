@@ -1,6 +1,7 @@
+using Microsoft.UI.Xaml;
+using Microsoft.UI.Xaml.Controls;
 using Microsoft.Win32;
 using WinUpdates;
-using WinUpdates.WinApi;
 
 namespace SysDiagWinUI3Preview;
 

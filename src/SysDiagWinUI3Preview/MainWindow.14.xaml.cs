@@ -1,3 +1,4 @@
+using Microsoft.UI.Xaml;
 using LibreHardwareMonitor.Hardware;
 using Microsoft.UI;
 using Microsoft.UI.Text;
@@ -6,7 +7,6 @@ using Microsoft.UI.Xaml.Media;
 using Microsoft.UI.Xaml.Media.Imaging;
 using Microsoft.Win32;
 using WinUpdates;
-using WinUpdates.WinApi;
 
 namespace SysDiagWinUI3Preview;
 

@@ -33,7 +33,7 @@ public sealed partial class MainWindow : Window
         }
         // The policy write runs on a thread-pool thread so the window stays responsive. The await
         // resumes on the UI thread, where the status bar and controls can be touched.
-        var result = await Task.Run(() => WinUpdates.ApplyUpdateAutoRestartDeadlinePolicySettings(requested));
+        var result = await Task.Run(() => new WinUpdates.UpdateAutoRestartDeadlinePolicyConfiguration().Apply(requested));
         ShowUpdateSettingsStatus(result.Result, result.Success ? InfoBarSeverity.Success : InfoBarSeverity.Error);
         // Cleared after both success and failure, then the stored policy is loaded again.
         updateAutoRestartDeadlinePolicyLoaded = false;
@@ -58,7 +58,7 @@ public sealed partial class MainWindow : Window
         {
             return;
         }
-        var result = await Task.Run(() => WinUpdates.ApplyDeliveryOptimizationSettings(requested));
+        var result = await Task.Run(() => new WinUpdates.DeliveryOptimizationConfiguration().Apply(requested));
         ShowUpdateSettingsStatus(result.Result, result.Success ? InfoBarSeverity.Success : InfoBarSeverity.Error);
         deliveryOptimizationLoaded = false;
         await LoadDeliveryOptimizationAsync();
@@ -82,7 +82,7 @@ public sealed partial class MainWindow : Window
         {
             return;
         }
-        var result = await Task.Run(() => WinUpdates.ApplyUpdateEngagedRestartPolicySettings(requested));
+        var result = await Task.Run(() => new WinUpdates.UpdateEngagedRestartPolicyConfiguration().Apply(requested));
         ShowUpdateSettingsStatus(result.Result, result.Success ? InfoBarSeverity.Success : InfoBarSeverity.Error);
         updateEngagedRestartPolicyLoaded = false;
         await LoadUpdateEngagedRestartPolicyAsync();
@@ -106,7 +106,7 @@ public sealed partial class MainWindow : Window
         {
             return;
         }
-        var result = await Task.Run(() => WinUpdates.ApplyUpdateMaintenanceSchedulerPolicySettings(requested));
+        var result = await Task.Run(() => new WinUpdates.UpdateMaintenanceSchedulerPolicyConfiguration().Apply(requested));
         ShowUpdateSettingsStatus(result.Result, result.Success ? InfoBarSeverity.Success : InfoBarSeverity.Error);
         updateMaintenanceSchedulerPolicyLoaded = false;
         await LoadUpdateMaintenanceSchedulerPolicyAsync();
@@ -133,7 +133,7 @@ public sealed partial class MainWindow : Window
         }
         // Same sequence as the other handlers: write in the background, show the result, then
         // reload.
-        var result = await Task.Run(() => WinUpdates.ApplyUpdateMaintenanceWindowPolicySettings(requested));
+        var result = await Task.Run(() => new WinUpdates.UpdateMaintenanceWindowPolicyConfiguration().Apply(requested));
         ShowUpdateSettingsStatus(result.Result, result.Success ? InfoBarSeverity.Success : InfoBarSeverity.Error);
         updateMaintenanceWindowPolicyLoaded = false;
         await LoadUpdateMaintenanceWindowPolicyAsync();

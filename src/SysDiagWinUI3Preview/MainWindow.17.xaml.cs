@@ -45,7 +45,7 @@ namespace SysDiagWinUI3Preview
             {
                 // The lookup runs on the thread pool so the UI stays responsive; any exception is
                 // captured here rather than thrown out of this async method.
-                details = await Task.Run(() => Hardware.GetDeviceDetails(device.InstanceId, device.DeviceId));
+                details = await Task.Run(() => ReadDeviceDetailsAsync(device));
             }
             catch (Exception ex)
             {
@@ -96,7 +96,7 @@ namespace SysDiagWinUI3Preview
             Exception? failure = null;
             try
             {
-                details = await Task.Run(() => Hardware.GetDriverPackageDetails(device.InfName));
+                details = await Task.Run(() => ReadDriverPackageDetailsAsync(device));
             }
             catch (Exception ex)
             {
@@ -252,7 +252,7 @@ namespace SysDiagWinUI3Preview
                 ServiceScanProgress.IsActive = true;
                 ServiceScanProgress.Visibility = Visibility.Visible;
                 (dependencies, recovery) = await Task.Run(() =>
-                    (Services.GetDependencies(service.Name), Services.GetRecoverySettings(service.Name)));
+                    (new Services.ServiceDependencyReader(target).Get(service.Name), new Services.ServiceRecoveryConfiguration(target).Get(service.Name)));
             }
             catch (Exception ex)
             {

@@ -1,4 +1,3 @@
-using SysDiag.UX;
 using WinRT.Interop;
 using System.Net.NetworkInformation;
 using System.Text.Json;
@@ -22,9 +21,6 @@ using System.IO.Compression;
 using System.Runtime.InteropServices.WindowsRuntime;
 using Windows.Foundation;
 using Windows.UI.Popups;
-using SysDiag.Engine;
-using SysDiag.Providers;
-using SysDiag.Compat;
 using Windows.Win32;
 using Windows.Win32.Foundation;
 
@@ -83,9 +79,4 @@ public sealed partial class MainWindow : Window
         double Width,
         double Height);
 
-    private sealed partial record AssistantAnswer(
-        string Title,
-        string Message,
-        string NavigationTag,
-        string PoseFile);
 }

@@ -14,7 +14,6 @@ using System.Text.Json.Serialization;
 using Windows.ApplicationModel.DataTransfer;
 using Windows.Graphics;
 using Windows.UI;
-using SysDiagWinUI3Preview.Desktop;
 
 namespace SysDiagWinUI3Preview;
 

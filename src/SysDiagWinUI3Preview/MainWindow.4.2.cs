@@ -1,3 +1,5 @@
+using Microsoft.UI.Xaml;
+using Microsoft.UI.Xaml.Controls;
 using WinUpdates;
 
 namespace SysDiagWinUI3Preview;

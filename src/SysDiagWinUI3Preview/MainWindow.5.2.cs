@@ -1,3 +1,4 @@
+using Microsoft.UI.Xaml;
 using System.Text;
 using WinUpdates;
 

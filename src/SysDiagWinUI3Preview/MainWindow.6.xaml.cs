@@ -28,31 +28,6 @@ namespace SysDiagWinUI3Preview
 {
     public sealed partial class MainWindow : Window
     {
-        public sealed partial record PcieRow(
-            string Severity,
-            string DeviceId,
-            string Name,
-            string Manufacturer,
-            string PnpClass,
-            string Service,
-            string Status,
-            string Present,
-            string InstallDate,
-            uint ConfigCode,
-            string Code,
-            string RecommendedAction,
-            string InfName,
-            string DriverProvider,
-            string DriverVersion,
-            bool IsPci,
-            string CurrentLink,
-            string MaximumLink,
-            string LinkStatus,
-            string PayloadInfo,
-            string ExpressSpecVersion,
-            string AerCapability,
-            SolidColorBrush SeverityBrush);
-
         /// <summary>
         /// A class rather than a record because IsSelected is the only mutable member and must
         /// raise PropertyChanged so bound check boxes follow changes made in code. All other values

@@ -1,3 +1,5 @@
+using Microsoft.UI.Xaml;
+using Microsoft.UI.Xaml.Controls;
 using NetworkDiagnostics;
 namespace SysDiagWinUI3Preview;
 

@@ -29,19 +29,9 @@ using WinRT.Interop;
 using TabViewItem = Microsoft.UI.Xaml.Controls.TabViewItem;
 using Slider = Microsoft.UI.Xaml.Controls.Slider;
 using Services;
-using Documents;
 using Hardware;
 using WinUpdates;
-using Network;
-using Startup;
-using Windowing;
 using SystemServices.Remote;
-using Settings;
-using History;
-using Diagnostics.Actions;
-using Diagnostics.UI;
-using SupportBundles.UI;
-using Theme;
 
 using Color = Windows.UI.Color;
 

@@ -1,3 +1,4 @@
+using Microsoft.UI.Xaml;
 using System.Net.Sockets;
 using LibreHardwareMonitor.Hardware;
 using Microsoft.UI;
@@ -9,7 +10,6 @@ using Microsoft.UI.Xaml.Media.Imaging;
 using NetworkDiagnostics;
 using Windows.System;
 using WinUpdates;
-using WinUpdates.WinApi;
 
 namespace SysDiagWinUI3Preview;
 

@@ -17,14 +17,8 @@ using Microsoft.UI.Input;
 using Windows.Graphics;
 using Windows.System;
 using Windows.UI;
-using Diagnostics;
 using Hardware;
-using Network;
-using Security;
 using Services;
-using Storage;
-using Users;
-using UpdateFiles;
 
 namespace SysDiagWinUI3Preview;
 

@@ -1,3 +1,4 @@
+using Microsoft.UI.Xaml;
 namespace SysDiagWinUI3Preview;
 
 public sealed partial class MainWindow : Window

@@ -58,7 +58,7 @@ public sealed partial class MainWindow
 
         // The registry write runs on a worker thread so the window stays responsive. The code
         // after the await runs back on the UI thread, where the InfoBar can be updated.
-        var result = await Task.Run(() => WinUpdates.TrySetUpdateRestartNotificationPolicy(requested));
+        var result = await Task.Run(() => new WinUpdates.UpdateRestartNotificationPolicyConfiguration().Apply(requested));
         // Only the returned Success flag chooses the severity, and the returned text is shown in
         // both cases.
         ShowUpdateSettingsStatus(result.Result, result.Success ? InfoBarSeverity.Success : InfoBarSeverity.Error);
@@ -98,7 +98,7 @@ public sealed partial class MainWindow
             return;
         }
 
-        var result = await Task.Run(() => WinUpdates.TrySetUpdateExperiencePolicy(requested));
+        var result = await Task.Run(() => new WinUpdates.UpdateExperiencePolicyConfiguration().Apply(requested));
         ShowUpdateSettingsStatus(result.Result, result.Success ? InfoBarSeverity.Success : InfoBarSeverity.Error);
         // Both flags are cleared because the dialog warns that these policies can make the Windows
         // Update Agent settings read-only, so those settings are reloaded as well.
@@ -179,7 +179,7 @@ public sealed partial class MainWindow
             return;
         }
 
-        var result = await Task.Run(() => WinUpdates.TrySetUpdatePolicy(requested));
+        var result = await Task.Run(() => new WinUpdates.UpdatePolicyConfiguration().Apply(requested));
         ShowUpdateSettingsStatus(result.Result, result.Success ? InfoBarSeverity.Success : InfoBarSeverity.Error);
         updatePolicyLoaded = false;
         await LoadUpdatePolicyAsync();

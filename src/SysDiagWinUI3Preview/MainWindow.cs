@@ -14,18 +14,8 @@ using Microsoft.UI;
 using Microsoft.UI.Dispatching;
 using Microsoft.UI.Windowing;
 using LibreHardwareMonitor.Hardware;
-using SystemServices.Architecture;
-using SystemServices.Bluetooth;
-using SystemServices.Logging;
-using SystemServices.Monitoring;
 using SystemServices.Performance;
-using SystemServices.Reporting;
-using SystemServices.Security;
-using SystemServices.Specs;
 using SystemServices.Startup;
-using SysDiag.Core.Analysis;
-using SysDiag.Core.Diagnostics;
-using SysDiag.Core.Recommendations;
 
 
 

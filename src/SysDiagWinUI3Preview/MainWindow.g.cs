@@ -22,8 +22,6 @@ namespace SysDiagWinUI3Preview {
     /// <summary>
     /// MainWindow
     /// </summary>
-    [global::WinRT.WinRTRuntimeClassName("Microsoft.UI.Xaml.Markup.IComponentConnector")]
-    [global::WinRT.WinRTExposedType(typeof(global::WinRT.SysDiagVtableClasses.SysDiagWinUI3Preview_PerformanceOverlayWindowWinRTTypeDetails))]
     public sealed partial class MainWindow : global::Microsoft.UI.Xaml.Window
         , global::Microsoft.UI.Xaml.Markup.IComponentConnector
     {

@@ -12,13 +12,32 @@ using WinRT;
 
 namespace SysDiagWinUI3Preview
 {
+    /// <summary>
+    /// The entry point the XAML compiler would generate from App.xaml: COM wrappers first, then
+    /// the XAML application on this thread with a dispatcher-bound synchronization context.
+    /// </summary>
+    public static class Program
+    {
+        [STAThread]
+        private static void Main(string[] args)
+        {
+            ComWrappersSupport.InitializeComWrappers();
+            Application.Start(_ =>
+            {
+                var context = new DispatcherQueueSynchronizationContext(DispatcherQueue.GetForCurrentThread());
+                System.Threading.SynchronizationContext.SetSynchronizationContext(context);
+                new App();
+            });
+        }
+    }
+
     public sealed partial class MainWindow : Window
     {
         /// <summary>
         /// One row per partition or range on a disk. Text fields default to "Unknown" or "None", so
         /// bindings never show null.
         /// </summary>
-        private sealed class PartitionRow
+        public sealed partial class PartitionRow
         {
             public uint DiskNumber { get; init; }
             public uint PartitionNumber { get; init; }
@@ -58,36 +77,6 @@ namespace SysDiagWinUI3Preview
             public bool IsOffline { get; init; }
             public bool IsReadOnly { get; init; }
             public string DetailsText { get; init; } = "";
-        }
-
-        /// <summary>
-        /// One row per physical disk, with its partitions attached.
-        /// </summary>
-        private sealed class DiskManagerRow
-        {
-            public uint DiskNumber { get; init; }
-            public string Model { get; init; } = "Unknown";
-            public string InterfaceType { get; init; } = "Unknown";
-            public string MediaType { get; init; } = "Unknown";
-            public string SizeText { get; init; } = "Unknown";
-            public string PartitionStyle { get; init; } = "Unknown";
-            public string PartitionSummaryText { get; init; } = "Unknown";
-            public string AllocatedText { get; init; } = "Unknown";
-            public string UnallocatedText { get; init; } = "Unknown";
-            public string AllocationText { get; init; } = "Unknown";
-            public string OperationalStatus { get; init; } = "Unknown";
-            public string Health { get; init; } = "Unknown";
-            public bool IsBoot { get; init; }
-            public bool IsSystem { get; init; }
-            public bool IsOffline { get; init; }
-            public bool IsReadOnly { get; init; }
-            public string Attributes { get; init; } = "None";
-            public string DetailsText { get; init; } = "";
-            /// <summary>
-            /// Defaults to an empty list, so AllPartitions can flatten every disk without null
-            /// checks.
-            /// </summary>
-            public IReadOnlyList<PartitionRow> Partitions { get; init; } = [];
         }
     }
 }
