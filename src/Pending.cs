@@ -1,12 +1,145 @@
-// Placeholders for what no issue has written yet (see PLAN.md, "Pending.cs").
-using Microsoft.UI.Xaml;
+// Placeholders for what no issue has written yet (see PLAN.md, "Pending.cs"). Each member throws
+// until its issue writes the real code; the last issue deletes this file.
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Threading.Tasks;
+using System;
+using Microsoft.UI.Windowing;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Input;
+using Microsoft.UI.Xaml.Media;
+using Microsoft.UI.Xaml;
+using NetworkDiagnostics;
+using WinUpdates;
 
 namespace SysDiagWinUI3Preview
 {
     public sealed partial class MainWindow
     {
+        private static SolidColorBrush MutedBrush => throw new NotImplementedException("pending");
+        private SolidColorBrush HealthyBrush => throw new NotImplementedException("pending");
+        private SolidColorBrush WarningBrush => throw new NotImplementedException("pending");
+        private SolidColorBrush CriticalBrush => throw new NotImplementedException("pending");
+        private static double AssistantTourImageWidth => throw new NotImplementedException("pending");
+        private static string AssistantPoseCalm => throw new NotImplementedException("pending");
+        private static string AssistantPoseExplain => throw new NotImplementedException("pending");
+        private static string AssistantPoseGentle => throw new NotImplementedException("pending");
+        private static string AssistantPoseHappy => throw new NotImplementedException("pending");
+        private static string AssistantPosePointing => throw new NotImplementedException("pending");
+        private static string AssistantPoseThinking => throw new NotImplementedException("pending");
+        private static string AssistantPoseWave => throw new NotImplementedException("pending");
+        private string sizeFormat => throw new NotImplementedException("pending");
+        private WinUpdates.UpdateIssueCatalog UpdateIssueCatalog => throw new NotImplementedException("pending");
+
+        private const ulong Fat32WindowsFormatLimitBytes = 32UL * 1024 * 1024 * 1024;
+
+        private readonly ObservableCollection<DiskManagerRow> diskManagerRows = [];
+        private readonly ObservableCollection<SupportBundleEntryRow> supportBundleEntryRows = [];
+        private readonly NetworkIpRepairActionService networkIpRepairActionService = new();
+        private Services.ServiceTarget serviceTarget = Services.ServiceTarget.Local;
+        private PerformanceOverlayWindow? performanceOverlayWindow;
+        private SystemServices.Performance.PerformanceDiagnosticsInfo? latestPerformanceDiagnostics;
+        private Dictionary<string, object>? pendingUpdates;
+        private object? updateState;
+        private object? updateErrors;
+        private bool performanceLiveEnabled;
+        private bool hasLoadedNetwork;
+        private bool hasLoadedPerformance;
+        private bool hasLoadedPower;
+        private bool hasLoadedReliability;
+        private bool hasLoadedRepair;
+        private bool hasLoadedSecurity;
+        private bool hasLoadedStartup;
+        private bool hasLoadedTimeline;
+        private bool isEditingDisk;
+        private bool isEditingPcie;
+        private bool isEditingService;
+        private bool isLoadingNetwork;
+        private bool isLoadingPerformance;
+        private bool isLoadingPower;
+        private bool isLoadingReliability;
+        private bool isLoadingRepair;
+        private bool isLoadingSecurity;
+        private bool isLoadingStartup;
+        private bool isLoadingTimeline;
+        private bool isRunningNetworkAdapterAction;
+        private bool isRunningNetworkDnsAction;
+        private bool isRunningNetworkFirewallAction;
+        private bool isRunningNetworkIpAction;
+        private bool isRunningNetworkProxyAction;
+        private bool isRunningNetworkRepair;
+
+        private sealed record NetworkRepairDescriptor(string Title, string Description, string Warning);
+
+        private sealed partial class PnpPropertyCopyHandlers
+        {
+            internal ComboBox propertyPicker = null!;
+            internal Button copyButton = null!;
+            internal Button copyPropertyButton = null!;
+        }
+
+        private void ApplyCorrelationTimeline(SystemServices.Correlation.ProblemCorrelationTimeline timeline) => throw new NotImplementedException("pending");
+        private void ApplyNetworkInfo(NetworkDiagnosticsInfo info) => throw new NotImplementedException("pending");
+        private void ApplyPerformanceDiagnostics(SystemServices.Performance.PerformanceDiagnosticsInfo info) => throw new NotImplementedException("pending");
+        private void ApplyPowerDiagnostics(SystemServices.Power.PowerDiagnosticsInfo info) => throw new NotImplementedException("pending");
+        private void ApplyReliabilityHistory(SystemServices.Reliability.ReliabilityHistoryInfo info) => throw new NotImplementedException("pending");
+        private void ApplyRepairStatus(SystemServices.Repair.RepairCenterInfo info) => throw new NotImplementedException("pending");
+        private void ApplySecurityPosture(SecurityPosture.SecurityPostureInfo info) => throw new NotImplementedException("pending");
+        private void ApplyStartupAutostart(SystemServices.Startup.StartupAutostartInfo info) => throw new NotImplementedException("pending");
+        private AssistantAnswer BuildAssistantAnswer(string question) => throw new NotImplementedException("pending");
+        private string Explain(string message, string examples) => throw new NotImplementedException("pending");
+        private void SelectNavigationItem(string tag) => throw new NotImplementedException("pending");
+        private void SetAssistantPanelPose(string poseFile) => throw new NotImplementedException("pending");
+        private void SetPageLoading(Grid page, string tag, bool loading, string title = "", string detail = "", string? pose = null) => throw new NotImplementedException("pending");
+        private static double BytesToMib(ulong bytes) => throw new NotImplementedException("pending");
+        private static ulong MibToBytes(double mib) => throw new NotImplementedException("pending");
+        private static string FormatBytes(ulong bytes) => throw new NotImplementedException("pending");
+        private static string FormatEmptyLabel(string label) => throw new NotImplementedException("pending");
+        private static string FormatYesNo(bool value) => throw new NotImplementedException("pending");
+        private static string NormalizeStopCode(string stopCode) => throw new NotImplementedException("pending");
+        private static string CreatePartialServiceFailure(List<string> appliedChanges, string failedChange, string message) => throw new NotImplementedException("pending");
+        private static string FormatPartitionStyleName(ushort partitionStyle) => throw new NotImplementedException("pending");
+        private static string FormatDiskManagerActionResult(Hardware.DiskManagerActionResult result) => throw new NotImplementedException("pending");
+        private static string FormatPartitionManagerActionResult(Hardware.PartitionManagerActionResult result) => throw new NotImplementedException("pending");
+        private static string FormatVolumeManagerActionResult(Hardware.VolumeManagerActionResult result) => throw new NotImplementedException("pending");
+        private static string FormatSimpleVolumeManagerActionResult(Hardware.SimpleVolumeManagerActionResult result) => throw new NotImplementedException("pending");
+        private static string FormatPcieActionResult(Hardware.PnpDeviceActionResult? result) => throw new NotImplementedException("pending");
+        private static string FormatNetworkAdapterActionResult(NetworkAdapterActionResult result) => throw new NotImplementedException("pending");
+        private static string FormatNetworkRepairResult(NetworkRepairResult result) => throw new NotImplementedException("pending");
+        private static string FormatServiceStartMode(string startMode, bool delayedAutoStart, bool triggerStart = false) => throw new NotImplementedException("pending");
+        private static string GetStorageUnitText(ulong bytes, string format) => throw new NotImplementedException("pending");
+        private static string GuessCurrentFileSystem(PartitionRow partition) => throw new NotImplementedException("pending");
+        private static bool HasVolume(PartitionRow partition) => throw new NotImplementedException("pending");
+        private static bool IsProtectedPartition(PartitionRow partition) => throw new NotImplementedException("pending");
+        private NetworkRepairDescriptor GetNetworkRepairDescriptor(string operation) => throw new NotImplementedException("pending");
+        private UIElement CreatePciePropertiesTabs(PcieRow device, Hardware.PnpDeviceDetails details, ContentDialog dialog) => throw new NotImplementedException("pending");
+        private double GetPciePropertiesDialogWidth() => throw new NotImplementedException("pending");
+        private List<UpdateRow> GetSelectedVisibleUpdates() => throw new NotImplementedException("pending");
+        private Task<IReadOnlyList<Services.ServiceAccount>> GetServiceLogonAccountsAsync() => throw new NotImplementedException("pending");
+        private Task<SimpleVolumeDraft?> PromptForSimpleVolumeAsync(PartitionRow range) => throw new NotImplementedException("pending");
+        private Task LoadPcieDevicesAsync() => throw new NotImplementedException("pending");
+        private Task LoadServicesAsync() => throw new NotImplementedException("pending");
+        private Task LoadStorageAsync() => throw new NotImplementedException("pending");
+        private Task LoadUpdatesAsync() => throw new NotImplementedException("pending");
+        private Task ShowDiskManagerResultDialogAsync(string title, string message) => throw new NotImplementedException("pending");
+        private Task ShowUpdateOperationResultAsync(string title, WinUpdates.UpdateOperationResult result) => throw new NotImplementedException("pending");
+        private void ShowUpdateSettingsStatus(string message, InfoBarSeverity severity) => throw new NotImplementedException("pending");
+        private void SetDiskBusy(bool busy, string message) => throw new NotImplementedException("pending");
+        private void SetPcieBusy(bool busy) => throw new NotImplementedException("pending");
+        private void SetRemoteBusy(bool busy, string message) => throw new NotImplementedException("pending");
+        private void SetUpdateOperationBusy(bool busy, string? message = null) => throw new NotImplementedException("pending");
+        private void UpdateNetworkAdapterActionButtons() => throw new NotImplementedException("pending");
+        private void UpdateNetworkDnsActionButtons() => throw new NotImplementedException("pending");
+        private void UpdateNetworkFirewallActionButtons() => throw new NotImplementedException("pending");
+        private void UpdateNetworkIpActionButtons() => throw new NotImplementedException("pending");
+        private void UpdateNetworkProxyActionButtons() => throw new NotImplementedException("pending");
+        private void UpdatePowerActionButtons() => throw new NotImplementedException("pending");
+        private void UpdateServiceTargetDisplay() => throw new NotImplementedException("pending");
+        private void UpdateStartupActionButtons() => throw new NotImplementedException("pending");
+        private Task<ServiceDialogActionResult> ApplyServicePropertiesAsync(Services.ServiceTarget target, ServiceRow service, ServicePropertiesChanges changes) => throw new NotImplementedException("pending");
+        private Task<ServiceDialogActionResult> ExecutePropertyRuntimeAsync(Services.ServiceTarget target, ServiceRow service, ServiceRuntimeRequest request) => throw new NotImplementedException("pending");
+        internal AppWindow GetAppWindow() => throw new NotImplementedException("pending");
+        internal static bool IsPerformanceOverlayStartupArgument(string[] args) => throw new NotImplementedException("pending");
         private void RootGrid_Loaded(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void Navigation_SelectionChanged(object sender, NavigationViewSelectionChangedEventArgs e) => throw new NotImplementedException("pending");
         private void AssistantButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
@@ -144,4 +277,1391 @@ namespace SysDiagWinUI3Preview
         private void OpenUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void RefreshButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
     }
+
+    public static class ComponentStatusText
+    {
+        public static string FormatOperationResult(WinUpdates.UpdateOperationResult result) => throw new NotImplementedException("pending");
+    }
+
+    public sealed class PerformanceOverlayWindow : Window
+    {
+        public void ApplyPerformance(SystemServices.Performance.PerformanceDiagnosticsInfo info) => throw new NotImplementedException("pending");
+    }
+}
+
+namespace NetworkDiagnostics
+{
+    public sealed class NetworkIpRepairActionService
+    {
+        public Task<NetworkAdapterActionResult> ApplyAsync(NetworkIpRepairActionCatalog.NetworkIpAction action) => throw new NotImplementedException("pending");
+    }
+}
+
+namespace SysDiagWinUI3Preview
+{
+    public sealed partial class MainWindow
+    {
+        // Elements the code uses that the view does not connect yet.
+        private InfoBar AcBatteryUrgentWarningInfoBar = null!;
+        private InfoBar DcBatteryUrgentWarningInfoBar = null!;
+        private Button BatteryUrgentApplyButton = null!;
+        private TextBlock BatteryUrgentDetailText = null!;
+        private ProgressRing BatteryUrgentProgress = null!;
+        private TextBlock BatteryUrgentStatusText = null!;
+        private TextBlock currentBatteryUrgentValueText = null!;
+        private StackPanel NotificationContainer = null!;
+
+        private ProgressRing ApplicationUpdateProgress = null!;
+        private InfoBar ApplicationUpdateResultInfoBar = null!;
+        private TextBlock ApplicationUpdateResultText = null!;
+        private TextBlock ApplicationUpdateWarningText = null!;
+        private Button CheckForUpdatesButton = null!;
+        private Button DownloadApplicationUpdateButton = null!;
+        private Button RefreshUpdatesButton = null!;
+        private Button RunAutoUpdatesScanButton = null!;
+
+        private ComboBox ErrorNotificationFilterComboBox = null!;
+        private ListView ErrorNotificationsList = null!;
+        private ProgressRing ErrorNotificationsProgress = null!;
+        private TextBlock ErrorNotificationSummaryText = null!;
+        private TextBlock ErrorNotificationsResultText = null!;
+        private TextBlock ErrorNotificationsStatusText = null!;
+        private TextBlock ErrorNotificationsWarningText = null!;
+        private Button RefreshErrorNotificationsButton = null!;
+        private Button ClearErrorNotificationsButton = null!;
+        private Button CopyErrorNotificationsButton = null!;
+        private CheckBox ShowAllErrorsCheckBox = null!;
+        private TextBlock StorageStatusHeader = null!;
+        private FrameworkElement StorageStatusRow = null!;
+        private TextBlock StorageAffectedDevicesHeader = null!;
+        private FrameworkElement StorageAffectedDevicesRow = null!;
+
+        // Battery urgent-level policy.
+        private const string BatteryUrgentWarningTag = "BatteryUrgentWarning";
+        private BatteryUrgentActionState? batteryUrgentState;
+        private Dictionary<string, string> GraphicsSettings { get; } = new(StringComparer.Ordinal);
+
+        private void ApplyBatteryUrgentAction(BatteryUrgentAction action) => throw new NotImplementedException("pending");
+        private BatteryUrgentCommandResult ApplyBatteryUrgentActionValuesByActiveScheme(BatteryUrgentAction action) => throw new NotImplementedException("pending");
+        private BatteryUrgentCommandResult RemoveUrgentBatteryPolicyOverrides() => throw new NotImplementedException("pending");
+        private BatteryUrgentActionState GetBatteryUrgentActionState() => throw new NotImplementedException("pending");
+        private static string FormatBatteryUrgentValue(int? policy) => throw new NotImplementedException("pending");
+        private static InfoBarLevel ReadInfoBarLevel(IReadOnlyDictionary<string, string> settings, string key, InfoBarLevel fallback) => throw new NotImplementedException("pending");
+        private void AppendNotificationOutput(string title, string output) => throw new NotImplementedException("pending");
+        private Task ShowBatteryUrgentApplyFailedDialogAsync(string output) => throw new NotImplementedException("pending");
+        private Task<ContentDialogResult> ShowNonDismissWarningDialogAsync(string title, string message) => throw new NotImplementedException("pending");
+
+        // SysDiag application update.
+        private readonly SysDiagCatalogAutoUpdateService catalogAutoUpdateService = new();
+        private SysDiagCatalogAutoUpdateService.CheckResult? pendingApplicationUpdate;
+        private DateTime? pendingApplicationUpdateCheckTimestamp;
+
+        private void CommitApplicationUpdateCheck(SysDiagCatalogAutoUpdateService.CheckResult result) => throw new NotImplementedException("pending");
+        private void EnableCommonActionButtons() => throw new NotImplementedException("pending");
+        private void RefreshApplicationUpdateActionButtons() => throw new NotImplementedException("pending");
+        private void UpdateUpdatesActionButtons() => throw new NotImplementedException("pending");
+
+        // Windows Update settings pages.
+        private bool updateSettingsLoaded;
+        private bool updatePolicyLoaded;
+        private bool updateUserPolicyLoaded;
+        private bool updateServerPolicyLoaded;
+        private bool updateSourcesLoaded;
+        private bool updateExperiencePolicyLoaded;
+        private bool updateRestartNotificationPolicyLoaded;
+        private bool updateEngagedRestartPolicyLoaded;
+        private bool updateAutoRestartDeadlinePolicyLoaded;
+        private bool updateMaintenanceSchedulerPolicyLoaded;
+        private bool updateMaintenanceWindowPolicyLoaded;
+        private bool deliveryOptimizationLoaded;
+        private UpdateMaintenanceWindowPolicySettings? updateMaintenanceWindowPolicySettings;
+
+        private Task LoadAutomaticUpdateSettingsAsync() => throw new NotImplementedException("pending");
+        private Task LoadUpdatePolicyAsync() => throw new NotImplementedException("pending");
+        private Task LoadUpdateUserPolicyAsync() => throw new NotImplementedException("pending");
+        private Task LoadUpdateServerPolicyAsync() => throw new NotImplementedException("pending");
+        private Task LoadUpdateSourcesAsync() => throw new NotImplementedException("pending");
+        private Task LoadUpdateExperiencePolicyAsync() => throw new NotImplementedException("pending");
+        private Task LoadUpdateRestartNotificationPolicyAsync() => throw new NotImplementedException("pending");
+        private Task LoadUpdateEngagedRestartPolicyAsync() => throw new NotImplementedException("pending");
+        private Task LoadUpdateAutoRestartDeadlinePolicyAsync() => throw new NotImplementedException("pending");
+        private Task LoadUpdateMaintenanceSchedulerPolicyAsync() => throw new NotImplementedException("pending");
+        private Task LoadUpdateMaintenanceWindowPolicyAsync() => throw new NotImplementedException("pending");
+        private Task LoadDeliveryOptimizationAsync() => throw new NotImplementedException("pending");
+        private void ApplyUpdateServiceHealth(IReadOnlyList<UpdateServiceStatus> services) => throw new NotImplementedException("pending");
+
+        private static int ReadComboTag(ComboBox comboBox, int fallback) => throw new NotImplementedException("pending");
+        private static int ReadNumberBox(NumberBox numberBox, int fallback) => throw new NotImplementedException("pending");
+        private static int? ToNullablePolicy(int value) => throw new NotImplementedException("pending");
+        private static string FormatDatePickerValue(DatePicker picker) => throw new NotImplementedException("pending");
+        private static string FormatTimePickerValue(TimePicker picker) => throw new NotImplementedException("pending");
+
+        // Startup page.
+        private bool isEditingStartup;
+
+        // Error notifications.
+        private const string ErrorNotificationDatabaseCutoffKey = "ErrorNotificationDatabaseCutoff";
+        private readonly ErrorNotificationReader errorNotificationReader = new();
+        private readonly SettingsStore settingsStore = new();
+        private bool isLoadingErrorNotifications;
+        private List<ErrorNotification> displayedErrorNotifications = [];
+
+        private List<ErrorNotification> DisplayedErrorNotifications
+        {
+            get => displayedErrorNotifications;
+            set => displayedErrorNotifications = value;
+        }
+
+        private bool ShowStorageImpactColumns { get; set; }
+
+        private static string FormatDateTime(DateTime? value) => throw new NotImplementedException("pending");
+        private static string FormatLabelValue(string label, string value) => throw new NotImplementedException("pending");
+        private static string FormatDate(DateTime? value) => throw new NotImplementedException("pending");
+        private static string FormatEventTime(DateTime? value) => throw new NotImplementedException("pending");
+        private static string FormatErrorNotificationMessage(string message) => throw new NotImplementedException("pending");
+        private void CopyTextToClipboard(string text) => throw new NotImplementedException("pending");
+        private bool ShouldShowStorageImpactColumn(ErrorNotification notification) => throw new NotImplementedException("pending");
+        private Task RefreshKernelMirrorSavedCrashCountAsync() => throw new NotImplementedException("pending");
+
+        // Error drill-down sections.
+        private List<ExpanderItem> BuildLazyErrorDrillDownSections<TGroup>(
+            IReadOnlyList<TGroup> groups,
+            string unattributedName,
+            string attributionLabel,
+            string sectionKind,
+            Func<TGroup, Task> loadGroupAsync,
+            Func<TGroup, List<UIElement>> createTiles) => throw new NotImplementedException("pending");
+
+        private List<EventDetail> GetErrorDrillDownEventDetails(ErrorNotification notification) => throw new NotImplementedException("pending");
+        private static bool PreserveBlockStorageKind(StorageErrorEventDetail detail) => throw new NotImplementedException("pending");
+        private void FillStorageSmartGuidance(List<StorageDeviceErrorGroup> groups) => throw new NotImplementedException("pending");
+        private List<PowerStabilityGroup> GetCachedPowerStabilityGroups() => throw new NotImplementedException("pending");
+
+        private List<StorageDeviceErrorGroup> CreateFallbackStorageDeviceErrorGroups(List<EventDetail> eventDetails) => throw new NotImplementedException("pending");
+        private List<BugcheckErrorGroup> CreateFallbackBugcheckErrorGroups(List<EventDetail> eventDetails) => throw new NotImplementedException("pending");
+        private List<MemoryErrorGroup> CreateFallbackMemoryErrorGroups(List<EventDetail> eventDetails) => throw new NotImplementedException("pending");
+
+        private Func<StorageDeviceErrorGroup, Task> CreateStorageDeviceLoadingCallback() => throw new NotImplementedException("pending");
+        private Func<PowerStabilityGroup, Task> CreatePowerStabilityLoadingCallback() => throw new NotImplementedException("pending");
+        private Func<BugcheckErrorGroup, Task> CreateBugcheckGroupLoadingCallback() => throw new NotImplementedException("pending");
+        private Func<MemoryErrorGroup, Task> CreateMemoryGroupLoadingCallback() => throw new NotImplementedException("pending");
+
+        private List<UIElement> CreateStorageDeviceTiles(StorageDeviceErrorGroup group) => throw new NotImplementedException("pending");
+        private List<UIElement> CreateFallbackStorageDeviceTiles(StorageDeviceErrorGroup group) => throw new NotImplementedException("pending");
+        private List<UIElement> CreatePowerStabilityTiles(PowerStabilityGroup group) => throw new NotImplementedException("pending");
+        private List<UIElement> CreateBugcheckTiles(BugcheckErrorGroup group) => throw new NotImplementedException("pending");
+        private List<UIElement> CreateFallbackBugcheckTiles(BugcheckErrorGroup group) => throw new NotImplementedException("pending");
+        private List<UIElement> CreateMemoryTiles(MemoryErrorGroup group) => throw new NotImplementedException("pending");
+        private List<UIElement> CreateFallbackMemoryTiles(MemoryErrorGroup group) => throw new NotImplementedException("pending");
+    }
+
+    /// <summary>Persists small application settings as string key/value pairs.</summary>
+    public sealed class SettingsStore
+    {
+        public Task SetAsync(string key, string value) => throw new NotImplementedException("pending");
+    }
+}
+
+namespace SysDiagWinUI3Preview
+{
+    /// <summary>
+    /// Outcome of a confirmation dialog: whether the primary button was chosen, and the state of
+    /// the optional checkbox (false when none was shown).
+    /// </summary>
+    public sealed record ConfirmDialogResult(bool Confirmed, bool Checked);
+
+    public sealed record FormatVolumeDraft(string FileSystem, string Label, bool QuickFormat);
+
+    /// <summary>
+    /// A blank or empty DriveLetter means the next available letter.
+    /// </summary>
+    public sealed record SimpleVolumeDraft(ulong SizeBytes, string FileSystem, string Label, string DriveLetter);
+
+    public sealed class ServicePropertiesDialog : ContentDialog
+    {
+        public ServicePropertiesDialog(
+            ServicePropertiesModel model,
+            Func<ServicePropertiesChanges, Task<ServiceDialogActionResult>> applyChanges,
+            Func<ServiceRuntimeRequest, Task<ServiceDialogActionResult>> executeRuntime,
+            Func<Task<IReadOnlyList<Services.ServiceAccount>>> loadAccounts)
+        {
+        }
+    }
+
+    public sealed record ServicePropertiesModel(
+        string Name,
+        string DisplayName,
+        string Description,
+        string PathName,
+        string StartupType,
+        string StartName,
+        bool DesktopInteract,
+        string State,
+        string ProcessIdText,
+        string ServiceType,
+        bool AcceptPause,
+        bool AcceptStop,
+        Services.ServiceDependencies Dependencies,
+        Services.ServiceRecoverySettings Recovery);
+
+    public sealed record ServiceDialogActionResult(bool Success, string Message);
+
+    /// <summary>
+    /// The edits made in the service properties dialog; each *Changed flag says whether its
+    /// values are applied.
+    /// </summary>
+    public sealed record ServicePropertiesChanges(
+        bool DisplayNameChanged,
+        string DisplayName,
+        bool DescriptionChanged,
+        string Description,
+        bool LogonChanged,
+        bool UseLocalSystem,
+        bool AccountChanged,
+        string AccountName,
+        string Password,
+        bool DesktopInteract,
+        bool StartupTypeChanged,
+        string StartupType,
+        bool RecoveryChanged,
+        Services.ServiceRecoverySettings Recovery);
+
+    public sealed record ServiceRuntimeRequest(string Operation);
+
+    public static class AppColors
+    {
+        public static Windows.UI.Color ErrorText => throw new NotImplementedException("pending");
+        public static Windows.UI.Color SuccessText => throw new NotImplementedException("pending");
+        public static Windows.UI.Color WarningText => throw new NotImplementedException("pending");
+    }
+
+    public static class NativeOpenFileDialog
+    {
+        public static string? ShowInfPicker(IntPtr owner, string title) => throw new NotImplementedException("pending");
+    }
+
+    public static class NativeSaveFileDialog
+    {
+        public static string? Show(IntPtr owner, string title, string defaultFileName, string? filter = null, string? defaultExtension = null) => throw new NotImplementedException("pending");
+    }
+
+    public sealed record ErrorNotification(
+        ErrorNotificationCategory Category,
+        string LogName,
+        string Provider,
+        int EventId,
+        string Message,
+        DateTime? Time,
+        DateTime? FirstSeen,
+        DateTime? LastSeen,
+        int EventCount,
+        string? RelatedStorageDeviceName,
+        string? RelatedStorageStatus);
+
+    public enum ErrorNotificationCategory
+    {
+        Other,
+        StorageOrDrive,
+        GraphicsOrDisplay,
+        Bugcheck,
+        Memory,
+        InstallationOrUpdate,
+        PowerStability
+    }
+
+    public sealed record ErrorNotificationScanResult(
+        List<ErrorNotification> Notifications,
+        bool ScanAll,
+        bool UsedCommittedCutoff,
+        bool ScannedAdjacentDays,
+        DateTime ScanFrom,
+        DateTime ScanUntil,
+        int EventsChecked,
+        int FileErrorCount);
+
+    public sealed class ErrorNotificationReader
+    {
+        public const int HistoryDays = 30;
+
+        public static int MaxDrillDownEvents => throw new NotImplementedException("pending");
+
+        public ErrorNotificationScanResult FindErrorsSinceCutoff(bool scanAll) => throw new NotImplementedException("pending");
+
+        public List<EventDetail> GetEventDetails(string provider, int eventId, int maxEvents, bool scanAll) => throw new NotImplementedException("pending");
+    }
+
+    public sealed record EventDetail;
+
+    public sealed class ExpanderItem : Microsoft.UI.Xaml.Controls.Expander
+    {
+    }
+
+    public sealed record BugcheckErrorEventDetail;
+
+    public sealed record BugcheckErrorGroup;
+
+    public static class BugcheckErrorDiagnostics
+    {
+        public static BugcheckErrorEventDetail ParseEventDetail(EventDetail detail) => throw new NotImplementedException("pending");
+
+        public static List<BugcheckErrorGroup> CreateBugcheckErrorGroups(IReadOnlyList<BugcheckErrorEventDetail> details) => throw new NotImplementedException("pending");
+    }
+
+    public sealed record MemoryErrorEventDetail;
+
+    public sealed record MemoryErrorGroup;
+
+    public static class MemoryErrorDiagnostics
+    {
+        public static string UnknownMemoryDeviceName => throw new NotImplementedException("pending");
+
+        public static MemoryErrorEventDetail ParseEventDetail(EventDetail detail) => throw new NotImplementedException("pending");
+
+        public static List<MemoryErrorGroup> CreateMemoryErrorGroups(IReadOnlyList<MemoryErrorEventDetail> details) => throw new NotImplementedException("pending");
+    }
+
+    public sealed record StorageErrorEventDetail;
+
+    public sealed record StorageDeviceErrorGroup;
+
+    public static class StorageErrorDiagnostics
+    {
+        public static string UnattributedDeviceName => throw new NotImplementedException("pending");
+
+        public static StorageErrorEventDetail ParseEventDetail(EventDetail detail) => throw new NotImplementedException("pending");
+
+        public static List<StorageDeviceErrorGroup> CreateDeviceErrorGroups(IReadOnlyList<StorageErrorEventDetail> details) => throw new NotImplementedException("pending");
+    }
+
+    public sealed record PowerStabilityGroup;
+
+    public static class PowerStabilityDiagnostics
+    {
+        public static List<PowerStabilityGroup> MatchGroups(IReadOnlyList<EventDetail> eventDetails, IReadOnlyList<PowerStabilityGroup> groups) => throw new NotImplementedException("pending");
+    }
+
+    public static class DialogService
+    {
+        public static Task ShowSimpleDialogAsync(Window owner, string title, string message) => throw new NotImplementedException("pending");
+    }
+
+    public sealed record MinidumpCrash(string StopCode);
+
+    public sealed record BatteryUrgentAction(bool OnAc, bool OnDc, bool IsBaseline);
+
+    public sealed record BatteryUrgentActionState(int? AcPolicy, int? DcPolicy, bool GuidanceApplied, bool PlatformDefaultInUse);
+
+    public sealed record BatteryUrgentCommandResult(bool Success, string Output);
+
+    public enum InfoBarLevel
+    {
+        Hidden,
+        Informational,
+        Warning
+    }
+
+    public static class InfoBarService
+    {
+        public static void SetLevel(InfoBar infoBar, InfoBarLevel level) => throw new NotImplementedException("pending");
+    }
+}
+
+namespace SysDiagWinUI3Preview
+{
+    public sealed partial class MainWindow
+    {
+        public sealed record ServiceRow(
+            string Name,
+            string DisplayName,
+            string Description,
+            string State,
+            string StartMode,
+            string RawStartMode,
+            bool DelayedAutoStart,
+            string StartName,
+            uint ProcessId,
+            string ProcessIdText,
+            string PathName,
+            string ServiceType,
+            bool DesktopInteract,
+            bool AcceptPause,
+            bool AcceptStop,
+            string DependencyText,
+            string ServiceHint);
+
+        public sealed record EventRow(
+            string Level,
+            string Provider,
+            int Id,
+            string Message);
+
+        public sealed record ReliabilityRecordRow(
+            DateTime? TimeGenerated,
+            string Severity,
+            string Category,
+            string ProductName,
+            string SourceName,
+            string EventIdText,
+            string Message);
+
+        public sealed record RepairActionRow(
+            string Name,
+            string Area,
+            string Risk,
+            string Description,
+            string Details);
+
+        public sealed record SecurityActionRow(
+            string Name,
+            string Category,
+            string Risk,
+            string Description,
+            string Details);
+
+        public sealed record SupportBundleEntryRow(string Name, string Size);
+
+        public sealed partial class PartitionRow
+        {
+            public string ResizeRange => throw new NotImplementedException("pending");
+            public ulong? SupportedSizeMinBytes => throw new NotImplementedException("pending");
+            public ulong? SupportedSizeMaxBytes => throw new NotImplementedException("pending");
+            public ulong HardDiskSizeBytes => throw new NotImplementedException("pending");
+            public ulong PartitionStartBytes => throw new NotImplementedException("pending");
+            public PartitionStorageEntity StorageEntity => throw new NotImplementedException("pending");
+
+            public sealed class PartitionStorageEntity
+            {
+                public ulong Size => throw new NotImplementedException("pending");
+                public PartitionStorageCapacities Capacities => throw new NotImplementedException("pending");
+            }
+
+            public sealed class PartitionStorageCapacities
+            {
+                public ulong MinimumOperationalSize => throw new NotImplementedException("pending");
+            }
+        }
+    }
+}
+
+namespace Hardware
+{
+    /// <summary>
+    /// PCIe link width and speed of one device, as text.
+    /// </summary>
+    public sealed record PcieLinkInfo(string CurrentLink, string MaximumLink)
+    {
+        /// <summary>
+        /// Carried by every device that is not PCI-enumerated or whose link could not be read.
+        /// </summary>
+        public static PcieLinkInfo Unknown { get; } = new("Unknown", "Unknown");
+    }
+    public sealed class PcieLinkInfoReader : IDisposable
+    {
+        public PcieLinkInfo Read(string deviceId) => throw new NotImplementedException("pending");
+        public void Dispose() => throw new NotImplementedException("pending");
+    }
+    public sealed record CpuTelemetryReading(
+        string Name,
+        float? AverageClockMhz,
+        float? MaxClockMhz,
+        float? BusClockMhz,
+        float? LoadPercent,
+        IReadOnlyList<SensorReading> ClockSensors,
+        IReadOnlyList<SensorReading> LoadSensors)
+    {
+        /// <summary>
+        /// The average core clock, or the maximum when no average is known; null when neither is.
+        /// </summary>
+        public float? DisplayClockMhz => AverageClockMhz ?? MaxClockMhz;
+    }
+    public sealed record GpuTemperatureReading(
+        string Name,
+        float? CoreCelsius,
+        float? HotSpotCelsius,
+        string SensorName,
+        float? CoreClockMhz,
+        float? MemoryClockMhz,
+        float? ShaderClockMhz,
+        float? LoadPercent,
+        string Vendor,
+        IReadOnlyList<SensorReading>? TemperatureSensors,
+        IReadOnlyList<SensorReading>? ClockSensors,
+        IReadOnlyList<SensorReading>? LoadSensors,
+        float? MemoryCelsius)
+    {
+        public ulong? DedicatedMemoryUsedBytes { get; init; }
+        public ulong? SharedMemoryUsedBytes { get; init; }
+    }
+    public sealed record TemperatureSnapshot(
+        IReadOnlyList<CpuTelemetryReading> CpuReadings,
+        IReadOnlyList<GpuTemperatureReading> GpuReadings,
+        DateTime SampleTime);
+    public sealed record SensorReading(string Name, float Value);
+    public static class NvidiaTemperatureReader
+    {
+        public static IReadOnlyList<GpuTemperatureReading> Read() => throw new NotImplementedException("pending");
+    }
+    public static class WindowsGpuTelemetryReader
+    {
+        public static IReadOnlyList<GpuTemperatureReading> Read() => throw new NotImplementedException("pending");
+    }
+    public sealed record DiskManagerActionResult(
+        bool Success,
+        uint DiskNumber,
+        string Operation,
+        uint ReturnValue,
+        string Message,
+        string OperationalStatus,
+        string Health,
+        bool IsOffline,
+        bool IsReadOnly,
+        string ExtendedStatus);
+    public sealed class DiskManagerActions
+    {
+        public DiskManagerActionResult Online(uint diskNumber) => throw new NotImplementedException("pending");
+        public DiskManagerActionResult Offline(uint diskNumber) => throw new NotImplementedException("pending");
+        public DiskManagerActionResult SetReadOnly(uint diskNumber, bool readOnly) => throw new NotImplementedException("pending");
+        public DiskManagerActionResult Refresh(uint diskNumber) => throw new NotImplementedException("pending");
+        public DiskManagerActionResult InitializeDisk(uint diskNumber, ushort partitionStyle) => throw new NotImplementedException("pending");
+        public DiskManagerActionResult ConvertPartitionStyle(uint diskNumber, ushort partitionStyle) => throw new NotImplementedException("pending");
+        public PartitionManagerActionResult AssignNextDriveLetter(uint diskNumber, uint partitionNumber) => throw new NotImplementedException("pending");
+        public PartitionManagerActionResult AssignDriveLetter(uint diskNumber, uint partitionNumber, string driveLetter) => throw new NotImplementedException("pending");
+        public PartitionManagerActionResult RemoveDriveLetter(uint diskNumber, uint partitionNumber, string driveLetter) => throw new NotImplementedException("pending");
+        public PartitionManagerActionResult ResizePartition(uint diskNumber, uint partitionNumber, ulong sizeBytes) => throw new NotImplementedException("pending");
+        public PartitionManagerActionResult DeletePartition(uint diskNumber, uint partitionNumber) => throw new NotImplementedException("pending");
+        public VolumeManagerActionResult SetVolumeLabel(string volumePath, string label) => throw new NotImplementedException("pending");
+        public VolumeManagerActionResult FormatVolume(string volumePath, string fileSystem, string label, bool quickFormat) => throw new NotImplementedException("pending");
+        public SimpleVolumeManagerActionResult CreateSimpleVolume(uint diskNumber, ulong offsetBytes, ulong sizeBytes, string fileSystem, string label, string driveLetter) => throw new NotImplementedException("pending");
+    }
+    public sealed record PartitionManagerActionResult(
+        bool Success,
+        uint DiskNumber,
+        uint PartitionNumber,
+        string Operation,
+        uint ReturnValue,
+        string Message,
+        string Status,
+        bool IsOffline,
+        bool IsReadOnly,
+        string DriveLetter,
+        string ExtendedStatus);
+    public sealed record SimpleVolumeManagerActionResult(bool Success);
+    public sealed record VolumeManagerActionResult(bool Success);
+    public sealed class GpuSnapshot
+    {
+    }
+    /// <summary>
+    /// Collects the device inventory when constructed.
+    /// </summary>
+    public sealed class PcieInfo
+    {
+        /// <summary>
+        /// Devices grouped by severity ("Healthy", "Warning", "Critical", "Error").
+        /// </summary>
+        public IReadOnlyDictionary<string, IReadOnlyList<PCIe>> PcieDevices { get; }
+
+        public PcieInfo() => throw new NotImplementedException("pending");
+    }
+    public sealed record PCIe(
+        string DeviceId,
+        string DeviceName,
+        string Service,
+        string Status,
+        string DriverInstallDate,
+        uint ConfigCode,
+        string Code,
+        string CurrentLink,
+        string MaximumLink);
+    public sealed record PnpDeviceActionResult(bool Success);
+    public sealed class PnpDeviceActions
+    {
+        public Task<PnpDeviceActionResult> Enable(string deviceId) => throw new NotImplementedException("pending");
+        public Task<PnpDeviceActionResult> Disable(string deviceId) => throw new NotImplementedException("pending");
+        public Task<PnpDeviceActionResult> Restart(string deviceId) => throw new NotImplementedException("pending");
+        public Task<PnpDeviceActionResult> Remove(string deviceId) => throw new NotImplementedException("pending");
+        public Task<PnpDeviceActionResult> InstallDriver(string infPath) => throw new NotImplementedException("pending");
+        public Task<PnpDeviceActionResult> InstallDriversFromFolder(string folderPath) => throw new NotImplementedException("pending");
+        public Task<PnpDeviceActionResult> ExportDriver(string infName, string destinationFolder) => throw new NotImplementedException("pending");
+        public Task<PnpDeviceActionResult> DeleteDriver(string infName) => throw new NotImplementedException("pending");
+        public Task<PnpDeviceActionResult> ScanForHardwareChanges(string? deviceId) => throw new NotImplementedException("pending");
+    }
+    public sealed record PnpDeviceDetailProperty(string Name, string Key, string Type, string Source, string Value);
+    public sealed record PnpDeviceDetails(string DeviceId, IReadOnlyList<PnpDeviceDetailProperty> Properties);
+    public sealed class PnpDeviceDetailsReader
+    {
+        public Task<PnpDeviceDetails> Read(string deviceId) => throw new NotImplementedException("pending");
+    }
+    public sealed class PnpDriverPackageDetailsReader
+    {
+        public Task<PnpDriverPackageDetails> Read(string infName) => throw new NotImplementedException("pending");
+    }
+}
+
+namespace DumpLogs
+{
+    public static class CrashDumpAnalyzer
+    {
+        public static CrashDumpAnalysis Create(CrashDumpFile dump, string debuggerSummary) => throw new NotImplementedException("pending");
+    }
+    public static class CrashDumpDebugger
+    {
+        public static string? FindDebuggerPath() => throw new NotImplementedException("pending");
+        public static string Analyze(string debuggerPath, string dumpFile) => throw new NotImplementedException("pending");
+    }
+    public static class CrashDumpParser
+    {
+        public static CrashDumpFile Parse(string dumpFile) => throw new NotImplementedException("pending");
+    }
+}
+
+namespace SystemServices.Performance
+{
+    /// <summary>
+    /// Collects the performance diagnostics when constructed.
+    /// </summary>
+    public sealed class PerformanceDiagnosticsInfo
+    {
+        public PerformanceDiagnosticsInfo() => throw new NotImplementedException("pending");
+    }
+    public sealed record PerformanceTraceProfile(string Name, string Mode, string Risk, string Description);
+}
+
+namespace SystemServices.Plugins
+{
+    public sealed class CustomCollectorPlugin
+    {
+    }
+}
+
+namespace SystemServices.Power
+{
+    /// <summary>
+    /// Collects the power diagnostics when constructed.
+    /// </summary>
+    public sealed class PowerDiagnosticsInfo
+    {
+        public PowerDiagnosticsInfo() => throw new NotImplementedException("pending");
+    }
+}
+
+namespace SystemServices.Reliability
+{
+    /// <summary>
+    /// Reads the reliability history when constructed.
+    /// </summary>
+    public sealed class ReliabilityHistoryInfo
+    {
+        public ReliabilityHistoryInfo() => throw new NotImplementedException("pending");
+    }
+}
+
+namespace SystemServices.Remote
+{
+    public sealed class RemoteDiagnosticsPackage
+    {
+        public RemoteCollectorPackageResult CreateCollectorPackage(string path, string baseDirectory) => throw new NotImplementedException("pending");
+    }
+    public static class RemoteCollectorPackageBuilder
+    {
+        public static RemoteCollectorPackageResult create(string path) => throw new NotImplementedException("pending");
+    }
+    public sealed record RemoteCollectorPackageResult(string FilePath, long SizeBytes, IReadOnlyList<string> Entries);
+}
+
+namespace SystemServices.Repair
+{
+    /// <summary>
+    /// Reads the repair status when constructed.
+    /// </summary>
+    public sealed class RepairCenterInfo
+    {
+        public RepairCenterInfo() => throw new NotImplementedException("pending");
+    }
+}
+
+namespace SystemServices.Startup
+{
+    /// <summary>
+    /// Reads the startup inventory when constructed.
+    /// </summary>
+    public sealed class StartupAutostartInfo
+    {
+        public StartupAutostartInfo() => throw new NotImplementedException("pending");
+    }
+    public static class StartupEntryController
+    {
+        public static StartupEntryControlResult SetEnabled(StartupEntryInfo entry, bool enabled) => throw new NotImplementedException("pending");
+    }
+    public sealed record StartupEntryInfo(string Category);
+    public static class StartupEntryControlService
+    {
+        public static StartupEntryControlResult SetEnabled(StartupEntryInfo entry, bool enabled) => throw new NotImplementedException("pending");
+    }
+    public sealed record StartupEntryControlResult(bool Success, string Operation, string Message);
+}
+
+namespace SecurityPosture
+{
+    /// <summary>
+    /// Reads the security posture when constructed.
+    /// </summary>
+    public sealed class SecurityPostureInfo
+    {
+        public SecurityPostureInfo() => throw new NotImplementedException("pending");
+    }
+}
+
+namespace SupportBundle
+{
+    public sealed class SupportBundlePrivacyOptions
+    {
+        public bool RedactUserName { get; init; }
+        public bool RedactMachineName { get; init; }
+        public bool RedactSerialNumbers { get; init; }
+        public bool RedactIpAddresses { get; init; }
+        public bool RedactFilePaths { get; init; }
+        public bool IncludeCrashDumpSummaries { get; init; }
+        public bool IncludeRawLogs { get; init; }
+    }
+    public sealed record SupportBundleEntry(string Name, long SizeBytes);
+    public sealed record SupportBundleResult(IReadOnlyList<SupportBundleEntry> Entries, IReadOnlyList<string> Warnings);
+    public sealed class SupportBundleExporter
+    {
+        public SupportBundleResult Create(string path, SupportBundlePrivacyOptions options) => throw new NotImplementedException("pending");
+    }
+    public static class SupportBundleServices
+    {
+        public static SupportBundleResult Create(string path, SupportBundlePrivacyOptions options) => throw new NotImplementedException("pending");
+    }
+}
+
+namespace Services
+{
+    /// <summary>
+    /// The computer whose services are managed. Surrounding whitespace and leading backslashes
+    /// are removed, so "\\SERVER" and "SERVER" name the same machine; a blank name means the
+    /// local computer.
+    /// </summary>
+    public sealed record ServiceTarget
+    {
+        public static ServiceTarget Local { get; } = new ServiceTarget((string?)null);
+
+        public ServiceTarget(string? machineName)
+        {
+            string name = (machineName ?? string.Empty).Trim().TrimStart('\\').Trim();
+            MachineName = name.Length == 0 ? null : name;
+        }
+
+        public string? MachineName { get; }
+
+        public bool IsLocal => MachineName is null;
+
+        public string DisplayName => MachineName ?? Environment.MachineName;
+    }
+
+    public sealed record ServiceDependencies(
+        IReadOnlyList<string> DependsOn,
+        IReadOnlyList<string> Dependents);
+
+    public sealed record ServiceRecoverySettings(
+        string ServiceName,
+        string FirstFailureAction,
+        string SecondFailureAction,
+        string SubsequentFailureAction,
+        int ResetFailCountDays,
+        int RestartServiceMinutes,
+        string ProgramPath,
+        string ProgramArguments,
+        bool ActionsOnNonCrashFailures);
+
+    public static class ServiceOperations
+    {
+        public static ServiceOperationResult RunChecked(ServiceTarget target, string operation, string serviceName, string? startMode) => throw new NotImplementedException("pending");
+    }
+
+    public static class ServiceListCsvExporter
+    {
+        public static string Build(IEnumerable<ServiceExportItem> services) => throw new NotImplementedException("pending");
+    }
+
+    public sealed record ServiceExportItem(
+        string DisplayName,
+        string Name,
+        string Description,
+        string State,
+        string StartMode,
+        string StartName,
+        uint ProcessId,
+        string Dependencies,
+        string PathName);
+
+    public sealed record ServiceOperationResult(
+        bool Success,
+        uint ReturnCode,
+        string Message,
+        string State,
+        string StartMode);
+
+    public sealed class ServiceRuntimeController
+    {
+        public ServiceRuntimeController(ServiceTarget target) { }
+        public ServiceOperationResult Start(string serviceName) => throw new NotImplementedException("pending");
+        public ServiceOperationResult Stop(string serviceName) => throw new NotImplementedException("pending");
+        public ServiceOperationResult Restart(string serviceName) => throw new NotImplementedException("pending");
+        public ServiceOperationResult Pause(string serviceName) => throw new NotImplementedException("pending");
+        public ServiceOperationResult Resume(string serviceName) => throw new NotImplementedException("pending");
+    }
+
+    public sealed class ServiceStartupConfiguration
+    {
+        public ServiceStartupConfiguration(ServiceTarget target) { }
+        public ServiceOperationResult ChangeStartMode(string serviceName, string? startMode) => throw new NotImplementedException("pending");
+    }
+
+    public sealed record ServiceAccount(
+        string Name,
+        string Domain,
+        string Caption);
+
+    public sealed class ServiceDependencyReader
+    {
+        public ServiceDependencyReader(ServiceTarget target) { }
+        public ServiceDependencies Get(string serviceName) => throw new NotImplementedException("pending");
+    }
+
+    public sealed class ServiceRecoveryConfiguration
+    {
+        public ServiceRecoveryConfiguration(ServiceTarget target) { }
+        public ServiceRecoverySettings Get(string serviceName) => throw new NotImplementedException("pending");
+        public ServiceOperationResult Apply(ServiceRecoverySettings settings) => throw new NotImplementedException("pending");
+    }
+
+    public sealed class ServiceAccountReader
+    {
+        public ServiceAccountReader(ServiceTarget target) { }
+        public IReadOnlyList<ServiceAccount> GetLocalAccounts() => throw new NotImplementedException("pending");
+    }
+
+    public sealed class ServiceGeneralConfiguration
+    {
+        public ServiceGeneralConfiguration(ServiceTarget target) { }
+        public ServiceOperationResult ChangeDisplayName(string serviceName, string displayName) => throw new NotImplementedException("pending");
+        public ServiceOperationResult ChangeDescription(string serviceName, string description) => throw new NotImplementedException("pending");
+    }
+
+    public sealed class ServiceLogonConfiguration
+    {
+        public ServiceLogonConfiguration(ServiceTarget target) { }
+        public ServiceOperationResult Apply(ServiceLogonSettings settings) => throw new NotImplementedException("pending");
+    }
+
+    public sealed record ServiceLogonSettings(
+        string ServiceName,
+        bool UseLocalSystem,
+        string AccountName,
+        string? Password,
+        bool DesktopInteract,
+        bool AccountChanged);
+}
+
+namespace NetworkDiagnostics
+{
+    public sealed record NetworkAdapterInfo(
+        string Name,
+        string Description,
+        string Type,
+        string Status,
+        string Speed,
+        string MacAddress,
+        string DnsSuffix,
+        bool DhcpEnabled,
+        List<string> Addresses,
+        List<string> Gateways,
+        List<string> DnsServers,
+        List<string> DhcpServers,
+        DateTime? DhcpLeaseObtained,
+        DateTime? DhcpLeaseExpires,
+        bool IsPossibleVpn);
+
+    public sealed record NetworkDnsTestResult(
+        string HostName,
+        bool Succeeded,
+        string Addresses,
+        long ElapsedMilliseconds,
+        string Status);
+
+    public sealed record NetworkPingSummary(
+        string Target,
+        int Sent,
+        int Received,
+        int Failed,
+        long AverageMilliseconds,
+        string Status);
+
+    public sealed record NetworkTraceHop(
+        int Hop,
+        string Address,
+        string Status,
+        long ElapsedMilliseconds);
+
+    public sealed record NetworkEndpointInfo(
+        string Protocol,
+        string Address,
+        int Port);
+
+    public sealed record LocalNetworkDeviceInfo(
+        string IpAddress,
+        string MacAddress,
+        string Type,
+        string Interface);
+
+    public sealed record NetworkRouteInfo(
+        string Family,
+        string Destination,
+        string Mask,
+        string Gateway,
+        string Interface,
+        int Metric,
+        string Kind,
+        bool Published);
+
+    public sealed record NetworkProxyInfo(
+        bool ManualProxyEnabled,
+        string ManualProxyServer,
+        bool AutoDetectEnabled,
+        string AutoConfigurationUrl,
+        string WinHttpProxy,
+        string Status);
+
+    /// <summary>
+    /// Each profile reads "Enabled", "Disabled" or "Unknown"; the registry's StandardProfile is
+    /// the Private profile.
+    /// </summary>
+    public sealed record NetworkFirewallInfo(
+        string DomainProfile,
+        string PrivateProfile,
+        string PublicProfile);
+
+    public sealed record NetworkFirewallActionResult(
+        NetworkFirewallProfile Profile,
+        bool Enabled,
+        bool Success,
+        string Message);
+
+    public sealed class NetworkFirewallActions
+    {
+        public Task<NetworkFirewallActionResult> SetProfileEnabled(NetworkFirewallProfile profile, bool enabled) => throw new NotImplementedException("pending");
+    }
+
+    public enum NetworkFirewallProfile
+    {
+        Domain,
+        Private,
+        Public
+    }
+
+    public sealed class NetworkRepairActions
+    {
+        public Task<NetworkRepairResult> FlushDns() => throw new NotImplementedException("pending");
+        public Task<NetworkRepairResult> RegisterDns() => throw new NotImplementedException("pending");
+        public Task<NetworkRepairResult> ReleaseRenewDhcp() => throw new NotImplementedException("pending");
+        public Task<NetworkRepairResult> ResetWinHttpProxy() => throw new NotImplementedException("pending");
+        public Task<NetworkRepairResult> ResetWinsock() => throw new NotImplementedException("pending");
+        public Task<NetworkRepairResult> ResetTcpIp() => throw new NotImplementedException("pending");
+    }
+
+    public sealed record NetworkRepairResult(
+        string Operation,
+        bool Success,
+        string Message);
+
+    public sealed record NetworkAdapterActionResult(
+        string Operation,
+        bool Success,
+        string Message);
+
+    public static class NetworkIpRepairActionCatalog
+    {
+        public sealed record NetworkIpAction(
+            string Label,
+            string Description);
+    }
+}
+
+namespace WinUpdates
+{
+    /// <summary>
+    /// Outcome of one Windows Update operation. Result is the text shown to the user; ResultCode is
+    /// the Windows Update Agent OperationResultCode, 0 when the operation never reached the agent.
+    /// </summary>
+    public record UpdateOperationResult(
+        bool Success,
+        string Result,
+        bool RestartRequired,
+        int HResult,
+        int ResultCode)
+    {
+        /// <summary>
+        /// A failure that never reached the agent: no restart, HResult 0, result code 0. The text
+        /// reads "operation: message".
+        /// </summary>
+        public static UpdateOperationResult Failure(string operation, string message) =>
+            new(false, $"{operation}: {message}", false, 0, 0);
+    }
+
+    public sealed class AutomaticUpdateConfiguration
+    {
+        public UpdateOperationResult Pause() => throw new NotImplementedException("pending");
+        public UpdateOperationResult Resume() => throw new NotImplementedException("pending");
+    }
+    public sealed class UpdateRestartController
+    {
+        public UpdateOperationResult RestartNow() => throw new NotImplementedException("pending");
+    }
+    public sealed class UpdateUserPolicyConfiguration
+    {
+        public UpdateOperationResult Apply(UpdateUserPolicySettings requested) => throw new NotImplementedException("pending");
+        public UpdateOperationResult Reset() => throw new NotImplementedException("pending");
+    }
+    public sealed class UpdateService
+    {
+        public UpdateOperationResult Update() => throw new NotImplementedException("pending");
+    }
+
+    /// <summary>
+    /// State of one service Windows Update depends on (wuauserv, bits, cryptsvc, ...).
+    /// </summary>
+    public sealed record UpdateServiceStatus(
+        string Name,
+        string DisplayName,
+        string Importance,
+        string Detail,
+        string StartMode,
+        string State);
+
+    public sealed class UpdateServices
+    {
+        public IReadOnlyList<UpdateServiceStatus> Services => throw new NotImplementedException("pending");
+        public void CheckStatus() => throw new NotImplementedException("pending");
+        public void EnsureRunning() => throw new NotImplementedException("pending");
+    }
+    public sealed class UpdateComponentRepair
+    {
+        public UpdateOperationResult ResetUpdateCache() => throw new NotImplementedException("pending");
+    }
+    public sealed class UpdateExperiencePolicyConfiguration
+    {
+        public UpdateOperationResult Apply(UpdateExperiencePolicySettings requested) => throw new NotImplementedException("pending");
+        public UpdateOperationResult Reset() => throw new NotImplementedException("pending");
+    }
+    public sealed class UpdatePolicyConfiguration
+    {
+        public UpdateOperationResult Apply(UpdatePolicySettings requested) => throw new NotImplementedException("pending");
+        public UpdateOperationResult Reset() => throw new NotImplementedException("pending");
+    }
+    public sealed class UpdateRestartNotificationPolicyConfiguration
+    {
+        public UpdateOperationResult Apply(UpdateRestartNotificationPolicySettings requested) => throw new NotImplementedException("pending");
+        public UpdateOperationResult Reset() => throw new NotImplementedException("pending");
+    }
+    public sealed class UpdateServerPolicyConfiguration
+    {
+        public UpdateOperationResult Apply(UpdateServerPolicySettings requested) => throw new NotImplementedException("pending");
+        public UpdateOperationResult Reset() => throw new NotImplementedException("pending");
+    }
+
+    /// <summary>
+    /// WSUS server, target group, per-class update source and detection frequency policy. A null
+    /// policy value means "not configured".
+    /// </summary>
+    public sealed record UpdateServerPolicySettings(
+        bool ConfigureWsusServer,
+        string WsusServer,
+        string WsusStatusServer,
+        string WsusAlternateServer,
+        bool WsusFillEmptyContentUrls,
+        bool WsusDoNotEnforceTlsPinning,
+        int WsusProxyBehavior,
+        bool ConfigureWsusTargetGroup,
+        string WsusTargetGroup,
+        int? WsusTrustedPublisherPolicy,
+        int? WsusInternetFallbackPolicy,
+        bool ConfigureUpdateClassSource,
+        int FeatureUpdateSource,
+        int QualityUpdateSource,
+        int DriverUpdateSource,
+        int OtherUpdateSource,
+        bool ConfigureDetectionFrequency,
+        int DetectionFrequencyHours);
+
+    /// <summary>
+    /// Current-user (HKCU) Windows Update policy. A null policy value means "not configured".
+    /// </summary>
+    public sealed record UpdateUserPolicySettings(
+        int? RemoveWindowsUpdateFeaturesPolicy,
+        int? DisableWindowsUpdateAccessPolicy,
+        int DisableWindowsUpdateAccessMode,
+        int? HideInstallUpdatesAndShutdownPolicy,
+        int? DefaultShutdownUpdateOptionPolicy);
+
+    public static class WinUpdateService
+    {
+        public static UpdateOperationResult InstallSelected(
+            IEnumerable<SysDiagWinUI3Preview.MainWindow.UpdateRow> selected,
+            object pendingUpdates,
+            object updateState,
+            object updateErrors,
+            UpdateIssueCatalog issueCatalog) => throw new NotImplementedException("pending");
+        public static UpdateOperationResult SetHidden(object update, bool hidden) => throw new NotImplementedException("pending");
+    }
+
+    /// <summary>
+    /// Checks the SysDiag update catalog and downloads and starts the application installer.
+    /// </summary>
+    public sealed class SysDiagCatalogAutoUpdateService
+    {
+        public sealed record CatalogManifest(string ApplicationName, string Version);
+
+        /// <summary>
+        /// Outcome of a catalog check. Manifest is set whenever UpdateAvailable is true.
+        /// </summary>
+        public sealed record CheckResult(
+            bool Success,
+            bool UpdateAvailable,
+            string Message,
+            CatalogManifest? Manifest)
+        {
+            public string? AvailableVersion => Manifest?.Version;
+        }
+
+        public sealed record DownloadInstallerResult(
+            bool Success,
+            string Result,
+            bool RestartRequired,
+            int HResult,
+            string? InstallerPath)
+            : UpdateOperationResult(Success, Result, RestartRequired, HResult, 0);
+
+        public CheckResult CheckForUpdates() => throw new NotImplementedException("pending");
+        public DownloadInstallerResult DownloadInstaller(CheckResult update, string? downloadDirectory, IProgress<string?>? progress) => throw new NotImplementedException("pending");
+        public static UpdateOperationResult StartInstallerAndPrepareApplicationExit(CheckResult update, IProgress<string?>? progress) => throw new NotImplementedException("pending");
+    }
+    public static class UpdateServerPolicyService
+    {
+        public static UpdateOperationResult ApplyWindowsUpdatePolicy(UpdateServerPolicySettings requested) => throw new NotImplementedException("pending");
+    }
+    public static class UpdateSourceStatusService
+    {
+        public static UpdateOperationResult SetMicrosoftUpdate(bool enabled) => throw new NotImplementedException("pending");
+    }
+    public static class UpdateUserPolicyService
+    {
+        public static UpdateOperationResult ApplyCurrentUserPolicy(UpdateUserPolicySettings requested) => throw new NotImplementedException("pending");
+    }
+    public sealed class UpdateIssueCatalog
+    {
+    }
+    public sealed class DeliveryOptimizationConfiguration
+    {
+        public UpdateOperationResult Apply(DeliveryOptimizationSettings requested) => throw new NotImplementedException("pending");
+        public UpdateOperationResult Reset() => throw new NotImplementedException("pending");
+    }
+    public sealed class UpdateEngagedRestartPolicyConfiguration
+    {
+        public UpdateOperationResult Apply(UpdateEngagedRestartPolicySettings requested) => throw new NotImplementedException("pending");
+        public UpdateOperationResult Reset() => throw new NotImplementedException("pending");
+    }
+    public sealed class UpdateAutoRestartDeadlinePolicyConfiguration
+    {
+        public UpdateOperationResult Apply(UpdateAutoRestartDeadlinePolicySettings requested) => throw new NotImplementedException("pending");
+        public UpdateOperationResult Reset() => throw new NotImplementedException("pending");
+    }
+    public sealed class UpdateMaintenanceWindowPolicyConfiguration
+    {
+        public UpdateOperationResult Apply(UpdateMaintenanceWindowPolicySettings requested) => throw new NotImplementedException("pending");
+        public UpdateOperationResult Reset() => throw new NotImplementedException("pending");
+    }
+    public sealed class UpdateMaintenanceSchedulerPolicyConfiguration
+    {
+        public UpdateOperationResult Apply(UpdateMaintenanceSchedulerPolicySettings requested) => throw new NotImplementedException("pending");
+        public UpdateOperationResult Reset() => throw new NotImplementedException("pending");
+    }
+
+    /// <summary>
+    /// Legacy auto-restart deadline policy. A null policy value means "not configured".
+    /// </summary>
+    public sealed record UpdateAutoRestartDeadlinePolicySettings(
+        int? AutoRestartDeadlinePolicy,
+        int QualityDeadlineDays,
+        int FeatureDeadlineDays);
+
+    /// <summary>
+    /// DODownloadMode policy; null removes the value.
+    /// </summary>
+    public sealed record DeliveryOptimizationSettings(int? DownloadMode);
+
+    /// <summary>
+    /// Engaged restart schedule for quality and feature updates. A null policy value means "not
+    /// configured".
+    /// </summary>
+    public sealed record UpdateEngagedRestartPolicySettings(
+        int? EngagedRestartPolicy,
+        int QualityTransitionDays,
+        int QualitySnoozeDays,
+        int QualityDeadlineDays,
+        int FeatureTransitionDays,
+        int FeatureSnoozeDays,
+        int FeatureDeadlineDays);
+
+    /// <summary>
+    /// Automatic Maintenance wake-up policy; null removes the value.
+    /// </summary>
+    public sealed record UpdateMaintenanceSchedulerPolicySettings(int? WakeUp);
+
+    /// <summary>
+    /// Windows Update maintenance-window policy. SupportedOnCurrentOs and SupportText describe
+    /// whether this Windows build honours the policy.
+    /// </summary>
+    public sealed record UpdateMaintenanceWindowPolicySettings(
+        bool ConfigurePolicy,
+        bool Enabled,
+        int UpdateActions,
+        string? StartDate,
+        string? StartTime,
+        int DurationHours,
+        int RepeatSchedule,
+        bool WeeklySunday,
+        bool WeeklyMonday,
+        bool WeeklyTuesday,
+        bool WeeklyWednesday,
+        bool WeeklyThursday,
+        bool WeeklyFriday,
+        bool WeeklySaturday,
+        int MonthlySchedule,
+        int MonthlyDay,
+        int MonthlyOccurrence,
+        int MonthlyDayOfWeek,
+        bool SupportedOnCurrentOs,
+        string SupportText);
+
+    public sealed class DownloadUpdates
+    {
+        public UpdateOperationResult Download(object pendingUpdates, IEnumerable<string> identities, object updateState, object updateErrors) => throw new NotImplementedException("pending");
+    }
+    public sealed class InstallUpdates
+    {
+        public UpdateOperationResult Install(object pendingUpdates, IEnumerable<string> identities, object updateState, object updateErrors) => throw new NotImplementedException("pending");
+    }
+    public sealed class UpdateVisibilityController
+    {
+        public UpdateOperationResult SetHidden(object pendingUpdates, IEnumerable<string> identities, bool hidden) => throw new NotImplementedException("pending");
+    }
+    public sealed class UninstallUpdates
+    {
+        public UpdateOperationResult Uninstall(object pendingUpdates, IEnumerable<string> identities, object updateState, object updateErrors) => throw new NotImplementedException("pending");
+    }
+
+    /// <summary>
+    /// Classic WindowsUpdate.admx experience policy. A null value means "not configured".
+    /// </summary>
+    public sealed record UpdateExperiencePolicySettings(
+        int? HideInstallUpdatesAndShutdownPolicy,
+        int? DefaultShutdownUpdateOptionPolicy,
+        int? ElevateNonAdminsPolicy,
+        int? AutoInstallMinorUpdatesPolicy,
+        int? RecommendedUpdatesPolicy,
+        int? FeaturedSoftwarePolicy,
+        int? UpdatePowerManagementPolicy,
+        int? DisableDualScanPolicy);
+
+    public sealed class UpdateSourceManager
+    {
+        public UpdateOperationResult SetMicrosoftUpdateEnabled(bool enabled) => throw new NotImplementedException("pending");
+    }
+
+    /// <summary>
+    /// Restart notification policy. A null policy value means "not configured"; the minute and
+    /// hour values apply only when their policy is enabled.
+    /// </summary>
+    public sealed record UpdateRestartNotificationPolicySettings(
+        int? AlwaysAutoRebootPolicy,
+        int AlwaysAutoRebootMinutes,
+        int? RebootRelaunchPolicy,
+        int RebootRelaunchMinutes,
+        int? RebootWarningPolicy,
+        int RebootWarningMinutes,
+        int? RescheduleWaitPolicy,
+        int RescheduleWaitMinutes,
+        int? RequiredRestartDismissalPolicy,
+        int? AutoRestartNotificationSchedulePolicy,
+        int? DisableAutoRestartNotificationsPolicy,
+        bool ConfigureRestartWarningSchedule,
+        int ScheduleRestartWarningHours,
+        int ScheduleImminentRestartWarningMinutes);
+
+    /// <summary>
+    /// Main local Windows Update policy: active hours, notifications, install schedule, target
+    /// release, deadlines, pauses and deferrals. A null value means "not configured"; an empty
+    /// pause start date clears the pause.
+    /// </summary>
+    public sealed record UpdatePolicySettings(
+        bool ConfigureActiveHours,
+        int ActiveHoursStart,
+        int ActiveHoursEnd,
+        int? DriverUpdatePolicy,
+        int? SignedInRestartPolicy,
+        int? OptionalContentPolicy,
+        int? MeteredDownloadPolicy,
+        int? PauseUpdatesAccessPolicy,
+        int? WindowsUpdateUxAccessPolicy,
+        int? UpdateNotificationLevelPolicy,
+        int? ActiveHoursMaxRange,
+        int? NotificationActiveHoursOnlyPolicy,
+        int? EduRestartPolicy,
+        int? TemporaryEnterpriseFeatureControlPolicy,
+        int? AutomaticUpdatePolicy,
+        int? MicrosoftUpdateServicePolicy,
+        int ScheduledInstallDay,
+        int ScheduledInstallTime,
+        bool ScheduledInstallEveryWeek,
+        bool ScheduledInstallFirstWeek,
+        bool ScheduledInstallSecondWeek,
+        bool ScheduledInstallThirdWeek,
+        bool ScheduledInstallFourthWeek,
+        bool ConfigureTargetRelease,
+        string TargetProductVersion,
+        string TargetReleaseVersion,
+        int? DisableSafeguardsPolicy,
+        int? PreviewBuildsPolicy,
+        int? BranchReadinessLevel,
+        bool ConfigureQualityDeadline,
+        int QualityDeadlineDays,
+        int QualityDeadlineGraceDays,
+        bool QualityDeadlineNoAutoReboot,
+        bool ConfigureFeatureDeadline,
+        int FeatureDeadlineDays,
+        int FeatureDeadlineGraceDays,
+        bool FeatureDeadlineNoAutoReboot,
+        string? QualityPauseStartDate,
+        string? FeaturePauseStartDate,
+        int? QualityDeferralDays,
+        int? FeatureDeferralDays);
+
+    public sealed class UpdateHistoryReader
+    {
+        public IReadOnlyList<UpdateHistoryEntry> GetRecent(int count) => throw new NotImplementedException("pending");
+    }
+
+    /// <summary>
+    /// One entry of the Windows Update Agent history. HResult is the raw agent error code.
+    /// </summary>
+    public sealed record UpdateHistoryEntry(
+        DateTime Date,
+        string Title,
+        string Description,
+        string Operation,
+        string Result,
+        int HResult,
+        string ClientApplicationId,
+        string SupportUrl);
 }

@@ -158,7 +158,7 @@ public sealed partial class MainWindow : Window
         var content = new StackPanel { Spacing = 10 };
         content.Children.Add(new TextBlock
         {
-            Text = $"Target: Disk {partition.DiskNumber}, {partition.Number}\nDrive letter: {partition.DriveLetter}\nSize: {partition.Size}\nCurrent volume: {partition.Volume}",
+            Text = $"Target: Disk {partition.DiskNumber}, Partition {partition.PartitionNumber}\nDrive letter: {partition.DriveLetter}\nSize: {partition.SizeText}\nCurrent volume: {partition.VolumeName}",
             TextWrapping = TextWrapping.Wrap
         });
         content.Children.Add(selectedType);

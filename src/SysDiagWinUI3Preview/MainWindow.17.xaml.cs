@@ -290,8 +290,8 @@ namespace SysDiagWinUI3Preview
                     service.AcceptStop,
                     dependencies,
                     recovery),
-                async changes => await ApplyServiceChangesAsync(target, service, changes),
-                async action => await ApplyServiceRuntimeActionAsync(target, service, action),
+                async changes => await ApplyServicePropertiesAsync(target, service, changes),
+                async action => await ExecutePropertyRuntimeAsync(target, service, action),
                 GetServiceLogonAccountsAsync);
             dialog.XamlRoot = RootGrid.XamlRoot;
             await dialog.ShowAsync();

@@ -9,7 +9,7 @@ public sealed partial class MainWindow : Window
     {
         if (sender is Button { Tag: NetworkIpRepairActionCatalog.NetworkIpAction action })
         {
-            ApplyNetworkIpAction(action);
+            _ = ApplyNetworkIpActionAsync(action);
         }
     }
 
@@ -122,6 +122,6 @@ public sealed partial class MainWindow : Window
             result.Success ? "Selected adapter action completed." : result.Message);
 
         // Network diagnostics reload after both successful and failed results.
-        await LoadNetworkAsync();
+        await RefreshNetworkPage();
     }
 }

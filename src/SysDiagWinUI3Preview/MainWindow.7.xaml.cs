@@ -229,7 +229,7 @@ namespace SysDiagWinUI3Preview
             SetUpdateOperationBusy(true, "Downloading selected Windows updates...");
 
             UpdateOperationResult result =
-                await Task.Run(() => DownloadUpdates(selected));
+                await Task.Run(() => new UpdateDownloadJob { owner = this, selected = selected }.Run());
 
             // Busy state is cleared before the result dialog so the page is usable while the
             // result is read.
@@ -285,14 +285,7 @@ namespace SysDiagWinUI3Preview
 
             // The drive letter is passed as entered. Upper-casing is applied only to the
             // confirmation text.
-            SimpleVolumeManagerActionResult result = await Task.Run(() =>
-                SimpleVolumeManager.CreateSimpleVolume(
-                    range.DiskNumber,
-                    range.OffsetBytes,
-                    draft.SizeBytes,
-                    draft.FileSystem,
-                    draft.Label,
-                    draft.DriveLetter));
+            SimpleVolumeManagerActionResult result = await Task.Run(() => CreateSimpleVolume(range, draft));
 
             SetDiskBusy(false, "");
 

@@ -283,7 +283,7 @@ public sealed partial class MainWindow : Window
         SetDiskBusy(true, $"{actionText} {disk.Number}...");
         // The operation runs on the thread pool so the UI stays responsive. The code after the
         // await continues on the UI thread, where SetDiskBusy and the dialogs can touch controls.
-        var result = await Task.Run(() => RunDiskManagerOperation(operation, disk, targetPartitionStyle));
+        var result = await Task.Run(() => RunDiskOperation(operation, disk, targetPartitionStyle));
         SetDiskBusy(false, "");
         await ShowDiskManagerResultDialogAsync(result.Success ? "Disk action complete" : "Disk action failed", FormatDiskManagerActionResult(result));
         // Storage is reloaded whether the action succeeded or failed, since a failed action may
@@ -294,7 +294,7 @@ public sealed partial class MainWindow : Window
     private async Task FormatVolumeAsync(PartitionRow partition)
     {
         // A null draft means the user backed out of the format prompt, so nothing is formatted.
-        var draft = await PromptForVolumeFormatAsync(partition);
+        var draft = await CollectFormatVolumeAsync(partition);
         if (draft == null)
         {
             return;
@@ -306,7 +306,7 @@ public sealed partial class MainWindow : Window
         {
             XamlRoot = RootGrid.XamlRoot,
             Title = "Format volume?",
-            Content = $"Disk {partition.DiskNumber}, {partition.Number}\n" +
+            Content = $"Disk {partition.DiskNumber}, Partition {partition.PartitionNumber}\n" +
                       $"Drive letter: {partition.DriveLetter}\n" +
                       $"Current label: {FormatEmptyLabel(partition.VolumeLabel)}\n" +
                       $"New label: {FormatEmptyLabel(draft.Label)}\n" +
@@ -324,7 +324,7 @@ public sealed partial class MainWindow : Window
         }
 
         SetDiskBusy(true, "Formatting volume...");
-        var result = await Task.Run(() => RunVolumeFormatOperation(partition, draft));
+        var result = await Task.Run(() => FormatVolume(partition, draft));
         SetDiskBusy(false, "");
         await ShowDiskManagerResultDialogAsync(result.Success ? "Volume formatted" : "Format volume failed", FormatVolumeManagerActionResult(result));
         // The storage view is reloaded after both success and failure.
@@ -378,7 +378,7 @@ public sealed partial class MainWindow : Window
         {
             // Task.Run unwraps the async lambda's task, so this await covers the whole repair. An
             // exception thrown inside it lands in the catch below rather than being lost.
-            result = await Task.Run(() => RunNetworkRepairOperationAsync(operation));
+            result = await Task.Run(() => new NetworkRepairOperation { operation = operation }.RunAsync());
         }
         catch (Exception ex)
         {
@@ -416,6 +416,6 @@ public sealed partial class MainWindow : Window
             : "Network repair action finished with errors. Review the result panel.";
         // The network view is reloaded even when Success is false, so partial changes made by a
         // failed repair still show up.
-        await LoadNetworkAsync();
+        await RefreshNetworkPage();
     }
 }

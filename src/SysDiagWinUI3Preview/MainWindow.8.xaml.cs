@@ -110,7 +110,7 @@ public sealed partial class MainWindow : Window
 
     private async Task PromptAndSetVolumeLabelAsync(PartitionRow partition)
     {
-        var newLabel = await PromptForVolumeLabelAsync(partition);
+        var newLabel = await CollectLabelAsync(partition);
         if (newLabel is null)
         {
             return;
@@ -119,7 +119,7 @@ public sealed partial class MainWindow : Window
         {
             XamlRoot = RootGrid.XamlRoot,
             Title = "Set volume label?",
-            Content = $"Disk {partition.DiskNumber}, {partition.Number}\n" +
+            Content = $"Disk {partition.DiskNumber}, Partition {partition.PartitionNumber}\n" +
                 $"Current label: {FormatEmptyLabel(partition.VolumeLabel)}\n" +
                 $"New label: {FormatEmptyLabel(newLabel)}",
             PrimaryButtonText = "Set label",
@@ -131,9 +131,7 @@ public sealed partial class MainWindow : Window
             return;
         }
         SetDiskBusy(true, "Setting volume label...");
-        var result = await Task.Run(() => VolumeManager.Run(
-            "volume-set-label", partition.DiskNumber, partition.Number,
-            newLabel));
+        var result = await Task.Run(() => SetVolumeLabel(partition, newLabel));
         // Cleared before the result dialog so the busy state does not stay up while the user reads
         // the outcome.
         SetDiskBusy(false, "");

@@ -48,7 +48,7 @@ public sealed partial class MainWindow : Window
         ulong requestedResizeBytes = 0ul;
         if (operation == "AssignSpecificDriveLetter")
         {
-            string? driveLetter = await PromptForDriveLetterAsync();
+            string? driveLetter = await AskDriveLetterAsync();
             // A null answer means the prompt was cancelled, so nothing runs.
             if (driveLetter == null)
             {
@@ -59,7 +59,7 @@ public sealed partial class MainWindow : Window
         }
         else if (operation == "ResizePartition")
         {
-            ulong? targetSize = await PromptForPartitionSizeAsync(partition);
+            ulong? targetSize = await CollectResizeSizeAsync(partition);
             if (!targetSize.HasValue)
             {
                 return;
@@ -90,7 +90,7 @@ public sealed partial class MainWindow : Window
             _ => "Run"
         };
 
-        string details = $"Disk {partition.DiskNumber}, {partition.Number}";
+        string details = $"Disk {partition.DiskNumber}, Partition {partition.PartitionNumber}";
         if (operation == "AssignSpecificDriveLetter")
         {
             details = details + "\nDrive letter: " + requestedDriveLetter.ToUpperInvariant() + ":";
@@ -105,7 +105,7 @@ public sealed partial class MainWindow : Window
         }
         else if (operation == "DeletePartition")
         {
-            details += $"\nDrive letter: {partition.DriveLetter}\nVolume: {partition.Volume}\nSize: {FormatBytes(partition.SizeBytes)}";
+            details += $"\nDrive letter: {partition.DriveLetter}\nVolume: {partition.VolumeName}\nSize: {FormatBytes(partition.SizeBytes)}";
         }
 
         // Cancel is the default button, so pressing Enter cannot start a destructive change by
@@ -139,7 +139,7 @@ public sealed partial class MainWindow : Window
         };
 
         SetDiskBusy(true, busyText);
-        PartitionManagerActionResult result = await Task.Run(() => ExecutePartitionAction(operation, partition, requestedDriveLetter, requestedResizeBytes));
+        PartitionManagerActionResult result = await Task.Run(() => RunPartitionOperation(operation, partition, requestedDriveLetter, requestedResizeBytes));
         SetDiskBusy(false, "");
 
         await ShowDiskManagerResultDialogAsync(
@@ -192,7 +192,7 @@ public sealed partial class MainWindow : Window
         {
             // This folder picker also serves as the export destination picker below. Here the
             // chosen folder is the source searched for INF files.
-            driverFolderPath = await PickDriverExportFolderAsync();
+            driverFolderPath = await PickFolderAsync();
             if (driverFolderPath == null)
             {
                 return;
@@ -202,7 +202,7 @@ public sealed partial class MainWindow : Window
         string? driverExportFolder = null;
         if (operation == "ExportDriver")
         {
-            driverExportFolder = await PickDriverExportFolderAsync();
+            driverExportFolder = await PickFolderAsync();
             if (driverExportFolder == null)
             {
                 return;
@@ -253,7 +253,7 @@ public sealed partial class MainWindow : Window
         {
             // Task.Run unwraps the task returned by the async lambda, so this await waits for the
             // action itself to finish, off the UI thread.
-            result = await Task.Run(() => ExecutePcieDeviceActionAsync(operation, device, driverInfPath, driverFolderPath, driverExportFolder));
+            result = await Task.Run(() => RunDeviceOperationAsync(operation, device, driverInfPath, driverFolderPath, driverExportFolder));
         }
         catch (Exception ex)
         {

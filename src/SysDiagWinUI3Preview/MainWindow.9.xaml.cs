@@ -203,7 +203,7 @@ public sealed partial class MainWindow : Window
 			{
 				// Selected rows are matched against the saved search result by ItemKey; a row
 				// missing from that result becomes a per-item failure, so the loop does not stop.
-				itemResults.Add(pendingUpdates.TryGetValue(update.ItemKey, out var item)
+				itemResults.Add(pendingUpdates.TryGetValue(update.Identity, out var item)
 					? WinUpdateService.SetHidden(item, true)
 					: WinUpdateOperationResult.Failure("Windows Update SetHidden", $"{update.Title} is no longer available in the saved Windows Update search result. Search again before changing visibility."));
 			}
@@ -213,7 +213,7 @@ public sealed partial class MainWindow : Window
 			// selected with 1 failure reports 2 hidden.
 			var failures = itemResults.Where(result => !result.Success).ToList();
 			return failures.Count == 0
-				? WinUpdateOperationResult.Success("Windows Update SetHidden", $"Hid {itemResults.Count} update(s). Refresh Updates to confirm visibility.")
+				? new WinUpdateOperationResult(true, $"Hid {itemResults.Count} update(s). Refresh Updates to confirm visibility.", false, 0, 0)
 				: WinUpdateOperationResult.Failure("Windows Update SetHidden", $"Hid {itemResults.Count - failures.Count} update(s); {failures.Count} could not be changed.");
 		});
 		SetUpdateOperationBusy(false);
