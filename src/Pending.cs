@@ -16,18 +16,7 @@ namespace SysDiagWinUI3Preview
 {
     public sealed partial class MainWindow
     {
-        private static SolidColorBrush MutedBrush => throw new NotImplementedException("pending");
-        private SolidColorBrush HealthyBrush => throw new NotImplementedException("pending");
-        private SolidColorBrush WarningBrush => throw new NotImplementedException("pending");
-        private SolidColorBrush CriticalBrush => throw new NotImplementedException("pending");
         private static double AssistantTourImageWidth => throw new NotImplementedException("pending");
-        private static string AssistantPoseCalm => throw new NotImplementedException("pending");
-        private static string AssistantPoseExplain => throw new NotImplementedException("pending");
-        private static string AssistantPoseGentle => throw new NotImplementedException("pending");
-        private static string AssistantPoseHappy => throw new NotImplementedException("pending");
-        private static string AssistantPosePointing => throw new NotImplementedException("pending");
-        private static string AssistantPoseThinking => throw new NotImplementedException("pending");
-        private static string AssistantPoseWave => throw new NotImplementedException("pending");
         private string sizeFormat => throw new NotImplementedException("pending");
         private WinUpdates.UpdateIssueCatalog UpdateIssueCatalog => throw new NotImplementedException("pending");
 
@@ -88,14 +77,9 @@ namespace SysDiagWinUI3Preview
         private void ApplyStartupAutostart(SystemServices.Startup.StartupAutostartInfo info) => throw new NotImplementedException("pending");
         private AssistantAnswer BuildAssistantAnswer(string question) => throw new NotImplementedException("pending");
         private string Explain(string message, string examples) => throw new NotImplementedException("pending");
-        private void SelectNavigationItem(string tag) => throw new NotImplementedException("pending");
         private void SetAssistantPanelPose(string poseFile) => throw new NotImplementedException("pending");
-        private void SetPageLoading(Grid page, string tag, bool loading, string title = "", string detail = "", string? pose = null) => throw new NotImplementedException("pending");
         private static double BytesToMib(ulong bytes) => throw new NotImplementedException("pending");
         private static ulong MibToBytes(double mib) => throw new NotImplementedException("pending");
-        private static string FormatBytes(ulong bytes) => throw new NotImplementedException("pending");
-        private static string FormatEmptyLabel(string label) => throw new NotImplementedException("pending");
-        private static string FormatYesNo(bool value) => throw new NotImplementedException("pending");
         private static string NormalizeStopCode(string stopCode) => throw new NotImplementedException("pending");
         private static string CreatePartialServiceFailure(List<string> appliedChanges, string failedChange, string message) => throw new NotImplementedException("pending");
         private static string FormatPartitionStyleName(ushort partitionStyle) => throw new NotImplementedException("pending");
@@ -117,6 +101,12 @@ namespace SysDiagWinUI3Preview
         private List<UpdateRow> GetSelectedVisibleUpdates() => throw new NotImplementedException("pending");
         private Task<IReadOnlyList<Services.ServiceAccount>> GetServiceLogonAccountsAsync() => throw new NotImplementedException("pending");
         private Task<SimpleVolumeDraft?> PromptForSimpleVolumeAsync(PartitionRow range) => throw new NotImplementedException("pending");
+        private Task LoadOverviewAsync() => throw new NotImplementedException("pending");
+        private Task LoadHardwareAsync() => throw new NotImplementedException("pending");
+        private Task LoadGpuAsync() => throw new NotImplementedException("pending");
+        private Task LoadDumpsAsync() => throw new NotImplementedException("pending");
+        private Task LoadPluginsAsync() => throw new NotImplementedException("pending");
+        private Task LoadEventsAsync() => throw new NotImplementedException("pending");
         private Task LoadPcieDevicesAsync() => throw new NotImplementedException("pending");
         private Task LoadServicesAsync() => throw new NotImplementedException("pending");
         private Task LoadStorageAsync() => throw new NotImplementedException("pending");
@@ -138,10 +128,6 @@ namespace SysDiagWinUI3Preview
         private void UpdateStartupActionButtons() => throw new NotImplementedException("pending");
         private Task<ServiceDialogActionResult> ApplyServicePropertiesAsync(Services.ServiceTarget target, ServiceRow service, ServicePropertiesChanges changes) => throw new NotImplementedException("pending");
         private Task<ServiceDialogActionResult> ExecutePropertyRuntimeAsync(Services.ServiceTarget target, ServiceRow service, ServiceRuntimeRequest request) => throw new NotImplementedException("pending");
-        internal AppWindow GetAppWindow() => throw new NotImplementedException("pending");
-        internal static bool IsPerformanceOverlayStartupArgument(string[] args) => throw new NotImplementedException("pending");
-        private void RootGrid_Loaded(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void Navigation_SelectionChanged(object sender, NavigationViewSelectionChangedEventArgs e) => throw new NotImplementedException("pending");
         private void AssistantButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void AssistantButton_Tapped(object sender, TappedRoutedEventArgs e) => throw new NotImplementedException("pending");
         private void AssistantTourOverlay_SizeChanged(object sender, SizeChangedEventArgs e) => throw new NotImplementedException("pending");
@@ -275,7 +261,6 @@ namespace SysDiagWinUI3Preview
         private void OpenPerformanceOverlayButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void OpenTemperatureOverlayButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void OpenUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RefreshButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
     }
 
     public static class ComponentStatusText
@@ -302,39 +287,6 @@ namespace SysDiagWinUI3Preview
     public sealed partial class MainWindow
     {
         // Elements the code uses that the view does not connect yet.
-        private InfoBar AcBatteryUrgentWarningInfoBar = null!;
-        private InfoBar DcBatteryUrgentWarningInfoBar = null!;
-        private Button BatteryUrgentApplyButton = null!;
-        private TextBlock BatteryUrgentDetailText = null!;
-        private ProgressRing BatteryUrgentProgress = null!;
-        private TextBlock BatteryUrgentStatusText = null!;
-        private TextBlock currentBatteryUrgentValueText = null!;
-        private StackPanel NotificationContainer = null!;
-
-        private ProgressRing ApplicationUpdateProgress = null!;
-        private InfoBar ApplicationUpdateResultInfoBar = null!;
-        private TextBlock ApplicationUpdateResultText = null!;
-        private TextBlock ApplicationUpdateWarningText = null!;
-        private Button CheckForUpdatesButton = null!;
-        private Button DownloadApplicationUpdateButton = null!;
-        private Button RefreshUpdatesButton = null!;
-        private Button RunAutoUpdatesScanButton = null!;
-
-        private ComboBox ErrorNotificationFilterComboBox = null!;
-        private ListView ErrorNotificationsList = null!;
-        private ProgressRing ErrorNotificationsProgress = null!;
-        private TextBlock ErrorNotificationSummaryText = null!;
-        private TextBlock ErrorNotificationsResultText = null!;
-        private TextBlock ErrorNotificationsStatusText = null!;
-        private TextBlock ErrorNotificationsWarningText = null!;
-        private Button RefreshErrorNotificationsButton = null!;
-        private Button ClearErrorNotificationsButton = null!;
-        private Button CopyErrorNotificationsButton = null!;
-        private CheckBox ShowAllErrorsCheckBox = null!;
-        private TextBlock StorageStatusHeader = null!;
-        private FrameworkElement StorageStatusRow = null!;
-        private TextBlock StorageAffectedDevicesHeader = null!;
-        private FrameworkElement StorageAffectedDevicesRow = null!;
 
         // Battery urgent-level policy.
         private const string BatteryUrgentWarningTag = "BatteryUrgentWarning";
@@ -357,7 +309,6 @@ namespace SysDiagWinUI3Preview
         private DateTime? pendingApplicationUpdateCheckTimestamp;
 
         private void CommitApplicationUpdateCheck(SysDiagCatalogAutoUpdateService.CheckResult result) => throw new NotImplementedException("pending");
-        private void EnableCommonActionButtons() => throw new NotImplementedException("pending");
         private void RefreshApplicationUpdateActionButtons() => throw new NotImplementedException("pending");
         private void UpdateUpdatesActionButtons() => throw new NotImplementedException("pending");
 
@@ -414,12 +365,7 @@ namespace SysDiagWinUI3Preview
 
         private bool ShowStorageImpactColumns { get; set; }
 
-        private static string FormatDateTime(DateTime? value) => throw new NotImplementedException("pending");
-        private static string FormatLabelValue(string label, string value) => throw new NotImplementedException("pending");
-        private static string FormatDate(DateTime? value) => throw new NotImplementedException("pending");
-        private static string FormatEventTime(DateTime? value) => throw new NotImplementedException("pending");
         private static string FormatErrorNotificationMessage(string message) => throw new NotImplementedException("pending");
-        private void CopyTextToClipboard(string text) => throw new NotImplementedException("pending");
         private bool ShouldShowStorageImpactColumn(ErrorNotification notification) => throw new NotImplementedException("pending");
         private Task RefreshKernelMirrorSavedCrashCountAsync() => throw new NotImplementedException("pending");
 
@@ -468,7 +414,6 @@ namespace SysDiagWinUI3Preview
     /// Outcome of a confirmation dialog: whether the primary button was chosen, and the state of
     /// the optional checkbox (false when none was shown).
     /// </summary>
-    public sealed record ConfirmDialogResult(bool Confirmed, bool Checked);
 
     public sealed record FormatVolumeDraft(string FileSystem, string Label, bool QuickFormat);
 
@@ -527,23 +472,6 @@ namespace SysDiagWinUI3Preview
         Services.ServiceRecoverySettings Recovery);
 
     public sealed record ServiceRuntimeRequest(string Operation);
-
-    public static class AppColors
-    {
-        public static Windows.UI.Color ErrorText => throw new NotImplementedException("pending");
-        public static Windows.UI.Color SuccessText => throw new NotImplementedException("pending");
-        public static Windows.UI.Color WarningText => throw new NotImplementedException("pending");
-    }
-
-    public static class NativeOpenFileDialog
-    {
-        public static string? ShowInfPicker(IntPtr owner, string title) => throw new NotImplementedException("pending");
-    }
-
-    public static class NativeSaveFileDialog
-    {
-        public static string? Show(IntPtr owner, string title, string defaultFileName, string? filter = null, string? defaultExtension = null) => throw new NotImplementedException("pending");
-    }
 
     public sealed record ErrorNotification(
         ErrorNotificationCategory Category,
@@ -638,11 +566,6 @@ namespace SysDiagWinUI3Preview
     public static class PowerStabilityDiagnostics
     {
         public static List<PowerStabilityGroup> MatchGroups(IReadOnlyList<EventDetail> eventDetails, IReadOnlyList<PowerStabilityGroup> groups) => throw new NotImplementedException("pending");
-    }
-
-    public static class DialogService
-    {
-        public static Task ShowSimpleDialogAsync(Window owner, string title, string message) => throw new NotImplementedException("pending");
     }
 
     public sealed record MinidumpCrash(string StopCode);

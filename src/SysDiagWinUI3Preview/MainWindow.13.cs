@@ -48,8 +48,7 @@ public sealed partial class MainWindow : Window
         // helpers.
         DownloadApplicationUpdateButton.IsEnabled = false;
         CheckForUpdatesButton.IsEnabled = false;
-        RefreshUpdatesButton.IsEnabled = false;
-        RunAutoUpdatesScanButton.IsEnabled = false;
+        ScanUpdatesButton.IsEnabled = false;
         ApplicationUpdateProgress.IsActive = true;
         ApplicationUpdateProgress.Visibility = Visibility.Visible;
         ApplicationUpdateWarningText.Text = $"Downloading SysDiag {pendingApplicationUpdate.AvailableVersion}...";
