@@ -36,7 +36,6 @@ namespace SysDiagWinUI3Preview
         private bool hasLoadedPerformance;
         private bool hasLoadedPower;
         private bool hasLoadedReliability;
-        private bool hasLoadedRepair;
         private bool hasLoadedSecurity;
         private bool hasLoadedStartup;
         private bool hasLoadedTimeline;
@@ -47,7 +46,6 @@ namespace SysDiagWinUI3Preview
         private bool isLoadingPerformance;
         private bool isLoadingPower;
         private bool isLoadingReliability;
-        private bool isLoadingRepair;
         private bool isLoadingSecurity;
         private bool isLoadingStartup;
         private bool isLoadingTimeline;
@@ -72,7 +70,6 @@ namespace SysDiagWinUI3Preview
         private void ApplyPerformanceDiagnostics(SystemServices.Performance.PerformanceDiagnosticsInfo info) => throw new NotImplementedException("pending");
         private void ApplyPowerDiagnostics(SystemServices.Power.PowerDiagnosticsInfo info) => throw new NotImplementedException("pending");
         private void ApplyReliabilityHistory(SystemServices.Reliability.ReliabilityHistoryInfo info) => throw new NotImplementedException("pending");
-        private void ApplyRepairStatus(SystemServices.Repair.RepairCenterInfo info) => throw new NotImplementedException("pending");
         private void ApplySecurityPosture(SecurityPosture.SecurityPostureInfo info) => throw new NotImplementedException("pending");
         private void ApplyStartupAutostart(SystemServices.Startup.StartupAutostartInfo info) => throw new NotImplementedException("pending");
         private AssistantAnswer BuildAssistantAnswer(string question) => throw new NotImplementedException("pending");
@@ -182,9 +179,6 @@ namespace SysDiagWinUI3Preview
         private void NetworkRepairButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void RefreshNetworkButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void RefreshTimelineButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RepairActionButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RepairActionFilter_Changed(object sender, object e) => throw new NotImplementedException("pending");
-        private void RefreshRepairStatusButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void UpdateSelection_Changed(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void UpdateDetailsButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void UpdateTabs_SelectionChanged(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
@@ -627,13 +621,6 @@ namespace SysDiagWinUI3Preview
             string EventIdText,
             string Message);
 
-        public sealed record RepairActionRow(
-            string Name,
-            string Area,
-            string Risk,
-            string Description,
-            string Details);
-
         public sealed record SecurityActionRow(
             string Name,
             string Category,
@@ -889,17 +876,6 @@ namespace SystemServices.Remote
         public static RemoteCollectorPackageResult create(string path) => throw new NotImplementedException("pending");
     }
     public sealed record RemoteCollectorPackageResult(string FilePath, long SizeBytes, IReadOnlyList<string> Entries);
-}
-
-namespace SystemServices.Repair
-{
-    /// <summary>
-    /// Reads the repair status when constructed.
-    /// </summary>
-    public sealed class RepairCenterInfo
-    {
-        public RepairCenterInfo() => throw new NotImplementedException("pending");
-    }
 }
 
 namespace SystemServices.Startup
