@@ -36,7 +36,6 @@ namespace SysDiagWinUI3Preview
         private bool hasLoadedPerformance;
         private bool hasLoadedPower;
         private bool hasLoadedReliability;
-        private bool hasLoadedSecurity;
         private bool hasLoadedStartup;
         private bool hasLoadedTimeline;
         private bool isEditingDisk;
@@ -46,7 +45,6 @@ namespace SysDiagWinUI3Preview
         private bool isLoadingPerformance;
         private bool isLoadingPower;
         private bool isLoadingReliability;
-        private bool isLoadingSecurity;
         private bool isLoadingStartup;
         private bool isLoadingTimeline;
         private bool isRunningNetworkAdapterAction;
@@ -70,7 +68,6 @@ namespace SysDiagWinUI3Preview
         private void ApplyPerformanceDiagnostics(SystemServices.Performance.PerformanceDiagnosticsInfo info) => throw new NotImplementedException("pending");
         private void ApplyPowerDiagnostics(SystemServices.Power.PowerDiagnosticsInfo info) => throw new NotImplementedException("pending");
         private void ApplyReliabilityHistory(SystemServices.Reliability.ReliabilityHistoryInfo info) => throw new NotImplementedException("pending");
-        private void ApplySecurityPosture(SecurityPosture.SecurityPostureInfo info) => throw new NotImplementedException("pending");
         private void ApplyStartupAutostart(SystemServices.Startup.StartupAutostartInfo info) => throw new NotImplementedException("pending");
         private AssistantAnswer BuildAssistantAnswer(string question) => throw new NotImplementedException("pending");
         private string Explain(string message, string examples) => throw new NotImplementedException("pending");
@@ -160,9 +157,6 @@ namespace SysDiagWinUI3Preview
         private void DisableStartupEntryButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void CopyStartupCommandButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void OpenStartupFileButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void SecurityActionButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void SecurityActionFilter_Changed(object sender, object e) => throw new NotImplementedException("pending");
-        private void RefreshSecurityButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void NetworkAdapterList_SelectionChanged(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
         private void SetManualDnsButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void SetDnsDhcpButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
@@ -621,13 +615,6 @@ namespace SysDiagWinUI3Preview
             string EventIdText,
             string Message);
 
-        public sealed record SecurityActionRow(
-            string Name,
-            string Category,
-            string Risk,
-            string Description,
-            string Details);
-
         public sealed record SupportBundleEntryRow(string Name, string Size);
 
         public sealed partial class PartitionRow
@@ -897,17 +884,6 @@ namespace SystemServices.Startup
         public static StartupEntryControlResult SetEnabled(StartupEntryInfo entry, bool enabled) => throw new NotImplementedException("pending");
     }
     public sealed record StartupEntryControlResult(bool Success, string Operation, string Message);
-}
-
-namespace SecurityPosture
-{
-    /// <summary>
-    /// Reads the security posture when constructed.
-    /// </summary>
-    public sealed class SecurityPostureInfo
-    {
-        public SecurityPostureInfo() => throw new NotImplementedException("pending");
-    }
 }
 
 namespace SupportBundle
