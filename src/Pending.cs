@@ -81,7 +81,6 @@ namespace SysDiagWinUI3Preview
         private void ApplyCorrelationTimeline(SystemServices.Correlation.ProblemCorrelationTimeline timeline) => throw new NotImplementedException("pending");
         private void ApplyNetworkInfo(NetworkDiagnosticsInfo info) => throw new NotImplementedException("pending");
         private void ApplyPerformanceDiagnostics(SystemServices.Performance.PerformanceDiagnosticsInfo info) => throw new NotImplementedException("pending");
-        private void ApplyPowerDiagnostics(SystemServices.Power.PowerDiagnosticsInfo info) => throw new NotImplementedException("pending");
         private void ApplyReliabilityHistory(SystemServices.Reliability.ReliabilityHistoryInfo info) => throw new NotImplementedException("pending");
         private void ApplyRepairStatus(SystemServices.Repair.RepairCenterInfo info) => throw new NotImplementedException("pending");
         private void ApplySecurityPosture(SecurityPosture.SecurityPostureInfo info) => throw new NotImplementedException("pending");
@@ -133,7 +132,6 @@ namespace SysDiagWinUI3Preview
         private void UpdateNetworkFirewallActionButtons() => throw new NotImplementedException("pending");
         private void UpdateNetworkIpActionButtons() => throw new NotImplementedException("pending");
         private void UpdateNetworkProxyActionButtons() => throw new NotImplementedException("pending");
-        private void UpdatePowerActionButtons() => throw new NotImplementedException("pending");
         private void UpdateServiceTargetDisplay() => throw new NotImplementedException("pending");
         private void UpdateStartupActionButtons() => throw new NotImplementedException("pending");
         private Task<ServiceDialogActionResult> ApplyServicePropertiesAsync(Services.ServiceTarget target, ServiceRow service, ServicePropertiesChanges changes) => throw new NotImplementedException("pending");
@@ -263,10 +261,6 @@ namespace SysDiagWinUI3Preview
         private void DiskManagerItem_RightTapped(object sender, RightTappedRoutedEventArgs e) => throw new NotImplementedException("pending");
         private void PartitionItem_RightTapped(object sender, RightTappedRoutedEventArgs e) => throw new NotImplementedException("pending");
         private void RefreshStorageButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RefreshPowerButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ToggleFastStartupButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ToggleHibernateButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void BatteryReportButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void RefreshPerformanceTraceStatusButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void StartPerformanceTraceButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void StopPerformanceTraceButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
@@ -930,17 +924,6 @@ namespace SystemServices.Plugins
 {
     public sealed class CustomCollectorPlugin
     {
-    }
-}
-
-namespace SystemServices.Power
-{
-    /// <summary>
-    /// Collects the power diagnostics when constructed.
-    /// </summary>
-    public sealed class PowerDiagnosticsInfo
-    {
-        public PowerDiagnosticsInfo() => throw new NotImplementedException("pending");
     }
 }
 

@@ -45,6 +45,19 @@ namespace SysDiagWinUI3Preview
             string Severity,
             string Detail,
             SolidColorBrush SeverityBrush);
+        public sealed record PowerBatteryRow(
+            string Name,
+            string ChargeText,
+            string HealthText,
+            string Detail,
+            SolidColorBrush SeverityBrush);
+        public sealed record PowerFindingRow(
+            string Area,
+            string Severity,
+            string Title,
+            string Detail,
+            string Recommendation,
+            SolidColorBrush SeverityBrush);
         public sealed record StartupFindingRow(
             string Severity,
             string Title,
