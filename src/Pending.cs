@@ -95,7 +95,6 @@ namespace SysDiagWinUI3Preview
         private static string FormatBytes(ulong bytes) => throw new NotImplementedException("pending");
         private static string FormatEmptyLabel(string label) => throw new NotImplementedException("pending");
         private static string FormatYesNo(bool value) => throw new NotImplementedException("pending");
-        private static string NormalizeStopCode(string stopCode) => throw new NotImplementedException("pending");
         private static string CreatePartialServiceFailure(List<string> appliedChanges, string failedChange, string message) => throw new NotImplementedException("pending");
         private static string FormatPartitionStyleName(ushort partitionStyle) => throw new NotImplementedException("pending");
         private static string FormatDiskManagerActionResult(Hardware.DiskManagerActionResult result) => throw new NotImplementedException("pending");
@@ -329,21 +328,6 @@ namespace SysDiagWinUI3Preview
         private FrameworkElement StorageStatusRow = null!;
         private TextBlock StorageAffectedDevicesHeader = null!;
         private FrameworkElement StorageAffectedDevicesRow = null!;
-
-        // Battery urgent-level policy.
-        private const string BatteryUrgentWarningTag = "BatteryUrgentWarning";
-        private BatteryUrgentActionState? batteryUrgentState;
-        private Dictionary<string, string> GraphicsSettings { get; } = new(StringComparer.Ordinal);
-
-        private void ApplyBatteryUrgentAction(BatteryUrgentAction action) => throw new NotImplementedException("pending");
-        private BatteryUrgentCommandResult ApplyBatteryUrgentActionValuesByActiveScheme(BatteryUrgentAction action) => throw new NotImplementedException("pending");
-        private BatteryUrgentCommandResult RemoveUrgentBatteryPolicyOverrides() => throw new NotImplementedException("pending");
-        private BatteryUrgentActionState GetBatteryUrgentActionState() => throw new NotImplementedException("pending");
-        private static string FormatBatteryUrgentValue(int? policy) => throw new NotImplementedException("pending");
-        private static InfoBarLevel ReadInfoBarLevel(IReadOnlyDictionary<string, string> settings, string key, InfoBarLevel fallback) => throw new NotImplementedException("pending");
-        private void AppendNotificationOutput(string title, string output) => throw new NotImplementedException("pending");
-        private Task ShowBatteryUrgentApplyFailedDialogAsync(string output) => throw new NotImplementedException("pending");
-        private Task<ContentDialogResult> ShowNonDismissWarningDialogAsync(string title, string message) => throw new NotImplementedException("pending");
 
         // SysDiag application update.
         private readonly SysDiagCatalogAutoUpdateService catalogAutoUpdateService = new();
@@ -637,26 +621,6 @@ namespace SysDiagWinUI3Preview
     public static class DialogService
     {
         public static Task ShowSimpleDialogAsync(Window owner, string title, string message) => throw new NotImplementedException("pending");
-    }
-
-    public sealed record MinidumpCrash(string StopCode);
-
-    public sealed record BatteryUrgentAction(bool OnAc, bool OnDc, bool IsBaseline);
-
-    public sealed record BatteryUrgentActionState(int? AcPolicy, int? DcPolicy, bool GuidanceApplied, bool PlatformDefaultInUse);
-
-    public sealed record BatteryUrgentCommandResult(bool Success, string Output);
-
-    public enum InfoBarLevel
-    {
-        Hidden,
-        Informational,
-        Warning
-    }
-
-    public static class InfoBarService
-    {
-        public static void SetLevel(InfoBar infoBar, InfoBarLevel level) => throw new NotImplementedException("pending");
     }
 }
 

@@ -12,12 +12,12 @@ namespace SysDiagWinUI3Preview;
 
 public sealed partial class MainWindow : Window
 {
-    private void BatteryUrgentApplyButton_OnClick(object sender, RoutedEventArgs e)
+    private async void BatteryUrgentApplyButton_OnClick(object sender, RoutedEventArgs e)
     {
         // Only a Button whose Tag is a BatteryUrgentAction acts; any other sender is ignored.
         if (sender is Button { Tag: BatteryUrgentAction action })
         {
-            ApplyBatteryUrgentAction(action);
+            await ApplyBatteryUrgentActionAsync(action);
         }
     }
 
@@ -161,6 +161,8 @@ public sealed partial class MainWindow : Window
             BatteryUrgentDetailText.Text = "Run the TechNet command to set the active scheme policy overrides.";
         }
 
+        BatteryUrgentApplyButton.Tag = BatteryUrgentPolicy.NextAction(state);
+
         // Both branches end with the bars reset from the configured level.
         SetBatteryUrgentNotApplied();
     }
@@ -194,5 +196,82 @@ public sealed partial class MainWindow : Window
         }
 
         return false;
+    }
+
+    // Battery urgent-level policy.
+    private const string BatteryUrgentWarningTag = "BatteryUrgentWarning";
+    private BatteryUrgentActionState? batteryUrgentState;
+    private Dictionary<string, string> GraphicsSettings { get; } = new(StringComparer.Ordinal);
+
+    private BatteryUrgentActionState GetBatteryUrgentActionState() => BatteryUrgentPolicy.GetState();
+
+    private BatteryUrgentCommandResult ApplyBatteryUrgentActionValuesByActiveScheme(BatteryUrgentAction action) =>
+        BatteryUrgentPolicy.ApplyByActiveScheme(action);
+
+    private BatteryUrgentCommandResult RemoveUrgentBatteryPolicyOverrides() => BatteryUrgentPolicy.RemovePolicyOverrides();
+
+    /// <summary>
+    /// A level in percent, or "not set" when it could not be read.
+    /// </summary>
+    private static string FormatBatteryUrgentValue(int? policy) => policy is int value ? $"{value} %" : "not set";
+
+    /// <summary>
+    /// The level named by the setting (case-insensitive); the fallback when the key is absent or
+    /// names no level.
+    /// </summary>
+    private static InfoBarLevel ReadInfoBarLevel(IReadOnlyDictionary<string, string> settings, string key, InfoBarLevel fallback)
+    {
+        return settings.TryGetValue(key, out string? value)
+            && Enum.TryParse(value, ignoreCase: true, out InfoBarLevel level)
+            && Enum.IsDefined(level)
+                ? level
+                : fallback;
+    }
+
+    /// <summary>
+    /// Adds a titled block with the output to the top of NotificationContainer.
+    /// </summary>
+    private void AppendNotificationOutput(string title, string output)
+    {
+        StackPanel panel = new() { Spacing = 4 };
+        panel.Children.Add(new TextBlock { Text = $"{title} ({DateTime.Now:HH:mm:ss})", FontWeight = FontWeights.SemiBold });
+        panel.Children.Add(new TextBlock { Text = output, TextWrapping = TextWrapping.Wrap, IsTextSelectionEnabled = true });
+        NotificationContainer.Children.Insert(0, new Border { Child = panel, Padding = new Thickness(8) });
+    }
+
+    private Task ShowBatteryUrgentApplyFailedDialogAsync(string output) =>
+        ShowSimpleDialogAsync("Urgent battery level not applied", output);
+
+    /// <summary>
+    /// A warning with Continue (primary) and Cancel; only Continue returns Primary.
+    /// </summary>
+    private async Task<ContentDialogResult> ShowNonDismissWarningDialogAsync(string title, string message)
+    {
+        ContentDialog dialog = new()
+        {
+            XamlRoot = RootGrid.XamlRoot,
+            Title = title,
+            Content = new TextBlock { Text = message, TextWrapping = TextWrapping.Wrap },
+            PrimaryButtonText = "Continue",
+            CloseButtonText = "Cancel",
+            DefaultButton = ContentDialogButton.Close
+        };
+        return await dialog.ShowAsync();
+    }
+
+    /// <summary>
+    /// Upper-case stop code name, or "0x" and eight hex digits for a hex code; 0x9C gives its name
+    /// MACHINE_CHECK_EXCEPTION.
+    /// </summary>
+    private static string NormalizeStopCode(string stopCode)
+    {
+        string text = stopCode.Trim().ToUpperInvariant();
+        if (!text.StartsWith("0X", StringComparison.Ordinal)
+            || !uint.TryParse(text[2..], System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture, out uint code))
+        {
+            return text;
+        }
+
+        return code == 0x9C ? "MACHINE_CHECK_EXCEPTION" : $"0x{code:X8}";
     }
 }
