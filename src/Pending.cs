@@ -70,7 +70,6 @@ namespace SysDiagWinUI3Preview
         private void ApplyCorrelationTimeline(SystemServices.Correlation.ProblemCorrelationTimeline timeline) => throw new NotImplementedException("pending");
         private void ApplyNetworkInfo(NetworkDiagnosticsInfo info) => throw new NotImplementedException("pending");
         private void ApplyPerformanceDiagnostics(SystemServices.Performance.PerformanceDiagnosticsInfo info) => throw new NotImplementedException("pending");
-        private void ApplyPowerDiagnostics(SystemServices.Power.PowerDiagnosticsInfo info) => throw new NotImplementedException("pending");
         private void ApplyReliabilityHistory(SystemServices.Reliability.ReliabilityHistoryInfo info) => throw new NotImplementedException("pending");
         private void ApplyRepairStatus(SystemServices.Repair.RepairCenterInfo info) => throw new NotImplementedException("pending");
         private void ApplySecurityPosture(SecurityPosture.SecurityPostureInfo info) => throw new NotImplementedException("pending");
@@ -80,7 +79,6 @@ namespace SysDiagWinUI3Preview
         private void SetAssistantPanelPose(string poseFile) => throw new NotImplementedException("pending");
         private static double BytesToMib(ulong bytes) => throw new NotImplementedException("pending");
         private static ulong MibToBytes(double mib) => throw new NotImplementedException("pending");
-        private static string NormalizeStopCode(string stopCode) => throw new NotImplementedException("pending");
         private static string CreatePartialServiceFailure(List<string> appliedChanges, string failedChange, string message) => throw new NotImplementedException("pending");
         private static string FormatPartitionStyleName(ushort partitionStyle) => throw new NotImplementedException("pending");
         private static string FormatDiskManagerActionResult(Hardware.DiskManagerActionResult result) => throw new NotImplementedException("pending");
@@ -123,7 +121,6 @@ namespace SysDiagWinUI3Preview
         private void UpdateNetworkFirewallActionButtons() => throw new NotImplementedException("pending");
         private void UpdateNetworkIpActionButtons() => throw new NotImplementedException("pending");
         private void UpdateNetworkProxyActionButtons() => throw new NotImplementedException("pending");
-        private void UpdatePowerActionButtons() => throw new NotImplementedException("pending");
         private void UpdateServiceTargetDisplay() => throw new NotImplementedException("pending");
         private void UpdateStartupActionButtons() => throw new NotImplementedException("pending");
         private Task<ServiceDialogActionResult> ApplyServicePropertiesAsync(Services.ServiceTarget target, ServiceRow service, ServicePropertiesChanges changes) => throw new NotImplementedException("pending");
@@ -249,10 +246,6 @@ namespace SysDiagWinUI3Preview
         private void DiskManagerItem_RightTapped(object sender, RightTappedRoutedEventArgs e) => throw new NotImplementedException("pending");
         private void PartitionItem_RightTapped(object sender, RightTappedRoutedEventArgs e) => throw new NotImplementedException("pending");
         private void RefreshStorageButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RefreshPowerButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ToggleFastStartupButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ToggleHibernateButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void BatteryReportButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void RefreshPerformanceTraceStatusButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void StartPerformanceTraceButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void StopPerformanceTraceButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
@@ -287,21 +280,6 @@ namespace SysDiagWinUI3Preview
     public sealed partial class MainWindow
     {
         // Elements the code uses that the view does not connect yet.
-
-        // Battery urgent-level policy.
-        private const string BatteryUrgentWarningTag = "BatteryUrgentWarning";
-        private BatteryUrgentActionState? batteryUrgentState;
-        private Dictionary<string, string> GraphicsSettings { get; } = new(StringComparer.Ordinal);
-
-        private void ApplyBatteryUrgentAction(BatteryUrgentAction action) => throw new NotImplementedException("pending");
-        private BatteryUrgentCommandResult ApplyBatteryUrgentActionValuesByActiveScheme(BatteryUrgentAction action) => throw new NotImplementedException("pending");
-        private BatteryUrgentCommandResult RemoveUrgentBatteryPolicyOverrides() => throw new NotImplementedException("pending");
-        private BatteryUrgentActionState GetBatteryUrgentActionState() => throw new NotImplementedException("pending");
-        private static string FormatBatteryUrgentValue(int? policy) => throw new NotImplementedException("pending");
-        private static InfoBarLevel ReadInfoBarLevel(IReadOnlyDictionary<string, string> settings, string key, InfoBarLevel fallback) => throw new NotImplementedException("pending");
-        private void AppendNotificationOutput(string title, string output) => throw new NotImplementedException("pending");
-        private Task ShowBatteryUrgentApplyFailedDialogAsync(string output) => throw new NotImplementedException("pending");
-        private Task<ContentDialogResult> ShowNonDismissWarningDialogAsync(string title, string message) => throw new NotImplementedException("pending");
 
         // SysDiag application update.
         private readonly SysDiagCatalogAutoUpdateService catalogAutoUpdateService = new();
@@ -566,26 +544,6 @@ namespace SysDiagWinUI3Preview
     public static class PowerStabilityDiagnostics
     {
         public static List<PowerStabilityGroup> MatchGroups(IReadOnlyList<EventDetail> eventDetails, IReadOnlyList<PowerStabilityGroup> groups) => throw new NotImplementedException("pending");
-    }
-
-    public sealed record MinidumpCrash(string StopCode);
-
-    public sealed record BatteryUrgentAction(bool OnAc, bool OnDc, bool IsBaseline);
-
-    public sealed record BatteryUrgentActionState(int? AcPolicy, int? DcPolicy, bool GuidanceApplied, bool PlatformDefaultInUse);
-
-    public sealed record BatteryUrgentCommandResult(bool Success, string Output);
-
-    public enum InfoBarLevel
-    {
-        Hidden,
-        Informational,
-        Warning
-    }
-
-    public static class InfoBarService
-    {
-        public static void SetLevel(InfoBar infoBar, InfoBarLevel level) => throw new NotImplementedException("pending");
     }
 }
 
@@ -853,17 +811,6 @@ namespace SystemServices.Plugins
 {
     public sealed class CustomCollectorPlugin
     {
-    }
-}
-
-namespace SystemServices.Power
-{
-    /// <summary>
-    /// Collects the power diagnostics when constructed.
-    /// </summary>
-    public sealed class PowerDiagnosticsInfo
-    {
-        public PowerDiagnosticsInfo() => throw new NotImplementedException("pending");
     }
 }
 
