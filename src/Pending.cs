@@ -31,9 +31,6 @@ namespace SysDiagWinUI3Preview
         private string sizeFormat => throw new NotImplementedException("pending");
         private WinUpdates.UpdateIssueCatalog UpdateIssueCatalog => throw new NotImplementedException("pending");
 
-        private const ulong Fat32WindowsFormatLimitBytes = 32UL * 1024 * 1024 * 1024;
-
-        private readonly ObservableCollection<DiskManagerRow> diskManagerRows = [];
         private readonly ObservableCollection<SupportBundleEntryRow> supportBundleEntryRows = [];
         private readonly NetworkIpRepairActionService networkIpRepairActionService = new();
         private Services.ServiceTarget serviceTarget = Services.ServiceTarget.Local;
@@ -51,7 +48,6 @@ namespace SysDiagWinUI3Preview
         private bool hasLoadedSecurity;
         private bool hasLoadedStartup;
         private bool hasLoadedTimeline;
-        private bool isEditingDisk;
         private bool isEditingPcie;
         private bool isEditingService;
         private bool isLoadingNetwork;
@@ -91,40 +87,26 @@ namespace SysDiagWinUI3Preview
         private void SelectNavigationItem(string tag) => throw new NotImplementedException("pending");
         private void SetAssistantPanelPose(string poseFile) => throw new NotImplementedException("pending");
         private void SetPageLoading(Grid page, string tag, bool loading, string title = "", string detail = "", string? pose = null) => throw new NotImplementedException("pending");
-        private static double BytesToMib(ulong bytes) => throw new NotImplementedException("pending");
-        private static ulong MibToBytes(double mib) => throw new NotImplementedException("pending");
         private static string FormatBytes(ulong bytes) => throw new NotImplementedException("pending");
         private static string FormatEmptyLabel(string label) => throw new NotImplementedException("pending");
         private static string FormatYesNo(bool value) => throw new NotImplementedException("pending");
         private static string NormalizeStopCode(string stopCode) => throw new NotImplementedException("pending");
         private static string CreatePartialServiceFailure(List<string> appliedChanges, string failedChange, string message) => throw new NotImplementedException("pending");
-        private static string FormatPartitionStyleName(ushort partitionStyle) => throw new NotImplementedException("pending");
-        private static string FormatDiskManagerActionResult(Hardware.DiskManagerActionResult result) => throw new NotImplementedException("pending");
-        private static string FormatPartitionManagerActionResult(Hardware.PartitionManagerActionResult result) => throw new NotImplementedException("pending");
-        private static string FormatVolumeManagerActionResult(Hardware.VolumeManagerActionResult result) => throw new NotImplementedException("pending");
-        private static string FormatSimpleVolumeManagerActionResult(Hardware.SimpleVolumeManagerActionResult result) => throw new NotImplementedException("pending");
         private static string FormatPcieActionResult(Hardware.PnpDeviceActionResult? result) => throw new NotImplementedException("pending");
         private static string FormatNetworkAdapterActionResult(NetworkAdapterActionResult result) => throw new NotImplementedException("pending");
         private static string FormatNetworkRepairResult(NetworkRepairResult result) => throw new NotImplementedException("pending");
         private static string FormatServiceStartMode(string startMode, bool delayedAutoStart, bool triggerStart = false) => throw new NotImplementedException("pending");
         private static string GetStorageUnitText(ulong bytes, string format) => throw new NotImplementedException("pending");
-        private static string GuessCurrentFileSystem(PartitionRow partition) => throw new NotImplementedException("pending");
-        private static bool HasVolume(PartitionRow partition) => throw new NotImplementedException("pending");
-        private static bool IsProtectedPartition(PartitionRow partition) => throw new NotImplementedException("pending");
         private NetworkRepairDescriptor GetNetworkRepairDescriptor(string operation) => throw new NotImplementedException("pending");
         private UIElement CreatePciePropertiesTabs(PcieRow device, Hardware.PnpDeviceDetails details, ContentDialog dialog) => throw new NotImplementedException("pending");
         private double GetPciePropertiesDialogWidth() => throw new NotImplementedException("pending");
         private List<UpdateRow> GetSelectedVisibleUpdates() => throw new NotImplementedException("pending");
         private Task<IReadOnlyList<Services.ServiceAccount>> GetServiceLogonAccountsAsync() => throw new NotImplementedException("pending");
-        private Task<SimpleVolumeDraft?> PromptForSimpleVolumeAsync(PartitionRow range) => throw new NotImplementedException("pending");
         private Task LoadPcieDevicesAsync() => throw new NotImplementedException("pending");
         private Task LoadServicesAsync() => throw new NotImplementedException("pending");
-        private Task LoadStorageAsync() => throw new NotImplementedException("pending");
         private Task LoadUpdatesAsync() => throw new NotImplementedException("pending");
-        private Task ShowDiskManagerResultDialogAsync(string title, string message) => throw new NotImplementedException("pending");
         private Task ShowUpdateOperationResultAsync(string title, WinUpdates.UpdateOperationResult result) => throw new NotImplementedException("pending");
         private void ShowUpdateSettingsStatus(string message, InfoBarSeverity severity) => throw new NotImplementedException("pending");
-        private void SetDiskBusy(bool busy, string message) => throw new NotImplementedException("pending");
         private void SetPcieBusy(bool busy) => throw new NotImplementedException("pending");
         private void SetRemoteBusy(bool busy, string message) => throw new NotImplementedException("pending");
         private void SetUpdateOperationBusy(bool busy, string? message = null) => throw new NotImplementedException("pending");
@@ -260,9 +242,6 @@ namespace SysDiagWinUI3Preview
         private void DeviceSearchBox_TextChanged(object sender, TextChangedEventArgs e) => throw new NotImplementedException("pending");
         private void RefreshPcieButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void ScanPcieHardwareButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void DiskManagerItem_RightTapped(object sender, RightTappedRoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void PartitionItem_RightTapped(object sender, RightTappedRoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RefreshStorageButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void RefreshPowerButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void ToggleFastStartupButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void ToggleHibernateButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
@@ -469,13 +448,6 @@ namespace SysDiagWinUI3Preview
     /// the optional checkbox (false when none was shown).
     /// </summary>
     public sealed record ConfirmDialogResult(bool Confirmed, bool Checked);
-
-    public sealed record FormatVolumeDraft(string FileSystem, string Label, bool QuickFormat);
-
-    /// <summary>
-    /// A blank or empty DriveLetter means the next available letter.
-    /// </summary>
-    public sealed record SimpleVolumeDraft(ulong SizeBytes, string FileSystem, string Label, string DriveLetter);
 
     public sealed class ServicePropertiesDialog : ContentDialog
     {
@@ -722,9 +694,6 @@ namespace SysDiagWinUI3Preview
 
         public sealed partial class PartitionRow
         {
-            public string ResizeRange => throw new NotImplementedException("pending");
-            public ulong? SupportedSizeMinBytes => throw new NotImplementedException("pending");
-            public ulong? SupportedSizeMaxBytes => throw new NotImplementedException("pending");
             public ulong HardDiskSizeBytes => throw new NotImplementedException("pending");
             public ulong PartitionStartBytes => throw new NotImplementedException("pending");
             public PartitionStorageEntity StorageEntity => throw new NotImplementedException("pending");
@@ -805,48 +774,6 @@ namespace Hardware
     {
         public static IReadOnlyList<GpuTemperatureReading> Read() => throw new NotImplementedException("pending");
     }
-    public sealed record DiskManagerActionResult(
-        bool Success,
-        uint DiskNumber,
-        string Operation,
-        uint ReturnValue,
-        string Message,
-        string OperationalStatus,
-        string Health,
-        bool IsOffline,
-        bool IsReadOnly,
-        string ExtendedStatus);
-    public sealed class DiskManagerActions
-    {
-        public DiskManagerActionResult Online(uint diskNumber) => throw new NotImplementedException("pending");
-        public DiskManagerActionResult Offline(uint diskNumber) => throw new NotImplementedException("pending");
-        public DiskManagerActionResult SetReadOnly(uint diskNumber, bool readOnly) => throw new NotImplementedException("pending");
-        public DiskManagerActionResult Refresh(uint diskNumber) => throw new NotImplementedException("pending");
-        public DiskManagerActionResult InitializeDisk(uint diskNumber, ushort partitionStyle) => throw new NotImplementedException("pending");
-        public DiskManagerActionResult ConvertPartitionStyle(uint diskNumber, ushort partitionStyle) => throw new NotImplementedException("pending");
-        public PartitionManagerActionResult AssignNextDriveLetter(uint diskNumber, uint partitionNumber) => throw new NotImplementedException("pending");
-        public PartitionManagerActionResult AssignDriveLetter(uint diskNumber, uint partitionNumber, string driveLetter) => throw new NotImplementedException("pending");
-        public PartitionManagerActionResult RemoveDriveLetter(uint diskNumber, uint partitionNumber, string driveLetter) => throw new NotImplementedException("pending");
-        public PartitionManagerActionResult ResizePartition(uint diskNumber, uint partitionNumber, ulong sizeBytes) => throw new NotImplementedException("pending");
-        public PartitionManagerActionResult DeletePartition(uint diskNumber, uint partitionNumber) => throw new NotImplementedException("pending");
-        public VolumeManagerActionResult SetVolumeLabel(string volumePath, string label) => throw new NotImplementedException("pending");
-        public VolumeManagerActionResult FormatVolume(string volumePath, string fileSystem, string label, bool quickFormat) => throw new NotImplementedException("pending");
-        public SimpleVolumeManagerActionResult CreateSimpleVolume(uint diskNumber, ulong offsetBytes, ulong sizeBytes, string fileSystem, string label, string driveLetter) => throw new NotImplementedException("pending");
-    }
-    public sealed record PartitionManagerActionResult(
-        bool Success,
-        uint DiskNumber,
-        uint PartitionNumber,
-        string Operation,
-        uint ReturnValue,
-        string Message,
-        string Status,
-        bool IsOffline,
-        bool IsReadOnly,
-        string DriveLetter,
-        string ExtendedStatus);
-    public sealed record SimpleVolumeManagerActionResult(bool Success);
-    public sealed record VolumeManagerActionResult(bool Success);
     public sealed class GpuSnapshot
     {
     }

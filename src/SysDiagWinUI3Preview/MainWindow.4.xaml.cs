@@ -34,6 +34,17 @@ public sealed partial class MainWindow
         SolidColorBrush HealthBrush);
 
     /// <summary>
+    /// One storage event of the System log; LevelBrush colours the row by level.
+    /// </summary>
+    public sealed record DeepStorageEventRow(
+        string Time,
+        string Level,
+        string Source,
+        string EventId,
+        string Message,
+        SolidColorBrush LevelBrush);
+
+    /// <summary>
     /// Values arrive as display text, so sorting by Size or Free compares strings, not numbers; the
     /// row colour follows free space, not Health.
     /// </summary>

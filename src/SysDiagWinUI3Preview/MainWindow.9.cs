@@ -69,7 +69,7 @@ public sealed partial class MainWindow : Window
         }
 
         // An unrecognised operation still gets generic wording and is still passed to
-        // ExecutePartitionAction.
+        // RunPartitionOperation.
         string title = operation switch
         {
             "AssignNextDriveLetter" => "Assign drive letter?",

@@ -161,7 +161,7 @@ namespace SysDiagWinUI3Preview
                 return null;
             }
             string selected = char.ToUpperInvariant(letter[0]).ToString();
-            if (diskManagerRows.SelectMany(disk => disk.Partitions).Any(partition => string.Equals(partition.DriveLetter, selected, StringComparison.OrdinalIgnoreCase)))
+            if (AllPartitions(diskManagerRows).Any(partition => IsPartitionOnDriveLetter(partition, selected)))
             {
                 await ShowDiskManagerResultDialogAsync("Drive letter already in use", selected + ": is already assigned to another volume.");
                 return null;

@@ -59,7 +59,11 @@ namespace SysDiagWinUI3Preview
             /// Empty by default. SetVolumeLabel and FormatVolume pass it through unchanged.
             /// </summary>
             public string VolumePath { get; init; } = "";
-            public string VolumeLabel { get; init; } = "None";
+            /// <summary>
+            /// Empty when the volume has no label: the label and format dialogs prefill and compare
+            /// it as it is.
+            /// </summary>
+            public string VolumeLabel { get; init; } = "";
             public string FileSystem { get; init; } = "Unknown";
             public string HealthText { get; init; } = "Unknown";
             public string SizeText { get; init; } = "Unknown";
@@ -77,6 +81,15 @@ namespace SysDiagWinUI3Preview
             public bool IsOffline { get; init; }
             public bool IsReadOnly { get; init; }
             public string DetailsText { get; init; } = "";
+            /// <summary>
+            /// The supported size range as text, for the resize confirmation.
+            /// </summary>
+            public string ResizeRange { get; init; } = "Unavailable";
+            /// <summary>
+            /// The sizes Windows can shrink or extend the partition to; null when it reported none.
+            /// </summary>
+            public ulong? SupportedSizeMinBytes { get; init; }
+            public ulong? SupportedSizeMaxBytes { get; init; }
         }
     }
 }
