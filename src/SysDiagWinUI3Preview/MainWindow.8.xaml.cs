@@ -75,8 +75,13 @@ public sealed partial class MainWindow : Window
         {
             // The operation can block for a while, so it runs on the thread pool to keep the
             // window responsive.
-            result = await Task.Run(() => ServiceOperations.RunChecked(
-                target, operation, service.Name, startMode));
+            result = await Task.Run(() => new ServiceOperationJob
+            {
+                target = target,
+                operation = operation,
+                service = service,
+                startMode = startMode ?? string.Empty
+            }.Run());
         }
         catch (Exception ex)
         {
