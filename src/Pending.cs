@@ -36,7 +36,6 @@ namespace SysDiagWinUI3Preview
         private readonly ObservableCollection<DiskManagerRow> diskManagerRows = [];
         private readonly ObservableCollection<SupportBundleEntryRow> supportBundleEntryRows = [];
         private readonly NetworkIpRepairActionService networkIpRepairActionService = new();
-        private Services.ServiceTarget serviceTarget = Services.ServiceTarget.Local;
         private PerformanceOverlayWindow? performanceOverlayWindow;
         private SystemServices.Performance.PerformanceDiagnosticsInfo? latestPerformanceDiagnostics;
         private Dictionary<string, object>? pendingUpdates;
@@ -53,7 +52,6 @@ namespace SysDiagWinUI3Preview
         private bool hasLoadedTimeline;
         private bool isEditingDisk;
         private bool isEditingPcie;
-        private bool isEditingService;
         private bool isLoadingNetwork;
         private bool isLoadingPerformance;
         private bool isLoadingPower;
@@ -97,7 +95,6 @@ namespace SysDiagWinUI3Preview
         private static string FormatEmptyLabel(string label) => throw new NotImplementedException("pending");
         private static string FormatYesNo(bool value) => throw new NotImplementedException("pending");
         private static string NormalizeStopCode(string stopCode) => throw new NotImplementedException("pending");
-        private static string CreatePartialServiceFailure(List<string> appliedChanges, string failedChange, string message) => throw new NotImplementedException("pending");
         private static string FormatPartitionStyleName(ushort partitionStyle) => throw new NotImplementedException("pending");
         private static string FormatDiskManagerActionResult(Hardware.DiskManagerActionResult result) => throw new NotImplementedException("pending");
         private static string FormatPartitionManagerActionResult(Hardware.PartitionManagerActionResult result) => throw new NotImplementedException("pending");
@@ -106,7 +103,6 @@ namespace SysDiagWinUI3Preview
         private static string FormatPcieActionResult(Hardware.PnpDeviceActionResult? result) => throw new NotImplementedException("pending");
         private static string FormatNetworkAdapterActionResult(NetworkAdapterActionResult result) => throw new NotImplementedException("pending");
         private static string FormatNetworkRepairResult(NetworkRepairResult result) => throw new NotImplementedException("pending");
-        private static string FormatServiceStartMode(string startMode, bool delayedAutoStart, bool triggerStart = false) => throw new NotImplementedException("pending");
         private static string GetStorageUnitText(ulong bytes, string format) => throw new NotImplementedException("pending");
         private static string GuessCurrentFileSystem(PartitionRow partition) => throw new NotImplementedException("pending");
         private static bool HasVolume(PartitionRow partition) => throw new NotImplementedException("pending");
@@ -115,10 +111,8 @@ namespace SysDiagWinUI3Preview
         private UIElement CreatePciePropertiesTabs(PcieRow device, Hardware.PnpDeviceDetails details, ContentDialog dialog) => throw new NotImplementedException("pending");
         private double GetPciePropertiesDialogWidth() => throw new NotImplementedException("pending");
         private List<UpdateRow> GetSelectedVisibleUpdates() => throw new NotImplementedException("pending");
-        private Task<IReadOnlyList<Services.ServiceAccount>> GetServiceLogonAccountsAsync() => throw new NotImplementedException("pending");
         private Task<SimpleVolumeDraft?> PromptForSimpleVolumeAsync(PartitionRow range) => throw new NotImplementedException("pending");
         private Task LoadPcieDevicesAsync() => throw new NotImplementedException("pending");
-        private Task LoadServicesAsync() => throw new NotImplementedException("pending");
         private Task LoadStorageAsync() => throw new NotImplementedException("pending");
         private Task LoadUpdatesAsync() => throw new NotImplementedException("pending");
         private Task ShowDiskManagerResultDialogAsync(string title, string message) => throw new NotImplementedException("pending");
@@ -134,10 +128,7 @@ namespace SysDiagWinUI3Preview
         private void UpdateNetworkIpActionButtons() => throw new NotImplementedException("pending");
         private void UpdateNetworkProxyActionButtons() => throw new NotImplementedException("pending");
         private void UpdatePowerActionButtons() => throw new NotImplementedException("pending");
-        private void UpdateServiceTargetDisplay() => throw new NotImplementedException("pending");
         private void UpdateStartupActionButtons() => throw new NotImplementedException("pending");
-        private Task<ServiceDialogActionResult> ApplyServicePropertiesAsync(Services.ServiceTarget target, ServiceRow service, ServicePropertiesChanges changes) => throw new NotImplementedException("pending");
-        private Task<ServiceDialogActionResult> ExecutePropertyRuntimeAsync(Services.ServiceTarget target, ServiceRow service, ServiceRuntimeRequest request) => throw new NotImplementedException("pending");
         internal AppWindow GetAppWindow() => throw new NotImplementedException("pending");
         internal static bool IsPerformanceOverlayStartupArgument(string[] args) => throw new NotImplementedException("pending");
         private void RootGrid_Loaded(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
@@ -248,12 +239,6 @@ namespace SysDiagWinUI3Preview
         private void DownloadUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void InstallUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void RestartForUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ServiceList_DoubleTapped(object sender, DoubleTappedRoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ServiceItem_RightTapped(object sender, RightTappedRoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ServiceSort_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ServiceFilter_Changed(object sender, object e) => throw new NotImplementedException("pending");
-        private void ConnectServiceComputerButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RefreshServicesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void PcieItem_DoubleTapped(object sender, DoubleTappedRoutedEventArgs e) => throw new NotImplementedException("pending");
         private void PcieItem_RightTapped(object sender, RightTappedRoutedEventArgs e) => throw new NotImplementedException("pending");
         private void DeviceFilter_Changed(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
@@ -477,57 +462,6 @@ namespace SysDiagWinUI3Preview
     /// </summary>
     public sealed record SimpleVolumeDraft(ulong SizeBytes, string FileSystem, string Label, string DriveLetter);
 
-    public sealed class ServicePropertiesDialog : ContentDialog
-    {
-        public ServicePropertiesDialog(
-            ServicePropertiesModel model,
-            Func<ServicePropertiesChanges, Task<ServiceDialogActionResult>> applyChanges,
-            Func<ServiceRuntimeRequest, Task<ServiceDialogActionResult>> executeRuntime,
-            Func<Task<IReadOnlyList<Services.ServiceAccount>>> loadAccounts)
-        {
-        }
-    }
-
-    public sealed record ServicePropertiesModel(
-        string Name,
-        string DisplayName,
-        string Description,
-        string PathName,
-        string StartupType,
-        string StartName,
-        bool DesktopInteract,
-        string State,
-        string ProcessIdText,
-        string ServiceType,
-        bool AcceptPause,
-        bool AcceptStop,
-        Services.ServiceDependencies Dependencies,
-        Services.ServiceRecoverySettings Recovery);
-
-    public sealed record ServiceDialogActionResult(bool Success, string Message);
-
-    /// <summary>
-    /// The edits made in the service properties dialog; each *Changed flag says whether its
-    /// values are applied.
-    /// </summary>
-    public sealed record ServicePropertiesChanges(
-        bool DisplayNameChanged,
-        string DisplayName,
-        bool DescriptionChanged,
-        string Description,
-        bool LogonChanged,
-        bool UseLocalSystem,
-        bool AccountChanged,
-        string AccountName,
-        string Password,
-        bool DesktopInteract,
-        bool StartupTypeChanged,
-        string StartupType,
-        bool RecoveryChanged,
-        Services.ServiceRecoverySettings Recovery);
-
-    public sealed record ServiceRuntimeRequest(string Operation);
-
     public static class AppColors
     {
         public static Windows.UI.Color ErrorText => throw new NotImplementedException("pending");
@@ -670,25 +604,6 @@ namespace SysDiagWinUI3Preview
 {
     public sealed partial class MainWindow
     {
-        public sealed record ServiceRow(
-            string Name,
-            string DisplayName,
-            string Description,
-            string State,
-            string StartMode,
-            string RawStartMode,
-            bool DelayedAutoStart,
-            string StartName,
-            uint ProcessId,
-            string ProcessIdText,
-            string PathName,
-            string ServiceType,
-            bool DesktopInteract,
-            bool AcceptPause,
-            bool AcceptStop,
-            string DependencyText,
-            string ServiceHint);
-
         public sealed record EventRow(
             string Level,
             string Provider,

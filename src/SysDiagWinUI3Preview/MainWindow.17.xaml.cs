@@ -242,6 +242,7 @@ namespace SysDiagWinUI3Preview
             // The target is captured before any await so the apply callbacks act on the machine
             // this dialog was opened for, even if serviceTarget changes while the dialog is open.
             var target = serviceTarget;
+            var context = new ServicePropertiesContext { service = service, owner = this, target = target };
             Services.ServiceDependencies dependencies;
             Services.ServiceRecoverySettings recovery;
 
@@ -251,8 +252,7 @@ namespace SysDiagWinUI3Preview
                 // including when loading fails.
                 ServiceScanProgress.IsActive = true;
                 ServiceScanProgress.Visibility = Visibility.Visible;
-                (dependencies, recovery) = await Task.Run(() =>
-                    (new Services.ServiceDependencyReader(target).Get(service.Name), new Services.ServiceRecoveryConfiguration(target).Get(service.Name)));
+                (dependencies, recovery) = await Task.Run(() => context.LoadDependenciesAndRecovery());
             }
             catch (Exception ex)
             {
@@ -290,11 +290,15 @@ namespace SysDiagWinUI3Preview
                     service.AcceptStop,
                     dependencies,
                     recovery),
-                async changes => await ApplyServicePropertiesAsync(target, service, changes),
-                async action => await ExecutePropertyRuntimeAsync(target, service, action),
-                GetServiceLogonAccountsAsync);
+                context.ApplyChanges,
+                context.ExecuteRuntime,
+                context.LoadAccountsAsync);
             dialog.XamlRoot = RootGrid.XamlRoot;
             await dialog.ShowAsync();
+            if (dialog.Changed)
+            {
+                await LoadServicesAsync();
+            }
         }
     }
 }

@@ -43,7 +43,7 @@ namespace SysDiagWinUI3Preview
         // REMOTE SERVICE MANAGEMENT METHODS
         // =====================
 
-        private async void ConfigureServiceTargetButton_Click(object sender, RoutedEventArgs e)
+        private async void ConnectServiceComputerButton_Click(object sender, RoutedEventArgs e)
         {
             // The box is prefilled only for a remote target. For the local computer it starts
             // empty.
