@@ -162,11 +162,12 @@ public sealed class ServicePropertiesDialog : ContentDialog
         displayNameBox = new TextBox { Header = "Display name", Text = model.DisplayName };
         descriptionBox = new TextBox { Header = "Description", Text = model.Description, AcceptsReturn = true, TextWrapping = TextWrapping.Wrap, Height = 90 };
         startupTypeBox = new ComboBox { Header = "Startup type", MinWidth = 260 };
-        foreach (var choice in ServiceStartModes.Choices.Contains(model.StartupType)
-            ? ServiceStartModes.Choices
-            : ServiceStartModes.Choices.Append(model.StartupType))
+        var choices = ServiceStartModes.Choices.Contains(model.StartupType)
+            ? ServiceStartModes.Choices.ToList()
+            : ServiceStartModes.Choices.Append(model.StartupType).ToList();
+        foreach (var choice in choices)
             startupTypeBox.Items.Add(choice);
-        startupTypeBox.SelectedItem = model.StartupType;
+        startupTypeBox.SelectedIndex = choices.IndexOf(model.StartupType);
 
         bool localSystem = ServicePropertiesChanges.IsLocalSystem(model.StartName);
         localSystemOption.IsChecked = localSystem;
@@ -374,7 +375,7 @@ public sealed class ServicePropertiesDialog : ContentDialog
         var box = new ComboBox { Header = header, MinWidth = 260 };
         foreach (var name in ServiceRecoveryConfiguration.ActionNames)
             box.Items.Add(name);
-        box.SelectedItem = ServiceRecoveryConfiguration.ActionNames.Contains(action) ? action : ServiceRecoveryConfiguration.NoAction;
+        box.SelectedIndex = Math.Max(0, ServiceRecoveryConfiguration.ActionNames.ToList().IndexOf(action));
         return box;
     }
 
