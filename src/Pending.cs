@@ -22,7 +22,6 @@ namespace SysDiagWinUI3Preview
 
         private readonly ObservableCollection<SupportBundleEntryRow> supportBundleEntryRows = [];
         private readonly NetworkIpRepairActionService networkIpRepairActionService = new();
-        private Services.ServiceTarget serviceTarget = Services.ServiceTarget.Local;
         private PerformanceOverlayWindow? performanceOverlayWindow;
         private SystemServices.Performance.PerformanceDiagnosticsInfo? latestPerformanceDiagnostics;
         private Dictionary<string, object>? pendingUpdates;
@@ -38,7 +37,6 @@ namespace SysDiagWinUI3Preview
         private bool hasLoadedStartup;
         private bool hasLoadedTimeline;
         private bool isEditingPcie;
-        private bool isEditingService;
         private bool isLoadingNetwork;
         private bool isLoadingPerformance;
         private bool isLoadingPower;
@@ -73,17 +71,14 @@ namespace SysDiagWinUI3Preview
         private AssistantAnswer BuildAssistantAnswer(string question) => throw new NotImplementedException("pending");
         private string Explain(string message, string examples) => throw new NotImplementedException("pending");
         private void SetAssistantPanelPose(string poseFile) => throw new NotImplementedException("pending");
-        private static string CreatePartialServiceFailure(List<string> appliedChanges, string failedChange, string message) => throw new NotImplementedException("pending");
         private static string FormatPcieActionResult(Hardware.PnpDeviceActionResult? result) => throw new NotImplementedException("pending");
         private static string FormatNetworkAdapterActionResult(NetworkAdapterActionResult result) => throw new NotImplementedException("pending");
         private static string FormatNetworkRepairResult(NetworkRepairResult result) => throw new NotImplementedException("pending");
-        private static string FormatServiceStartMode(string startMode, bool delayedAutoStart, bool triggerStart = false) => throw new NotImplementedException("pending");
         private static string GetStorageUnitText(ulong bytes, string format) => throw new NotImplementedException("pending");
         private NetworkRepairDescriptor GetNetworkRepairDescriptor(string operation) => throw new NotImplementedException("pending");
         private UIElement CreatePciePropertiesTabs(PcieRow device, Hardware.PnpDeviceDetails details, ContentDialog dialog) => throw new NotImplementedException("pending");
         private double GetPciePropertiesDialogWidth() => throw new NotImplementedException("pending");
         private List<UpdateRow> GetSelectedVisibleUpdates() => throw new NotImplementedException("pending");
-        private Task<IReadOnlyList<Services.ServiceAccount>> GetServiceLogonAccountsAsync() => throw new NotImplementedException("pending");
         private Task LoadOverviewAsync() => throw new NotImplementedException("pending");
         private Task LoadHardwareAsync() => throw new NotImplementedException("pending");
         private Task LoadGpuAsync() => throw new NotImplementedException("pending");
@@ -91,7 +86,6 @@ namespace SysDiagWinUI3Preview
         private Task LoadPluginsAsync() => throw new NotImplementedException("pending");
         private Task LoadEventsAsync() => throw new NotImplementedException("pending");
         private Task LoadPcieDevicesAsync() => throw new NotImplementedException("pending");
-        private Task LoadServicesAsync() => throw new NotImplementedException("pending");
         private Task LoadUpdatesAsync() => throw new NotImplementedException("pending");
         private Task ShowUpdateOperationResultAsync(string title, WinUpdates.UpdateOperationResult result) => throw new NotImplementedException("pending");
         private void ShowUpdateSettingsStatus(string message, InfoBarSeverity severity) => throw new NotImplementedException("pending");
@@ -103,10 +97,7 @@ namespace SysDiagWinUI3Preview
         private void UpdateNetworkFirewallActionButtons() => throw new NotImplementedException("pending");
         private void UpdateNetworkIpActionButtons() => throw new NotImplementedException("pending");
         private void UpdateNetworkProxyActionButtons() => throw new NotImplementedException("pending");
-        private void UpdateServiceTargetDisplay() => throw new NotImplementedException("pending");
         private void UpdateStartupActionButtons() => throw new NotImplementedException("pending");
-        private Task<ServiceDialogActionResult> ApplyServicePropertiesAsync(Services.ServiceTarget target, ServiceRow service, ServicePropertiesChanges changes) => throw new NotImplementedException("pending");
-        private Task<ServiceDialogActionResult> ExecutePropertyRuntimeAsync(Services.ServiceTarget target, ServiceRow service, ServiceRuntimeRequest request) => throw new NotImplementedException("pending");
         private void AssistantButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void AssistantButton_Tapped(object sender, TappedRoutedEventArgs e) => throw new NotImplementedException("pending");
         private void AssistantTourOverlay_SizeChanged(object sender, SizeChangedEventArgs e) => throw new NotImplementedException("pending");
@@ -213,12 +204,6 @@ namespace SysDiagWinUI3Preview
         private void DownloadUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void InstallUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void RestartForUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ServiceList_DoubleTapped(object sender, DoubleTappedRoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ServiceItem_RightTapped(object sender, RightTappedRoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ServiceSort_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ServiceFilter_Changed(object sender, object e) => throw new NotImplementedException("pending");
-        private void ConnectServiceComputerButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RefreshServicesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void PcieItem_DoubleTapped(object sender, DoubleTappedRoutedEventArgs e) => throw new NotImplementedException("pending");
         private void PcieItem_RightTapped(object sender, RightTappedRoutedEventArgs e) => throw new NotImplementedException("pending");
         private void DeviceFilter_Changed(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
@@ -372,56 +357,6 @@ namespace SysDiagWinUI3Preview
     /// the optional checkbox (false when none was shown).
     /// </summary>
 
-    public sealed class ServicePropertiesDialog : ContentDialog
-    {
-        public ServicePropertiesDialog(
-            ServicePropertiesModel model,
-            Func<ServicePropertiesChanges, Task<ServiceDialogActionResult>> applyChanges,
-            Func<ServiceRuntimeRequest, Task<ServiceDialogActionResult>> executeRuntime,
-            Func<Task<IReadOnlyList<Services.ServiceAccount>>> loadAccounts)
-        {
-        }
-    }
-
-    public sealed record ServicePropertiesModel(
-        string Name,
-        string DisplayName,
-        string Description,
-        string PathName,
-        string StartupType,
-        string StartName,
-        bool DesktopInteract,
-        string State,
-        string ProcessIdText,
-        string ServiceType,
-        bool AcceptPause,
-        bool AcceptStop,
-        Services.ServiceDependencies Dependencies,
-        Services.ServiceRecoverySettings Recovery);
-
-    public sealed record ServiceDialogActionResult(bool Success, string Message);
-
-    /// <summary>
-    /// The edits made in the service properties dialog; each *Changed flag says whether its
-    /// values are applied.
-    /// </summary>
-    public sealed record ServicePropertiesChanges(
-        bool DisplayNameChanged,
-        string DisplayName,
-        bool DescriptionChanged,
-        string Description,
-        bool LogonChanged,
-        bool UseLocalSystem,
-        bool AccountChanged,
-        string AccountName,
-        string Password,
-        bool DesktopInteract,
-        bool StartupTypeChanged,
-        string StartupType,
-        bool RecoveryChanged,
-        Services.ServiceRecoverySettings Recovery);
-
-    public sealed record ServiceRuntimeRequest(string Operation);
 
     public sealed record ErrorNotification(
         ErrorNotificationCategory Category,
@@ -523,25 +458,6 @@ namespace SysDiagWinUI3Preview
 {
     public sealed partial class MainWindow
     {
-        public sealed record ServiceRow(
-            string Name,
-            string DisplayName,
-            string Description,
-            string State,
-            string StartMode,
-            string RawStartMode,
-            bool DelayedAutoStart,
-            string StartName,
-            uint ProcessId,
-            string ProcessIdText,
-            string PathName,
-            string ServiceType,
-            bool DesktopInteract,
-            bool AcceptPause,
-            bool AcceptStop,
-            string DependencyText,
-            string ServiceHint);
-
         public sealed record EventRow(
             string Level,
             string Provider,
@@ -830,135 +746,6 @@ namespace SupportBundle
     {
         public static SupportBundleResult Create(string path, SupportBundlePrivacyOptions options) => throw new NotImplementedException("pending");
     }
-}
-
-namespace Services
-{
-    /// <summary>
-    /// The computer whose services are managed. Surrounding whitespace and leading backslashes
-    /// are removed, so "\\SERVER" and "SERVER" name the same machine; a blank name means the
-    /// local computer.
-    /// </summary>
-    public sealed record ServiceTarget
-    {
-        public static ServiceTarget Local { get; } = new ServiceTarget((string?)null);
-
-        public ServiceTarget(string? machineName)
-        {
-            string name = (machineName ?? string.Empty).Trim().TrimStart('\\').Trim();
-            MachineName = name.Length == 0 ? null : name;
-        }
-
-        public string? MachineName { get; }
-
-        public bool IsLocal => MachineName is null;
-
-        public string DisplayName => MachineName ?? Environment.MachineName;
-    }
-
-    public sealed record ServiceDependencies(
-        IReadOnlyList<string> DependsOn,
-        IReadOnlyList<string> Dependents);
-
-    public sealed record ServiceRecoverySettings(
-        string ServiceName,
-        string FirstFailureAction,
-        string SecondFailureAction,
-        string SubsequentFailureAction,
-        int ResetFailCountDays,
-        int RestartServiceMinutes,
-        string ProgramPath,
-        string ProgramArguments,
-        bool ActionsOnNonCrashFailures);
-
-    public static class ServiceOperations
-    {
-        public static ServiceOperationResult RunChecked(ServiceTarget target, string operation, string serviceName, string? startMode) => throw new NotImplementedException("pending");
-    }
-
-    public static class ServiceListCsvExporter
-    {
-        public static string Build(IEnumerable<ServiceExportItem> services) => throw new NotImplementedException("pending");
-    }
-
-    public sealed record ServiceExportItem(
-        string DisplayName,
-        string Name,
-        string Description,
-        string State,
-        string StartMode,
-        string StartName,
-        uint ProcessId,
-        string Dependencies,
-        string PathName);
-
-    public sealed record ServiceOperationResult(
-        bool Success,
-        uint ReturnCode,
-        string Message,
-        string State,
-        string StartMode);
-
-    public sealed class ServiceRuntimeController
-    {
-        public ServiceRuntimeController(ServiceTarget target) { }
-        public ServiceOperationResult Start(string serviceName) => throw new NotImplementedException("pending");
-        public ServiceOperationResult Stop(string serviceName) => throw new NotImplementedException("pending");
-        public ServiceOperationResult Restart(string serviceName) => throw new NotImplementedException("pending");
-        public ServiceOperationResult Pause(string serviceName) => throw new NotImplementedException("pending");
-        public ServiceOperationResult Resume(string serviceName) => throw new NotImplementedException("pending");
-    }
-
-    public sealed class ServiceStartupConfiguration
-    {
-        public ServiceStartupConfiguration(ServiceTarget target) { }
-        public ServiceOperationResult ChangeStartMode(string serviceName, string? startMode) => throw new NotImplementedException("pending");
-    }
-
-    public sealed record ServiceAccount(
-        string Name,
-        string Domain,
-        string Caption);
-
-    public sealed class ServiceDependencyReader
-    {
-        public ServiceDependencyReader(ServiceTarget target) { }
-        public ServiceDependencies Get(string serviceName) => throw new NotImplementedException("pending");
-    }
-
-    public sealed class ServiceRecoveryConfiguration
-    {
-        public ServiceRecoveryConfiguration(ServiceTarget target) { }
-        public ServiceRecoverySettings Get(string serviceName) => throw new NotImplementedException("pending");
-        public ServiceOperationResult Apply(ServiceRecoverySettings settings) => throw new NotImplementedException("pending");
-    }
-
-    public sealed class ServiceAccountReader
-    {
-        public ServiceAccountReader(ServiceTarget target) { }
-        public IReadOnlyList<ServiceAccount> GetLocalAccounts() => throw new NotImplementedException("pending");
-    }
-
-    public sealed class ServiceGeneralConfiguration
-    {
-        public ServiceGeneralConfiguration(ServiceTarget target) { }
-        public ServiceOperationResult ChangeDisplayName(string serviceName, string displayName) => throw new NotImplementedException("pending");
-        public ServiceOperationResult ChangeDescription(string serviceName, string description) => throw new NotImplementedException("pending");
-    }
-
-    public sealed class ServiceLogonConfiguration
-    {
-        public ServiceLogonConfiguration(ServiceTarget target) { }
-        public ServiceOperationResult Apply(ServiceLogonSettings settings) => throw new NotImplementedException("pending");
-    }
-
-    public sealed record ServiceLogonSettings(
-        string ServiceName,
-        bool UseLocalSystem,
-        string AccountName,
-        string? Password,
-        bool DesktopInteract,
-        bool AccountChanged);
 }
 
 namespace NetworkDiagnostics
