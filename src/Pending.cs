@@ -35,7 +35,6 @@ namespace SysDiagWinUI3Preview
 
         private readonly ObservableCollection<DiskManagerRow> diskManagerRows = [];
         private readonly ObservableCollection<SupportBundleEntryRow> supportBundleEntryRows = [];
-        private readonly NetworkIpRepairActionService networkIpRepairActionService = new();
         private Services.ServiceTarget serviceTarget = Services.ServiceTarget.Local;
         private PerformanceOverlayWindow? performanceOverlayWindow;
         private SystemServices.Performance.PerformanceDiagnosticsInfo? latestPerformanceDiagnostics;
@@ -43,7 +42,6 @@ namespace SysDiagWinUI3Preview
         private object? updateState;
         private object? updateErrors;
         private bool performanceLiveEnabled;
-        private bool hasLoadedNetwork;
         private bool hasLoadedPerformance;
         private bool hasLoadedPower;
         private bool hasLoadedReliability;
@@ -54,7 +52,6 @@ namespace SysDiagWinUI3Preview
         private bool isEditingDisk;
         private bool isEditingPcie;
         private bool isEditingService;
-        private bool isLoadingNetwork;
         private bool isLoadingPerformance;
         private bool isLoadingPower;
         private bool isLoadingReliability;
@@ -62,14 +59,7 @@ namespace SysDiagWinUI3Preview
         private bool isLoadingSecurity;
         private bool isLoadingStartup;
         private bool isLoadingTimeline;
-        private bool isRunningNetworkAdapterAction;
-        private bool isRunningNetworkDnsAction;
-        private bool isRunningNetworkFirewallAction;
-        private bool isRunningNetworkIpAction;
-        private bool isRunningNetworkProxyAction;
-        private bool isRunningNetworkRepair;
 
-        private sealed record NetworkRepairDescriptor(string Title, string Description, string Warning);
 
         private sealed partial class PnpPropertyCopyHandlers
         {
@@ -79,7 +69,6 @@ namespace SysDiagWinUI3Preview
         }
 
         private void ApplyCorrelationTimeline(SystemServices.Correlation.ProblemCorrelationTimeline timeline) => throw new NotImplementedException("pending");
-        private void ApplyNetworkInfo(NetworkDiagnosticsInfo info) => throw new NotImplementedException("pending");
         private void ApplyPerformanceDiagnostics(SystemServices.Performance.PerformanceDiagnosticsInfo info) => throw new NotImplementedException("pending");
         private void ApplyPowerDiagnostics(SystemServices.Power.PowerDiagnosticsInfo info) => throw new NotImplementedException("pending");
         private void ApplyReliabilityHistory(SystemServices.Reliability.ReliabilityHistoryInfo info) => throw new NotImplementedException("pending");
@@ -104,14 +93,11 @@ namespace SysDiagWinUI3Preview
         private static string FormatVolumeManagerActionResult(Hardware.VolumeManagerActionResult result) => throw new NotImplementedException("pending");
         private static string FormatSimpleVolumeManagerActionResult(Hardware.SimpleVolumeManagerActionResult result) => throw new NotImplementedException("pending");
         private static string FormatPcieActionResult(Hardware.PnpDeviceActionResult? result) => throw new NotImplementedException("pending");
-        private static string FormatNetworkAdapterActionResult(NetworkAdapterActionResult result) => throw new NotImplementedException("pending");
-        private static string FormatNetworkRepairResult(NetworkRepairResult result) => throw new NotImplementedException("pending");
         private static string FormatServiceStartMode(string startMode, bool delayedAutoStart, bool triggerStart = false) => throw new NotImplementedException("pending");
         private static string GetStorageUnitText(ulong bytes, string format) => throw new NotImplementedException("pending");
         private static string GuessCurrentFileSystem(PartitionRow partition) => throw new NotImplementedException("pending");
         private static bool HasVolume(PartitionRow partition) => throw new NotImplementedException("pending");
         private static bool IsProtectedPartition(PartitionRow partition) => throw new NotImplementedException("pending");
-        private NetworkRepairDescriptor GetNetworkRepairDescriptor(string operation) => throw new NotImplementedException("pending");
         private UIElement CreatePciePropertiesTabs(PcieRow device, Hardware.PnpDeviceDetails details, ContentDialog dialog) => throw new NotImplementedException("pending");
         private double GetPciePropertiesDialogWidth() => throw new NotImplementedException("pending");
         private List<UpdateRow> GetSelectedVisibleUpdates() => throw new NotImplementedException("pending");
@@ -128,11 +114,6 @@ namespace SysDiagWinUI3Preview
         private void SetPcieBusy(bool busy) => throw new NotImplementedException("pending");
         private void SetRemoteBusy(bool busy, string message) => throw new NotImplementedException("pending");
         private void SetUpdateOperationBusy(bool busy, string? message = null) => throw new NotImplementedException("pending");
-        private void UpdateNetworkAdapterActionButtons() => throw new NotImplementedException("pending");
-        private void UpdateNetworkDnsActionButtons() => throw new NotImplementedException("pending");
-        private void UpdateNetworkFirewallActionButtons() => throw new NotImplementedException("pending");
-        private void UpdateNetworkIpActionButtons() => throw new NotImplementedException("pending");
-        private void UpdateNetworkProxyActionButtons() => throw new NotImplementedException("pending");
         private void UpdatePowerActionButtons() => throw new NotImplementedException("pending");
         private void UpdateServiceTargetDisplay() => throw new NotImplementedException("pending");
         private void UpdateStartupActionButtons() => throw new NotImplementedException("pending");
@@ -180,21 +161,6 @@ namespace SysDiagWinUI3Preview
         private void SecurityActionButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void SecurityActionFilter_Changed(object sender, object e) => throw new NotImplementedException("pending");
         private void RefreshSecurityButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void NetworkAdapterList_SelectionChanged(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
-        private void SetManualDnsButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void SetDnsDhcpButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void SetStaticIpv4Button_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void SetIpv4DhcpButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RenewAdapterDhcpButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ToggleNetworkAdapterButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ToggleFirewallProfileButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void EnableAllFirewallProfilesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void SaveManualProxyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void DisableManualProxyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ToggleProxyAutoDetectButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ClearUserProxyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void NetworkRepairButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RefreshNetworkButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void RefreshTimelineButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void RepairActionButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void RepairActionFilter_Changed(object sender, object e) => throw new NotImplementedException("pending");
@@ -286,14 +252,6 @@ namespace SysDiagWinUI3Preview
     public sealed class PerformanceOverlayWindow : Window
     {
         public void ApplyPerformance(SystemServices.Performance.PerformanceDiagnosticsInfo info) => throw new NotImplementedException("pending");
-    }
-}
-
-namespace NetworkDiagnostics
-{
-    public sealed class NetworkIpRepairActionService
-    {
-        public Task<NetworkAdapterActionResult> ApplyAsync(NetworkIpRepairActionCatalog.NetworkIpAction action) => throw new NotImplementedException("pending");
     }
 }
 
@@ -1162,130 +1120,6 @@ namespace Services
         string? Password,
         bool DesktopInteract,
         bool AccountChanged);
-}
-
-namespace NetworkDiagnostics
-{
-    public sealed record NetworkAdapterInfo(
-        string Name,
-        string Description,
-        string Type,
-        string Status,
-        string Speed,
-        string MacAddress,
-        string DnsSuffix,
-        bool DhcpEnabled,
-        List<string> Addresses,
-        List<string> Gateways,
-        List<string> DnsServers,
-        List<string> DhcpServers,
-        DateTime? DhcpLeaseObtained,
-        DateTime? DhcpLeaseExpires,
-        bool IsPossibleVpn);
-
-    public sealed record NetworkDnsTestResult(
-        string HostName,
-        bool Succeeded,
-        string Addresses,
-        long ElapsedMilliseconds,
-        string Status);
-
-    public sealed record NetworkPingSummary(
-        string Target,
-        int Sent,
-        int Received,
-        int Failed,
-        long AverageMilliseconds,
-        string Status);
-
-    public sealed record NetworkTraceHop(
-        int Hop,
-        string Address,
-        string Status,
-        long ElapsedMilliseconds);
-
-    public sealed record NetworkEndpointInfo(
-        string Protocol,
-        string Address,
-        int Port);
-
-    public sealed record LocalNetworkDeviceInfo(
-        string IpAddress,
-        string MacAddress,
-        string Type,
-        string Interface);
-
-    public sealed record NetworkRouteInfo(
-        string Family,
-        string Destination,
-        string Mask,
-        string Gateway,
-        string Interface,
-        int Metric,
-        string Kind,
-        bool Published);
-
-    public sealed record NetworkProxyInfo(
-        bool ManualProxyEnabled,
-        string ManualProxyServer,
-        bool AutoDetectEnabled,
-        string AutoConfigurationUrl,
-        string WinHttpProxy,
-        string Status);
-
-    /// <summary>
-    /// Each profile reads "Enabled", "Disabled" or "Unknown"; the registry's StandardProfile is
-    /// the Private profile.
-    /// </summary>
-    public sealed record NetworkFirewallInfo(
-        string DomainProfile,
-        string PrivateProfile,
-        string PublicProfile);
-
-    public sealed record NetworkFirewallActionResult(
-        NetworkFirewallProfile Profile,
-        bool Enabled,
-        bool Success,
-        string Message);
-
-    public sealed class NetworkFirewallActions
-    {
-        public Task<NetworkFirewallActionResult> SetProfileEnabled(NetworkFirewallProfile profile, bool enabled) => throw new NotImplementedException("pending");
-    }
-
-    public enum NetworkFirewallProfile
-    {
-        Domain,
-        Private,
-        Public
-    }
-
-    public sealed class NetworkRepairActions
-    {
-        public Task<NetworkRepairResult> FlushDns() => throw new NotImplementedException("pending");
-        public Task<NetworkRepairResult> RegisterDns() => throw new NotImplementedException("pending");
-        public Task<NetworkRepairResult> ReleaseRenewDhcp() => throw new NotImplementedException("pending");
-        public Task<NetworkRepairResult> ResetWinHttpProxy() => throw new NotImplementedException("pending");
-        public Task<NetworkRepairResult> ResetWinsock() => throw new NotImplementedException("pending");
-        public Task<NetworkRepairResult> ResetTcpIp() => throw new NotImplementedException("pending");
-    }
-
-    public sealed record NetworkRepairResult(
-        string Operation,
-        bool Success,
-        string Message);
-
-    public sealed record NetworkAdapterActionResult(
-        string Operation,
-        bool Success,
-        string Message);
-
-    public static class NetworkIpRepairActionCatalog
-    {
-        public sealed record NetworkIpAction(
-            string Label,
-            string Description);
-    }
 }
 
 namespace WinUpdates

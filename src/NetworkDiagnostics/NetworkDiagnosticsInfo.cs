@@ -9,6 +9,7 @@ using System.Net.Http;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using Microsoft.Win32;
 
 namespace NetworkDiagnostics
@@ -188,11 +189,7 @@ namespace NetworkDiagnostics
             object autoDetectValue = Registry.GetValue(@"HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\Internet Settings", "AutoDetect", 0);
             bool autoDetectEnabled = autoDetectValue is int && (int)autoDetectValue == 1;
             string winHttpProxy = ReadWinHttpProxy();
-            // Any one of the four sources marks a proxy as configured; WinHTTP counts only when
-            // its text lacks "Direct access", so an "Unknown" reading also counts as configured.
-            string status = manualProxyEnabled || autoDetectEnabled || !string.IsNullOrWhiteSpace(autoConfigurationUrl) || !winHttpProxy.Contains("Direct access", StringComparison.OrdinalIgnoreCase)
-                ? "Proxy configured"
-                : "Direct access";
+            string status = GetProxyStatus(manualProxyEnabled, autoDetectEnabled, autoConfigurationUrl, winHttpProxy);
 
             return new NetworkProxyInfo(
                 manualProxyEnabled,
@@ -203,6 +200,15 @@ namespace NetworkDiagnostics
                 status);
         }
 
+        internal static string GetProxyStatus(bool manualProxyEnabled, bool autoDetectEnabled, string autoConfigurationUrl, string winHttpProxy)
+        {
+            // Any one of the four sources marks a proxy as configured; WinHTTP counts only when
+            // its text lacks "Direct access", so an "Unknown" reading also counts as configured.
+            return manualProxyEnabled || autoDetectEnabled || !string.IsNullOrWhiteSpace(autoConfigurationUrl) || !winHttpProxy.Contains("Direct access", StringComparison.OrdinalIgnoreCase)
+                ? "Proxy configured"
+                : "Direct access";
+        }
+
         private static string ReadWinHttpProxy()
         {
             CommandResult result = RunCommand("netsh.exe", "winhttp show proxy", 4000);
@@ -211,7 +217,12 @@ namespace NetworkDiagnostics
                 return "Unknown";
             }
 
-            string value = result.Output.Trim();
+            return ParseWinHttpProxy(result.Output);
+        }
+
+        internal static string ParseWinHttpProxy(string output)
+        {
+            string value = output.Trim();
             // Line breaks in the netsh output are joined with spaces so the value fits on one
             // line.
             return string.IsNullOrWhiteSpace(value) ? "Unknown" : value.Replace(Environment.NewLine, " ");
@@ -340,6 +351,11 @@ namespace NetworkDiagnostics
                 return new List<LocalNetworkDeviceInfo>();
             }
 
+            return ParseArpCache(result.Output);
+        }
+
+        internal static List<LocalNetworkDeviceInfo> ParseArpCache(string output)
+        {
             List<LocalNetworkDeviceInfo> devices = new List<LocalNetworkDeviceInfo>();
             string currentInterface = "";
             // An "Interface:" header sets the interface name recorded for each device line after
@@ -349,7 +365,7 @@ namespace NetworkDiagnostics
             // a type word, so other lines are skipped.
             Regex deviceRegex = new Regex(@"^\s*(?<ip>(\d{1,3}\.){3}\d{1,3})\s+(?<mac>[0-9a-fA-F-]{17})\s+(?<type>\w+)\s*$", RegexOptions.Compiled);
 
-            foreach (string line in result.Output.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None))
+            foreach (string line in output.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None))
             {
                 Match interfaceMatch = interfaceRegex.Match(line);
                 if (interfaceMatch.Success)
@@ -402,11 +418,16 @@ namespace NetworkDiagnostics
                 return new List<NetworkRouteInfo>();
             }
 
+            return ParseIpv4Routes(result.Output);
+        }
+
+        internal static List<NetworkRouteInfo> ParseIpv4Routes(string output)
+        {
             List<NetworkRouteInfo> routes = new List<NetworkRouteInfo>();
             bool insideTable = false;
             Regex routeRegex = new Regex(@"^\s*(?<destination>(\d{1,3}\.){3}\d{1,3})\s+(?<mask>(\d{1,3}\.){3}\d{1,3})\s+(?<gateway>(\d{1,3}\.){3}\d{1,3}|On-link)\s+(?<interface>(\d{1,3}\.){3}\d{1,3})\s+(?<metric>\d+)\s*$", RegexOptions.IgnoreCase | RegexOptions.Compiled);
 
-            foreach (string line in SplitLines(result.Output))
+            foreach (string line in SplitLines(output))
             {
                 // Rows are only read after the table header line, and reading stops at the
                 // persistent section so those routes are not listed twice.
@@ -454,11 +475,16 @@ namespace NetworkDiagnostics
                 return new List<NetworkRouteInfo>();
             }
 
+            return ParseIpv6Routes(result.Output);
+        }
+
+        internal static List<NetworkRouteInfo> ParseIpv6Routes(string output)
+        {
             List<NetworkRouteInfo> routes = new List<NetworkRouteInfo>();
             bool insideTable = false;
             Regex routeRegex = new Regex(@"^\s*(?<publish>Yes|No)\s+(?<type>\w+)\s+(?<metric>\d+)\s+(?<prefix>\S+)\s+(?<interfaceIndex>\d+)\s+(?<gatewayOrInterface>.+?)\s*$", RegexOptions.IgnoreCase | RegexOptions.Compiled);
 
-            foreach (string line in SplitLines(result.Output))
+            foreach (string line in SplitLines(output))
             {
                 // The table starts at the header line that contains Publish, Route and Prefix;
                 // earlier lines are ignored.
@@ -560,7 +586,7 @@ namespace NetworkDiagnostics
             return "Network route";
         }
 
-        private sealed class CommandResult
+        internal sealed class CommandResult
         {
             public bool Succeeded { get; private set; }
             public string Output { get; private set; }
@@ -574,7 +600,7 @@ namespace NetworkDiagnostics
             }
         }
 
-        private static CommandResult RunCommand(string fileName, string arguments, int timeoutMilliseconds)
+        internal static CommandResult RunCommand(string fileName, string arguments, int timeoutMilliseconds)
         {
             using (Process process = new Process())
             {
@@ -589,8 +615,11 @@ namespace NetworkDiagnostics
                 };
 
                 process.Start();
-                string output = process.StandardOutput.ReadToEnd();
-                string error = process.StandardError.ReadToEnd();
+                // Both streams are read in the background, so the timed wait below applies even
+                // when the command hangs with its output open, and a full stderr pipe cannot block
+                // the command while stdout is being read.
+                Task<string> outputTask = process.StandardOutput.ReadToEndAsync();
+                Task<string> errorTask = process.StandardError.ReadToEndAsync();
 
                 // On timeout the result is marked failed but keeps whatever output was already
                 // read, and the error text is replaced with a fixed message.
@@ -607,8 +636,11 @@ namespace NetworkDiagnostics
                     {
                     }
 
-                    return new CommandResult(false, output, "Command timed out.");
+                    return new CommandResult(false, outputTask.Wait(1000) ? outputTask.Result : "", "Command timed out.");
                 }
+
+                string output = outputTask.Result;
+                string error = errorTask.Result;
 
                 // Only a zero exit code counts as success; callers treat any other code the same
                 // as a timeout and fall back to an empty or "Unknown" value.

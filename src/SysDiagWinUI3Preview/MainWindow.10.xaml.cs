@@ -72,6 +72,7 @@ namespace SysDiagWinUI3Preview
                 UpdateNetworkProxyActionButtons();
                 UpdateNetworkFirewallActionButtons();
                 UpdateNetworkDnsActionButtons();
+                UpdateNetworkIpActionButtons();
                 UpdateNetworkAdapterActionButtons();
             }
         }
