@@ -486,10 +486,9 @@ namespace NetworkDiagnostics
 
             foreach (string line in SplitLines(output))
             {
-                // The table starts at the header line that contains Publish, Route and Prefix;
-                // earlier lines are ignored.
+                // The table starts at the header line that contains Publish and Prefix ("Publish
+                // Type Met Prefix Idx Gateway/Interface Name"); earlier lines are ignored.
                 if (line.Contains("Publish", StringComparison.OrdinalIgnoreCase) &&
-                    line.Contains("Route", StringComparison.OrdinalIgnoreCase) &&
                     line.Contains("Prefix", StringComparison.OrdinalIgnoreCase))
                 {
                     insideTable = true;
