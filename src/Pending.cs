@@ -20,41 +20,25 @@ namespace SysDiagWinUI3Preview
         private string sizeFormat => throw new NotImplementedException("pending");
         private WinUpdates.UpdateIssueCatalog UpdateIssueCatalog => throw new NotImplementedException("pending");
 
-        private const ulong Fat32WindowsFormatLimitBytes = 32UL * 1024 * 1024 * 1024;
-
-        private readonly ObservableCollection<DiskManagerRow> diskManagerRows = [];
         private readonly ObservableCollection<SupportBundleEntryRow> supportBundleEntryRows = [];
-        private readonly NetworkIpRepairActionService networkIpRepairActionService = new();
-        private Services.ServiceTarget serviceTarget = Services.ServiceTarget.Local;
         private PerformanceOverlayWindow? performanceOverlayWindow;
         private SystemServices.Performance.PerformanceDiagnosticsInfo? latestPerformanceDiagnostics;
         private Dictionary<string, object>? pendingUpdates;
         private object? updateState;
         private object? updateErrors;
         private bool performanceLiveEnabled;
-        private bool hasLoadedNetwork;
         private bool hasLoadedPerformance;
         private bool hasLoadedPower;
         private bool hasLoadedReliability;
         private bool hasLoadedStartup;
         private bool hasLoadedTimeline;
-        private bool isEditingDisk;
         private bool isEditingPcie;
-        private bool isEditingService;
-        private bool isLoadingNetwork;
         private bool isLoadingPerformance;
         private bool isLoadingPower;
         private bool isLoadingReliability;
         private bool isLoadingStartup;
         private bool isLoadingTimeline;
-        private bool isRunningNetworkAdapterAction;
-        private bool isRunningNetworkDnsAction;
-        private bool isRunningNetworkFirewallAction;
-        private bool isRunningNetworkIpAction;
-        private bool isRunningNetworkProxyAction;
-        private bool isRunningNetworkRepair;
 
-        private sealed record NetworkRepairDescriptor(string Title, string Description, string Warning);
 
         private sealed partial class PnpPropertyCopyHandlers
         {
@@ -64,37 +48,17 @@ namespace SysDiagWinUI3Preview
         }
 
         private void ApplyCorrelationTimeline(SystemServices.Correlation.ProblemCorrelationTimeline timeline) => throw new NotImplementedException("pending");
-        private void ApplyNetworkInfo(NetworkDiagnosticsInfo info) => throw new NotImplementedException("pending");
         private void ApplyPerformanceDiagnostics(SystemServices.Performance.PerformanceDiagnosticsInfo info) => throw new NotImplementedException("pending");
-        private void ApplyPowerDiagnostics(SystemServices.Power.PowerDiagnosticsInfo info) => throw new NotImplementedException("pending");
         private void ApplyReliabilityHistory(SystemServices.Reliability.ReliabilityHistoryInfo info) => throw new NotImplementedException("pending");
         private void ApplyStartupAutostart(SystemServices.Startup.StartupAutostartInfo info) => throw new NotImplementedException("pending");
         private AssistantAnswer BuildAssistantAnswer(string question) => throw new NotImplementedException("pending");
         private string Explain(string message, string examples) => throw new NotImplementedException("pending");
         private void SetAssistantPanelPose(string poseFile) => throw new NotImplementedException("pending");
-        private static double BytesToMib(ulong bytes) => throw new NotImplementedException("pending");
-        private static ulong MibToBytes(double mib) => throw new NotImplementedException("pending");
-        private static string NormalizeStopCode(string stopCode) => throw new NotImplementedException("pending");
-        private static string CreatePartialServiceFailure(List<string> appliedChanges, string failedChange, string message) => throw new NotImplementedException("pending");
-        private static string FormatPartitionStyleName(ushort partitionStyle) => throw new NotImplementedException("pending");
-        private static string FormatDiskManagerActionResult(Hardware.DiskManagerActionResult result) => throw new NotImplementedException("pending");
-        private static string FormatPartitionManagerActionResult(Hardware.PartitionManagerActionResult result) => throw new NotImplementedException("pending");
-        private static string FormatVolumeManagerActionResult(Hardware.VolumeManagerActionResult result) => throw new NotImplementedException("pending");
-        private static string FormatSimpleVolumeManagerActionResult(Hardware.SimpleVolumeManagerActionResult result) => throw new NotImplementedException("pending");
         private static string FormatPcieActionResult(Hardware.PnpDeviceActionResult? result) => throw new NotImplementedException("pending");
-        private static string FormatNetworkAdapterActionResult(NetworkAdapterActionResult result) => throw new NotImplementedException("pending");
-        private static string FormatNetworkRepairResult(NetworkRepairResult result) => throw new NotImplementedException("pending");
-        private static string FormatServiceStartMode(string startMode, bool delayedAutoStart, bool triggerStart = false) => throw new NotImplementedException("pending");
         private static string GetStorageUnitText(ulong bytes, string format) => throw new NotImplementedException("pending");
-        private static string GuessCurrentFileSystem(PartitionRow partition) => throw new NotImplementedException("pending");
-        private static bool HasVolume(PartitionRow partition) => throw new NotImplementedException("pending");
-        private static bool IsProtectedPartition(PartitionRow partition) => throw new NotImplementedException("pending");
-        private NetworkRepairDescriptor GetNetworkRepairDescriptor(string operation) => throw new NotImplementedException("pending");
         private UIElement CreatePciePropertiesTabs(PcieRow device, Hardware.PnpDeviceDetails details, ContentDialog dialog) => throw new NotImplementedException("pending");
         private double GetPciePropertiesDialogWidth() => throw new NotImplementedException("pending");
         private List<UpdateRow> GetSelectedVisibleUpdates() => throw new NotImplementedException("pending");
-        private Task<IReadOnlyList<Services.ServiceAccount>> GetServiceLogonAccountsAsync() => throw new NotImplementedException("pending");
-        private Task<SimpleVolumeDraft?> PromptForSimpleVolumeAsync(PartitionRow range) => throw new NotImplementedException("pending");
         private Task LoadOverviewAsync() => throw new NotImplementedException("pending");
         private Task LoadHardwareAsync() => throw new NotImplementedException("pending");
         private Task LoadGpuAsync() => throw new NotImplementedException("pending");
@@ -102,26 +66,13 @@ namespace SysDiagWinUI3Preview
         private Task LoadPluginsAsync() => throw new NotImplementedException("pending");
         private Task LoadEventsAsync() => throw new NotImplementedException("pending");
         private Task LoadPcieDevicesAsync() => throw new NotImplementedException("pending");
-        private Task LoadServicesAsync() => throw new NotImplementedException("pending");
-        private Task LoadStorageAsync() => throw new NotImplementedException("pending");
         private Task LoadUpdatesAsync() => throw new NotImplementedException("pending");
-        private Task ShowDiskManagerResultDialogAsync(string title, string message) => throw new NotImplementedException("pending");
         private Task ShowUpdateOperationResultAsync(string title, WinUpdates.UpdateOperationResult result) => throw new NotImplementedException("pending");
         private void ShowUpdateSettingsStatus(string message, InfoBarSeverity severity) => throw new NotImplementedException("pending");
-        private void SetDiskBusy(bool busy, string message) => throw new NotImplementedException("pending");
         private void SetPcieBusy(bool busy) => throw new NotImplementedException("pending");
         private void SetRemoteBusy(bool busy, string message) => throw new NotImplementedException("pending");
         private void SetUpdateOperationBusy(bool busy, string? message = null) => throw new NotImplementedException("pending");
-        private void UpdateNetworkAdapterActionButtons() => throw new NotImplementedException("pending");
-        private void UpdateNetworkDnsActionButtons() => throw new NotImplementedException("pending");
-        private void UpdateNetworkFirewallActionButtons() => throw new NotImplementedException("pending");
-        private void UpdateNetworkIpActionButtons() => throw new NotImplementedException("pending");
-        private void UpdateNetworkProxyActionButtons() => throw new NotImplementedException("pending");
-        private void UpdatePowerActionButtons() => throw new NotImplementedException("pending");
-        private void UpdateServiceTargetDisplay() => throw new NotImplementedException("pending");
         private void UpdateStartupActionButtons() => throw new NotImplementedException("pending");
-        private Task<ServiceDialogActionResult> ApplyServicePropertiesAsync(Services.ServiceTarget target, ServiceRow service, ServicePropertiesChanges changes) => throw new NotImplementedException("pending");
-        private Task<ServiceDialogActionResult> ExecutePropertyRuntimeAsync(Services.ServiceTarget target, ServiceRow service, ServiceRuntimeRequest request) => throw new NotImplementedException("pending");
         private void AssistantButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void AssistantButton_Tapped(object sender, TappedRoutedEventArgs e) => throw new NotImplementedException("pending");
         private void AssistantTourOverlay_SizeChanged(object sender, SizeChangedEventArgs e) => throw new NotImplementedException("pending");
@@ -157,21 +108,6 @@ namespace SysDiagWinUI3Preview
         private void DisableStartupEntryButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void CopyStartupCommandButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void OpenStartupFileButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void NetworkAdapterList_SelectionChanged(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
-        private void SetManualDnsButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void SetDnsDhcpButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void SetStaticIpv4Button_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void SetIpv4DhcpButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RenewAdapterDhcpButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ToggleNetworkAdapterButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ToggleFirewallProfileButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void EnableAllFirewallProfilesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void SaveManualProxyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void DisableManualProxyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ToggleProxyAutoDetectButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ClearUserProxyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void NetworkRepairButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RefreshNetworkButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void RefreshTimelineButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void UpdateSelection_Changed(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void UpdateDetailsButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
@@ -222,25 +158,12 @@ namespace SysDiagWinUI3Preview
         private void DownloadUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void InstallUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void RestartForUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ServiceList_DoubleTapped(object sender, DoubleTappedRoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ServiceItem_RightTapped(object sender, RightTappedRoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ServiceSort_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ServiceFilter_Changed(object sender, object e) => throw new NotImplementedException("pending");
-        private void ConnectServiceComputerButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RefreshServicesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void PcieItem_DoubleTapped(object sender, DoubleTappedRoutedEventArgs e) => throw new NotImplementedException("pending");
         private void PcieItem_RightTapped(object sender, RightTappedRoutedEventArgs e) => throw new NotImplementedException("pending");
         private void DeviceFilter_Changed(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
         private void DeviceSearchBox_TextChanged(object sender, TextChangedEventArgs e) => throw new NotImplementedException("pending");
         private void RefreshPcieButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void ScanPcieHardwareButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void DiskManagerItem_RightTapped(object sender, RightTappedRoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void PartitionItem_RightTapped(object sender, RightTappedRoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RefreshStorageButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RefreshPowerButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ToggleFastStartupButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ToggleHibernateButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void BatteryReportButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void RefreshPerformanceTraceStatusButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void StartPerformanceTraceButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void StopPerformanceTraceButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
@@ -262,34 +185,11 @@ namespace SysDiagWinUI3Preview
     }
 }
 
-namespace NetworkDiagnostics
-{
-    public sealed class NetworkIpRepairActionService
-    {
-        public Task<NetworkAdapterActionResult> ApplyAsync(NetworkIpRepairActionCatalog.NetworkIpAction action) => throw new NotImplementedException("pending");
-    }
-}
-
 namespace SysDiagWinUI3Preview
 {
     public sealed partial class MainWindow
     {
         // Elements the code uses that the view does not connect yet.
-
-        // Battery urgent-level policy.
-        private const string BatteryUrgentWarningTag = "BatteryUrgentWarning";
-        private BatteryUrgentActionState? batteryUrgentState;
-        private Dictionary<string, string> GraphicsSettings { get; } = new(StringComparer.Ordinal);
-
-        private void ApplyBatteryUrgentAction(BatteryUrgentAction action) => throw new NotImplementedException("pending");
-        private BatteryUrgentCommandResult ApplyBatteryUrgentActionValuesByActiveScheme(BatteryUrgentAction action) => throw new NotImplementedException("pending");
-        private BatteryUrgentCommandResult RemoveUrgentBatteryPolicyOverrides() => throw new NotImplementedException("pending");
-        private BatteryUrgentActionState GetBatteryUrgentActionState() => throw new NotImplementedException("pending");
-        private static string FormatBatteryUrgentValue(int? policy) => throw new NotImplementedException("pending");
-        private static InfoBarLevel ReadInfoBarLevel(IReadOnlyDictionary<string, string> settings, string key, InfoBarLevel fallback) => throw new NotImplementedException("pending");
-        private void AppendNotificationOutput(string title, string output) => throw new NotImplementedException("pending");
-        private Task ShowBatteryUrgentApplyFailedDialogAsync(string output) => throw new NotImplementedException("pending");
-        private Task<ContentDialogResult> ShowNonDismissWarningDialogAsync(string title, string message) => throw new NotImplementedException("pending");
 
         // SysDiag application update.
         private readonly SysDiagCatalogAutoUpdateService catalogAutoUpdateService = new();
@@ -403,63 +303,6 @@ namespace SysDiagWinUI3Preview
     /// the optional checkbox (false when none was shown).
     /// </summary>
 
-    public sealed record FormatVolumeDraft(string FileSystem, string Label, bool QuickFormat);
-
-    /// <summary>
-    /// A blank or empty DriveLetter means the next available letter.
-    /// </summary>
-    public sealed record SimpleVolumeDraft(ulong SizeBytes, string FileSystem, string Label, string DriveLetter);
-
-    public sealed class ServicePropertiesDialog : ContentDialog
-    {
-        public ServicePropertiesDialog(
-            ServicePropertiesModel model,
-            Func<ServicePropertiesChanges, Task<ServiceDialogActionResult>> applyChanges,
-            Func<ServiceRuntimeRequest, Task<ServiceDialogActionResult>> executeRuntime,
-            Func<Task<IReadOnlyList<Services.ServiceAccount>>> loadAccounts)
-        {
-        }
-    }
-
-    public sealed record ServicePropertiesModel(
-        string Name,
-        string DisplayName,
-        string Description,
-        string PathName,
-        string StartupType,
-        string StartName,
-        bool DesktopInteract,
-        string State,
-        string ProcessIdText,
-        string ServiceType,
-        bool AcceptPause,
-        bool AcceptStop,
-        Services.ServiceDependencies Dependencies,
-        Services.ServiceRecoverySettings Recovery);
-
-    public sealed record ServiceDialogActionResult(bool Success, string Message);
-
-    /// <summary>
-    /// The edits made in the service properties dialog; each *Changed flag says whether its
-    /// values are applied.
-    /// </summary>
-    public sealed record ServicePropertiesChanges(
-        bool DisplayNameChanged,
-        string DisplayName,
-        bool DescriptionChanged,
-        string Description,
-        bool LogonChanged,
-        bool UseLocalSystem,
-        bool AccountChanged,
-        string AccountName,
-        string Password,
-        bool DesktopInteract,
-        bool StartupTypeChanged,
-        string StartupType,
-        bool RecoveryChanged,
-        Services.ServiceRecoverySettings Recovery);
-
-    public sealed record ServiceRuntimeRequest(string Operation);
 
     public sealed record ErrorNotification(
         ErrorNotificationCategory Category,
@@ -555,51 +398,12 @@ namespace SysDiagWinUI3Preview
     {
         public static List<PowerStabilityGroup> MatchGroups(IReadOnlyList<EventDetail> eventDetails, IReadOnlyList<PowerStabilityGroup> groups) => throw new NotImplementedException("pending");
     }
-
-    public sealed record MinidumpCrash(string StopCode);
-
-    public sealed record BatteryUrgentAction(bool OnAc, bool OnDc, bool IsBaseline);
-
-    public sealed record BatteryUrgentActionState(int? AcPolicy, int? DcPolicy, bool GuidanceApplied, bool PlatformDefaultInUse);
-
-    public sealed record BatteryUrgentCommandResult(bool Success, string Output);
-
-    public enum InfoBarLevel
-    {
-        Hidden,
-        Informational,
-        Warning
-    }
-
-    public static class InfoBarService
-    {
-        public static void SetLevel(InfoBar infoBar, InfoBarLevel level) => throw new NotImplementedException("pending");
-    }
 }
 
 namespace SysDiagWinUI3Preview
 {
     public sealed partial class MainWindow
     {
-        public sealed record ServiceRow(
-            string Name,
-            string DisplayName,
-            string Description,
-            string State,
-            string StartMode,
-            string RawStartMode,
-            bool DelayedAutoStart,
-            string StartName,
-            uint ProcessId,
-            string ProcessIdText,
-            string PathName,
-            string ServiceType,
-            bool DesktopInteract,
-            bool AcceptPause,
-            bool AcceptStop,
-            string DependencyText,
-            string ServiceHint);
-
         public sealed record EventRow(
             string Level,
             string Provider,
@@ -619,9 +423,6 @@ namespace SysDiagWinUI3Preview
 
         public sealed partial class PartitionRow
         {
-            public string ResizeRange => throw new NotImplementedException("pending");
-            public ulong? SupportedSizeMinBytes => throw new NotImplementedException("pending");
-            public ulong? SupportedSizeMaxBytes => throw new NotImplementedException("pending");
             public ulong HardDiskSizeBytes => throw new NotImplementedException("pending");
             public ulong PartitionStartBytes => throw new NotImplementedException("pending");
             public PartitionStorageEntity StorageEntity => throw new NotImplementedException("pending");
@@ -702,48 +503,6 @@ namespace Hardware
     {
         public static IReadOnlyList<GpuTemperatureReading> Read() => throw new NotImplementedException("pending");
     }
-    public sealed record DiskManagerActionResult(
-        bool Success,
-        uint DiskNumber,
-        string Operation,
-        uint ReturnValue,
-        string Message,
-        string OperationalStatus,
-        string Health,
-        bool IsOffline,
-        bool IsReadOnly,
-        string ExtendedStatus);
-    public sealed class DiskManagerActions
-    {
-        public DiskManagerActionResult Online(uint diskNumber) => throw new NotImplementedException("pending");
-        public DiskManagerActionResult Offline(uint diskNumber) => throw new NotImplementedException("pending");
-        public DiskManagerActionResult SetReadOnly(uint diskNumber, bool readOnly) => throw new NotImplementedException("pending");
-        public DiskManagerActionResult Refresh(uint diskNumber) => throw new NotImplementedException("pending");
-        public DiskManagerActionResult InitializeDisk(uint diskNumber, ushort partitionStyle) => throw new NotImplementedException("pending");
-        public DiskManagerActionResult ConvertPartitionStyle(uint diskNumber, ushort partitionStyle) => throw new NotImplementedException("pending");
-        public PartitionManagerActionResult AssignNextDriveLetter(uint diskNumber, uint partitionNumber) => throw new NotImplementedException("pending");
-        public PartitionManagerActionResult AssignDriveLetter(uint diskNumber, uint partitionNumber, string driveLetter) => throw new NotImplementedException("pending");
-        public PartitionManagerActionResult RemoveDriveLetter(uint diskNumber, uint partitionNumber, string driveLetter) => throw new NotImplementedException("pending");
-        public PartitionManagerActionResult ResizePartition(uint diskNumber, uint partitionNumber, ulong sizeBytes) => throw new NotImplementedException("pending");
-        public PartitionManagerActionResult DeletePartition(uint diskNumber, uint partitionNumber) => throw new NotImplementedException("pending");
-        public VolumeManagerActionResult SetVolumeLabel(string volumePath, string label) => throw new NotImplementedException("pending");
-        public VolumeManagerActionResult FormatVolume(string volumePath, string fileSystem, string label, bool quickFormat) => throw new NotImplementedException("pending");
-        public SimpleVolumeManagerActionResult CreateSimpleVolume(uint diskNumber, ulong offsetBytes, ulong sizeBytes, string fileSystem, string label, string driveLetter) => throw new NotImplementedException("pending");
-    }
-    public sealed record PartitionManagerActionResult(
-        bool Success,
-        uint DiskNumber,
-        uint PartitionNumber,
-        string Operation,
-        uint ReturnValue,
-        string Message,
-        string Status,
-        bool IsOffline,
-        bool IsReadOnly,
-        string DriveLetter,
-        string ExtendedStatus);
-    public sealed record SimpleVolumeManagerActionResult(bool Success);
-    public sealed record VolumeManagerActionResult(bool Success);
     public sealed class GpuSnapshot
     {
     }
@@ -830,17 +589,6 @@ namespace SystemServices.Plugins
     }
 }
 
-namespace SystemServices.Power
-{
-    /// <summary>
-    /// Collects the power diagnostics when constructed.
-    /// </summary>
-    public sealed class PowerDiagnosticsInfo
-    {
-        public PowerDiagnosticsInfo() => throw new NotImplementedException("pending");
-    }
-}
-
 namespace SystemServices.Reliability
 {
     /// <summary>
@@ -907,259 +655,6 @@ namespace SupportBundle
     public static class SupportBundleServices
     {
         public static SupportBundleResult Create(string path, SupportBundlePrivacyOptions options) => throw new NotImplementedException("pending");
-    }
-}
-
-namespace Services
-{
-    /// <summary>
-    /// The computer whose services are managed. Surrounding whitespace and leading backslashes
-    /// are removed, so "\\SERVER" and "SERVER" name the same machine; a blank name means the
-    /// local computer.
-    /// </summary>
-    public sealed record ServiceTarget
-    {
-        public static ServiceTarget Local { get; } = new ServiceTarget((string?)null);
-
-        public ServiceTarget(string? machineName)
-        {
-            string name = (machineName ?? string.Empty).Trim().TrimStart('\\').Trim();
-            MachineName = name.Length == 0 ? null : name;
-        }
-
-        public string? MachineName { get; }
-
-        public bool IsLocal => MachineName is null;
-
-        public string DisplayName => MachineName ?? Environment.MachineName;
-    }
-
-    public sealed record ServiceDependencies(
-        IReadOnlyList<string> DependsOn,
-        IReadOnlyList<string> Dependents);
-
-    public sealed record ServiceRecoverySettings(
-        string ServiceName,
-        string FirstFailureAction,
-        string SecondFailureAction,
-        string SubsequentFailureAction,
-        int ResetFailCountDays,
-        int RestartServiceMinutes,
-        string ProgramPath,
-        string ProgramArguments,
-        bool ActionsOnNonCrashFailures);
-
-    public static class ServiceOperations
-    {
-        public static ServiceOperationResult RunChecked(ServiceTarget target, string operation, string serviceName, string? startMode) => throw new NotImplementedException("pending");
-    }
-
-    public static class ServiceListCsvExporter
-    {
-        public static string Build(IEnumerable<ServiceExportItem> services) => throw new NotImplementedException("pending");
-    }
-
-    public sealed record ServiceExportItem(
-        string DisplayName,
-        string Name,
-        string Description,
-        string State,
-        string StartMode,
-        string StartName,
-        uint ProcessId,
-        string Dependencies,
-        string PathName);
-
-    public sealed record ServiceOperationResult(
-        bool Success,
-        uint ReturnCode,
-        string Message,
-        string State,
-        string StartMode);
-
-    public sealed class ServiceRuntimeController
-    {
-        public ServiceRuntimeController(ServiceTarget target) { }
-        public ServiceOperationResult Start(string serviceName) => throw new NotImplementedException("pending");
-        public ServiceOperationResult Stop(string serviceName) => throw new NotImplementedException("pending");
-        public ServiceOperationResult Restart(string serviceName) => throw new NotImplementedException("pending");
-        public ServiceOperationResult Pause(string serviceName) => throw new NotImplementedException("pending");
-        public ServiceOperationResult Resume(string serviceName) => throw new NotImplementedException("pending");
-    }
-
-    public sealed class ServiceStartupConfiguration
-    {
-        public ServiceStartupConfiguration(ServiceTarget target) { }
-        public ServiceOperationResult ChangeStartMode(string serviceName, string? startMode) => throw new NotImplementedException("pending");
-    }
-
-    public sealed record ServiceAccount(
-        string Name,
-        string Domain,
-        string Caption);
-
-    public sealed class ServiceDependencyReader
-    {
-        public ServiceDependencyReader(ServiceTarget target) { }
-        public ServiceDependencies Get(string serviceName) => throw new NotImplementedException("pending");
-    }
-
-    public sealed class ServiceRecoveryConfiguration
-    {
-        public ServiceRecoveryConfiguration(ServiceTarget target) { }
-        public ServiceRecoverySettings Get(string serviceName) => throw new NotImplementedException("pending");
-        public ServiceOperationResult Apply(ServiceRecoverySettings settings) => throw new NotImplementedException("pending");
-    }
-
-    public sealed class ServiceAccountReader
-    {
-        public ServiceAccountReader(ServiceTarget target) { }
-        public IReadOnlyList<ServiceAccount> GetLocalAccounts() => throw new NotImplementedException("pending");
-    }
-
-    public sealed class ServiceGeneralConfiguration
-    {
-        public ServiceGeneralConfiguration(ServiceTarget target) { }
-        public ServiceOperationResult ChangeDisplayName(string serviceName, string displayName) => throw new NotImplementedException("pending");
-        public ServiceOperationResult ChangeDescription(string serviceName, string description) => throw new NotImplementedException("pending");
-    }
-
-    public sealed class ServiceLogonConfiguration
-    {
-        public ServiceLogonConfiguration(ServiceTarget target) { }
-        public ServiceOperationResult Apply(ServiceLogonSettings settings) => throw new NotImplementedException("pending");
-    }
-
-    public sealed record ServiceLogonSettings(
-        string ServiceName,
-        bool UseLocalSystem,
-        string AccountName,
-        string? Password,
-        bool DesktopInteract,
-        bool AccountChanged);
-}
-
-namespace NetworkDiagnostics
-{
-    public sealed record NetworkAdapterInfo(
-        string Name,
-        string Description,
-        string Type,
-        string Status,
-        string Speed,
-        string MacAddress,
-        string DnsSuffix,
-        bool DhcpEnabled,
-        List<string> Addresses,
-        List<string> Gateways,
-        List<string> DnsServers,
-        List<string> DhcpServers,
-        DateTime? DhcpLeaseObtained,
-        DateTime? DhcpLeaseExpires,
-        bool IsPossibleVpn);
-
-    public sealed record NetworkDnsTestResult(
-        string HostName,
-        bool Succeeded,
-        string Addresses,
-        long ElapsedMilliseconds,
-        string Status);
-
-    public sealed record NetworkPingSummary(
-        string Target,
-        int Sent,
-        int Received,
-        int Failed,
-        long AverageMilliseconds,
-        string Status);
-
-    public sealed record NetworkTraceHop(
-        int Hop,
-        string Address,
-        string Status,
-        long ElapsedMilliseconds);
-
-    public sealed record NetworkEndpointInfo(
-        string Protocol,
-        string Address,
-        int Port);
-
-    public sealed record LocalNetworkDeviceInfo(
-        string IpAddress,
-        string MacAddress,
-        string Type,
-        string Interface);
-
-    public sealed record NetworkRouteInfo(
-        string Family,
-        string Destination,
-        string Mask,
-        string Gateway,
-        string Interface,
-        int Metric,
-        string Kind,
-        bool Published);
-
-    public sealed record NetworkProxyInfo(
-        bool ManualProxyEnabled,
-        string ManualProxyServer,
-        bool AutoDetectEnabled,
-        string AutoConfigurationUrl,
-        string WinHttpProxy,
-        string Status);
-
-    /// <summary>
-    /// Each profile reads "Enabled", "Disabled" or "Unknown"; the registry's StandardProfile is
-    /// the Private profile.
-    /// </summary>
-    public sealed record NetworkFirewallInfo(
-        string DomainProfile,
-        string PrivateProfile,
-        string PublicProfile);
-
-    public sealed record NetworkFirewallActionResult(
-        NetworkFirewallProfile Profile,
-        bool Enabled,
-        bool Success,
-        string Message);
-
-    public sealed class NetworkFirewallActions
-    {
-        public Task<NetworkFirewallActionResult> SetProfileEnabled(NetworkFirewallProfile profile, bool enabled) => throw new NotImplementedException("pending");
-    }
-
-    public enum NetworkFirewallProfile
-    {
-        Domain,
-        Private,
-        Public
-    }
-
-    public sealed class NetworkRepairActions
-    {
-        public Task<NetworkRepairResult> FlushDns() => throw new NotImplementedException("pending");
-        public Task<NetworkRepairResult> RegisterDns() => throw new NotImplementedException("pending");
-        public Task<NetworkRepairResult> ReleaseRenewDhcp() => throw new NotImplementedException("pending");
-        public Task<NetworkRepairResult> ResetWinHttpProxy() => throw new NotImplementedException("pending");
-        public Task<NetworkRepairResult> ResetWinsock() => throw new NotImplementedException("pending");
-        public Task<NetworkRepairResult> ResetTcpIp() => throw new NotImplementedException("pending");
-    }
-
-    public sealed record NetworkRepairResult(
-        string Operation,
-        bool Success,
-        string Message);
-
-    public sealed record NetworkAdapterActionResult(
-        string Operation,
-        bool Success,
-        string Message);
-
-    public static class NetworkIpRepairActionCatalog
-    {
-        public sealed record NetworkIpAction(
-            string Label,
-            string Description);
     }
 }
 
