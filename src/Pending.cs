@@ -745,21 +745,6 @@ namespace SysDiagWinUI3Preview
 
 namespace Hardware
 {
-    /// <summary>
-    /// PCIe link width and speed of one device, as text.
-    /// </summary>
-    public sealed record PcieLinkInfo(string CurrentLink, string MaximumLink)
-    {
-        /// <summary>
-        /// Carried by every device that is not PCI-enumerated or whose link could not be read.
-        /// </summary>
-        public static PcieLinkInfo Unknown { get; } = new("Unknown", "Unknown");
-    }
-    public sealed class PcieLinkInfoReader : IDisposable
-    {
-        public PcieLinkInfo Read(string deviceId) => throw new NotImplementedException("pending");
-        public void Dispose() => throw new NotImplementedException("pending");
-    }
     public sealed record CpuTelemetryReading(
         string Name,
         float? AverageClockMhz,
@@ -849,51 +834,6 @@ namespace Hardware
     public sealed record VolumeManagerActionResult(bool Success);
     public sealed class GpuSnapshot
     {
-    }
-    /// <summary>
-    /// Collects the device inventory when constructed.
-    /// </summary>
-    public sealed class PcieInfo
-    {
-        /// <summary>
-        /// Devices grouped by severity ("Healthy", "Warning", "Critical", "Error").
-        /// </summary>
-        public IReadOnlyDictionary<string, IReadOnlyList<PCIe>> PcieDevices { get; }
-
-        public PcieInfo() => throw new NotImplementedException("pending");
-    }
-    public sealed record PCIe(
-        string DeviceId,
-        string DeviceName,
-        string Service,
-        string Status,
-        string DriverInstallDate,
-        uint ConfigCode,
-        string Code,
-        string CurrentLink,
-        string MaximumLink);
-    public sealed record PnpDeviceActionResult(bool Success);
-    public sealed class PnpDeviceActions
-    {
-        public Task<PnpDeviceActionResult> Enable(string deviceId) => throw new NotImplementedException("pending");
-        public Task<PnpDeviceActionResult> Disable(string deviceId) => throw new NotImplementedException("pending");
-        public Task<PnpDeviceActionResult> Restart(string deviceId) => throw new NotImplementedException("pending");
-        public Task<PnpDeviceActionResult> Remove(string deviceId) => throw new NotImplementedException("pending");
-        public Task<PnpDeviceActionResult> InstallDriver(string infPath) => throw new NotImplementedException("pending");
-        public Task<PnpDeviceActionResult> InstallDriversFromFolder(string folderPath) => throw new NotImplementedException("pending");
-        public Task<PnpDeviceActionResult> ExportDriver(string infName, string destinationFolder) => throw new NotImplementedException("pending");
-        public Task<PnpDeviceActionResult> DeleteDriver(string infName) => throw new NotImplementedException("pending");
-        public Task<PnpDeviceActionResult> ScanForHardwareChanges(string? deviceId) => throw new NotImplementedException("pending");
-    }
-    public sealed record PnpDeviceDetailProperty(string Name, string Key, string Type, string Source, string Value);
-    public sealed record PnpDeviceDetails(string DeviceId, IReadOnlyList<PnpDeviceDetailProperty> Properties);
-    public sealed class PnpDeviceDetailsReader
-    {
-        public Task<PnpDeviceDetails> Read(string deviceId) => throw new NotImplementedException("pending");
-    }
-    public sealed class PnpDriverPackageDetailsReader
-    {
-        public Task<PnpDriverPackageDetails> Read(string infName) => throw new NotImplementedException("pending");
     }
 }
 

@@ -44,11 +44,17 @@ internal static class PnpUtilRunner
 			process.BeginErrorReadLine();
 			await process.WaitForExitAsync();
 			// Command joins the arguments with plain spaces for display only.
-			return new PnpUtilResult(process.ExitCode == 0, process.ExitCode, output.ToString().Trim(), error.ToString().Trim(), string.Join(" ", arguments));
+			return new PnpUtilResult(IsSuccessExitCode(process.ExitCode), process.ExitCode, output.ToString().Trim(), error.ToString().Trim(), string.Join(" ", arguments));
 		}
 		catch (Exception exception)
 		{
 			return new PnpUtilResult(false, -1, "", exception.Message, string.Join(" ", arguments));
 		}
 	}
+
+	/// <summary>
+	/// 0 is success and 3010 (ERROR_SUCCESS_REBOOT_REQUIRED) success that needs a restart; any
+	/// other code, 259 (nothing matched or a better driver is installed) included, is a failure.
+	/// </summary>
+	internal static bool IsSuccessExitCode(int exitCode) => exitCode is 0 or 3010;
 }

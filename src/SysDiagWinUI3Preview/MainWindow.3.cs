@@ -15,14 +15,14 @@ namespace SysDiagWinUI3Preview
         #region Hardware Page and Logic Handling
 
         /// <summary>
-        /// Drops blank classes and the "Unknown" placeholder. Duplicates are kept, so one class
-        /// appears once per device.
+        /// Drops blank classes and the "Unknown" placeholder; each class appears once.
         /// </summary>
         private static IEnumerable<string> DetectedDeviceClasses(IEnumerable<PcieRow> devices)
         {
             return devices
                 .Select(device => device.PnpClass)
                 .Where(deviceClass => !string.IsNullOrWhiteSpace(deviceClass) && deviceClass != "Unknown")
+                .Distinct()
                 .OrderBy(deviceClass => deviceClass);
         }
 
