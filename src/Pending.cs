@@ -52,7 +52,6 @@ namespace SysDiagWinUI3Preview
         private bool hasLoadedStartup;
         private bool hasLoadedTimeline;
         private bool isEditingDisk;
-        private bool isEditingPcie;
         private bool isEditingService;
         private bool isLoadingNetwork;
         private bool isLoadingPerformance;
@@ -70,13 +69,6 @@ namespace SysDiagWinUI3Preview
         private bool isRunningNetworkRepair;
 
         private sealed record NetworkRepairDescriptor(string Title, string Description, string Warning);
-
-        private sealed partial class PnpPropertyCopyHandlers
-        {
-            internal ComboBox propertyPicker = null!;
-            internal Button copyButton = null!;
-            internal Button copyPropertyButton = null!;
-        }
 
         private void ApplyCorrelationTimeline(SystemServices.Correlation.ProblemCorrelationTimeline timeline) => throw new NotImplementedException("pending");
         private void ApplyNetworkInfo(NetworkDiagnosticsInfo info) => throw new NotImplementedException("pending");
@@ -103,7 +95,6 @@ namespace SysDiagWinUI3Preview
         private static string FormatPartitionManagerActionResult(Hardware.PartitionManagerActionResult result) => throw new NotImplementedException("pending");
         private static string FormatVolumeManagerActionResult(Hardware.VolumeManagerActionResult result) => throw new NotImplementedException("pending");
         private static string FormatSimpleVolumeManagerActionResult(Hardware.SimpleVolumeManagerActionResult result) => throw new NotImplementedException("pending");
-        private static string FormatPcieActionResult(Hardware.PnpDeviceActionResult? result) => throw new NotImplementedException("pending");
         private static string FormatNetworkAdapterActionResult(NetworkAdapterActionResult result) => throw new NotImplementedException("pending");
         private static string FormatNetworkRepairResult(NetworkRepairResult result) => throw new NotImplementedException("pending");
         private static string FormatServiceStartMode(string startMode, bool delayedAutoStart, bool triggerStart = false) => throw new NotImplementedException("pending");
@@ -112,12 +103,9 @@ namespace SysDiagWinUI3Preview
         private static bool HasVolume(PartitionRow partition) => throw new NotImplementedException("pending");
         private static bool IsProtectedPartition(PartitionRow partition) => throw new NotImplementedException("pending");
         private NetworkRepairDescriptor GetNetworkRepairDescriptor(string operation) => throw new NotImplementedException("pending");
-        private UIElement CreatePciePropertiesTabs(PcieRow device, Hardware.PnpDeviceDetails details, ContentDialog dialog) => throw new NotImplementedException("pending");
-        private double GetPciePropertiesDialogWidth() => throw new NotImplementedException("pending");
         private List<UpdateRow> GetSelectedVisibleUpdates() => throw new NotImplementedException("pending");
         private Task<IReadOnlyList<Services.ServiceAccount>> GetServiceLogonAccountsAsync() => throw new NotImplementedException("pending");
         private Task<SimpleVolumeDraft?> PromptForSimpleVolumeAsync(PartitionRow range) => throw new NotImplementedException("pending");
-        private Task LoadPcieDevicesAsync() => throw new NotImplementedException("pending");
         private Task LoadServicesAsync() => throw new NotImplementedException("pending");
         private Task LoadStorageAsync() => throw new NotImplementedException("pending");
         private Task LoadUpdatesAsync() => throw new NotImplementedException("pending");
@@ -125,7 +113,6 @@ namespace SysDiagWinUI3Preview
         private Task ShowUpdateOperationResultAsync(string title, WinUpdates.UpdateOperationResult result) => throw new NotImplementedException("pending");
         private void ShowUpdateSettingsStatus(string message, InfoBarSeverity severity) => throw new NotImplementedException("pending");
         private void SetDiskBusy(bool busy, string message) => throw new NotImplementedException("pending");
-        private void SetPcieBusy(bool busy) => throw new NotImplementedException("pending");
         private void SetRemoteBusy(bool busy, string message) => throw new NotImplementedException("pending");
         private void SetUpdateOperationBusy(bool busy, string? message = null) => throw new NotImplementedException("pending");
         private void UpdateNetworkAdapterActionButtons() => throw new NotImplementedException("pending");
@@ -254,12 +241,6 @@ namespace SysDiagWinUI3Preview
         private void ServiceFilter_Changed(object sender, object e) => throw new NotImplementedException("pending");
         private void ConnectServiceComputerButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void RefreshServicesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void PcieItem_DoubleTapped(object sender, DoubleTappedRoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void PcieItem_RightTapped(object sender, RightTappedRoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void DeviceFilter_Changed(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
-        private void DeviceSearchBox_TextChanged(object sender, TextChangedEventArgs e) => throw new NotImplementedException("pending");
-        private void RefreshPcieButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ScanPcieHardwareButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void DiskManagerItem_RightTapped(object sender, RightTappedRoutedEventArgs e) => throw new NotImplementedException("pending");
         private void PartitionItem_RightTapped(object sender, RightTappedRoutedEventArgs e) => throw new NotImplementedException("pending");
         private void RefreshStorageButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");

@@ -11,7 +11,13 @@ namespace Hardware;
 /// One device property: Name is the key name without its "DEVPKEY_" prefix, Key the raw key
 /// name, Type the property type, Source where it was read and Value the value as text.
 /// </summary>
-public sealed record PnpDeviceDetailProperty(string Name, string Key, string Type, string Source, string Value);
+public sealed record PnpDeviceDetailProperty(string Name, string Key, string Type, string Source, string Value)
+{
+	/// <summary>
+	/// The name, which is what the property picker shows for an item.
+	/// </summary>
+	public override string ToString() => Name;
+}
 
 /// <summary>
 /// Every property Windows reports for one device, sorted by name.
