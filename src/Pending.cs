@@ -16,24 +16,10 @@ namespace SysDiagWinUI3Preview
 {
     public sealed partial class MainWindow
     {
-        private static SolidColorBrush MutedBrush => throw new NotImplementedException("pending");
-        private SolidColorBrush HealthyBrush => throw new NotImplementedException("pending");
-        private SolidColorBrush WarningBrush => throw new NotImplementedException("pending");
-        private SolidColorBrush CriticalBrush => throw new NotImplementedException("pending");
         private static double AssistantTourImageWidth => throw new NotImplementedException("pending");
-        private static string AssistantPoseCalm => throw new NotImplementedException("pending");
-        private static string AssistantPoseExplain => throw new NotImplementedException("pending");
-        private static string AssistantPoseGentle => throw new NotImplementedException("pending");
-        private static string AssistantPoseHappy => throw new NotImplementedException("pending");
-        private static string AssistantPosePointing => throw new NotImplementedException("pending");
-        private static string AssistantPoseThinking => throw new NotImplementedException("pending");
-        private static string AssistantPoseWave => throw new NotImplementedException("pending");
         private string sizeFormat => throw new NotImplementedException("pending");
         private WinUpdates.UpdateIssueCatalog UpdateIssueCatalog => throw new NotImplementedException("pending");
 
-        private const ulong Fat32WindowsFormatLimitBytes = 32UL * 1024 * 1024 * 1024;
-
-        private readonly ObservableCollection<DiskManagerRow> diskManagerRows = [];
         private readonly ObservableCollection<SupportBundleEntryRow> supportBundleEntryRows = [];
         private readonly NetworkIpRepairActionService networkIpRepairActionService = new();
         private Services.ServiceTarget serviceTarget = Services.ServiceTarget.Local;
@@ -51,7 +37,6 @@ namespace SysDiagWinUI3Preview
         private bool hasLoadedSecurity;
         private bool hasLoadedStartup;
         private bool hasLoadedTimeline;
-        private bool isEditingDisk;
         private bool isEditingService;
         private bool isLoadingNetwork;
         private bool isLoadingPerformance;
@@ -73,46 +58,31 @@ namespace SysDiagWinUI3Preview
         private void ApplyCorrelationTimeline(SystemServices.Correlation.ProblemCorrelationTimeline timeline) => throw new NotImplementedException("pending");
         private void ApplyNetworkInfo(NetworkDiagnosticsInfo info) => throw new NotImplementedException("pending");
         private void ApplyPerformanceDiagnostics(SystemServices.Performance.PerformanceDiagnosticsInfo info) => throw new NotImplementedException("pending");
-        private void ApplyPowerDiagnostics(SystemServices.Power.PowerDiagnosticsInfo info) => throw new NotImplementedException("pending");
         private void ApplyReliabilityHistory(SystemServices.Reliability.ReliabilityHistoryInfo info) => throw new NotImplementedException("pending");
         private void ApplyRepairStatus(SystemServices.Repair.RepairCenterInfo info) => throw new NotImplementedException("pending");
         private void ApplySecurityPosture(SecurityPosture.SecurityPostureInfo info) => throw new NotImplementedException("pending");
         private void ApplyStartupAutostart(SystemServices.Startup.StartupAutostartInfo info) => throw new NotImplementedException("pending");
         private AssistantAnswer BuildAssistantAnswer(string question) => throw new NotImplementedException("pending");
         private string Explain(string message, string examples) => throw new NotImplementedException("pending");
-        private void SelectNavigationItem(string tag) => throw new NotImplementedException("pending");
         private void SetAssistantPanelPose(string poseFile) => throw new NotImplementedException("pending");
-        private void SetPageLoading(Grid page, string tag, bool loading, string title = "", string detail = "", string? pose = null) => throw new NotImplementedException("pending");
-        private static double BytesToMib(ulong bytes) => throw new NotImplementedException("pending");
-        private static ulong MibToBytes(double mib) => throw new NotImplementedException("pending");
-        private static string FormatBytes(ulong bytes) => throw new NotImplementedException("pending");
-        private static string FormatEmptyLabel(string label) => throw new NotImplementedException("pending");
-        private static string FormatYesNo(bool value) => throw new NotImplementedException("pending");
-        private static string NormalizeStopCode(string stopCode) => throw new NotImplementedException("pending");
         private static string CreatePartialServiceFailure(List<string> appliedChanges, string failedChange, string message) => throw new NotImplementedException("pending");
-        private static string FormatPartitionStyleName(ushort partitionStyle) => throw new NotImplementedException("pending");
-        private static string FormatDiskManagerActionResult(Hardware.DiskManagerActionResult result) => throw new NotImplementedException("pending");
-        private static string FormatPartitionManagerActionResult(Hardware.PartitionManagerActionResult result) => throw new NotImplementedException("pending");
-        private static string FormatVolumeManagerActionResult(Hardware.VolumeManagerActionResult result) => throw new NotImplementedException("pending");
-        private static string FormatSimpleVolumeManagerActionResult(Hardware.SimpleVolumeManagerActionResult result) => throw new NotImplementedException("pending");
         private static string FormatNetworkAdapterActionResult(NetworkAdapterActionResult result) => throw new NotImplementedException("pending");
         private static string FormatNetworkRepairResult(NetworkRepairResult result) => throw new NotImplementedException("pending");
         private static string FormatServiceStartMode(string startMode, bool delayedAutoStart, bool triggerStart = false) => throw new NotImplementedException("pending");
         private static string GetStorageUnitText(ulong bytes, string format) => throw new NotImplementedException("pending");
-        private static string GuessCurrentFileSystem(PartitionRow partition) => throw new NotImplementedException("pending");
-        private static bool HasVolume(PartitionRow partition) => throw new NotImplementedException("pending");
-        private static bool IsProtectedPartition(PartitionRow partition) => throw new NotImplementedException("pending");
         private NetworkRepairDescriptor GetNetworkRepairDescriptor(string operation) => throw new NotImplementedException("pending");
         private List<UpdateRow> GetSelectedVisibleUpdates() => throw new NotImplementedException("pending");
         private Task<IReadOnlyList<Services.ServiceAccount>> GetServiceLogonAccountsAsync() => throw new NotImplementedException("pending");
-        private Task<SimpleVolumeDraft?> PromptForSimpleVolumeAsync(PartitionRow range) => throw new NotImplementedException("pending");
+        private Task LoadOverviewAsync() => throw new NotImplementedException("pending");
+        private Task LoadHardwareAsync() => throw new NotImplementedException("pending");
+        private Task LoadGpuAsync() => throw new NotImplementedException("pending");
+        private Task LoadDumpsAsync() => throw new NotImplementedException("pending");
+        private Task LoadPluginsAsync() => throw new NotImplementedException("pending");
+        private Task LoadEventsAsync() => throw new NotImplementedException("pending");
         private Task LoadServicesAsync() => throw new NotImplementedException("pending");
-        private Task LoadStorageAsync() => throw new NotImplementedException("pending");
         private Task LoadUpdatesAsync() => throw new NotImplementedException("pending");
-        private Task ShowDiskManagerResultDialogAsync(string title, string message) => throw new NotImplementedException("pending");
         private Task ShowUpdateOperationResultAsync(string title, WinUpdates.UpdateOperationResult result) => throw new NotImplementedException("pending");
         private void ShowUpdateSettingsStatus(string message, InfoBarSeverity severity) => throw new NotImplementedException("pending");
-        private void SetDiskBusy(bool busy, string message) => throw new NotImplementedException("pending");
         private void SetRemoteBusy(bool busy, string message) => throw new NotImplementedException("pending");
         private void SetUpdateOperationBusy(bool busy, string? message = null) => throw new NotImplementedException("pending");
         private void UpdateNetworkAdapterActionButtons() => throw new NotImplementedException("pending");
@@ -120,15 +90,10 @@ namespace SysDiagWinUI3Preview
         private void UpdateNetworkFirewallActionButtons() => throw new NotImplementedException("pending");
         private void UpdateNetworkIpActionButtons() => throw new NotImplementedException("pending");
         private void UpdateNetworkProxyActionButtons() => throw new NotImplementedException("pending");
-        private void UpdatePowerActionButtons() => throw new NotImplementedException("pending");
         private void UpdateServiceTargetDisplay() => throw new NotImplementedException("pending");
         private void UpdateStartupActionButtons() => throw new NotImplementedException("pending");
         private Task<ServiceDialogActionResult> ApplyServicePropertiesAsync(Services.ServiceTarget target, ServiceRow service, ServicePropertiesChanges changes) => throw new NotImplementedException("pending");
         private Task<ServiceDialogActionResult> ExecutePropertyRuntimeAsync(Services.ServiceTarget target, ServiceRow service, ServiceRuntimeRequest request) => throw new NotImplementedException("pending");
-        internal AppWindow GetAppWindow() => throw new NotImplementedException("pending");
-        internal static bool IsPerformanceOverlayStartupArgument(string[] args) => throw new NotImplementedException("pending");
-        private void RootGrid_Loaded(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void Navigation_SelectionChanged(object sender, NavigationViewSelectionChangedEventArgs e) => throw new NotImplementedException("pending");
         private void AssistantButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void AssistantButton_Tapped(object sender, TappedRoutedEventArgs e) => throw new NotImplementedException("pending");
         private void AssistantTourOverlay_SizeChanged(object sender, SizeChangedEventArgs e) => throw new NotImplementedException("pending");
@@ -241,13 +206,6 @@ namespace SysDiagWinUI3Preview
         private void ServiceFilter_Changed(object sender, object e) => throw new NotImplementedException("pending");
         private void ConnectServiceComputerButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void RefreshServicesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void DiskManagerItem_RightTapped(object sender, RightTappedRoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void PartitionItem_RightTapped(object sender, RightTappedRoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RefreshStorageButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RefreshPowerButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ToggleFastStartupButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ToggleHibernateButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void BatteryReportButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void RefreshPerformanceTraceStatusButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void StartPerformanceTraceButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void StopPerformanceTraceButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
@@ -256,7 +214,6 @@ namespace SysDiagWinUI3Preview
         private void OpenPerformanceOverlayButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void OpenTemperatureOverlayButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void OpenUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RefreshButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
     }
 
     public static class ComponentStatusText
@@ -283,54 +240,6 @@ namespace SysDiagWinUI3Preview
     public sealed partial class MainWindow
     {
         // Elements the code uses that the view does not connect yet.
-        private InfoBar AcBatteryUrgentWarningInfoBar = null!;
-        private InfoBar DcBatteryUrgentWarningInfoBar = null!;
-        private Button BatteryUrgentApplyButton = null!;
-        private TextBlock BatteryUrgentDetailText = null!;
-        private ProgressRing BatteryUrgentProgress = null!;
-        private TextBlock BatteryUrgentStatusText = null!;
-        private TextBlock currentBatteryUrgentValueText = null!;
-        private StackPanel NotificationContainer = null!;
-
-        private ProgressRing ApplicationUpdateProgress = null!;
-        private InfoBar ApplicationUpdateResultInfoBar = null!;
-        private TextBlock ApplicationUpdateResultText = null!;
-        private TextBlock ApplicationUpdateWarningText = null!;
-        private Button CheckForUpdatesButton = null!;
-        private Button DownloadApplicationUpdateButton = null!;
-        private Button RefreshUpdatesButton = null!;
-        private Button RunAutoUpdatesScanButton = null!;
-
-        private ComboBox ErrorNotificationFilterComboBox = null!;
-        private ListView ErrorNotificationsList = null!;
-        private ProgressRing ErrorNotificationsProgress = null!;
-        private TextBlock ErrorNotificationSummaryText = null!;
-        private TextBlock ErrorNotificationsResultText = null!;
-        private TextBlock ErrorNotificationsStatusText = null!;
-        private TextBlock ErrorNotificationsWarningText = null!;
-        private Button RefreshErrorNotificationsButton = null!;
-        private Button ClearErrorNotificationsButton = null!;
-        private Button CopyErrorNotificationsButton = null!;
-        private CheckBox ShowAllErrorsCheckBox = null!;
-        private TextBlock StorageStatusHeader = null!;
-        private FrameworkElement StorageStatusRow = null!;
-        private TextBlock StorageAffectedDevicesHeader = null!;
-        private FrameworkElement StorageAffectedDevicesRow = null!;
-
-        // Battery urgent-level policy.
-        private const string BatteryUrgentWarningTag = "BatteryUrgentWarning";
-        private BatteryUrgentActionState? batteryUrgentState;
-        private Dictionary<string, string> GraphicsSettings { get; } = new(StringComparer.Ordinal);
-
-        private void ApplyBatteryUrgentAction(BatteryUrgentAction action) => throw new NotImplementedException("pending");
-        private BatteryUrgentCommandResult ApplyBatteryUrgentActionValuesByActiveScheme(BatteryUrgentAction action) => throw new NotImplementedException("pending");
-        private BatteryUrgentCommandResult RemoveUrgentBatteryPolicyOverrides() => throw new NotImplementedException("pending");
-        private BatteryUrgentActionState GetBatteryUrgentActionState() => throw new NotImplementedException("pending");
-        private static string FormatBatteryUrgentValue(int? policy) => throw new NotImplementedException("pending");
-        private static InfoBarLevel ReadInfoBarLevel(IReadOnlyDictionary<string, string> settings, string key, InfoBarLevel fallback) => throw new NotImplementedException("pending");
-        private void AppendNotificationOutput(string title, string output) => throw new NotImplementedException("pending");
-        private Task ShowBatteryUrgentApplyFailedDialogAsync(string output) => throw new NotImplementedException("pending");
-        private Task<ContentDialogResult> ShowNonDismissWarningDialogAsync(string title, string message) => throw new NotImplementedException("pending");
 
         // SysDiag application update.
         private readonly SysDiagCatalogAutoUpdateService catalogAutoUpdateService = new();
@@ -338,7 +247,6 @@ namespace SysDiagWinUI3Preview
         private DateTime? pendingApplicationUpdateCheckTimestamp;
 
         private void CommitApplicationUpdateCheck(SysDiagCatalogAutoUpdateService.CheckResult result) => throw new NotImplementedException("pending");
-        private void EnableCommonActionButtons() => throw new NotImplementedException("pending");
         private void RefreshApplicationUpdateActionButtons() => throw new NotImplementedException("pending");
         private void UpdateUpdatesActionButtons() => throw new NotImplementedException("pending");
 
@@ -395,12 +303,7 @@ namespace SysDiagWinUI3Preview
 
         private bool ShowStorageImpactColumns { get; set; }
 
-        private static string FormatDateTime(DateTime? value) => throw new NotImplementedException("pending");
-        private static string FormatLabelValue(string label, string value) => throw new NotImplementedException("pending");
-        private static string FormatDate(DateTime? value) => throw new NotImplementedException("pending");
-        private static string FormatEventTime(DateTime? value) => throw new NotImplementedException("pending");
         private static string FormatErrorNotificationMessage(string message) => throw new NotImplementedException("pending");
-        private void CopyTextToClipboard(string text) => throw new NotImplementedException("pending");
         private bool ShouldShowStorageImpactColumn(ErrorNotification notification) => throw new NotImplementedException("pending");
         private Task RefreshKernelMirrorSavedCrashCountAsync() => throw new NotImplementedException("pending");
 
@@ -449,14 +352,6 @@ namespace SysDiagWinUI3Preview
     /// Outcome of a confirmation dialog: whether the primary button was chosen, and the state of
     /// the optional checkbox (false when none was shown).
     /// </summary>
-    public sealed record ConfirmDialogResult(bool Confirmed, bool Checked);
-
-    public sealed record FormatVolumeDraft(string FileSystem, string Label, bool QuickFormat);
-
-    /// <summary>
-    /// A blank or empty DriveLetter means the next available letter.
-    /// </summary>
-    public sealed record SimpleVolumeDraft(ulong SizeBytes, string FileSystem, string Label, string DriveLetter);
 
     public sealed class ServicePropertiesDialog : ContentDialog
     {
@@ -508,23 +403,6 @@ namespace SysDiagWinUI3Preview
         Services.ServiceRecoverySettings Recovery);
 
     public sealed record ServiceRuntimeRequest(string Operation);
-
-    public static class AppColors
-    {
-        public static Windows.UI.Color ErrorText => throw new NotImplementedException("pending");
-        public static Windows.UI.Color SuccessText => throw new NotImplementedException("pending");
-        public static Windows.UI.Color WarningText => throw new NotImplementedException("pending");
-    }
-
-    public static class NativeOpenFileDialog
-    {
-        public static string? ShowInfPicker(IntPtr owner, string title) => throw new NotImplementedException("pending");
-    }
-
-    public static class NativeSaveFileDialog
-    {
-        public static string? Show(IntPtr owner, string title, string defaultFileName, string? filter = null, string? defaultExtension = null) => throw new NotImplementedException("pending");
-    }
 
     public sealed record ErrorNotification(
         ErrorNotificationCategory Category,
@@ -620,31 +498,6 @@ namespace SysDiagWinUI3Preview
     {
         public static List<PowerStabilityGroup> MatchGroups(IReadOnlyList<EventDetail> eventDetails, IReadOnlyList<PowerStabilityGroup> groups) => throw new NotImplementedException("pending");
     }
-
-    public static class DialogService
-    {
-        public static Task ShowSimpleDialogAsync(Window owner, string title, string message) => throw new NotImplementedException("pending");
-    }
-
-    public sealed record MinidumpCrash(string StopCode);
-
-    public sealed record BatteryUrgentAction(bool OnAc, bool OnDc, bool IsBaseline);
-
-    public sealed record BatteryUrgentActionState(int? AcPolicy, int? DcPolicy, bool GuidanceApplied, bool PlatformDefaultInUse);
-
-    public sealed record BatteryUrgentCommandResult(bool Success, string Output);
-
-    public enum InfoBarLevel
-    {
-        Hidden,
-        Informational,
-        Warning
-    }
-
-    public static class InfoBarService
-    {
-        public static void SetLevel(InfoBar infoBar, InfoBarLevel level) => throw new NotImplementedException("pending");
-    }
 }
 
 namespace SysDiagWinUI3Preview
@@ -703,9 +556,6 @@ namespace SysDiagWinUI3Preview
 
         public sealed partial class PartitionRow
         {
-            public string ResizeRange => throw new NotImplementedException("pending");
-            public ulong? SupportedSizeMinBytes => throw new NotImplementedException("pending");
-            public ulong? SupportedSizeMaxBytes => throw new NotImplementedException("pending");
             public ulong HardDiskSizeBytes => throw new NotImplementedException("pending");
             public ulong PartitionStartBytes => throw new NotImplementedException("pending");
             public PartitionStorageEntity StorageEntity => throw new NotImplementedException("pending");
@@ -771,48 +621,6 @@ namespace Hardware
     {
         public static IReadOnlyList<GpuTemperatureReading> Read() => throw new NotImplementedException("pending");
     }
-    public sealed record DiskManagerActionResult(
-        bool Success,
-        uint DiskNumber,
-        string Operation,
-        uint ReturnValue,
-        string Message,
-        string OperationalStatus,
-        string Health,
-        bool IsOffline,
-        bool IsReadOnly,
-        string ExtendedStatus);
-    public sealed class DiskManagerActions
-    {
-        public DiskManagerActionResult Online(uint diskNumber) => throw new NotImplementedException("pending");
-        public DiskManagerActionResult Offline(uint diskNumber) => throw new NotImplementedException("pending");
-        public DiskManagerActionResult SetReadOnly(uint diskNumber, bool readOnly) => throw new NotImplementedException("pending");
-        public DiskManagerActionResult Refresh(uint diskNumber) => throw new NotImplementedException("pending");
-        public DiskManagerActionResult InitializeDisk(uint diskNumber, ushort partitionStyle) => throw new NotImplementedException("pending");
-        public DiskManagerActionResult ConvertPartitionStyle(uint diskNumber, ushort partitionStyle) => throw new NotImplementedException("pending");
-        public PartitionManagerActionResult AssignNextDriveLetter(uint diskNumber, uint partitionNumber) => throw new NotImplementedException("pending");
-        public PartitionManagerActionResult AssignDriveLetter(uint diskNumber, uint partitionNumber, string driveLetter) => throw new NotImplementedException("pending");
-        public PartitionManagerActionResult RemoveDriveLetter(uint diskNumber, uint partitionNumber, string driveLetter) => throw new NotImplementedException("pending");
-        public PartitionManagerActionResult ResizePartition(uint diskNumber, uint partitionNumber, ulong sizeBytes) => throw new NotImplementedException("pending");
-        public PartitionManagerActionResult DeletePartition(uint diskNumber, uint partitionNumber) => throw new NotImplementedException("pending");
-        public VolumeManagerActionResult SetVolumeLabel(string volumePath, string label) => throw new NotImplementedException("pending");
-        public VolumeManagerActionResult FormatVolume(string volumePath, string fileSystem, string label, bool quickFormat) => throw new NotImplementedException("pending");
-        public SimpleVolumeManagerActionResult CreateSimpleVolume(uint diskNumber, ulong offsetBytes, ulong sizeBytes, string fileSystem, string label, string driveLetter) => throw new NotImplementedException("pending");
-    }
-    public sealed record PartitionManagerActionResult(
-        bool Success,
-        uint DiskNumber,
-        uint PartitionNumber,
-        string Operation,
-        uint ReturnValue,
-        string Message,
-        string Status,
-        bool IsOffline,
-        bool IsReadOnly,
-        string DriveLetter,
-        string ExtendedStatus);
-    public sealed record SimpleVolumeManagerActionResult(bool Success);
-    public sealed record VolumeManagerActionResult(bool Success);
     public sealed class GpuSnapshot
     {
     }
@@ -851,17 +659,6 @@ namespace SystemServices.Plugins
 {
     public sealed class CustomCollectorPlugin
     {
-    }
-}
-
-namespace SystemServices.Power
-{
-    /// <summary>
-    /// Collects the power diagnostics when constructed.
-    /// </summary>
-    public sealed class PowerDiagnosticsInfo
-    {
-        public PowerDiagnosticsInfo() => throw new NotImplementedException("pending");
     }
 }
 
