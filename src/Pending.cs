@@ -34,7 +34,6 @@ namespace SysDiagWinUI3Preview
         private bool hasLoadedSecurity;
         private bool hasLoadedStartup;
         private bool hasLoadedTimeline;
-        private bool isEditingPcie;
         private bool isLoadingPerformance;
         private bool isLoadingPower;
         private bool isLoadingReliability;
@@ -43,13 +42,6 @@ namespace SysDiagWinUI3Preview
         private bool isLoadingStartup;
         private bool isLoadingTimeline;
 
-
-        private sealed partial class PnpPropertyCopyHandlers
-        {
-            internal ComboBox propertyPicker = null!;
-            internal Button copyButton = null!;
-            internal Button copyPropertyButton = null!;
-        }
 
         private void ApplyCorrelationTimeline(SystemServices.Correlation.ProblemCorrelationTimeline timeline) => throw new NotImplementedException("pending");
         private void ApplyPerformanceDiagnostics(SystemServices.Performance.PerformanceDiagnosticsInfo info) => throw new NotImplementedException("pending");
@@ -60,10 +52,7 @@ namespace SysDiagWinUI3Preview
         private AssistantAnswer BuildAssistantAnswer(string question) => throw new NotImplementedException("pending");
         private string Explain(string message, string examples) => throw new NotImplementedException("pending");
         private void SetAssistantPanelPose(string poseFile) => throw new NotImplementedException("pending");
-        private static string FormatPcieActionResult(Hardware.PnpDeviceActionResult? result) => throw new NotImplementedException("pending");
         private static string GetStorageUnitText(ulong bytes, string format) => throw new NotImplementedException("pending");
-        private UIElement CreatePciePropertiesTabs(PcieRow device, Hardware.PnpDeviceDetails details, ContentDialog dialog) => throw new NotImplementedException("pending");
-        private double GetPciePropertiesDialogWidth() => throw new NotImplementedException("pending");
         private List<UpdateRow> GetSelectedVisibleUpdates() => throw new NotImplementedException("pending");
         private Task LoadOverviewAsync() => throw new NotImplementedException("pending");
         private Task LoadHardwareAsync() => throw new NotImplementedException("pending");
@@ -71,11 +60,9 @@ namespace SysDiagWinUI3Preview
         private Task LoadDumpsAsync() => throw new NotImplementedException("pending");
         private Task LoadPluginsAsync() => throw new NotImplementedException("pending");
         private Task LoadEventsAsync() => throw new NotImplementedException("pending");
-        private Task LoadPcieDevicesAsync() => throw new NotImplementedException("pending");
         private Task LoadUpdatesAsync() => throw new NotImplementedException("pending");
         private Task ShowUpdateOperationResultAsync(string title, WinUpdates.UpdateOperationResult result) => throw new NotImplementedException("pending");
         private void ShowUpdateSettingsStatus(string message, InfoBarSeverity severity) => throw new NotImplementedException("pending");
-        private void SetPcieBusy(bool busy) => throw new NotImplementedException("pending");
         private void SetRemoteBusy(bool busy, string message) => throw new NotImplementedException("pending");
         private void SetUpdateOperationBusy(bool busy, string? message = null) => throw new NotImplementedException("pending");
         private void UpdateStartupActionButtons() => throw new NotImplementedException("pending");
@@ -170,12 +157,6 @@ namespace SysDiagWinUI3Preview
         private void DownloadUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void InstallUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void RestartForUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void PcieItem_DoubleTapped(object sender, DoubleTappedRoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void PcieItem_RightTapped(object sender, RightTappedRoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void DeviceFilter_Changed(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
-        private void DeviceSearchBox_TextChanged(object sender, TextChangedEventArgs e) => throw new NotImplementedException("pending");
-        private void RefreshPcieButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ScanPcieHardwareButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void RefreshPerformanceTraceStatusButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void StartPerformanceTraceButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void StopPerformanceTraceButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
@@ -469,21 +450,6 @@ namespace SysDiagWinUI3Preview
 
 namespace Hardware
 {
-    /// <summary>
-    /// PCIe link width and speed of one device, as text.
-    /// </summary>
-    public sealed record PcieLinkInfo(string CurrentLink, string MaximumLink)
-    {
-        /// <summary>
-        /// Carried by every device that is not PCI-enumerated or whose link could not be read.
-        /// </summary>
-        public static PcieLinkInfo Unknown { get; } = new("Unknown", "Unknown");
-    }
-    public sealed class PcieLinkInfoReader : IDisposable
-    {
-        public PcieLinkInfo Read(string deviceId) => throw new NotImplementedException("pending");
-        public void Dispose() => throw new NotImplementedException("pending");
-    }
     public sealed record CpuTelemetryReading(
         string Name,
         float? AverageClockMhz,
@@ -531,51 +497,6 @@ namespace Hardware
     }
     public sealed class GpuSnapshot
     {
-    }
-    /// <summary>
-    /// Collects the device inventory when constructed.
-    /// </summary>
-    public sealed class PcieInfo
-    {
-        /// <summary>
-        /// Devices grouped by severity ("Healthy", "Warning", "Critical", "Error").
-        /// </summary>
-        public IReadOnlyDictionary<string, IReadOnlyList<PCIe>> PcieDevices { get; }
-
-        public PcieInfo() => throw new NotImplementedException("pending");
-    }
-    public sealed record PCIe(
-        string DeviceId,
-        string DeviceName,
-        string Service,
-        string Status,
-        string DriverInstallDate,
-        uint ConfigCode,
-        string Code,
-        string CurrentLink,
-        string MaximumLink);
-    public sealed record PnpDeviceActionResult(bool Success);
-    public sealed class PnpDeviceActions
-    {
-        public Task<PnpDeviceActionResult> Enable(string deviceId) => throw new NotImplementedException("pending");
-        public Task<PnpDeviceActionResult> Disable(string deviceId) => throw new NotImplementedException("pending");
-        public Task<PnpDeviceActionResult> Restart(string deviceId) => throw new NotImplementedException("pending");
-        public Task<PnpDeviceActionResult> Remove(string deviceId) => throw new NotImplementedException("pending");
-        public Task<PnpDeviceActionResult> InstallDriver(string infPath) => throw new NotImplementedException("pending");
-        public Task<PnpDeviceActionResult> InstallDriversFromFolder(string folderPath) => throw new NotImplementedException("pending");
-        public Task<PnpDeviceActionResult> ExportDriver(string infName, string destinationFolder) => throw new NotImplementedException("pending");
-        public Task<PnpDeviceActionResult> DeleteDriver(string infName) => throw new NotImplementedException("pending");
-        public Task<PnpDeviceActionResult> ScanForHardwareChanges(string? deviceId) => throw new NotImplementedException("pending");
-    }
-    public sealed record PnpDeviceDetailProperty(string Name, string Key, string Type, string Source, string Value);
-    public sealed record PnpDeviceDetails(string DeviceId, IReadOnlyList<PnpDeviceDetailProperty> Properties);
-    public sealed class PnpDeviceDetailsReader
-    {
-        public Task<PnpDeviceDetails> Read(string deviceId) => throw new NotImplementedException("pending");
-    }
-    public sealed class PnpDriverPackageDetailsReader
-    {
-        public Task<PnpDriverPackageDetails> Read(string infName) => throw new NotImplementedException("pending");
     }
 }
 
