@@ -29,7 +29,6 @@ namespace SysDiagWinUI3Preview
         private static string AssistantPoseThinking => throw new NotImplementedException("pending");
         private static string AssistantPoseWave => throw new NotImplementedException("pending");
         private string sizeFormat => throw new NotImplementedException("pending");
-        private WinUpdates.UpdateIssueCatalog UpdateIssueCatalog => throw new NotImplementedException("pending");
 
         private const ulong Fat32WindowsFormatLimitBytes = 32UL * 1024 * 1024 * 1024;
 
@@ -39,9 +38,6 @@ namespace SysDiagWinUI3Preview
         private Services.ServiceTarget serviceTarget = Services.ServiceTarget.Local;
         private PerformanceOverlayWindow? performanceOverlayWindow;
         private SystemServices.Performance.PerformanceDiagnosticsInfo? latestPerformanceDiagnostics;
-        private Dictionary<string, object>? pendingUpdates;
-        private object? updateState;
-        private object? updateErrors;
         private bool performanceLiveEnabled;
         private bool hasLoadedNetwork;
         private bool hasLoadedPerformance;
@@ -114,20 +110,15 @@ namespace SysDiagWinUI3Preview
         private NetworkRepairDescriptor GetNetworkRepairDescriptor(string operation) => throw new NotImplementedException("pending");
         private UIElement CreatePciePropertiesTabs(PcieRow device, Hardware.PnpDeviceDetails details, ContentDialog dialog) => throw new NotImplementedException("pending");
         private double GetPciePropertiesDialogWidth() => throw new NotImplementedException("pending");
-        private List<UpdateRow> GetSelectedVisibleUpdates() => throw new NotImplementedException("pending");
         private Task<IReadOnlyList<Services.ServiceAccount>> GetServiceLogonAccountsAsync() => throw new NotImplementedException("pending");
         private Task<SimpleVolumeDraft?> PromptForSimpleVolumeAsync(PartitionRow range) => throw new NotImplementedException("pending");
         private Task LoadPcieDevicesAsync() => throw new NotImplementedException("pending");
         private Task LoadServicesAsync() => throw new NotImplementedException("pending");
         private Task LoadStorageAsync() => throw new NotImplementedException("pending");
-        private Task LoadUpdatesAsync() => throw new NotImplementedException("pending");
         private Task ShowDiskManagerResultDialogAsync(string title, string message) => throw new NotImplementedException("pending");
-        private Task ShowUpdateOperationResultAsync(string title, WinUpdates.UpdateOperationResult result) => throw new NotImplementedException("pending");
-        private void ShowUpdateSettingsStatus(string message, InfoBarSeverity severity) => throw new NotImplementedException("pending");
         private void SetDiskBusy(bool busy, string message) => throw new NotImplementedException("pending");
         private void SetPcieBusy(bool busy) => throw new NotImplementedException("pending");
         private void SetRemoteBusy(bool busy, string message) => throw new NotImplementedException("pending");
-        private void SetUpdateOperationBusy(bool busy, string? message = null) => throw new NotImplementedException("pending");
         private void UpdateNetworkAdapterActionButtons() => throw new NotImplementedException("pending");
         private void UpdateNetworkDnsActionButtons() => throw new NotImplementedException("pending");
         private void UpdateNetworkFirewallActionButtons() => throw new NotImplementedException("pending");
@@ -199,13 +190,6 @@ namespace SysDiagWinUI3Preview
         private void RepairActionButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void RepairActionFilter_Changed(object sender, object e) => throw new NotImplementedException("pending");
         private void RefreshRepairStatusButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void UpdateSelection_Changed(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void UpdateDetailsButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void UpdateTabs_SelectionChanged(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
-        private void ScheduleUpdateRestartButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void CancelUpdateRestartButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void PauseUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ResumeUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void UpdateAutoRestartDeadlinePolicyControl_Changed(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
         private void SaveAutoRestartDeadlinePolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void ResetAutoRestartDeadlinePolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
@@ -219,9 +203,6 @@ namespace SysDiagWinUI3Preview
         private void SaveUpdatePolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void ResetUpdatePolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void UpdatePolicySelection_Changed(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
-        private void ResetUpdateComponentsButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RecheckUpdateServicesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RepairUpdateServicesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void UpdateMaintenanceWindowPolicyControl_Changed(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void SaveMaintenanceWindowPolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void ResetMaintenanceWindowPolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
@@ -233,21 +214,11 @@ namespace SysDiagWinUI3Preview
         private void UpdateServerPolicyControl_Changed(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void SaveUpdateServerPolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void ResetUpdateServerPolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void SaveUpdateSourceButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void SaveUpdateUserPolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void ResetUpdateUserPolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void UpdateUserPolicyControl_Changed(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
         private void SaveUpdateExperiencePolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void ResetUpdateExperiencePolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void SelectAllUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ClearUpdateSelectionButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void UninstallUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void UnhideUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void HideUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ScanUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void DownloadUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void InstallUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RestartForUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void ServiceList_DoubleTapped(object sender, DoubleTappedRoutedEventArgs e) => throw new NotImplementedException("pending");
         private void ServiceItem_RightTapped(object sender, RightTappedRoutedEventArgs e) => throw new NotImplementedException("pending");
         private void ServiceSort_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
@@ -276,11 +247,6 @@ namespace SysDiagWinUI3Preview
         private void OpenTemperatureOverlayButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void OpenUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void RefreshButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-    }
-
-    public static class ComponentStatusText
-    {
-        public static string FormatOperationResult(WinUpdates.UpdateOperationResult result) => throw new NotImplementedException("pending");
     }
 
     public sealed class PerformanceOverlayWindow : Window
@@ -359,14 +325,12 @@ namespace SysDiagWinUI3Preview
         private void CommitApplicationUpdateCheck(SysDiagCatalogAutoUpdateService.CheckResult result) => throw new NotImplementedException("pending");
         private void EnableCommonActionButtons() => throw new NotImplementedException("pending");
         private void RefreshApplicationUpdateActionButtons() => throw new NotImplementedException("pending");
-        private void UpdateUpdatesActionButtons() => throw new NotImplementedException("pending");
 
         // Windows Update settings pages.
         private bool updateSettingsLoaded;
         private bool updatePolicyLoaded;
         private bool updateUserPolicyLoaded;
         private bool updateServerPolicyLoaded;
-        private bool updateSourcesLoaded;
         private bool updateExperiencePolicyLoaded;
         private bool updateRestartNotificationPolicyLoaded;
         private bool updateEngagedRestartPolicyLoaded;
@@ -380,7 +344,6 @@ namespace SysDiagWinUI3Preview
         private Task LoadUpdatePolicyAsync() => throw new NotImplementedException("pending");
         private Task LoadUpdateUserPolicyAsync() => throw new NotImplementedException("pending");
         private Task LoadUpdateServerPolicyAsync() => throw new NotImplementedException("pending");
-        private Task LoadUpdateSourcesAsync() => throw new NotImplementedException("pending");
         private Task LoadUpdateExperiencePolicyAsync() => throw new NotImplementedException("pending");
         private Task LoadUpdateRestartNotificationPolicyAsync() => throw new NotImplementedException("pending");
         private Task LoadUpdateEngagedRestartPolicyAsync() => throw new NotImplementedException("pending");
@@ -388,7 +351,6 @@ namespace SysDiagWinUI3Preview
         private Task LoadUpdateMaintenanceSchedulerPolicyAsync() => throw new NotImplementedException("pending");
         private Task LoadUpdateMaintenanceWindowPolicyAsync() => throw new NotImplementedException("pending");
         private Task LoadDeliveryOptimizationAsync() => throw new NotImplementedException("pending");
-        private void ApplyUpdateServiceHealth(IReadOnlyList<UpdateServiceStatus> services) => throw new NotImplementedException("pending");
 
         private static int ReadComboTag(ComboBox comboBox, int fallback) => throw new NotImplementedException("pending");
         private static int ReadNumberBox(NumberBox numberBox, int fallback) => throw new NotImplementedException("pending");
@@ -1290,64 +1252,10 @@ namespace NetworkDiagnostics
 
 namespace WinUpdates
 {
-    /// <summary>
-    /// Outcome of one Windows Update operation. Result is the text shown to the user; ResultCode is
-    /// the Windows Update Agent OperationResultCode, 0 when the operation never reached the agent.
-    /// </summary>
-    public record UpdateOperationResult(
-        bool Success,
-        string Result,
-        bool RestartRequired,
-        int HResult,
-        int ResultCode)
-    {
-        /// <summary>
-        /// A failure that never reached the agent: no restart, HResult 0, result code 0. The text
-        /// reads "operation: message".
-        /// </summary>
-        public static UpdateOperationResult Failure(string operation, string message) =>
-            new(false, $"{operation}: {message}", false, 0, 0);
-    }
-
-    public sealed class AutomaticUpdateConfiguration
-    {
-        public UpdateOperationResult Pause() => throw new NotImplementedException("pending");
-        public UpdateOperationResult Resume() => throw new NotImplementedException("pending");
-    }
-    public sealed class UpdateRestartController
-    {
-        public UpdateOperationResult RestartNow() => throw new NotImplementedException("pending");
-    }
     public sealed class UpdateUserPolicyConfiguration
     {
         public UpdateOperationResult Apply(UpdateUserPolicySettings requested) => throw new NotImplementedException("pending");
         public UpdateOperationResult Reset() => throw new NotImplementedException("pending");
-    }
-    public sealed class UpdateService
-    {
-        public UpdateOperationResult Update() => throw new NotImplementedException("pending");
-    }
-
-    /// <summary>
-    /// State of one service Windows Update depends on (wuauserv, bits, cryptsvc, ...).
-    /// </summary>
-    public sealed record UpdateServiceStatus(
-        string Name,
-        string DisplayName,
-        string Importance,
-        string Detail,
-        string StartMode,
-        string State);
-
-    public sealed class UpdateServices
-    {
-        public IReadOnlyList<UpdateServiceStatus> Services => throw new NotImplementedException("pending");
-        public void CheckStatus() => throw new NotImplementedException("pending");
-        public void EnsureRunning() => throw new NotImplementedException("pending");
-    }
-    public sealed class UpdateComponentRepair
-    {
-        public UpdateOperationResult ResetUpdateCache() => throw new NotImplementedException("pending");
     }
     public sealed class UpdateExperiencePolicyConfiguration
     {
@@ -1404,17 +1312,6 @@ namespace WinUpdates
         int? HideInstallUpdatesAndShutdownPolicy,
         int? DefaultShutdownUpdateOptionPolicy);
 
-    public static class WinUpdateService
-    {
-        public static UpdateOperationResult InstallSelected(
-            IEnumerable<SysDiagWinUI3Preview.MainWindow.UpdateRow> selected,
-            object pendingUpdates,
-            object updateState,
-            object updateErrors,
-            UpdateIssueCatalog issueCatalog) => throw new NotImplementedException("pending");
-        public static UpdateOperationResult SetHidden(object update, bool hidden) => throw new NotImplementedException("pending");
-    }
-
     /// <summary>
     /// Checks the SysDiag update catalog and downloads and starts the application installer.
     /// </summary>
@@ -1450,16 +1347,9 @@ namespace WinUpdates
     {
         public static UpdateOperationResult ApplyWindowsUpdatePolicy(UpdateServerPolicySettings requested) => throw new NotImplementedException("pending");
     }
-    public static class UpdateSourceStatusService
-    {
-        public static UpdateOperationResult SetMicrosoftUpdate(bool enabled) => throw new NotImplementedException("pending");
-    }
     public static class UpdateUserPolicyService
     {
         public static UpdateOperationResult ApplyCurrentUserPolicy(UpdateUserPolicySettings requested) => throw new NotImplementedException("pending");
-    }
-    public sealed class UpdateIssueCatalog
-    {
     }
     public sealed class DeliveryOptimizationConfiguration
     {
@@ -1544,23 +1434,6 @@ namespace WinUpdates
         bool SupportedOnCurrentOs,
         string SupportText);
 
-    public sealed class DownloadUpdates
-    {
-        public UpdateOperationResult Download(object pendingUpdates, IEnumerable<string> identities, object updateState, object updateErrors) => throw new NotImplementedException("pending");
-    }
-    public sealed class InstallUpdates
-    {
-        public UpdateOperationResult Install(object pendingUpdates, IEnumerable<string> identities, object updateState, object updateErrors) => throw new NotImplementedException("pending");
-    }
-    public sealed class UpdateVisibilityController
-    {
-        public UpdateOperationResult SetHidden(object pendingUpdates, IEnumerable<string> identities, bool hidden) => throw new NotImplementedException("pending");
-    }
-    public sealed class UninstallUpdates
-    {
-        public UpdateOperationResult Uninstall(object pendingUpdates, IEnumerable<string> identities, object updateState, object updateErrors) => throw new NotImplementedException("pending");
-    }
-
     /// <summary>
     /// Classic WindowsUpdate.admx experience policy. A null value means "not configured".
     /// </summary>
@@ -1573,11 +1446,6 @@ namespace WinUpdates
         int? FeaturedSoftwarePolicy,
         int? UpdatePowerManagementPolicy,
         int? DisableDualScanPolicy);
-
-    public sealed class UpdateSourceManager
-    {
-        public UpdateOperationResult SetMicrosoftUpdateEnabled(bool enabled) => throw new NotImplementedException("pending");
-    }
 
     /// <summary>
     /// Restart notification policy. A null policy value means "not configured"; the minute and
@@ -1646,22 +1514,4 @@ namespace WinUpdates
         string? FeaturePauseStartDate,
         int? QualityDeferralDays,
         int? FeatureDeferralDays);
-
-    public sealed class UpdateHistoryReader
-    {
-        public IReadOnlyList<UpdateHistoryEntry> GetRecent(int count) => throw new NotImplementedException("pending");
-    }
-
-    /// <summary>
-    /// One entry of the Windows Update Agent history. HResult is the raw agent error code.
-    /// </summary>
-    public sealed record UpdateHistoryEntry(
-        DateTime Date,
-        string Title,
-        string Description,
-        string Operation,
-        string Result,
-        int HResult,
-        string ClientApplicationId,
-        string SupportUrl);
 }

@@ -10,7 +10,7 @@ public sealed partial class MainWindow : Window
     /// Exceptions from an async void method reach the app's unhandled-exception handlers, not a
     /// caller.
     /// </summary>
-    private async void RestartToFinishUpdatesAsync()
+    private async void RestartForUpdatesButton_Click(object sender, RoutedEventArgs e)
     {
         ContentDialog confirmDialog = new()
         {
@@ -79,7 +79,7 @@ public sealed partial class MainWindow : Window
         await LoadUpdatesAsync();
     }
 
-    private async void ResumeAutomaticUpdatesAsync()
+    private async void ResumeUpdatesButton_Click(object sender, RoutedEventArgs e)
     {
         ContentDialog confirmDialog = new()
         {

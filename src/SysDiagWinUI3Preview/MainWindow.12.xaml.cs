@@ -15,7 +15,7 @@ namespace SysDiagWinUI3Preview;
 
 public sealed partial class MainWindow : Window
 {
-    private async void UpdateRepairServicesButton_Click(object sender, RoutedEventArgs e)
+    private async void RepairUpdateServicesButton_Click(object sender, RoutedEventArgs e)
     {
         // Close is the default button, so pressing Enter cancels instead of starting the repair.
         var confirmation = new ContentDialog

@@ -131,7 +131,7 @@ public sealed partial class MainWindow : Window
     /// background. It then refreshes service health and reports the outcome in a dialog and in the
     /// status bar.
     /// </summary>
-    private async void ConfirmResetUpdateCache_Click(object sender, RoutedEventArgs e)
+    private async void ResetUpdateComponentsButton_Click(object sender, RoutedEventArgs e)
     {
         var dialog = new ContentDialog
         {

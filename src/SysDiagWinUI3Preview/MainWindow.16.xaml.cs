@@ -10,7 +10,7 @@ namespace SysDiagWinUI3Preview;
 public sealed partial class MainWindow : Window
 {
     #region Windows Update server policy / update source owner
-    private async void MicrosoftUpdateToggle_Toggled(object sender, RoutedEventArgs e)
+    private async void SaveUpdateSourceButton_Click(object sender, RoutedEventArgs e)
     {
         // IsOn already holds the requested new state, and the dialog text and the service call
         // both follow it.
@@ -29,7 +29,7 @@ public sealed partial class MainWindow : Window
 
         if (await confirm.ShowAsync() != ContentDialogResult.Primary)
         {
-            // The switch has already moved when Toggled fires, so a cancelled change clears the
+            // The switch may already show the unsaved state, so a cancelled change clears the
             // loaded flag and reloads the update sources instead of simply returning.
             updateSourcesLoaded = false;
             await LoadUpdateSourcesAsync();
@@ -39,7 +39,7 @@ public sealed partial class MainWindow : Window
         SetUpdateOperationBusy(true, enabled ? "Enabling Microsoft Update..." : "Disabling Microsoft Update...");
         // The service call runs off the UI thread, and the busy state is cleared before the
         // outcome is shown.
-        var result = await Task.Run(() => UpdateSourceStatusService.SetMicrosoftUpdate(enabled));
+        var result = await Task.Run(() => new MicrosoftUpdateSourceJob { enabled = enabled }.Apply());
         SetUpdateOperationBusy(false, null);
         ShowUpdateSettingsStatus(result.Result, result.Success ? InfoBarSeverity.Success : InfoBarSeverity.Error);
         updateSourcesLoaded = false;

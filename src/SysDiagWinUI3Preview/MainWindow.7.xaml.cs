@@ -183,7 +183,7 @@ namespace SysDiagWinUI3Preview
             }
         }
 
-        private async void DownloadSelectedUpdatesButton_Click(object sender, RoutedEventArgs e)
+        private async void DownloadUpdatesButton_Click(object sender, RoutedEventArgs e)
         {
             // Nothing happens until the update list and its state have been loaded.
             if (pendingUpdates == null || updateState == null || updateErrors == null)

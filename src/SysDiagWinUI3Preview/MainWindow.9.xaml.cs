@@ -28,7 +28,6 @@ using Microsoft.UI.Xaml.Input;
 using System.Collections.Concurrent;
 using Microsoft.UI.Xaml.Data;
 using Microsoft.UI.Xaml.Media;
-using WinUpdateService = WinUpdates.WinUpdateService;
 using WinUpdateOperationResult = WinUpdates.UpdateOperationResult;
 
 namespace SysDiagWinUI3Preview;
@@ -173,7 +172,7 @@ public sealed partial class MainWindow : Window
 		}
 	}
 
-	private async void OnHideUpdateClick(object sender, RoutedEventArgs e)
+	private async void HideUpdatesButton_Click(object sender, RoutedEventArgs e)
 	{
 		if (pendingUpdates == null)
 			return;
@@ -196,26 +195,9 @@ public sealed partial class MainWindow : Window
 			return;
 
 		SetUpdateOperationBusy(true, "Hiding selected updates...");
-		var result = await Task.Run(() =>
-		{
-			var itemResults = new List<WinUpdateOperationResult>();
-			foreach (var update in selected)
-			{
-				// Selected rows are matched against the saved search result by ItemKey; a row
-				// missing from that result becomes a per-item failure, so the loop does not stop.
-				itemResults.Add(pendingUpdates.TryGetValue(update.Identity, out var item)
-					? WinUpdateService.SetHidden(item, true)
-					: WinUpdateOperationResult.Failure("Windows Update SetHidden", $"{update.Title} is no longer available in the saved Windows Update search result. Search again before changing visibility."));
-			}
-
-			// The outcome is summed into one result: success only if every item succeeded,
-			// otherwise a count of how many were hidden and how many failed, for example 3
-			// selected with 1 failure reports 2 hidden.
-			var failures = itemResults.Where(result => !result.Success).ToList();
-			return failures.Count == 0
-				? new WinUpdateOperationResult(true, $"Hid {itemResults.Count} update(s). Refresh Updates to confirm visibility.", false, 0, 0)
-				: WinUpdateOperationResult.Failure("Windows Update SetHidden", $"Hid {itemResults.Count - failures.Count} update(s); {failures.Count} could not be changed.");
-		});
+		// Each selected row is changed on its own by UpdateVisibilityController, so a row missing
+		// from the saved search result becomes a per-item failure and the rest still change.
+		var result = await Task.Run(() => new UpdateHideJob { owner = this, selected = selected }.Run());
 		SetUpdateOperationBusy(false);
 		await ShowUpdateOperationResultAsync("Update visibility", result);
 		// The list is reloaded after the result dialog so the shown visibility matches Windows
@@ -223,7 +205,7 @@ public sealed partial class MainWindow : Window
 		await LoadUpdatesAsync();
 	}
 
-	private async void OnInstallUpdateClick(object sender, RoutedEventArgs e)
+	private async void InstallUpdatesButton_Click(object sender, RoutedEventArgs e)
 	{
 		if (pendingUpdates == null || updateState == null || updateErrors == null)
 			return;
@@ -246,7 +228,7 @@ public sealed partial class MainWindow : Window
 			return;
 
 		SetUpdateOperationBusy(true, "Installing selected Windows updates...");
-		var result = await Task.Run(() => WinUpdateService.InstallSelected(selected, pendingUpdates, updateState, updateErrors, UpdateIssueCatalog));
+		var result = await Task.Run(() => new UpdateInstallJob { owner = this, selected = selected }.Run());
 		SetUpdateOperationBusy(false);
 		await ShowUpdateOperationResultAsync("Update installation", result);
 		await LoadUpdatesAsync();

@@ -96,7 +96,7 @@ namespace SysDiagWinUI3Preview
             }
         }
 
-        private async void PauseAutomaticUpdatesButton_Click(object sender, global::Microsoft.UI.Xaml.RoutedEventArgs e)
+        private async void PauseUpdatesButton_Click(object sender, global::Microsoft.UI.Xaml.RoutedEventArgs e)
         {
             var dialog = new global::Microsoft.UI.Xaml.Controls.ContentDialog
             {
