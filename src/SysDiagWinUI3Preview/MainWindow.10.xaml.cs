@@ -289,5 +289,47 @@ namespace SysDiagWinUI3Preview
                 isLoadingRepair = false;
             }
         }
+        private async Task RefreshSecurityPage()
+        {
+            if (isLoadingSecurity)
+                return;
+
+            isLoadingSecurity = true;
+            RefreshSecurityButton.IsEnabled = false;
+
+            SecurityProgress.IsActive = true;
+            SecurityProgress.Visibility = Visibility.Visible;
+            SetPageLoading(SecurityPage, "Security posture", true, "Scanning security posture...", "Checking Defender, Firewall, BitLocker, UAC, Smart App Control, TPM/Secure Boot, and reboot state.", AssistantPoseCalm);
+
+            try
+            {
+                // The posture checks are gathered on a pool thread. ApplySecurityPosture runs on
+                // the UI thread after the await.
+                var info = await Task.Run(() => new SecurityPosture.SecurityPostureInfo());
+                ApplySecurityPosture(info);
+                hasLoadedSecurity = true;
+                LastUpdatedText.Text = $"Security updated {DateTime.Now:HH:mm:ss}";
+            }
+            catch (Exception ex)
+            {
+                SecurityWarningText.Text = $"Security scan failed: {ex.Message}";
+                var dialog = new ContentDialog
+                {
+                    XamlRoot = RootGrid.XamlRoot,
+                    Title = "Security scan failed",
+                    Content = ex.Message,
+                    CloseButtonText = "Close"
+                };
+                await dialog.ShowAsync();
+            }
+            finally
+            {
+                SecurityProgress.IsActive = false;
+                SecurityProgress.Visibility = Visibility.Collapsed;
+                SetPageLoading(SecurityPage, "Security posture", false, "", "", AssistantPoseCalm);
+                RefreshSecurityButton.IsEnabled = true;
+                isLoadingSecurity = false;
+            }
+        }
     }
 }
