@@ -897,23 +897,6 @@ namespace Hardware
     }
 }
 
-namespace DumpLogs
-{
-    public static class CrashDumpAnalyzer
-    {
-        public static CrashDumpAnalysis Create(CrashDumpFile dump, string debuggerSummary) => throw new NotImplementedException("pending");
-    }
-    public static class CrashDumpDebugger
-    {
-        public static string? FindDebuggerPath() => throw new NotImplementedException("pending");
-        public static string Analyze(string debuggerPath, string dumpFile) => throw new NotImplementedException("pending");
-    }
-    public static class CrashDumpParser
-    {
-        public static CrashDumpFile Parse(string dumpFile) => throw new NotImplementedException("pending");
-    }
-}
-
 namespace SystemServices.Performance
 {
     /// <summary>
