@@ -162,12 +162,6 @@ namespace SysDiagWinUI3Preview
         private void CreateRemotePackageButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void InspectRemoteBundleButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void ExportSupportBundleButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void DumpList_SelectionChanged(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
-        private void AnalyzeDumpsButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RefreshDumpsButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ExportDumpsButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void CopyDumpReportButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void OpenDumpFolderButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void ReliabilityActionButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void ReliabilityFilter_Changed(object sender, object e) => throw new NotImplementedException("pending");
         private void RefreshReliabilityButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
