@@ -49,7 +49,6 @@ namespace SysDiagWinUI3Preview
         private bool hasLoadedReliability;
         private bool hasLoadedRepair;
         private bool hasLoadedSecurity;
-        private bool hasLoadedStartup;
         private bool hasLoadedTimeline;
         private bool isEditingDisk;
         private bool isEditingPcie;
@@ -60,7 +59,6 @@ namespace SysDiagWinUI3Preview
         private bool isLoadingReliability;
         private bool isLoadingRepair;
         private bool isLoadingSecurity;
-        private bool isLoadingStartup;
         private bool isLoadingTimeline;
         private bool isRunningNetworkAdapterAction;
         private bool isRunningNetworkDnsAction;
@@ -85,7 +83,6 @@ namespace SysDiagWinUI3Preview
         private void ApplyReliabilityHistory(SystemServices.Reliability.ReliabilityHistoryInfo info) => throw new NotImplementedException("pending");
         private void ApplyRepairStatus(SystemServices.Repair.RepairCenterInfo info) => throw new NotImplementedException("pending");
         private void ApplySecurityPosture(SecurityPosture.SecurityPostureInfo info) => throw new NotImplementedException("pending");
-        private void ApplyStartupAutostart(SystemServices.Startup.StartupAutostartInfo info) => throw new NotImplementedException("pending");
         private AssistantAnswer BuildAssistantAnswer(string question) => throw new NotImplementedException("pending");
         private string Explain(string message, string examples) => throw new NotImplementedException("pending");
         private void SelectNavigationItem(string tag) => throw new NotImplementedException("pending");
@@ -135,7 +132,6 @@ namespace SysDiagWinUI3Preview
         private void UpdateNetworkProxyActionButtons() => throw new NotImplementedException("pending");
         private void UpdatePowerActionButtons() => throw new NotImplementedException("pending");
         private void UpdateServiceTargetDisplay() => throw new NotImplementedException("pending");
-        private void UpdateStartupActionButtons() => throw new NotImplementedException("pending");
         private Task<ServiceDialogActionResult> ApplyServicePropertiesAsync(Services.ServiceTarget target, ServiceRow service, ServicePropertiesChanges changes) => throw new NotImplementedException("pending");
         private Task<ServiceDialogActionResult> ExecutePropertyRuntimeAsync(Services.ServiceTarget target, ServiceRow service, ServiceRuntimeRequest request) => throw new NotImplementedException("pending");
         internal AppWindow GetAppWindow() => throw new NotImplementedException("pending");
@@ -165,12 +161,6 @@ namespace SysDiagWinUI3Preview
         private void ReliabilityActionButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void ReliabilityFilter_Changed(object sender, object e) => throw new NotImplementedException("pending");
         private void RefreshReliabilityButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void StartupEntryList_SelectionChanged(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
-        private void RefreshStartupButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void EnableStartupEntryButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void DisableStartupEntryButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void CopyStartupCommandButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void OpenStartupFileButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void SecurityActionButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void SecurityActionFilter_Changed(object sender, object e) => throw new NotImplementedException("pending");
         private void RefreshSecurityButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
@@ -389,9 +379,6 @@ namespace SysDiagWinUI3Preview
         private static int? ToNullablePolicy(int value) => throw new NotImplementedException("pending");
         private static string FormatDatePickerValue(DatePicker picker) => throw new NotImplementedException("pending");
         private static string FormatTimePickerValue(TimePicker picker) => throw new NotImplementedException("pending");
-
-        // Startup page.
-        private bool isEditingStartup;
 
         // Error notifications.
         private const string ErrorNotificationDatabaseCutoffKey = "ErrorNotificationDatabaseCutoff";
@@ -954,27 +941,6 @@ namespace SystemServices.Repair
     {
         public RepairCenterInfo() => throw new NotImplementedException("pending");
     }
-}
-
-namespace SystemServices.Startup
-{
-    /// <summary>
-    /// Reads the startup inventory when constructed.
-    /// </summary>
-    public sealed class StartupAutostartInfo
-    {
-        public StartupAutostartInfo() => throw new NotImplementedException("pending");
-    }
-    public static class StartupEntryController
-    {
-        public static StartupEntryControlResult SetEnabled(StartupEntryInfo entry, bool enabled) => throw new NotImplementedException("pending");
-    }
-    public sealed record StartupEntryInfo(string Category);
-    public static class StartupEntryControlService
-    {
-        public static StartupEntryControlResult SetEnabled(StartupEntryInfo entry, bool enabled) => throw new NotImplementedException("pending");
-    }
-    public sealed record StartupEntryControlResult(bool Success, string Operation, string Message);
 }
 
 namespace SecurityPosture

@@ -165,7 +165,7 @@ public sealed partial class MainWindow : Window
 
         try
         {
-            StartupEntryControlResult result = await Task.Run(() => StartupEntryControlService.SetEnabled(row.Entry, enabled));
+            StartupEntryControlResult result = await Task.Run(() => StartupEntryController.SetEnabled(row.Entry, enabled));
             await ShowDiskManagerResultDialogAsync(result.Success ? result.Operation : "Startup action failed", result.Message);
             // The list is reloaded only on success. After a failure the current rows stay as they
             // were.
