@@ -123,9 +123,10 @@ public static class CrashDumpParser
         if (timeStamp != 0)
             header.DumpTime = DateTimeOffset.FromUnixTimeSeconds(timeStamp).LocalDateTime;
 
-        byte[] directory = ReadAt(stream, directoryRva, (int)Math.Min(streamCount, 4096) * 12);
+        int directorySize = (int)Math.Min(streamCount, 4096) * 12;
+        byte[] directory = ReadAt(stream, directoryRva, directorySize);
         List<string> missing = new();
-        if (directory.Length < streamCount * 12)
+        if (directory.Length < directorySize)
             missing.Add("stream directory");
 
         for (int offset = 0; offset + 12 <= directory.Length; offset += 12)
