@@ -26,19 +26,16 @@ namespace SysDiagWinUI3Preview
         private bool hasLoadedPerformance;
         private bool hasLoadedPower;
         private bool hasLoadedReliability;
-        private bool hasLoadedStartup;
         private bool hasLoadedTimeline;
         private bool isLoadingPerformance;
         private bool isLoadingPower;
         private bool isLoadingReliability;
-        private bool isLoadingStartup;
         private bool isLoadingTimeline;
 
 
         private void ApplyCorrelationTimeline(SystemServices.Correlation.ProblemCorrelationTimeline timeline) => throw new NotImplementedException("pending");
         private void ApplyPerformanceDiagnostics(SystemServices.Performance.PerformanceDiagnosticsInfo info) => throw new NotImplementedException("pending");
         private void ApplyReliabilityHistory(SystemServices.Reliability.ReliabilityHistoryInfo info) => throw new NotImplementedException("pending");
-        private void ApplyStartupAutostart(SystemServices.Startup.StartupAutostartInfo info) => throw new NotImplementedException("pending");
         private AssistantAnswer BuildAssistantAnswer(string question) => throw new NotImplementedException("pending");
         private string Explain(string message, string examples) => throw new NotImplementedException("pending");
         private void SetAssistantPanelPose(string poseFile) => throw new NotImplementedException("pending");
@@ -46,11 +43,9 @@ namespace SysDiagWinUI3Preview
         private Task LoadOverviewAsync() => throw new NotImplementedException("pending");
         private Task LoadHardwareAsync() => throw new NotImplementedException("pending");
         private Task LoadGpuAsync() => throw new NotImplementedException("pending");
-        private Task LoadDumpsAsync() => throw new NotImplementedException("pending");
         private Task LoadPluginsAsync() => throw new NotImplementedException("pending");
         private Task LoadEventsAsync() => throw new NotImplementedException("pending");
         private void SetRemoteBusy(bool busy, string message) => throw new NotImplementedException("pending");
-        private void UpdateStartupActionButtons() => throw new NotImplementedException("pending");
         private void AssistantButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void AssistantButton_Tapped(object sender, TappedRoutedEventArgs e) => throw new NotImplementedException("pending");
         private void AssistantTourOverlay_SizeChanged(object sender, SizeChangedEventArgs e) => throw new NotImplementedException("pending");
@@ -71,21 +66,9 @@ namespace SysDiagWinUI3Preview
         private void CreateRemotePackageButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void InspectRemoteBundleButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void ExportSupportBundleButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void DumpList_SelectionChanged(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
-        private void AnalyzeDumpsButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RefreshDumpsButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ExportDumpsButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void CopyDumpReportButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void OpenDumpFolderButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void ReliabilityActionButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void ReliabilityFilter_Changed(object sender, object e) => throw new NotImplementedException("pending");
         private void RefreshReliabilityButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void StartupEntryList_SelectionChanged(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
-        private void RefreshStartupButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void EnableStartupEntryButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void DisableStartupEntryButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void CopyStartupCommandButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void OpenStartupFileButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void RefreshTimelineButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void UpdateAutoRestartDeadlinePolicyControl_Changed(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
         private void SaveAutoRestartDeadlinePolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
@@ -177,9 +160,6 @@ namespace SysDiagWinUI3Preview
         private static int? ToNullablePolicy(int value) => throw new NotImplementedException("pending");
         private static string FormatDatePickerValue(DatePicker picker) => throw new NotImplementedException("pending");
         private static string FormatTimePickerValue(TimePicker picker) => throw new NotImplementedException("pending");
-
-        // Startup page.
-        private bool isEditingStartup;
 
         // Error notifications.
         private const string ErrorNotificationDatabaseCutoffKey = "ErrorNotificationDatabaseCutoff";
@@ -436,23 +416,6 @@ namespace Hardware
     }
 }
 
-namespace DumpLogs
-{
-    public static class CrashDumpAnalyzer
-    {
-        public static CrashDumpAnalysis Create(CrashDumpFile dump, string debuggerSummary) => throw new NotImplementedException("pending");
-    }
-    public static class CrashDumpDebugger
-    {
-        public static string? FindDebuggerPath() => throw new NotImplementedException("pending");
-        public static string Analyze(string debuggerPath, string dumpFile) => throw new NotImplementedException("pending");
-    }
-    public static class CrashDumpParser
-    {
-        public static CrashDumpFile Parse(string dumpFile) => throw new NotImplementedException("pending");
-    }
-}
-
 namespace SystemServices.Performance
 {
     /// <summary>
@@ -494,27 +457,6 @@ namespace SystemServices.Remote
         public static RemoteCollectorPackageResult create(string path) => throw new NotImplementedException("pending");
     }
     public sealed record RemoteCollectorPackageResult(string FilePath, long SizeBytes, IReadOnlyList<string> Entries);
-}
-
-namespace SystemServices.Startup
-{
-    /// <summary>
-    /// Reads the startup inventory when constructed.
-    /// </summary>
-    public sealed class StartupAutostartInfo
-    {
-        public StartupAutostartInfo() => throw new NotImplementedException("pending");
-    }
-    public static class StartupEntryController
-    {
-        public static StartupEntryControlResult SetEnabled(StartupEntryInfo entry, bool enabled) => throw new NotImplementedException("pending");
-    }
-    public sealed record StartupEntryInfo(string Category);
-    public static class StartupEntryControlService
-    {
-        public static StartupEntryControlResult SetEnabled(StartupEntryInfo entry, bool enabled) => throw new NotImplementedException("pending");
-    }
-    public sealed record StartupEntryControlResult(bool Success, string Operation, string Message);
 }
 
 namespace SupportBundle
