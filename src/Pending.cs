@@ -99,8 +99,6 @@ namespace SysDiagWinUI3Preview
         private List<UpdateRow> GetSelectedVisibleUpdates() => throw new NotImplementedException("pending");
         private Task<IReadOnlyList<Services.ServiceAccount>> GetServiceLogonAccountsAsync() => throw new NotImplementedException("pending");
         private Task<SimpleVolumeDraft?> PromptForSimpleVolumeAsync(PartitionRow range) => throw new NotImplementedException("pending");
-        private Task LoadOverviewAsync() => throw new NotImplementedException("pending");
-        private Task LoadHardwareAsync() => throw new NotImplementedException("pending");
         private Task LoadGpuAsync() => throw new NotImplementedException("pending");
         private Task LoadDumpsAsync() => throw new NotImplementedException("pending");
         private Task LoadPluginsAsync() => throw new NotImplementedException("pending");
@@ -252,8 +250,6 @@ namespace SysDiagWinUI3Preview
         private void CancelPerformanceTraceButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void PerformanceTraceProfileComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
         private void OpenPerformanceOverlayButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void OpenTemperatureOverlayButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void OpenUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
     }
 
     public static class ComponentStatusText
@@ -641,51 +637,6 @@ namespace Hardware
         public PcieLinkInfo Read(string deviceId) => throw new NotImplementedException("pending");
         public void Dispose() => throw new NotImplementedException("pending");
     }
-    public sealed record CpuTelemetryReading(
-        string Name,
-        float? AverageClockMhz,
-        float? MaxClockMhz,
-        float? BusClockMhz,
-        float? LoadPercent,
-        IReadOnlyList<SensorReading> ClockSensors,
-        IReadOnlyList<SensorReading> LoadSensors)
-    {
-        /// <summary>
-        /// The average core clock, or the maximum when no average is known; null when neither is.
-        /// </summary>
-        public float? DisplayClockMhz => AverageClockMhz ?? MaxClockMhz;
-    }
-    public sealed record GpuTemperatureReading(
-        string Name,
-        float? CoreCelsius,
-        float? HotSpotCelsius,
-        string SensorName,
-        float? CoreClockMhz,
-        float? MemoryClockMhz,
-        float? ShaderClockMhz,
-        float? LoadPercent,
-        string Vendor,
-        IReadOnlyList<SensorReading>? TemperatureSensors,
-        IReadOnlyList<SensorReading>? ClockSensors,
-        IReadOnlyList<SensorReading>? LoadSensors,
-        float? MemoryCelsius)
-    {
-        public ulong? DedicatedMemoryUsedBytes { get; init; }
-        public ulong? SharedMemoryUsedBytes { get; init; }
-    }
-    public sealed record TemperatureSnapshot(
-        IReadOnlyList<CpuTelemetryReading> CpuReadings,
-        IReadOnlyList<GpuTemperatureReading> GpuReadings,
-        DateTime SampleTime);
-    public sealed record SensorReading(string Name, float Value);
-    public static class NvidiaTemperatureReader
-    {
-        public static IReadOnlyList<GpuTemperatureReading> Read() => throw new NotImplementedException("pending");
-    }
-    public static class WindowsGpuTelemetryReader
-    {
-        public static IReadOnlyList<GpuTemperatureReading> Read() => throw new NotImplementedException("pending");
-    }
     public sealed record DiskManagerActionResult(
         bool Success,
         uint DiskNumber,
@@ -728,9 +679,6 @@ namespace Hardware
         string ExtendedStatus);
     public sealed record SimpleVolumeManagerActionResult(bool Success);
     public sealed record VolumeManagerActionResult(bool Success);
-    public sealed class GpuSnapshot
-    {
-    }
     /// <summary>
     /// Collects the device inventory when constructed.
     /// </summary>

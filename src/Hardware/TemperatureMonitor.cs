@@ -90,14 +90,17 @@ public sealed class TemperatureMonitor : IDisposable
                 cpuCoreClocks = allClocks.Where(sensor => !IsCpuBusClockSensor(sensor.Name)).ToList();
             }
             var cpuBusClock = allClocks.FirstOrDefault(sensor => IsCpuBusClockSensor(sensor.Name));
+            var temperatures = GetSensors(cpu, SensorType.Temperature).Where(sensor => IsValidTemperature(sensor.Value)).ToList();
+            var package = FindPreferredSensor(temperatures, "CPU Package", "Core (Tctl/Tdie)", "Core Average") ??
+                          temperatures.OrderByDescending(sensor => sensor.Value).FirstOrDefault();
             // Named totals are preferred. Otherwise the highest single load is taken, which can
             // overstate overall usage.
             var cpuTotalLoad = FindPreferredSensor(allLoads, "CPU Total", "CPU Package", "Total") ??
                                allLoads.OrderByDescending(sensor => sensor.Value).FirstOrDefault();
 
-            // A CPU with no usable clock or load is left out entirely, which lets a Windows
+            // A CPU with no usable clock, load or temperature is left out entirely, which lets a Windows
             // fallback stand in for it later.
-            if (cpuCoreClocks.Count == 0 && cpuBusClock is null && cpuTotalLoad is null)
+            if (cpuCoreClocks.Count == 0 && cpuBusClock is null && cpuTotalLoad is null && package is null)
             {
                 continue;
             }
@@ -109,7 +112,11 @@ public sealed class TemperatureMonitor : IDisposable
                 cpuBusClock?.Value,
                 cpuTotalLoad?.Value,
                 ToSensorReadings(allClocks),
-                ToSensorReadings(allLoads)));
+                ToSensorReadings(allLoads))
+            {
+                Celsius = package?.Value,
+                TemperatureSensor = package?.Name
+            });
         }
 
         return MergeCpuFallbackTelemetry(result);
