@@ -26,6 +26,10 @@ public sealed record GpuAdapter(
     /// How Windows sizes this adapter's memory (see <see cref="GpuSnapshot.MemoryClass"/>).
     /// </summary>
     public string MemoryClass => GpuSnapshot.MemoryClass(DedicatedVideoMemory);
+
+    public string MemoryExplanation => DedicatedVideoMemory >= 1UL << 30
+        ? "The card has its own VRAM; shared system memory is RAM Windows lends it when VRAM runs out."
+        : "This GPU works from system RAM; the dedicated figure is a firmware carve-out of that RAM.";
 }
 
 /// <summary>
@@ -68,9 +72,9 @@ public sealed class GpuSnapshot
     /// The driver whose PnP id carries the adapter's vendor and device ids, else one of the same
     /// name; null when neither is found.
     /// </summary>
-    public GpuDriver? FindDriver(GpuAdapter adapter) =>
-        Drivers.FirstOrDefault(driver => driver.PnpDeviceId.Contains($"VEN_{adapter.VendorId:X4}&DEV_{adapter.DeviceId:X4}", StringComparison.OrdinalIgnoreCase))
-        ?? Drivers.FirstOrDefault(driver => driver.Name.Equals(adapter.Name, StringComparison.OrdinalIgnoreCase));
+    public static GpuDriver? FindDriver(IReadOnlyList<GpuDriver> drivers, GpuAdapter adapter) =>
+        drivers.FirstOrDefault(driver => driver.PnpDeviceId.Contains($"VEN_{adapter.VendorId:X4}&DEV_{adapter.DeviceId:X4}", StringComparison.OrdinalIgnoreCase))
+        ?? drivers.FirstOrDefault(driver => driver.Name.Equals(adapter.Name, StringComparison.OrdinalIgnoreCase));
 
     /// <summary>
     /// The hardware adapters of the first DXGI factory, in DXGI order (the primary first).
