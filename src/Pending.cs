@@ -18,110 +18,36 @@ namespace SysDiagWinUI3Preview
     {
         private static double AssistantTourImageWidth => throw new NotImplementedException("pending");
         private string sizeFormat => throw new NotImplementedException("pending");
-        private WinUpdates.UpdateIssueCatalog UpdateIssueCatalog => throw new NotImplementedException("pending");
 
-        private const ulong Fat32WindowsFormatLimitBytes = 32UL * 1024 * 1024 * 1024;
-
-        private readonly ObservableCollection<DiskManagerRow> diskManagerRows = [];
         private readonly ObservableCollection<SupportBundleEntryRow> supportBundleEntryRows = [];
-        private readonly NetworkIpRepairActionService networkIpRepairActionService = new();
-        private Services.ServiceTarget serviceTarget = Services.ServiceTarget.Local;
         private PerformanceOverlayWindow? performanceOverlayWindow;
         private SystemServices.Performance.PerformanceDiagnosticsInfo? latestPerformanceDiagnostics;
-        private Dictionary<string, object>? pendingUpdates;
-        private object? updateState;
-        private object? updateErrors;
         private bool performanceLiveEnabled;
-        private bool hasLoadedNetwork;
         private bool hasLoadedPerformance;
         private bool hasLoadedPower;
         private bool hasLoadedReliability;
-        private bool hasLoadedRepair;
-        private bool hasLoadedSecurity;
         private bool hasLoadedStartup;
         private bool hasLoadedTimeline;
-        private bool isEditingDisk;
-        private bool isEditingPcie;
-        private bool isEditingService;
-        private bool isLoadingNetwork;
         private bool isLoadingPerformance;
         private bool isLoadingPower;
         private bool isLoadingReliability;
-        private bool isLoadingRepair;
-        private bool isLoadingSecurity;
         private bool isLoadingStartup;
         private bool isLoadingTimeline;
-        private bool isRunningNetworkAdapterAction;
-        private bool isRunningNetworkDnsAction;
-        private bool isRunningNetworkFirewallAction;
-        private bool isRunningNetworkIpAction;
-        private bool isRunningNetworkProxyAction;
-        private bool isRunningNetworkRepair;
 
-        private sealed record NetworkRepairDescriptor(string Title, string Description, string Warning);
-
-        private sealed partial class PnpPropertyCopyHandlers
-        {
-            internal ComboBox propertyPicker = null!;
-            internal Button copyButton = null!;
-            internal Button copyPropertyButton = null!;
-        }
 
         private void ApplyCorrelationTimeline(SystemServices.Correlation.ProblemCorrelationTimeline timeline) => throw new NotImplementedException("pending");
-        private void ApplyNetworkInfo(NetworkDiagnosticsInfo info) => throw new NotImplementedException("pending");
         private void ApplyPerformanceDiagnostics(SystemServices.Performance.PerformanceDiagnosticsInfo info) => throw new NotImplementedException("pending");
         private void ApplyReliabilityHistory(SystemServices.Reliability.ReliabilityHistoryInfo info) => throw new NotImplementedException("pending");
-        private void ApplyRepairStatus(SystemServices.Repair.RepairCenterInfo info) => throw new NotImplementedException("pending");
-        private void ApplySecurityPosture(SecurityPosture.SecurityPostureInfo info) => throw new NotImplementedException("pending");
         private void ApplyStartupAutostart(SystemServices.Startup.StartupAutostartInfo info) => throw new NotImplementedException("pending");
         private AssistantAnswer BuildAssistantAnswer(string question) => throw new NotImplementedException("pending");
         private string Explain(string message, string examples) => throw new NotImplementedException("pending");
         private void SetAssistantPanelPose(string poseFile) => throw new NotImplementedException("pending");
-        private static double BytesToMib(ulong bytes) => throw new NotImplementedException("pending");
-        private static ulong MibToBytes(double mib) => throw new NotImplementedException("pending");
-        private static string CreatePartialServiceFailure(List<string> appliedChanges, string failedChange, string message) => throw new NotImplementedException("pending");
-        private static string FormatPartitionStyleName(ushort partitionStyle) => throw new NotImplementedException("pending");
-        private static string FormatDiskManagerActionResult(Hardware.DiskManagerActionResult result) => throw new NotImplementedException("pending");
-        private static string FormatPartitionManagerActionResult(Hardware.PartitionManagerActionResult result) => throw new NotImplementedException("pending");
-        private static string FormatVolumeManagerActionResult(Hardware.VolumeManagerActionResult result) => throw new NotImplementedException("pending");
-        private static string FormatSimpleVolumeManagerActionResult(Hardware.SimpleVolumeManagerActionResult result) => throw new NotImplementedException("pending");
-        private static string FormatPcieActionResult(Hardware.PnpDeviceActionResult? result) => throw new NotImplementedException("pending");
-        private static string FormatNetworkAdapterActionResult(NetworkAdapterActionResult result) => throw new NotImplementedException("pending");
-        private static string FormatNetworkRepairResult(NetworkRepairResult result) => throw new NotImplementedException("pending");
-        private static string FormatServiceStartMode(string startMode, bool delayedAutoStart, bool triggerStart = false) => throw new NotImplementedException("pending");
         private static string GetStorageUnitText(ulong bytes, string format) => throw new NotImplementedException("pending");
-        private static string GuessCurrentFileSystem(PartitionRow partition) => throw new NotImplementedException("pending");
-        private static bool HasVolume(PartitionRow partition) => throw new NotImplementedException("pending");
-        private static bool IsProtectedPartition(PartitionRow partition) => throw new NotImplementedException("pending");
-        private NetworkRepairDescriptor GetNetworkRepairDescriptor(string operation) => throw new NotImplementedException("pending");
-        private UIElement CreatePciePropertiesTabs(PcieRow device, Hardware.PnpDeviceDetails details, ContentDialog dialog) => throw new NotImplementedException("pending");
-        private double GetPciePropertiesDialogWidth() => throw new NotImplementedException("pending");
-        private List<UpdateRow> GetSelectedVisibleUpdates() => throw new NotImplementedException("pending");
-        private Task<IReadOnlyList<Services.ServiceAccount>> GetServiceLogonAccountsAsync() => throw new NotImplementedException("pending");
-        private Task<SimpleVolumeDraft?> PromptForSimpleVolumeAsync(PartitionRow range) => throw new NotImplementedException("pending");
         private Task LoadDumpsAsync() => throw new NotImplementedException("pending");
         private Task LoadPluginsAsync() => throw new NotImplementedException("pending");
         private Task LoadEventsAsync() => throw new NotImplementedException("pending");
-        private Task LoadPcieDevicesAsync() => throw new NotImplementedException("pending");
-        private Task LoadServicesAsync() => throw new NotImplementedException("pending");
-        private Task LoadStorageAsync() => throw new NotImplementedException("pending");
-        private Task LoadUpdatesAsync() => throw new NotImplementedException("pending");
-        private Task ShowDiskManagerResultDialogAsync(string title, string message) => throw new NotImplementedException("pending");
-        private Task ShowUpdateOperationResultAsync(string title, WinUpdates.UpdateOperationResult result) => throw new NotImplementedException("pending");
-        private void ShowUpdateSettingsStatus(string message, InfoBarSeverity severity) => throw new NotImplementedException("pending");
-        private void SetDiskBusy(bool busy, string message) => throw new NotImplementedException("pending");
-        private void SetPcieBusy(bool busy) => throw new NotImplementedException("pending");
         private void SetRemoteBusy(bool busy, string message) => throw new NotImplementedException("pending");
-        private void SetUpdateOperationBusy(bool busy, string? message = null) => throw new NotImplementedException("pending");
-        private void UpdateNetworkAdapterActionButtons() => throw new NotImplementedException("pending");
-        private void UpdateNetworkDnsActionButtons() => throw new NotImplementedException("pending");
-        private void UpdateNetworkFirewallActionButtons() => throw new NotImplementedException("pending");
-        private void UpdateNetworkIpActionButtons() => throw new NotImplementedException("pending");
-        private void UpdateNetworkProxyActionButtons() => throw new NotImplementedException("pending");
-        private void UpdateServiceTargetDisplay() => throw new NotImplementedException("pending");
         private void UpdateStartupActionButtons() => throw new NotImplementedException("pending");
-        private Task<ServiceDialogActionResult> ApplyServicePropertiesAsync(Services.ServiceTarget target, ServiceRow service, ServicePropertiesChanges changes) => throw new NotImplementedException("pending");
-        private Task<ServiceDialogActionResult> ExecutePropertyRuntimeAsync(Services.ServiceTarget target, ServiceRow service, ServiceRuntimeRequest request) => throw new NotImplementedException("pending");
         private void AssistantButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void AssistantButton_Tapped(object sender, TappedRoutedEventArgs e) => throw new NotImplementedException("pending");
         private void AssistantTourOverlay_SizeChanged(object sender, SizeChangedEventArgs e) => throw new NotImplementedException("pending");
@@ -157,35 +83,7 @@ namespace SysDiagWinUI3Preview
         private void DisableStartupEntryButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void CopyStartupCommandButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void OpenStartupFileButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void SecurityActionButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void SecurityActionFilter_Changed(object sender, object e) => throw new NotImplementedException("pending");
-        private void RefreshSecurityButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void NetworkAdapterList_SelectionChanged(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
-        private void SetManualDnsButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void SetDnsDhcpButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void SetStaticIpv4Button_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void SetIpv4DhcpButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RenewAdapterDhcpButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ToggleNetworkAdapterButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ToggleFirewallProfileButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void EnableAllFirewallProfilesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void SaveManualProxyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void DisableManualProxyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ToggleProxyAutoDetectButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ClearUserProxyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void NetworkRepairButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RefreshNetworkButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void RefreshTimelineButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RepairActionButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RepairActionFilter_Changed(object sender, object e) => throw new NotImplementedException("pending");
-        private void RefreshRepairStatusButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void UpdateSelection_Changed(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void UpdateDetailsButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void UpdateTabs_SelectionChanged(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
-        private void ScheduleUpdateRestartButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void CancelUpdateRestartButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void PauseUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ResumeUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void UpdateAutoRestartDeadlinePolicyControl_Changed(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
         private void SaveAutoRestartDeadlinePolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void ResetAutoRestartDeadlinePolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
@@ -199,9 +97,6 @@ namespace SysDiagWinUI3Preview
         private void SaveUpdatePolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void ResetUpdatePolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void UpdatePolicySelection_Changed(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
-        private void ResetUpdateComponentsButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RecheckUpdateServicesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RepairUpdateServicesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void UpdateMaintenanceWindowPolicyControl_Changed(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void SaveMaintenanceWindowPolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void ResetMaintenanceWindowPolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
@@ -213,36 +108,11 @@ namespace SysDiagWinUI3Preview
         private void UpdateServerPolicyControl_Changed(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void SaveUpdateServerPolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void ResetUpdateServerPolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void SaveUpdateSourceButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void SaveUpdateUserPolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void ResetUpdateUserPolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void UpdateUserPolicyControl_Changed(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
         private void SaveUpdateExperiencePolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void ResetUpdateExperiencePolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void SelectAllUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ClearUpdateSelectionButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void UninstallUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void UnhideUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void HideUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ScanUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void DownloadUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void InstallUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RestartForUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ServiceList_DoubleTapped(object sender, DoubleTappedRoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ServiceItem_RightTapped(object sender, RightTappedRoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ServiceSort_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ServiceFilter_Changed(object sender, object e) => throw new NotImplementedException("pending");
-        private void ConnectServiceComputerButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RefreshServicesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void PcieItem_DoubleTapped(object sender, DoubleTappedRoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void PcieItem_RightTapped(object sender, RightTappedRoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void DeviceFilter_Changed(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
-        private void DeviceSearchBox_TextChanged(object sender, TextChangedEventArgs e) => throw new NotImplementedException("pending");
-        private void RefreshPcieButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ScanPcieHardwareButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void DiskManagerItem_RightTapped(object sender, RightTappedRoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void PartitionItem_RightTapped(object sender, RightTappedRoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RefreshStorageButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void RefreshPerformanceTraceStatusButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void StartPerformanceTraceButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void StopPerformanceTraceButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
@@ -251,22 +121,9 @@ namespace SysDiagWinUI3Preview
         private void OpenPerformanceOverlayButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
     }
 
-    public static class ComponentStatusText
-    {
-        public static string FormatOperationResult(WinUpdates.UpdateOperationResult result) => throw new NotImplementedException("pending");
-    }
-
     public sealed class PerformanceOverlayWindow : Window
     {
         public void ApplyPerformance(SystemServices.Performance.PerformanceDiagnosticsInfo info) => throw new NotImplementedException("pending");
-    }
-}
-
-namespace NetworkDiagnostics
-{
-    public sealed class NetworkIpRepairActionService
-    {
-        public Task<NetworkAdapterActionResult> ApplyAsync(NetworkIpRepairActionCatalog.NetworkIpAction action) => throw new NotImplementedException("pending");
     }
 }
 
@@ -283,14 +140,12 @@ namespace SysDiagWinUI3Preview
 
         private void CommitApplicationUpdateCheck(SysDiagCatalogAutoUpdateService.CheckResult result) => throw new NotImplementedException("pending");
         private void RefreshApplicationUpdateActionButtons() => throw new NotImplementedException("pending");
-        private void UpdateUpdatesActionButtons() => throw new NotImplementedException("pending");
 
         // Windows Update settings pages.
         private bool updateSettingsLoaded;
         private bool updatePolicyLoaded;
         private bool updateUserPolicyLoaded;
         private bool updateServerPolicyLoaded;
-        private bool updateSourcesLoaded;
         private bool updateExperiencePolicyLoaded;
         private bool updateRestartNotificationPolicyLoaded;
         private bool updateEngagedRestartPolicyLoaded;
@@ -304,7 +159,6 @@ namespace SysDiagWinUI3Preview
         private Task LoadUpdatePolicyAsync() => throw new NotImplementedException("pending");
         private Task LoadUpdateUserPolicyAsync() => throw new NotImplementedException("pending");
         private Task LoadUpdateServerPolicyAsync() => throw new NotImplementedException("pending");
-        private Task LoadUpdateSourcesAsync() => throw new NotImplementedException("pending");
         private Task LoadUpdateExperiencePolicyAsync() => throw new NotImplementedException("pending");
         private Task LoadUpdateRestartNotificationPolicyAsync() => throw new NotImplementedException("pending");
         private Task LoadUpdateEngagedRestartPolicyAsync() => throw new NotImplementedException("pending");
@@ -312,7 +166,6 @@ namespace SysDiagWinUI3Preview
         private Task LoadUpdateMaintenanceSchedulerPolicyAsync() => throw new NotImplementedException("pending");
         private Task LoadUpdateMaintenanceWindowPolicyAsync() => throw new NotImplementedException("pending");
         private Task LoadDeliveryOptimizationAsync() => throw new NotImplementedException("pending");
-        private void ApplyUpdateServiceHealth(IReadOnlyList<UpdateServiceStatus> services) => throw new NotImplementedException("pending");
 
         private static int ReadComboTag(ComboBox comboBox, int fallback) => throw new NotImplementedException("pending");
         private static int ReadNumberBox(NumberBox numberBox, int fallback) => throw new NotImplementedException("pending");
@@ -388,63 +241,6 @@ namespace SysDiagWinUI3Preview
     /// the optional checkbox (false when none was shown).
     /// </summary>
 
-    public sealed record FormatVolumeDraft(string FileSystem, string Label, bool QuickFormat);
-
-    /// <summary>
-    /// A blank or empty DriveLetter means the next available letter.
-    /// </summary>
-    public sealed record SimpleVolumeDraft(ulong SizeBytes, string FileSystem, string Label, string DriveLetter);
-
-    public sealed class ServicePropertiesDialog : ContentDialog
-    {
-        public ServicePropertiesDialog(
-            ServicePropertiesModel model,
-            Func<ServicePropertiesChanges, Task<ServiceDialogActionResult>> applyChanges,
-            Func<ServiceRuntimeRequest, Task<ServiceDialogActionResult>> executeRuntime,
-            Func<Task<IReadOnlyList<Services.ServiceAccount>>> loadAccounts)
-        {
-        }
-    }
-
-    public sealed record ServicePropertiesModel(
-        string Name,
-        string DisplayName,
-        string Description,
-        string PathName,
-        string StartupType,
-        string StartName,
-        bool DesktopInteract,
-        string State,
-        string ProcessIdText,
-        string ServiceType,
-        bool AcceptPause,
-        bool AcceptStop,
-        Services.ServiceDependencies Dependencies,
-        Services.ServiceRecoverySettings Recovery);
-
-    public sealed record ServiceDialogActionResult(bool Success, string Message);
-
-    /// <summary>
-    /// The edits made in the service properties dialog; each *Changed flag says whether its
-    /// values are applied.
-    /// </summary>
-    public sealed record ServicePropertiesChanges(
-        bool DisplayNameChanged,
-        string DisplayName,
-        bool DescriptionChanged,
-        string Description,
-        bool LogonChanged,
-        bool UseLocalSystem,
-        bool AccountChanged,
-        string AccountName,
-        string Password,
-        bool DesktopInteract,
-        bool StartupTypeChanged,
-        string StartupType,
-        bool RecoveryChanged,
-        Services.ServiceRecoverySettings Recovery);
-
-    public sealed record ServiceRuntimeRequest(string Operation);
 
     public sealed record ErrorNotification(
         ErrorNotificationCategory Category,
@@ -546,25 +342,6 @@ namespace SysDiagWinUI3Preview
 {
     public sealed partial class MainWindow
     {
-        public sealed record ServiceRow(
-            string Name,
-            string DisplayName,
-            string Description,
-            string State,
-            string StartMode,
-            string RawStartMode,
-            bool DelayedAutoStart,
-            string StartName,
-            uint ProcessId,
-            string ProcessIdText,
-            string PathName,
-            string ServiceType,
-            bool DesktopInteract,
-            bool AcceptPause,
-            bool AcceptStop,
-            string DependencyText,
-            string ServiceHint);
-
         public sealed record EventRow(
             string Level,
             string Provider,
@@ -580,27 +357,10 @@ namespace SysDiagWinUI3Preview
             string EventIdText,
             string Message);
 
-        public sealed record RepairActionRow(
-            string Name,
-            string Area,
-            string Risk,
-            string Description,
-            string Details);
-
-        public sealed record SecurityActionRow(
-            string Name,
-            string Category,
-            string Risk,
-            string Description,
-            string Details);
-
         public sealed record SupportBundleEntryRow(string Name, string Size);
 
         public sealed partial class PartitionRow
         {
-            public string ResizeRange => throw new NotImplementedException("pending");
-            public ulong? SupportedSizeMinBytes => throw new NotImplementedException("pending");
-            public ulong? SupportedSizeMaxBytes => throw new NotImplementedException("pending");
             public ulong HardDiskSizeBytes => throw new NotImplementedException("pending");
             public ulong PartitionStartBytes => throw new NotImplementedException("pending");
             public PartitionStorageEntity StorageEntity => throw new NotImplementedException("pending");
@@ -621,108 +381,6 @@ namespace SysDiagWinUI3Preview
 
 namespace Hardware
 {
-    /// <summary>
-    /// PCIe link width and speed of one device, as text.
-    /// </summary>
-    public sealed record PcieLinkInfo(string CurrentLink, string MaximumLink)
-    {
-        /// <summary>
-        /// Carried by every device that is not PCI-enumerated or whose link could not be read.
-        /// </summary>
-        public static PcieLinkInfo Unknown { get; } = new("Unknown", "Unknown");
-    }
-    public sealed class PcieLinkInfoReader : IDisposable
-    {
-        public PcieLinkInfo Read(string deviceId) => throw new NotImplementedException("pending");
-        public void Dispose() => throw new NotImplementedException("pending");
-    }
-    public sealed record DiskManagerActionResult(
-        bool Success,
-        uint DiskNumber,
-        string Operation,
-        uint ReturnValue,
-        string Message,
-        string OperationalStatus,
-        string Health,
-        bool IsOffline,
-        bool IsReadOnly,
-        string ExtendedStatus);
-    public sealed class DiskManagerActions
-    {
-        public DiskManagerActionResult Online(uint diskNumber) => throw new NotImplementedException("pending");
-        public DiskManagerActionResult Offline(uint diskNumber) => throw new NotImplementedException("pending");
-        public DiskManagerActionResult SetReadOnly(uint diskNumber, bool readOnly) => throw new NotImplementedException("pending");
-        public DiskManagerActionResult Refresh(uint diskNumber) => throw new NotImplementedException("pending");
-        public DiskManagerActionResult InitializeDisk(uint diskNumber, ushort partitionStyle) => throw new NotImplementedException("pending");
-        public DiskManagerActionResult ConvertPartitionStyle(uint diskNumber, ushort partitionStyle) => throw new NotImplementedException("pending");
-        public PartitionManagerActionResult AssignNextDriveLetter(uint diskNumber, uint partitionNumber) => throw new NotImplementedException("pending");
-        public PartitionManagerActionResult AssignDriveLetter(uint diskNumber, uint partitionNumber, string driveLetter) => throw new NotImplementedException("pending");
-        public PartitionManagerActionResult RemoveDriveLetter(uint diskNumber, uint partitionNumber, string driveLetter) => throw new NotImplementedException("pending");
-        public PartitionManagerActionResult ResizePartition(uint diskNumber, uint partitionNumber, ulong sizeBytes) => throw new NotImplementedException("pending");
-        public PartitionManagerActionResult DeletePartition(uint diskNumber, uint partitionNumber) => throw new NotImplementedException("pending");
-        public VolumeManagerActionResult SetVolumeLabel(string volumePath, string label) => throw new NotImplementedException("pending");
-        public VolumeManagerActionResult FormatVolume(string volumePath, string fileSystem, string label, bool quickFormat) => throw new NotImplementedException("pending");
-        public SimpleVolumeManagerActionResult CreateSimpleVolume(uint diskNumber, ulong offsetBytes, ulong sizeBytes, string fileSystem, string label, string driveLetter) => throw new NotImplementedException("pending");
-    }
-    public sealed record PartitionManagerActionResult(
-        bool Success,
-        uint DiskNumber,
-        uint PartitionNumber,
-        string Operation,
-        uint ReturnValue,
-        string Message,
-        string Status,
-        bool IsOffline,
-        bool IsReadOnly,
-        string DriveLetter,
-        string ExtendedStatus);
-    public sealed record SimpleVolumeManagerActionResult(bool Success);
-    public sealed record VolumeManagerActionResult(bool Success);
-    /// <summary>
-    /// Collects the device inventory when constructed.
-    /// </summary>
-    public sealed class PcieInfo
-    {
-        /// <summary>
-        /// Devices grouped by severity ("Healthy", "Warning", "Critical", "Error").
-        /// </summary>
-        public IReadOnlyDictionary<string, IReadOnlyList<PCIe>> PcieDevices { get; }
-
-        public PcieInfo() => throw new NotImplementedException("pending");
-    }
-    public sealed record PCIe(
-        string DeviceId,
-        string DeviceName,
-        string Service,
-        string Status,
-        string DriverInstallDate,
-        uint ConfigCode,
-        string Code,
-        string CurrentLink,
-        string MaximumLink);
-    public sealed record PnpDeviceActionResult(bool Success);
-    public sealed class PnpDeviceActions
-    {
-        public Task<PnpDeviceActionResult> Enable(string deviceId) => throw new NotImplementedException("pending");
-        public Task<PnpDeviceActionResult> Disable(string deviceId) => throw new NotImplementedException("pending");
-        public Task<PnpDeviceActionResult> Restart(string deviceId) => throw new NotImplementedException("pending");
-        public Task<PnpDeviceActionResult> Remove(string deviceId) => throw new NotImplementedException("pending");
-        public Task<PnpDeviceActionResult> InstallDriver(string infPath) => throw new NotImplementedException("pending");
-        public Task<PnpDeviceActionResult> InstallDriversFromFolder(string folderPath) => throw new NotImplementedException("pending");
-        public Task<PnpDeviceActionResult> ExportDriver(string infName, string destinationFolder) => throw new NotImplementedException("pending");
-        public Task<PnpDeviceActionResult> DeleteDriver(string infName) => throw new NotImplementedException("pending");
-        public Task<PnpDeviceActionResult> ScanForHardwareChanges(string? deviceId) => throw new NotImplementedException("pending");
-    }
-    public sealed record PnpDeviceDetailProperty(string Name, string Key, string Type, string Source, string Value);
-    public sealed record PnpDeviceDetails(string DeviceId, IReadOnlyList<PnpDeviceDetailProperty> Properties);
-    public sealed class PnpDeviceDetailsReader
-    {
-        public Task<PnpDeviceDetails> Read(string deviceId) => throw new NotImplementedException("pending");
-    }
-    public sealed class PnpDriverPackageDetailsReader
-    {
-        public Task<PnpDriverPackageDetails> Read(string infName) => throw new NotImplementedException("pending");
-    }
 }
 
 namespace DumpLogs
@@ -785,17 +443,6 @@ namespace SystemServices.Remote
     public sealed record RemoteCollectorPackageResult(string FilePath, long SizeBytes, IReadOnlyList<string> Entries);
 }
 
-namespace SystemServices.Repair
-{
-    /// <summary>
-    /// Reads the repair status when constructed.
-    /// </summary>
-    public sealed class RepairCenterInfo
-    {
-        public RepairCenterInfo() => throw new NotImplementedException("pending");
-    }
-}
-
 namespace SystemServices.Startup
 {
     /// <summary>
@@ -815,17 +462,6 @@ namespace SystemServices.Startup
         public static StartupEntryControlResult SetEnabled(StartupEntryInfo entry, bool enabled) => throw new NotImplementedException("pending");
     }
     public sealed record StartupEntryControlResult(bool Success, string Operation, string Message);
-}
-
-namespace SecurityPosture
-{
-    /// <summary>
-    /// Reads the security posture when constructed.
-    /// </summary>
-    public sealed class SecurityPostureInfo
-    {
-        public SecurityPostureInfo() => throw new NotImplementedException("pending");
-    }
 }
 
 namespace SupportBundle
@@ -852,319 +488,12 @@ namespace SupportBundle
     }
 }
 
-namespace Services
-{
-    /// <summary>
-    /// The computer whose services are managed. Surrounding whitespace and leading backslashes
-    /// are removed, so "\\SERVER" and "SERVER" name the same machine; a blank name means the
-    /// local computer.
-    /// </summary>
-    public sealed record ServiceTarget
-    {
-        public static ServiceTarget Local { get; } = new ServiceTarget((string?)null);
-
-        public ServiceTarget(string? machineName)
-        {
-            string name = (machineName ?? string.Empty).Trim().TrimStart('\\').Trim();
-            MachineName = name.Length == 0 ? null : name;
-        }
-
-        public string? MachineName { get; }
-
-        public bool IsLocal => MachineName is null;
-
-        public string DisplayName => MachineName ?? Environment.MachineName;
-    }
-
-    public sealed record ServiceDependencies(
-        IReadOnlyList<string> DependsOn,
-        IReadOnlyList<string> Dependents);
-
-    public sealed record ServiceRecoverySettings(
-        string ServiceName,
-        string FirstFailureAction,
-        string SecondFailureAction,
-        string SubsequentFailureAction,
-        int ResetFailCountDays,
-        int RestartServiceMinutes,
-        string ProgramPath,
-        string ProgramArguments,
-        bool ActionsOnNonCrashFailures);
-
-    public static class ServiceOperations
-    {
-        public static ServiceOperationResult RunChecked(ServiceTarget target, string operation, string serviceName, string? startMode) => throw new NotImplementedException("pending");
-    }
-
-    public static class ServiceListCsvExporter
-    {
-        public static string Build(IEnumerable<ServiceExportItem> services) => throw new NotImplementedException("pending");
-    }
-
-    public sealed record ServiceExportItem(
-        string DisplayName,
-        string Name,
-        string Description,
-        string State,
-        string StartMode,
-        string StartName,
-        uint ProcessId,
-        string Dependencies,
-        string PathName);
-
-    public sealed record ServiceOperationResult(
-        bool Success,
-        uint ReturnCode,
-        string Message,
-        string State,
-        string StartMode);
-
-    public sealed class ServiceRuntimeController
-    {
-        public ServiceRuntimeController(ServiceTarget target) { }
-        public ServiceOperationResult Start(string serviceName) => throw new NotImplementedException("pending");
-        public ServiceOperationResult Stop(string serviceName) => throw new NotImplementedException("pending");
-        public ServiceOperationResult Restart(string serviceName) => throw new NotImplementedException("pending");
-        public ServiceOperationResult Pause(string serviceName) => throw new NotImplementedException("pending");
-        public ServiceOperationResult Resume(string serviceName) => throw new NotImplementedException("pending");
-    }
-
-    public sealed class ServiceStartupConfiguration
-    {
-        public ServiceStartupConfiguration(ServiceTarget target) { }
-        public ServiceOperationResult ChangeStartMode(string serviceName, string? startMode) => throw new NotImplementedException("pending");
-    }
-
-    public sealed record ServiceAccount(
-        string Name,
-        string Domain,
-        string Caption);
-
-    public sealed class ServiceDependencyReader
-    {
-        public ServiceDependencyReader(ServiceTarget target) { }
-        public ServiceDependencies Get(string serviceName) => throw new NotImplementedException("pending");
-    }
-
-    public sealed class ServiceRecoveryConfiguration
-    {
-        public ServiceRecoveryConfiguration(ServiceTarget target) { }
-        public ServiceRecoverySettings Get(string serviceName) => throw new NotImplementedException("pending");
-        public ServiceOperationResult Apply(ServiceRecoverySettings settings) => throw new NotImplementedException("pending");
-    }
-
-    public sealed class ServiceAccountReader
-    {
-        public ServiceAccountReader(ServiceTarget target) { }
-        public IReadOnlyList<ServiceAccount> GetLocalAccounts() => throw new NotImplementedException("pending");
-    }
-
-    public sealed class ServiceGeneralConfiguration
-    {
-        public ServiceGeneralConfiguration(ServiceTarget target) { }
-        public ServiceOperationResult ChangeDisplayName(string serviceName, string displayName) => throw new NotImplementedException("pending");
-        public ServiceOperationResult ChangeDescription(string serviceName, string description) => throw new NotImplementedException("pending");
-    }
-
-    public sealed class ServiceLogonConfiguration
-    {
-        public ServiceLogonConfiguration(ServiceTarget target) { }
-        public ServiceOperationResult Apply(ServiceLogonSettings settings) => throw new NotImplementedException("pending");
-    }
-
-    public sealed record ServiceLogonSettings(
-        string ServiceName,
-        bool UseLocalSystem,
-        string AccountName,
-        string? Password,
-        bool DesktopInteract,
-        bool AccountChanged);
-}
-
-namespace NetworkDiagnostics
-{
-    public sealed record NetworkAdapterInfo(
-        string Name,
-        string Description,
-        string Type,
-        string Status,
-        string Speed,
-        string MacAddress,
-        string DnsSuffix,
-        bool DhcpEnabled,
-        List<string> Addresses,
-        List<string> Gateways,
-        List<string> DnsServers,
-        List<string> DhcpServers,
-        DateTime? DhcpLeaseObtained,
-        DateTime? DhcpLeaseExpires,
-        bool IsPossibleVpn);
-
-    public sealed record NetworkDnsTestResult(
-        string HostName,
-        bool Succeeded,
-        string Addresses,
-        long ElapsedMilliseconds,
-        string Status);
-
-    public sealed record NetworkPingSummary(
-        string Target,
-        int Sent,
-        int Received,
-        int Failed,
-        long AverageMilliseconds,
-        string Status);
-
-    public sealed record NetworkTraceHop(
-        int Hop,
-        string Address,
-        string Status,
-        long ElapsedMilliseconds);
-
-    public sealed record NetworkEndpointInfo(
-        string Protocol,
-        string Address,
-        int Port);
-
-    public sealed record LocalNetworkDeviceInfo(
-        string IpAddress,
-        string MacAddress,
-        string Type,
-        string Interface);
-
-    public sealed record NetworkRouteInfo(
-        string Family,
-        string Destination,
-        string Mask,
-        string Gateway,
-        string Interface,
-        int Metric,
-        string Kind,
-        bool Published);
-
-    public sealed record NetworkProxyInfo(
-        bool ManualProxyEnabled,
-        string ManualProxyServer,
-        bool AutoDetectEnabled,
-        string AutoConfigurationUrl,
-        string WinHttpProxy,
-        string Status);
-
-    /// <summary>
-    /// Each profile reads "Enabled", "Disabled" or "Unknown"; the registry's StandardProfile is
-    /// the Private profile.
-    /// </summary>
-    public sealed record NetworkFirewallInfo(
-        string DomainProfile,
-        string PrivateProfile,
-        string PublicProfile);
-
-    public sealed record NetworkFirewallActionResult(
-        NetworkFirewallProfile Profile,
-        bool Enabled,
-        bool Success,
-        string Message);
-
-    public sealed class NetworkFirewallActions
-    {
-        public Task<NetworkFirewallActionResult> SetProfileEnabled(NetworkFirewallProfile profile, bool enabled) => throw new NotImplementedException("pending");
-    }
-
-    public enum NetworkFirewallProfile
-    {
-        Domain,
-        Private,
-        Public
-    }
-
-    public sealed class NetworkRepairActions
-    {
-        public Task<NetworkRepairResult> FlushDns() => throw new NotImplementedException("pending");
-        public Task<NetworkRepairResult> RegisterDns() => throw new NotImplementedException("pending");
-        public Task<NetworkRepairResult> ReleaseRenewDhcp() => throw new NotImplementedException("pending");
-        public Task<NetworkRepairResult> ResetWinHttpProxy() => throw new NotImplementedException("pending");
-        public Task<NetworkRepairResult> ResetWinsock() => throw new NotImplementedException("pending");
-        public Task<NetworkRepairResult> ResetTcpIp() => throw new NotImplementedException("pending");
-    }
-
-    public sealed record NetworkRepairResult(
-        string Operation,
-        bool Success,
-        string Message);
-
-    public sealed record NetworkAdapterActionResult(
-        string Operation,
-        bool Success,
-        string Message);
-
-    public static class NetworkIpRepairActionCatalog
-    {
-        public sealed record NetworkIpAction(
-            string Label,
-            string Description);
-    }
-}
-
 namespace WinUpdates
 {
-    /// <summary>
-    /// Outcome of one Windows Update operation. Result is the text shown to the user; ResultCode is
-    /// the Windows Update Agent OperationResultCode, 0 when the operation never reached the agent.
-    /// </summary>
-    public record UpdateOperationResult(
-        bool Success,
-        string Result,
-        bool RestartRequired,
-        int HResult,
-        int ResultCode)
-    {
-        /// <summary>
-        /// A failure that never reached the agent: no restart, HResult 0, result code 0. The text
-        /// reads "operation: message".
-        /// </summary>
-        public static UpdateOperationResult Failure(string operation, string message) =>
-            new(false, $"{operation}: {message}", false, 0, 0);
-    }
-
-    public sealed class AutomaticUpdateConfiguration
-    {
-        public UpdateOperationResult Pause() => throw new NotImplementedException("pending");
-        public UpdateOperationResult Resume() => throw new NotImplementedException("pending");
-    }
-    public sealed class UpdateRestartController
-    {
-        public UpdateOperationResult RestartNow() => throw new NotImplementedException("pending");
-    }
     public sealed class UpdateUserPolicyConfiguration
     {
         public UpdateOperationResult Apply(UpdateUserPolicySettings requested) => throw new NotImplementedException("pending");
         public UpdateOperationResult Reset() => throw new NotImplementedException("pending");
-    }
-    public sealed class UpdateService
-    {
-        public UpdateOperationResult Update() => throw new NotImplementedException("pending");
-    }
-
-    /// <summary>
-    /// State of one service Windows Update depends on (wuauserv, bits, cryptsvc, ...).
-    /// </summary>
-    public sealed record UpdateServiceStatus(
-        string Name,
-        string DisplayName,
-        string Importance,
-        string Detail,
-        string StartMode,
-        string State);
-
-    public sealed class UpdateServices
-    {
-        public IReadOnlyList<UpdateServiceStatus> Services => throw new NotImplementedException("pending");
-        public void CheckStatus() => throw new NotImplementedException("pending");
-        public void EnsureRunning() => throw new NotImplementedException("pending");
-    }
-    public sealed class UpdateComponentRepair
-    {
-        public UpdateOperationResult ResetUpdateCache() => throw new NotImplementedException("pending");
     }
     public sealed class UpdateExperiencePolicyConfiguration
     {
@@ -1221,17 +550,6 @@ namespace WinUpdates
         int? HideInstallUpdatesAndShutdownPolicy,
         int? DefaultShutdownUpdateOptionPolicy);
 
-    public static class WinUpdateService
-    {
-        public static UpdateOperationResult InstallSelected(
-            IEnumerable<SysDiagWinUI3Preview.MainWindow.UpdateRow> selected,
-            object pendingUpdates,
-            object updateState,
-            object updateErrors,
-            UpdateIssueCatalog issueCatalog) => throw new NotImplementedException("pending");
-        public static UpdateOperationResult SetHidden(object update, bool hidden) => throw new NotImplementedException("pending");
-    }
-
     /// <summary>
     /// Checks the SysDiag update catalog and downloads and starts the application installer.
     /// </summary>
@@ -1267,16 +585,9 @@ namespace WinUpdates
     {
         public static UpdateOperationResult ApplyWindowsUpdatePolicy(UpdateServerPolicySettings requested) => throw new NotImplementedException("pending");
     }
-    public static class UpdateSourceStatusService
-    {
-        public static UpdateOperationResult SetMicrosoftUpdate(bool enabled) => throw new NotImplementedException("pending");
-    }
     public static class UpdateUserPolicyService
     {
         public static UpdateOperationResult ApplyCurrentUserPolicy(UpdateUserPolicySettings requested) => throw new NotImplementedException("pending");
-    }
-    public sealed class UpdateIssueCatalog
-    {
     }
     public sealed class DeliveryOptimizationConfiguration
     {
@@ -1361,23 +672,6 @@ namespace WinUpdates
         bool SupportedOnCurrentOs,
         string SupportText);
 
-    public sealed class DownloadUpdates
-    {
-        public UpdateOperationResult Download(object pendingUpdates, IEnumerable<string> identities, object updateState, object updateErrors) => throw new NotImplementedException("pending");
-    }
-    public sealed class InstallUpdates
-    {
-        public UpdateOperationResult Install(object pendingUpdates, IEnumerable<string> identities, object updateState, object updateErrors) => throw new NotImplementedException("pending");
-    }
-    public sealed class UpdateVisibilityController
-    {
-        public UpdateOperationResult SetHidden(object pendingUpdates, IEnumerable<string> identities, bool hidden) => throw new NotImplementedException("pending");
-    }
-    public sealed class UninstallUpdates
-    {
-        public UpdateOperationResult Uninstall(object pendingUpdates, IEnumerable<string> identities, object updateState, object updateErrors) => throw new NotImplementedException("pending");
-    }
-
     /// <summary>
     /// Classic WindowsUpdate.admx experience policy. A null value means "not configured".
     /// </summary>
@@ -1390,11 +684,6 @@ namespace WinUpdates
         int? FeaturedSoftwarePolicy,
         int? UpdatePowerManagementPolicy,
         int? DisableDualScanPolicy);
-
-    public sealed class UpdateSourceManager
-    {
-        public UpdateOperationResult SetMicrosoftUpdateEnabled(bool enabled) => throw new NotImplementedException("pending");
-    }
 
     /// <summary>
     /// Restart notification policy. A null policy value means "not configured"; the minute and
@@ -1463,22 +752,4 @@ namespace WinUpdates
         string? FeaturePauseStartDate,
         int? QualityDeferralDays,
         int? FeatureDeferralDays);
-
-    public sealed class UpdateHistoryReader
-    {
-        public IReadOnlyList<UpdateHistoryEntry> GetRecent(int count) => throw new NotImplementedException("pending");
-    }
-
-    /// <summary>
-    /// One entry of the Windows Update Agent history. HResult is the raw agent error code.
-    /// </summary>
-    public sealed record UpdateHistoryEntry(
-        DateTime Date,
-        string Title,
-        string Description,
-        string Operation,
-        string Result,
-        int HResult,
-        string ClientApplicationId,
-        string SupportUrl);
 }

@@ -43,7 +43,7 @@ namespace SysDiagWinUI3Preview
         // REMOTE SERVICE MANAGEMENT METHODS
         // =====================
 
-        private async void ConfigureServiceTargetButton_Click(object sender, RoutedEventArgs e)
+        private async void ConnectServiceComputerButton_Click(object sender, RoutedEventArgs e)
         {
             // The box is prefilled only for a remote target. For the local computer it starts
             // empty.
@@ -183,7 +183,7 @@ namespace SysDiagWinUI3Preview
             }
         }
 
-        private async void DownloadSelectedUpdatesButton_Click(object sender, RoutedEventArgs e)
+        private async void DownloadUpdatesButton_Click(object sender, RoutedEventArgs e)
         {
             // Nothing happens until the update list and its state have been loaded.
             if (pendingUpdates == null || updateState == null || updateErrors == null)

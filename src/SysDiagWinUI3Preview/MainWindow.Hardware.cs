@@ -64,14 +64,24 @@ public sealed partial class MainWindow : Window
             ? info.GpuError ?? ""
             : $"{FormatBytes(gpu.DedicatedVideoMemory)}, {gpu.MemoryClass}" + (info.Gpus.Count > 1 ? $" (+{info.Gpus.Count - 1} more)" : "");
 
-        OverviewDiskValue.Text = info.DiskError is null ? OverviewInfo.SummarizeDisks(info.Disks) : "Unavailable";
-        OverviewDiskMeta.Text = info.DiskError ?? string.Join(", ", info.Disks.Select(disk => $"{disk.Name}: {disk.Health}"));
+        if (info.Storage is { } storage)
+        {
+            OverviewDiskValue.Text = $"{StorageInfo.OverallSeverity(storage.Findings)}: {storage.Disks.Count} disks";
+            OverviewDiskMeta.Text = storage.Findings.FirstOrDefault(finding => finding.Severity != "Info")?.Title
+                ?? string.Join(", ", storage.Disks.Select(disk => $"{disk.FriendlyName}: {disk.Health}"));
+        }
+        else
+        {
+            OverviewDiskValue.Text = "Unavailable";
+            OverviewDiskMeta.Text = info.StorageError;
+        }
 
-        OverviewPcieValue.Text = info.DeviceError is not null ? "Unavailable"
-            : info.ProblemDevices.Count == 0 ? "No device problems" : $"{info.ProblemDevices.Count} devices with problems";
-        OverviewPcieMeta.Text = info.DeviceError ?? (info.ProblemDevices.Count == 0
-            ? $"{info.DeviceCount} devices checked"
-            : string.Join(", ", info.ProblemDevices.Take(3)));
+        IReadOnlyList<PCIe> problems = info.ProblemDevices;
+        OverviewPcieValue.Text = info.Devices is null ? "Unavailable"
+            : problems.Count == 0 ? "No device problems" : $"{problems.Count} devices with problems";
+        OverviewPcieMeta.Text = info.DeviceError ?? (problems.Count == 0
+            ? $"{info.Devices!.PcieDevices.Sum(group => group.Value.Count)} devices checked"
+            : string.Join(", ", problems.Take(3).Select(device => device.DeviceName)));
 
         OverviewEventValue.Text = info.EventError is null ? $"{info.ErrorCount} errors, {info.WarningCount} warnings" : "Unavailable";
         OverviewEventMeta.Text = info.EventError ?? $"System log, last {OverviewInfo.EventLookbackDays} days"

@@ -28,10 +28,11 @@ public class HardwareTests
         if (!OperatingSystem.IsWindows())
         {
             Assert.NotNull(info.GpuError);
-            Assert.NotNull(info.DiskError);
+            Assert.NotNull(info.StorageError);
             Assert.NotNull(info.DeviceError);
             Assert.NotNull(info.EventError);
             Assert.Empty(info.RecentEvents);
+            Assert.Empty(info.ProblemDevices);
         }
     }
 
@@ -124,14 +125,5 @@ public class HardwareTests
         Assert.Equal(0, LiveTelemetryText.Level(null));
         Assert.Equal(1, LiveTelemetryText.Level(85));
         Assert.Equal(2, LiveTelemetryText.Level(90));
-    }
-
-    [Fact]
-    public void Disk_summary_counts_disks_that_are_not_healthy()
-    {
-        Assert.Equal("All 2 disks healthy", OverviewInfo.SummarizeDisks([new("A", "Healthy"), new("B", "Healthy")]));
-        Assert.Equal("1 of 2 disks need attention", OverviewInfo.SummarizeDisks([new("A", "Healthy"), new("B", OverviewInfo.HealthName(1))]));
-        Assert.Equal("No physical disks reported", OverviewInfo.SummarizeDisks([]));
-        Assert.Equal("Unknown", OverviewInfo.HealthName(5));
     }
 }

@@ -1,5 +1,4 @@
 using System.Diagnostics.Eventing.Reader;
-using System.Management;
 using Hardware;
 
 namespace SystemServices.Overview;
@@ -12,13 +11,11 @@ public sealed record RecentEvent(DateTime? Time, string Level, string Provider, 
     public string When => Time?.ToString("g") ?? "Unknown";
 }
 
-public sealed record DiskHealth(string Name, string Health);
-
 /// <summary>
-/// Collects the Overview summary when constructed: hardware identity, display adapters, physical
-/// disk health, devices with problems and the System log errors and warnings of the last
-/// <see cref="EventLookbackDays"/> days. A part that cannot be read leaves its list empty and its
-/// message in the matching error property.
+/// Collects the Overview summary when constructed: hardware identity, display adapters, storage
+/// findings, devices with problems and the System log errors and warnings of the last
+/// <see cref="EventLookbackDays"/> days. A part that cannot be read stays empty or null and keeps
+/// its message in the matching error property.
 /// </summary>
 public sealed class OverviewInfo
 {
@@ -29,11 +26,15 @@ public sealed class OverviewInfo
     public HardwareInfo Hardware { get; } = new();
     public IReadOnlyList<GpuAdapter> Gpus { get; } = [];
     public string? GpuError { get; }
-    public IReadOnlyList<DiskHealth> Disks { get; } = [];
-    public string? DiskError { get; }
-    public int DeviceCount { get; }
-    public IReadOnlyList<string> ProblemDevices { get; } = [];
+    public StorageInfo? Storage { get; }
+    public string? StorageError { get; }
+    public PcieInfo? Devices { get; }
     public string? DeviceError { get; }
+
+    /// <summary>
+    /// The devices of every severity group but "Healthy".
+    /// </summary>
+    public IReadOnlyList<PCIe> ProblemDevices => Devices?.PcieDevices.Where(group => group.Key != "Healthy").SelectMany(group => group.Value).ToList() ?? [];
     public int ErrorCount { get; }
     public int WarningCount { get; }
     public IReadOnlyList<RecentEvent> RecentEvents { get; } = [];
@@ -52,25 +53,16 @@ public sealed class OverviewInfo
 
         try
         {
-            using ManagementObjectSearcher disks = new(@"root\Microsoft\Windows\Storage", "SELECT FriendlyName, HealthStatus FROM MSFT_PhysicalDisk");
-            Disks = disks.Get().Cast<ManagementObject>()
-                .Select(disk => new DiskHealth(disk["FriendlyName"]?.ToString() ?? "Disk", HealthName(Convert.ToUInt16(disk["HealthStatus"] ?? 5))))
-                .ToList();
+            Storage = new StorageInfo();
         }
         catch (Exception ex)
         {
-            DiskError = ex.Message;
+            StorageError = ex.Message;
         }
 
         try
         {
-            using ManagementObjectSearcher devices = new("SELECT Name, ConfigManagerErrorCode FROM Win32_PnPEntity");
-            List<ManagementObject> all = devices.Get().Cast<ManagementObject>().ToList();
-            DeviceCount = all.Count;
-            ProblemDevices = all
-                .Where(device => Convert.ToUInt32(device["ConfigManagerErrorCode"] ?? 0) != 0)
-                .Select(device => $"{device["Name"] ?? "Unknown device"} (code {device["ConfigManagerErrorCode"]})")
-                .ToList();
+            Devices = new PcieInfo();
         }
         catch (Exception ex)
         {
@@ -117,27 +109,5 @@ public sealed class OverviewInfo
         {
             return "(no description)";
         }
-    }
-
-    /// <summary>
-    /// MSFT_PhysicalDisk HealthStatus: 0 Healthy, 1 Warning, 2 Unhealthy, anything else Unknown.
-    /// </summary>
-    internal static string HealthName(ushort status) => status switch
-    {
-        0 => "Healthy",
-        1 => "Warning",
-        2 => "Unhealthy",
-        _ => "Unknown"
-    };
-
-    /// <summary>
-    /// "All 2 disks healthy", or how many of them need attention.
-    /// </summary>
-    internal static string SummarizeDisks(IReadOnlyList<DiskHealth> disks)
-    {
-        int attention = disks.Count(disk => disk.Health != "Healthy");
-        return disks.Count == 0 ? "No physical disks reported"
-            : attention == 0 ? $"All {disks.Count} disks healthy"
-            : $"{attention} of {disks.Count} disks need attention";
     }
 }
