@@ -40,9 +40,6 @@ namespace SysDiagWinUI3Preview
         private string Explain(string message, string examples) => throw new NotImplementedException("pending");
         private void SetAssistantPanelPose(string poseFile) => throw new NotImplementedException("pending");
         private static string GetStorageUnitText(ulong bytes, string format) => throw new NotImplementedException("pending");
-        private Task LoadOverviewAsync() => throw new NotImplementedException("pending");
-        private Task LoadHardwareAsync() => throw new NotImplementedException("pending");
-        private Task LoadGpuAsync() => throw new NotImplementedException("pending");
         private Task LoadPluginsAsync() => throw new NotImplementedException("pending");
         private Task LoadEventsAsync() => throw new NotImplementedException("pending");
         private void SetRemoteBusy(bool busy, string message) => throw new NotImplementedException("pending");
@@ -105,8 +102,6 @@ namespace SysDiagWinUI3Preview
         private void CancelPerformanceTraceButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void PerformanceTraceProfileComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
         private void OpenPerformanceOverlayButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void OpenTemperatureOverlayButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void OpenUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
     }
 
     public sealed class PerformanceOverlayWindow : Window
@@ -366,54 +361,6 @@ namespace SysDiagWinUI3Preview
 
 namespace Hardware
 {
-    public sealed record CpuTelemetryReading(
-        string Name,
-        float? AverageClockMhz,
-        float? MaxClockMhz,
-        float? BusClockMhz,
-        float? LoadPercent,
-        IReadOnlyList<SensorReading> ClockSensors,
-        IReadOnlyList<SensorReading> LoadSensors)
-    {
-        /// <summary>
-        /// The average core clock, or the maximum when no average is known; null when neither is.
-        /// </summary>
-        public float? DisplayClockMhz => AverageClockMhz ?? MaxClockMhz;
-    }
-    public sealed record GpuTemperatureReading(
-        string Name,
-        float? CoreCelsius,
-        float? HotSpotCelsius,
-        string SensorName,
-        float? CoreClockMhz,
-        float? MemoryClockMhz,
-        float? ShaderClockMhz,
-        float? LoadPercent,
-        string Vendor,
-        IReadOnlyList<SensorReading>? TemperatureSensors,
-        IReadOnlyList<SensorReading>? ClockSensors,
-        IReadOnlyList<SensorReading>? LoadSensors,
-        float? MemoryCelsius)
-    {
-        public ulong? DedicatedMemoryUsedBytes { get; init; }
-        public ulong? SharedMemoryUsedBytes { get; init; }
-    }
-    public sealed record TemperatureSnapshot(
-        IReadOnlyList<CpuTelemetryReading> CpuReadings,
-        IReadOnlyList<GpuTemperatureReading> GpuReadings,
-        DateTime SampleTime);
-    public sealed record SensorReading(string Name, float Value);
-    public static class NvidiaTemperatureReader
-    {
-        public static IReadOnlyList<GpuTemperatureReading> Read() => throw new NotImplementedException("pending");
-    }
-    public static class WindowsGpuTelemetryReader
-    {
-        public static IReadOnlyList<GpuTemperatureReading> Read() => throw new NotImplementedException("pending");
-    }
-    public sealed class GpuSnapshot
-    {
-    }
 }
 
 namespace SystemServices.Performance
