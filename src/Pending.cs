@@ -20,17 +20,12 @@ namespace SysDiagWinUI3Preview
         private string sizeFormat => throw new NotImplementedException("pending");
 
         private readonly ObservableCollection<SupportBundleEntryRow> supportBundleEntryRows = [];
-        private PerformanceOverlayWindow? performanceOverlayWindow;
-        private SystemServices.Performance.PerformanceDiagnosticsInfo? latestPerformanceDiagnostics;
-        private bool performanceLiveEnabled;
-        private bool hasLoadedPerformance;
         private bool hasLoadedPower;
         private bool hasLoadedReliability;
         private bool hasLoadedRepair;
         private bool hasLoadedSecurity;
         private bool hasLoadedStartup;
         private bool hasLoadedTimeline;
-        private bool isLoadingPerformance;
         private bool isLoadingPower;
         private bool isLoadingReliability;
         private bool isLoadingRepair;
@@ -40,7 +35,6 @@ namespace SysDiagWinUI3Preview
 
 
         private void ApplyCorrelationTimeline(SystemServices.Correlation.ProblemCorrelationTimeline timeline) => throw new NotImplementedException("pending");
-        private void ApplyPerformanceDiagnostics(SystemServices.Performance.PerformanceDiagnosticsInfo info) => throw new NotImplementedException("pending");
         private void ApplyReliabilityHistory(SystemServices.Reliability.ReliabilityHistoryInfo info) => throw new NotImplementedException("pending");
         private void ApplyRepairStatus(SystemServices.Repair.RepairCenterInfo info) => throw new NotImplementedException("pending");
         private void ApplySecurityPosture(SecurityPosture.SecurityPostureInfo info) => throw new NotImplementedException("pending");
@@ -128,19 +122,8 @@ namespace SysDiagWinUI3Preview
         private void UpdateUserPolicyControl_Changed(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
         private void SaveUpdateExperiencePolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void ResetUpdateExperiencePolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RefreshPerformanceTraceStatusButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void StartPerformanceTraceButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void StopPerformanceTraceButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void CancelPerformanceTraceButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void PerformanceTraceProfileComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
-        private void OpenPerformanceOverlayButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void OpenTemperatureOverlayButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void OpenUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-    }
-
-    public sealed class PerformanceOverlayWindow : Window
-    {
-        public void ApplyPerformance(SystemServices.Performance.PerformanceDiagnosticsInfo info) => throw new NotImplementedException("pending");
     }
 }
 
@@ -477,18 +460,6 @@ namespace DumpLogs
     {
         public static CrashDumpFile Parse(string dumpFile) => throw new NotImplementedException("pending");
     }
-}
-
-namespace SystemServices.Performance
-{
-    /// <summary>
-    /// Collects the performance diagnostics when constructed.
-    /// </summary>
-    public sealed class PerformanceDiagnosticsInfo
-    {
-        public PerformanceDiagnosticsInfo() => throw new NotImplementedException("pending");
-    }
-    public sealed record PerformanceTraceProfile(string Name, string Mode, string Risk, string Description);
 }
 
 namespace SystemServices.Plugins

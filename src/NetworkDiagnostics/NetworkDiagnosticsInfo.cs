@@ -257,7 +257,7 @@ namespace NetworkDiagnostics
                 succeeded ? "Resolved" : "No addresses returned");
         }
 
-        private static NetworkPingSummary RunPingTest(string target, int count)
+        internal static NetworkPingSummary RunPingTest(string target, int count)
         {
             using (Ping ping = new Ping())
             {

@@ -22,13 +22,11 @@ public partial class App : Application, IXamlMetadataProvider
     protected override void OnLaunched(LaunchActivatedEventArgs args)
     {
         MainWindow = new MainWindow();
-        // The presenter is switched before the first Activate, so in overlay mode the window first
-        // appears already as a compact overlay.
+        // In overlay mode only the overlay window shows; the main window, never activated, samples
+        // for it, as it does for the overlay opened from the Performance page.
         if (IsPerformanceOverlayLaunch())
         {
-            AppWindow window = ((MainWindow)MainWindow).GetAppWindow();
-            window.SetPresenter(AppWindowPresenterKind.CompactOverlay);
-            MainWindow.Activate();
+            ((MainWindow)MainWindow).OpenPerformanceOverlay();
             return;
         }
 

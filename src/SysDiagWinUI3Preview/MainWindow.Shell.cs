@@ -176,6 +176,7 @@ public sealed partial class MainWindow : Window
     private async Task ShowPageAsync(string tag)
     {
         currentPageTag = tag;
+        UpdatePerformanceLiveSampling();
         foreach (Grid page in Pages())
         {
             page.Visibility = page.Name == tag + "Page" ? Visibility.Visible : Visibility.Collapsed;
