@@ -130,8 +130,8 @@ public sealed partial class MainWindow : Window
         => args.Skip(1).Any(arg => string.Equals(arg, PerformanceOverlayArgument, StringComparison.OrdinalIgnoreCase));
 
     /// <summary>
-    /// Start-up: the title bar, the overlay's three steps, then the first page; the overlay goes
-    /// when the first page has loaded.
+    /// Start-up: the title bar, the overlay's three steps, then the first page (Performance when
+    /// started as the performance overlay); the overlay goes when the first page has loaded.
     /// </summary>
     private async void RootGrid_Loaded(object sender, RoutedEventArgs e)
     {
@@ -140,7 +140,7 @@ public sealed partial class MainWindow : Window
         StartupAssistantImage.Source = CreatePoseImage(AssistantPoseWave);
         SetStartupProgress(StartupStepInterfaceStateText, "Interface: ready", 34, "Pages and navigation are loaded.");
         SetStartupProgress(StartupStepCollectorsStateText, "Collectors: reading the overview...", 67, "Reading hardware, storage, devices, events and updates.");
-        SelectNavigationItem("Overview");
+        SelectNavigationItem(App.IsPerformanceOverlayLaunch() ? "Performance" : "Overview");
         try
         {
             await currentPageLoad;
@@ -176,6 +176,7 @@ public sealed partial class MainWindow : Window
     private async Task ShowPageAsync(string tag)
     {
         currentPageTag = tag;
+        UpdatePerformanceLiveSampling();
         foreach (Grid page in Pages())
         {
             page.Visibility = page.Name == tag + "Page" ? Visibility.Visible : Visibility.Collapsed;
