@@ -36,7 +36,7 @@ public sealed partial class MainWindow : Window
         }
     }
 
-    private async void RestoreCurrentUserUpdatePolicyAsync()
+    private async void ResetUpdateUserPolicyButton_Click(object sender, RoutedEventArgs e)
     {
         ContentDialog confirmDialog = new()
         {

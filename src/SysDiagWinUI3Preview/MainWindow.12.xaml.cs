@@ -63,7 +63,7 @@ public sealed partial class MainWindow : Window
         }
     }
 
-    private async void DeliveryOptimizationResetButton_Click(object sender, RoutedEventArgs e)
+    private async void ResetDeliveryOptimizationButton_Click(object sender, RoutedEventArgs e)
     {
         var confirmation = new ContentDialog
         {
@@ -88,7 +88,7 @@ public sealed partial class MainWindow : Window
         await LoadDeliveryOptimizationAsync();
     }
 
-    private async void UpdateEngagedRestartPolicyResetButton_Click(object sender, RoutedEventArgs e)
+    private async void ResetEngagedRestartPolicyButton_Click(object sender, RoutedEventArgs e)
     {
         var confirmation = new ContentDialog
         {
@@ -110,7 +110,7 @@ public sealed partial class MainWindow : Window
         await LoadUpdateEngagedRestartPolicyAsync();
     }
 
-    private async void UpdateAutoRestartDeadlinePolicyResetButton_Click(object sender, RoutedEventArgs e)
+    private async void ResetAutoRestartDeadlinePolicyButton_Click(object sender, RoutedEventArgs e)
     {
         var confirmation = new ContentDialog
         {
@@ -132,7 +132,7 @@ public sealed partial class MainWindow : Window
         await LoadUpdateAutoRestartDeadlinePolicyAsync();
     }
 
-    private async void UpdateMaintenanceWindowPolicyResetButton_Click(object sender, RoutedEventArgs e)
+    private async void ResetMaintenanceWindowPolicyButton_Click(object sender, RoutedEventArgs e)
     {
         var confirmation = new ContentDialog
         {
@@ -154,7 +154,7 @@ public sealed partial class MainWindow : Window
         await LoadUpdateMaintenanceWindowPolicyAsync();
     }
 
-    private async void UpdateMaintenanceSchedulerPolicyResetButton_Click(object sender, RoutedEventArgs e)
+    private async void ResetMaintenanceWakePolicyButton_Click(object sender, RoutedEventArgs e)
     {
         var confirmation = new ContentDialog
         {

@@ -33,7 +33,7 @@ namespace SysDiagWinUI3Preview;
 
 public sealed partial class MainWindow : Window
 {
-    private async void ConfirmResetAutomaticUpdatePolicy_Click(object sender, RoutedEventArgs e)
+    private async void ResetUpdatePolicyButton_Click(object sender, RoutedEventArgs e)
     {
         // DefaultButton is Close, so pressing Enter on the dialog cancels instead of resetting.
         var dialog = new ContentDialog
@@ -59,7 +59,7 @@ public sealed partial class MainWindow : Window
         }
     }
 
-    private async void ConfirmResetClassicExperience_Click(object sender, RoutedEventArgs e)
+    private async void ResetUpdateExperiencePolicyButton_Click(object sender, RoutedEventArgs e)
     {
         var dialog = new ContentDialog
         {
@@ -84,7 +84,7 @@ public sealed partial class MainWindow : Window
         }
     }
 
-    private async void ConfirmResetServerPolicy_Click(object sender, RoutedEventArgs e)
+    private async void ResetUpdateServerPolicyButton_Click(object sender, RoutedEventArgs e)
     {
         var dialog = new ContentDialog
         {
@@ -105,7 +105,7 @@ public sealed partial class MainWindow : Window
         }
     }
 
-    private async void ConfirmResetRestartNotificationPolicy_Click(object sender, RoutedEventArgs e)
+    private async void ResetRestartNotificationPolicyButton_Click(object sender, RoutedEventArgs e)
     {
         var dialog = new ContentDialog
         {

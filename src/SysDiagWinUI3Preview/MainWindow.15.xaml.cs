@@ -10,12 +10,11 @@ namespace SysDiagWinUI3Preview;
 public sealed partial class MainWindow : Window
 {
     /// <summary>
-    /// Runs on every selection change. The request is read from the controls before the dialog
-    /// opens, so it holds the values present when the change fired.
+    /// The request is read from the controls before the dialog opens.
     /// </summary>
-    private async void UpdateAutoRestartDeadlinePolicyChanged(object sender, SelectionChangedEventArgs e)
+    private async void SaveAutoRestartDeadlinePolicyButton_Click(object sender, RoutedEventArgs e)
     {
-        var requested = new WinUpdates.UpdateAutoRestartDeadlinePolicySettings(ToNullablePolicy(ReadComboTag(AutoRestartDeadlinePolicy, -1)), ReadNumberBox(AutoRestartQualityDeadlineDays, 7), ReadNumberBox(AutoRestartFeatureDeadlineDays, 7));
+        var requested = ReadAutoRestartDeadlinePolicySettings();
         // Close is the default button, so pressing Enter cancels instead of writing policy.
         ContentDialog dialog = new()
         {
@@ -40,7 +39,10 @@ public sealed partial class MainWindow : Window
         await LoadUpdateAutoRestartDeadlinePolicyAsync();
     }
 
-    private async void DeliveryOptimizationModeChanged(object sender, SelectionChangedEventArgs e)
+    private WinUpdates.UpdateAutoRestartDeadlinePolicySettings ReadAutoRestartDeadlinePolicySettings() =>
+        new WinUpdates.UpdateAutoRestartDeadlinePolicySettings(ToNullablePolicy(ReadComboTag(AutoRestartDeadlinePolicy, -1)), ReadNumberBox(AutoRestartQualityDeadlineDays, 7), ReadNumberBox(AutoRestartFeatureDeadlineDays, 7));
+
+    private async void SaveDeliveryOptimizationButton_Click(object sender, RoutedEventArgs e)
     {
         int mode = ReadComboTag(DeliveryOptimizationMode, -1);
         // The fallback tag is -1, and any negative value is sent as null instead of as a mode.
@@ -64,11 +66,11 @@ public sealed partial class MainWindow : Window
         await LoadDeliveryOptimizationAsync();
     }
 
-    private async void UpdateEngagedRestartPolicyChanged(object sender, RoutedEventArgs e)
+    private async void SaveEngagedRestartPolicyButton_Click(object sender, RoutedEventArgs e)
     {
         // The second argument of each ReadNumberBox call is its default: 7 transition days, 2
         // snooze days and 0 deadline days, the same for quality and feature updates.
-        var requested = new WinUpdates.UpdateEngagedRestartPolicySettings(ToNullablePolicy(ReadComboTag(EngagedRestartPolicy, -1)), ReadNumberBox(QualityEngagedTransitionDays, 7), ReadNumberBox(QualityEngagedSnoozeDays, 2), ReadNumberBox(QualityEngagedDeadlineDays, 0), ReadNumberBox(FeatureEngagedTransitionDays, 7), ReadNumberBox(FeatureEngagedSnoozeDays, 2), ReadNumberBox(FeatureEngagedDeadlineDays, 0));
+        var requested = ReadEngagedRestartPolicySettings();
         ContentDialog dialog = new()
         {
             XamlRoot = RootGrid.XamlRoot,
@@ -88,7 +90,10 @@ public sealed partial class MainWindow : Window
         await LoadUpdateEngagedRestartPolicyAsync();
     }
 
-    private async void UpdateMaintenanceSchedulerPolicyChanged(object sender, SelectionChangedEventArgs e)
+    private WinUpdates.UpdateEngagedRestartPolicySettings ReadEngagedRestartPolicySettings() =>
+        new WinUpdates.UpdateEngagedRestartPolicySettings(ToNullablePolicy(ReadComboTag(EngagedRestartPolicy, -1)), ReadNumberBox(QualityEngagedTransitionDays, 7), ReadNumberBox(QualityEngagedSnoozeDays, 2), ReadNumberBox(QualityEngagedDeadlineDays, 0), ReadNumberBox(FeatureEngagedTransitionDays, 7), ReadNumberBox(FeatureEngagedSnoozeDays, 2), ReadNumberBox(FeatureEngagedDeadlineDays, 0));
+
+    private async void SaveMaintenanceWakePolicyButton_Click(object sender, RoutedEventArgs e)
     {
         int wake = ReadComboTag(MaintenanceWakePolicy, -1);
         // As with the delivery mode, a negative tag is sent as null.
@@ -112,12 +117,12 @@ public sealed partial class MainWindow : Window
         await LoadUpdateMaintenanceSchedulerPolicyAsync();
     }
 
-    private async void UpdateMaintenanceWindowPolicyChanged(object sender, RoutedEventArgs e)
+    private async void SaveMaintenanceWindowPolicyButton_Click(object sender, RoutedEventArgs e)
     {
         // IsChecked is a bool?, so == true treats an indeterminate check box as false. The last
         // two fields are copied from the most recently loaded settings, and are false and empty
         // before any load.
-        var requested = new WinUpdates.UpdateMaintenanceWindowPolicySettings(ConfigureMaintenanceWindowPolicy.IsChecked == true, MaintenanceWindowEnabledSwitch.IsOn, ReadComboTag(MaintenanceWindowUpdateActions, 1), FormatDatePickerValue(MaintenanceWindowStartDate), FormatTimePickerValue(MaintenanceWindowStartTime), ReadNumberBox(MaintenanceWindowDurationHours, 2), ReadComboTag(MaintenanceWindowRepeatSchedule, 1), MaintenanceWindowWeeklySunday.IsChecked == true, MaintenanceWindowWeeklyMonday.IsChecked == true, MaintenanceWindowWeeklyTuesday.IsChecked == true, MaintenanceWindowWeeklyWednesday.IsChecked == true, MaintenanceWindowWeeklyThursday.IsChecked == true, MaintenanceWindowWeeklyFriday.IsChecked == true, MaintenanceWindowWeeklySaturday.IsChecked == true, ReadComboTag(MaintenanceWindowMonthlySchedule, 1), ReadNumberBox(MaintenanceWindowMonthlyDay, 1), ReadComboTag(MaintenanceWindowMonthlyOccurrence, 1), ReadComboTag(MaintenanceWindowMonthlyDayOfWeek, 1), updateMaintenanceWindowPolicySettings?.SupportedOnCurrentOs ?? false, updateMaintenanceWindowPolicySettings?.SupportText ?? string.Empty);
+        var requested = ReadMaintenanceWindowPolicySettings();
         ContentDialog dialog = new()
         {
             XamlRoot = RootGrid.XamlRoot,
@@ -138,4 +143,7 @@ public sealed partial class MainWindow : Window
         updateMaintenanceWindowPolicyLoaded = false;
         await LoadUpdateMaintenanceWindowPolicyAsync();
     }
+
+    private WinUpdates.UpdateMaintenanceWindowPolicySettings ReadMaintenanceWindowPolicySettings() =>
+        new WinUpdates.UpdateMaintenanceWindowPolicySettings(ConfigureMaintenanceWindowPolicy.IsChecked == true, MaintenanceWindowEnabledSwitch.IsOn, ReadComboTag(MaintenanceWindowUpdateActions, 1), FormatDatePickerValue(MaintenanceWindowStartDate), FormatTimePickerValue(MaintenanceWindowStartTime), ReadNumberBox(MaintenanceWindowDurationHours, 2), ReadComboTag(MaintenanceWindowRepeatSchedule, 1), MaintenanceWindowWeeklySunday.IsChecked == true, MaintenanceWindowWeeklyMonday.IsChecked == true, MaintenanceWindowWeeklyTuesday.IsChecked == true, MaintenanceWindowWeeklyWednesday.IsChecked == true, MaintenanceWindowWeeklyThursday.IsChecked == true, MaintenanceWindowWeeklyFriday.IsChecked == true, MaintenanceWindowWeeklySaturday.IsChecked == true, ReadComboTag(MaintenanceWindowMonthlySchedule, 1), ReadNumberBox(MaintenanceWindowMonthlyDay, 1), ReadComboTag(MaintenanceWindowMonthlyOccurrence, 1), ReadComboTag(MaintenanceWindowMonthlyDayOfWeek, 1), updateMaintenanceWindowPolicySettings?.SupportedOnCurrentOs ?? false, updateMaintenanceWindowPolicySettings?.SupportText ?? string.Empty);
 }

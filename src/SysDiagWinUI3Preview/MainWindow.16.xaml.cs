@@ -46,16 +46,11 @@ public sealed partial class MainWindow : Window
         await LoadUpdateSourcesAsync();
     }
 
-    private async void SaveUserUpdatePolicyButton_Click(object sender, RoutedEventArgs e)
+    private async void SaveUpdateUserPolicyButton_Click(object sender, RoutedEventArgs e)
     {
         // -1 is the fallback when a combo yields no tag. The access mode has no unset value and
         // falls back to 0.
-        var requested = new UpdateUserPolicySettings(
-            ToNullablePolicy(ReadComboTag(UserRemoveWindowsUpdateFeaturesPolicy, -1)),
-            ToNullablePolicy(ReadComboTag(UserDisableWindowsUpdateAccessPolicy, -1)),
-            ReadComboTag(UserDisableWindowsUpdateAccessMode, 0),
-            ToNullablePolicy(ReadComboTag(UserHideInstallUpdatesAndShutdownPolicy, -1)),
-            ToNullablePolicy(ReadComboTag(UserDefaultShutdownUpdateOptionPolicy, -1)));
+        var requested = ReadUpdateUserPolicySettings();
 
         var confirm = new ContentDialog
         {
@@ -72,7 +67,7 @@ public sealed partial class MainWindow : Window
 
         // Both the user policy and the automatic update settings are reread after the write,
         // whether it succeeded or failed.
-        var result = await Task.Run(() => UpdateUserPolicyService.ApplyCurrentUserPolicy(requested));
+        var result = await Task.Run(() => new UpdateUserPolicyJob { requested = requested }.Apply());
         ShowUpdateSettingsStatus(result.Result, result.Success ? InfoBarSeverity.Success : InfoBarSeverity.Error);
         updateUserPolicyLoaded = false;
         updateSettingsLoaded = false;
@@ -80,9 +75,39 @@ public sealed partial class MainWindow : Window
         await LoadAutomaticUpdateSettingsAsync();
     }
 
-    private async void SaveUpdateSettingsButton_Click(object sender, RoutedEventArgs e)
+    private UpdateUserPolicySettings ReadUpdateUserPolicySettings() =>
+        new UpdateUserPolicySettings(
+            ToNullablePolicy(ReadComboTag(UserRemoveWindowsUpdateFeaturesPolicy, -1)),
+            ToNullablePolicy(ReadComboTag(UserDisableWindowsUpdateAccessPolicy, -1)),
+            ReadComboTag(UserDisableWindowsUpdateAccessMode, 0),
+            ToNullablePolicy(ReadComboTag(UserHideInstallUpdatesAndShutdownPolicy, -1)),
+            ToNullablePolicy(ReadComboTag(UserDefaultShutdownUpdateOptionPolicy, -1)));
+
+    private async void SaveUpdateServerPolicyButton_Click(object sender, RoutedEventArgs e)
     {
-        var requested = new UpdateServerPolicySettings(
+        var requested = ReadUpdateServerPolicySettings();
+
+        var confirm = new ContentDialog
+        {
+            XamlRoot = RootGrid.XamlRoot,
+            Title = "Save WSUS/source policy?",
+            Content = "This writes local computer policy values for WSUS, update source selection and detection frequency. Domain or MDM policy can override them.",
+            PrimaryButtonText = "Save",
+            CloseButtonText = "Cancel",
+            DefaultButton = ContentDialogButton.Close
+        };
+
+        if (await confirm.ShowAsync() != ContentDialogResult.Primary)
+            return;
+
+        var result = await Task.Run(() => new UpdateServerPolicyJob { requested = requested }.Apply());
+        ShowUpdateSettingsStatus(result.Result, result.Success ? InfoBarSeverity.Success : InfoBarSeverity.Error);
+        updateServerPolicyLoaded = false;
+        await LoadUpdateServerPolicyAsync();
+    }
+
+    private UpdateServerPolicySettings ReadUpdateServerPolicySettings() =>
+        new UpdateServerPolicySettings(
             ConfigureWsusServerPolicy.IsChecked == true,
             WsusServerTextBox.Text.Trim(),
             WsusStatusServerTextBox.Text.Trim(),
@@ -101,25 +126,6 @@ public sealed partial class MainWindow : Window
             ReadComboTag(OtherUpdateSourcePolicy, 1),
             ConfigureDetectionFrequencyPolicy.IsChecked == true,
             ReadNumberBox(DetectionFrequencyHours, 22));
-
-        var confirm = new ContentDialog
-        {
-            XamlRoot = RootGrid.XamlRoot,
-            Title = "Save WSUS/source policy?",
-            Content = "This writes local computer policy values for WSUS, update source selection and detection frequency. Domain or MDM policy can override them.",
-            PrimaryButtonText = "Save",
-            CloseButtonText = "Cancel",
-            DefaultButton = ContentDialogButton.Close
-        };
-
-        if (await confirm.ShowAsync() != ContentDialogResult.Primary)
-            return;
-
-        var result = await Task.Run(() => UpdateServerPolicyService.ApplyWindowsUpdatePolicy(requested));
-        ShowUpdateSettingsStatus(result.Result, result.Success ? InfoBarSeverity.Success : InfoBarSeverity.Error);
-        updateServerPolicyLoaded = false;
-        await LoadUpdateServerPolicyAsync();
-    }
     #endregion
 
     private async Task SetSelectedStartupEntryEnabledAsync(bool enabled)

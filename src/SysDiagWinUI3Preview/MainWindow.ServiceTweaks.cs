@@ -17,26 +17,12 @@ public sealed partial class MainWindow
     /// This saves the restart notification policy after the user confirms, then reloads the values
     /// shown in the panel.
     /// </summary>
-    private async void ApplyUpdateRestartNotificationPolicyAsync()
+    private async void SaveRestartNotificationPolicyButton_Click(object sender, RoutedEventArgs e)
     {
         // Each policy combo falls back to -1 when it has no readable tag. The number boxes and
         // schedule combos have their own fallbacks, such as 15 minutes for the auto-reboot
         // reminder.
-        var requested = new WinUpdates.UpdateRestartNotificationPolicySettings(
-            ToNullablePolicy(ReadComboTag(AlwaysAutoRebootPolicy, -1)),
-            ReadNumberBox(AlwaysAutoRebootMinutes, 15),
-            ToNullablePolicy(ReadComboTag(RebootRelaunchPolicy, -1)),
-            ReadNumberBox(RebootRelaunchMinutes, 10),
-            ToNullablePolicy(ReadComboTag(RebootWarningPolicy, -1)),
-            ReadNumberBox(RebootWarningMinutes, 5),
-            ToNullablePolicy(ReadComboTag(RescheduleWaitPolicy, -1)),
-            ReadNumberBox(RescheduleWaitMinutes, 10),
-            ToNullablePolicy(ReadComboTag(RequiredRestartDismissalPolicy, -1)),
-            ToNullablePolicy(ReadComboTag(AutoRestartNotificationSchedulePolicy, -1)),
-            ToNullablePolicy(ReadComboTag(DisableAutoRestartNotificationsPolicy, -1)),
-            ConfigureRestartWarningSchedule.IsChecked == true,
-            ReadComboTag(ScheduleRestartWarningHours, 4),
-            ReadComboTag(ScheduleImminentRestartWarningMinutes, 15));
+        var requested = ReadRestartNotificationPolicySettings();
 
         // WinUI 3 needs XamlRoot before a ContentDialog can be shown. Close is the default button,
         // so pressing Enter cancels instead of writing policy.
@@ -68,11 +54,28 @@ public sealed partial class MainWindow
         await LoadUpdateRestartNotificationPolicyAsync();
     }
 
+    private WinUpdates.UpdateRestartNotificationPolicySettings ReadRestartNotificationPolicySettings() =>
+        new WinUpdates.UpdateRestartNotificationPolicySettings(
+            ToNullablePolicy(ReadComboTag(AlwaysAutoRebootPolicy, -1)),
+            ReadNumberBox(AlwaysAutoRebootMinutes, 15),
+            ToNullablePolicy(ReadComboTag(RebootRelaunchPolicy, -1)),
+            ReadNumberBox(RebootRelaunchMinutes, 10),
+            ToNullablePolicy(ReadComboTag(RebootWarningPolicy, -1)),
+            ReadNumberBox(RebootWarningMinutes, 5),
+            ToNullablePolicy(ReadComboTag(RescheduleWaitPolicy, -1)),
+            ReadNumberBox(RescheduleWaitMinutes, 10),
+            ToNullablePolicy(ReadComboTag(RequiredRestartDismissalPolicy, -1)),
+            ToNullablePolicy(ReadComboTag(AutoRestartNotificationSchedulePolicy, -1)),
+            ToNullablePolicy(ReadComboTag(DisableAutoRestartNotificationsPolicy, -1)),
+            ConfigureRestartWarningSchedule.IsChecked == true,
+            ReadComboTag(ScheduleRestartWarningHours, 4),
+            ReadComboTag(ScheduleImminentRestartWarningMinutes, 15));
+
     /// <summary>
     /// This saves the classic WindowsUpdate.admx experience policies. Every field is optional and
     /// comes from a tag-coded combo box.
     /// </summary>
-    private async void ApplyUpdateExperiencePolicyAsync()
+    private async void SaveUpdateExperiencePolicyButton_Click(object sender, RoutedEventArgs e)
     {
         var requested = new WinUpdates.UpdateExperiencePolicySettings(
             ToNullablePolicy(ReadComboTag(HideInstallUpdatesAndShutdownPolicy, -1)),
@@ -112,7 +115,7 @@ public sealed partial class MainWindow
     /// This saves the main local update policy, which covers active hours, the install schedule,
     /// the target release, deadlines, pauses and deferrals.
     /// </summary>
-    private async void ApplyUpdatePolicyAsync()
+    private async void SaveUpdatePolicyButton_Click(object sender, RoutedEventArgs e)
     {
         // Read once because it decides both the preview value and whether the branch readiness
         // level is sent at all.

@@ -345,13 +345,17 @@ public sealed partial class MainWindow : Window
         }
     }
 
-    /// <summary>The settings tab reads the update sources the first time it is shown.</summary>
+    /// <summary>The settings tab reads the update sources and the settings cards the first time it is shown.</summary>
     private async void UpdateTabs_SelectionChanged(object sender, SelectionChangedEventArgs e)
     {
-        if (UpdateTabs.SelectedItem == UpdateSettingsTab && !updateSourcesLoaded)
+        if (UpdateTabs.SelectedItem != UpdateSettingsTab)
+            return;
+        if (!updateSourcesLoaded)
         {
             await LoadUpdateSourcesAsync();
         }
+
+        await LoadUpdateSettingsCardsAsync();
     }
 
     private async Task LoadUpdateSourcesAsync()
