@@ -101,50 +101,17 @@ public sealed partial class MainWindow : Window
             return;
         updatePolicyLoaded = await LoadPolicyCardAsync(new UpdatePolicyConfiguration().Load, s =>
         {
+            ShowSettings(s);
             ConfigureUpdateActiveHours.IsChecked = s.ConfigureActiveHours;
             UpdateActiveHoursStart.Value = s.ActiveHoursStart;
             UpdateActiveHoursEnd.Value = s.ActiveHoursEnd;
-            SelectComboTag(DriverUpdatePolicy, s.DriverUpdatePolicy);
-            SelectComboTag(SignedInRestartPolicy, s.SignedInRestartPolicy);
-            SelectComboTag(OptionalContentPolicy, s.OptionalContentPolicy);
-            SelectComboTag(MeteredDownloadPolicy, s.MeteredDownloadPolicy);
-            SelectComboTag(PauseUpdatesAccessPolicy, s.PauseUpdatesAccessPolicy);
-            SelectComboTag(WindowsUpdateUxAccessPolicy, s.WindowsUpdateUxAccessPolicy);
-            SelectComboTag(UpdateNotificationLevelPolicy, s.UpdateNotificationLevelPolicy);
             ConfigureActiveHoursMaxRange.IsChecked = s.ActiveHoursMaxRange != null;
-            ActiveHoursMaxRangePolicy.Value = s.ActiveHoursMaxRange ?? 18;
-            SelectComboTag(NotificationActiveHoursOnlyPolicy, s.NotificationActiveHoursOnlyPolicy);
-            SelectComboTag(EduRestartPolicy, s.EduRestartPolicy);
-            SelectComboTag(TemporaryEnterpriseFeatureControlPolicy, s.TemporaryEnterpriseFeatureControlPolicy);
-            SelectComboTag(AutomaticUpdatePolicy, s.AutomaticUpdatePolicy);
-            SelectComboTag(MicrosoftUpdateServicePolicy, s.MicrosoftUpdateServicePolicy);
-            SelectComboTag(ScheduledInstallDayPolicy, s.ScheduledInstallDay);
-            ScheduledInstallTimePolicy.Value = s.ScheduledInstallTime;
-            ScheduledInstallEveryWeekPolicy.IsChecked = s.ScheduledInstallEveryWeek;
-            ScheduledInstallFirstWeekPolicy.IsChecked = s.ScheduledInstallFirstWeek;
-            ScheduledInstallSecondWeekPolicy.IsChecked = s.ScheduledInstallSecondWeek;
-            ScheduledInstallThirdWeekPolicy.IsChecked = s.ScheduledInstallThirdWeek;
-            ScheduledInstallFourthWeekPolicy.IsChecked = s.ScheduledInstallFourthWeek;
-            ConfigureTargetRelease.IsChecked = s.ConfigureTargetRelease;
             TargetUpdateProductVersion.Text = s.TargetProductVersion;
             TargetUpdateReleaseVersion.Text = s.TargetReleaseVersion;
-            SelectComboTag(DisableSafeguardsPolicy, s.DisableSafeguardsPolicy);
-            SelectComboTag(PreviewBuildsPolicy, s.PreviewBuildsPolicy);
-            SelectComboTag(BranchReadinessLevelPolicy, s.BranchReadinessLevel ?? 8);
-            ConfigureQualityDeadline.IsChecked = s.ConfigureQualityDeadline;
-            QualityDeadlineDays.Value = s.QualityDeadlineDays;
-            QualityDeadlineGraceDays.Value = s.QualityDeadlineGraceDays;
-            QualityDeadlineNoAutoReboot.IsChecked = s.QualityDeadlineNoAutoReboot;
-            ConfigureFeatureDeadline.IsChecked = s.ConfigureFeatureDeadline;
-            FeatureDeadlineDays.Value = s.FeatureDeadlineDays;
-            FeatureDeadlineGraceDays.Value = s.FeatureDeadlineGraceDays;
-            FeatureDeadlineNoAutoReboot.IsChecked = s.FeatureDeadlineNoAutoReboot;
             ConfigureQualityPauseStart.IsChecked = SetDate(QualityPauseStartDate, s.QualityPauseStartDate);
             ConfigureFeaturePauseStart.IsChecked = SetDate(FeaturePauseStartDate, s.FeaturePauseStartDate);
             ConfigureQualityDeferral.IsChecked = s.QualityDeferralDays != null;
-            QualityDeferralDays.Value = s.QualityDeferralDays ?? 0;
             ConfigureFeatureDeferral.IsChecked = s.FeatureDeferralDays != null;
-            FeatureDeferralDays.Value = s.FeatureDeferralDays ?? 0;
             RefreshUpdatePolicyCard();
         }, null, "Windows Update policy");
     }
@@ -182,20 +149,7 @@ public sealed partial class MainWindow : Window
             return;
         updateRestartNotificationPolicyLoaded = await LoadPolicyCardAsync(new UpdateRestartNotificationPolicyConfiguration().Load, s =>
         {
-            SelectComboTag(AlwaysAutoRebootPolicy, s.AlwaysAutoRebootPolicy);
-            AlwaysAutoRebootMinutes.Value = s.AlwaysAutoRebootMinutes;
-            SelectComboTag(RebootRelaunchPolicy, s.RebootRelaunchPolicy);
-            RebootRelaunchMinutes.Value = s.RebootRelaunchMinutes;
-            SelectComboTag(RebootWarningPolicy, s.RebootWarningPolicy);
-            RebootWarningMinutes.Value = s.RebootWarningMinutes;
-            SelectComboTag(RescheduleWaitPolicy, s.RescheduleWaitPolicy);
-            RescheduleWaitMinutes.Value = s.RescheduleWaitMinutes;
-            SelectComboTag(RequiredRestartDismissalPolicy, s.RequiredRestartDismissalPolicy);
-            SelectComboTag(AutoRestartNotificationSchedulePolicy, s.AutoRestartNotificationSchedulePolicy);
-            SelectComboTag(DisableAutoRestartNotificationsPolicy, s.DisableAutoRestartNotificationsPolicy);
-            ConfigureRestartWarningSchedule.IsChecked = s.ConfigureRestartWarningSchedule;
-            SelectComboTag(ScheduleRestartWarningHours, s.ScheduleRestartWarningHours);
-            SelectComboTag(ScheduleImminentRestartWarningMinutes, s.ScheduleImminentRestartWarningMinutes);
+            ShowSettings(s);
             UpdateRestartNotificationPolicyControl_Changed(this, null!);
         }, RestartNotificationPolicySummaryText, "Restart notification policy");
     }
@@ -240,9 +194,7 @@ public sealed partial class MainWindow : Window
             return;
         updateAutoRestartDeadlinePolicyLoaded = await LoadPolicyCardAsync(new UpdateAutoRestartDeadlinePolicyConfiguration().Load, s =>
         {
-            SelectComboTag(AutoRestartDeadlinePolicy, s.AutoRestartDeadlinePolicy);
-            AutoRestartQualityDeadlineDays.Value = s.QualityDeadlineDays;
-            AutoRestartFeatureDeadlineDays.Value = s.FeatureDeadlineDays;
+            ShowSettings(s, "AutoRestart");
             UpdateAutoRestartDeadlinePolicyControl_Changed(this, null!);
         }, AutoRestartDeadlinePolicySummaryText, "Auto-restart deadline policy");
     }
@@ -260,25 +212,9 @@ public sealed partial class MainWindow : Window
         updateMaintenanceWindowPolicyLoaded = await LoadPolicyCardAsync(new UpdateMaintenanceWindowPolicyConfiguration().Load, s =>
         {
             updateMaintenanceWindowPolicySettings = s;
-            MaintenanceWindowSupportText.Text = s.SupportText;
+            ShowSettings(s, "MaintenanceWindow");
             ConfigureMaintenanceWindowPolicy.IsChecked = s.ConfigurePolicy;
             MaintenanceWindowEnabledSwitch.IsOn = s.Enabled;
-            SelectComboTag(MaintenanceWindowUpdateActions, s.UpdateActions);
-            SetDate(MaintenanceWindowStartDate, s.StartDate);
-            MaintenanceWindowStartTime.Time = TimeSpan.TryParse(s.StartTime, CultureInfo.InvariantCulture, out TimeSpan time) ? time : TimeSpan.FromHours(3);
-            MaintenanceWindowDurationHours.Value = s.DurationHours;
-            SelectComboTag(MaintenanceWindowRepeatSchedule, s.RepeatSchedule);
-            MaintenanceWindowWeeklySunday.IsChecked = s.WeeklySunday;
-            MaintenanceWindowWeeklyMonday.IsChecked = s.WeeklyMonday;
-            MaintenanceWindowWeeklyTuesday.IsChecked = s.WeeklyTuesday;
-            MaintenanceWindowWeeklyWednesday.IsChecked = s.WeeklyWednesday;
-            MaintenanceWindowWeeklyThursday.IsChecked = s.WeeklyThursday;
-            MaintenanceWindowWeeklyFriday.IsChecked = s.WeeklyFriday;
-            MaintenanceWindowWeeklySaturday.IsChecked = s.WeeklySaturday;
-            SelectComboTag(MaintenanceWindowMonthlySchedule, s.MonthlySchedule);
-            MaintenanceWindowMonthlyDay.Value = s.MonthlyDay;
-            SelectComboTag(MaintenanceWindowMonthlyOccurrence, s.MonthlyOccurrence);
-            SelectComboTag(MaintenanceWindowMonthlyDayOfWeek, s.MonthlyDayOfWeek);
             UpdateMaintenanceWindowPolicyControl_Changed(this, null!);
         }, MaintenanceWindowSummaryText, "Maintenance window policy");
     }
@@ -326,24 +262,7 @@ public sealed partial class MainWindow : Window
             return;
         updateServerPolicyLoaded = await LoadPolicyCardAsync(new UpdateServerPolicyConfiguration().Load, s =>
         {
-            ConfigureWsusServerPolicy.IsChecked = s.ConfigureWsusServer;
-            WsusServerTextBox.Text = s.WsusServer;
-            WsusStatusServerTextBox.Text = s.WsusStatusServer;
-            WsusAlternateServerTextBox.Text = s.WsusAlternateServer;
-            WsusFillEmptyContentUrls.IsChecked = s.WsusFillEmptyContentUrls;
-            WsusDoNotEnforceTlsPinning.IsChecked = s.WsusDoNotEnforceTlsPinning;
-            SelectComboTag(WsusProxyBehaviorPolicy, s.WsusProxyBehavior);
-            ConfigureWsusTargetGroupPolicy.IsChecked = s.ConfigureWsusTargetGroup;
-            WsusTargetGroupTextBox.Text = s.WsusTargetGroup;
-            SelectComboTag(WsusTrustedPublisherPolicy, s.WsusTrustedPublisherPolicy);
-            SelectComboTag(WsusInternetFallbackPolicy, s.WsusInternetFallbackPolicy);
-            ConfigureUpdateClassSourcePolicy.IsChecked = s.ConfigureUpdateClassSource;
-            SelectComboTag(FeatureUpdateSourcePolicy, s.FeatureUpdateSource);
-            SelectComboTag(QualityUpdateSourcePolicy, s.QualityUpdateSource);
-            SelectComboTag(DriverUpdateSourcePolicy, s.DriverUpdateSource);
-            SelectComboTag(OtherUpdateSourcePolicy, s.OtherUpdateSource);
-            ConfigureDetectionFrequencyPolicy.IsChecked = s.ConfigureDetectionFrequency;
-            DetectionFrequencyHours.Value = s.DetectionFrequencyHours;
+            ShowSettings(s);
             UpdateServerPolicyControl_Changed(this, null!);
         }, UpdateServerPolicySummaryText, "WSUS/source policy");
     }
@@ -363,11 +282,7 @@ public sealed partial class MainWindow : Window
         if (!updateUserPolicyLoaded)
             updateUserPolicyLoaded = await LoadPolicyCardAsync(new UpdateUserPolicyConfiguration().Load, s =>
             {
-                SelectComboTag(UserRemoveWindowsUpdateFeaturesPolicy, s.RemoveWindowsUpdateFeaturesPolicy);
-                SelectComboTag(UserDisableWindowsUpdateAccessPolicy, s.DisableWindowsUpdateAccessPolicy);
-                SelectComboTag(UserDisableWindowsUpdateAccessMode, s.DisableWindowsUpdateAccessMode);
-                SelectComboTag(UserHideInstallUpdatesAndShutdownPolicy, s.HideInstallUpdatesAndShutdownPolicy);
-                SelectComboTag(UserDefaultShutdownUpdateOptionPolicy, s.DefaultShutdownUpdateOptionPolicy);
+                ShowSettings(s, "User");
                 UpdateUserPolicyControl_Changed(this, null!);
             }, UpdateUserPolicySummaryText, "Current-user policy");
     }
@@ -383,16 +298,33 @@ public sealed partial class MainWindow : Window
         if (!updateExperiencePolicyLoaded)
             updateExperiencePolicyLoaded = await LoadPolicyCardAsync(new UpdateExperiencePolicyConfiguration().Load, s =>
             {
-                SelectComboTag(HideInstallUpdatesAndShutdownPolicy, s.HideInstallUpdatesAndShutdownPolicy);
-                SelectComboTag(DefaultShutdownUpdateOptionPolicy, s.DefaultShutdownUpdateOptionPolicy);
-                SelectComboTag(ElevateNonAdminsPolicy, s.ElevateNonAdminsPolicy);
-                SelectComboTag(AutoInstallMinorUpdatesPolicy, s.AutoInstallMinorUpdatesPolicy);
-                SelectComboTag(RecommendedUpdatesPolicy, s.RecommendedUpdatesPolicy);
-                SelectComboTag(FeaturedSoftwarePolicy, s.FeaturedSoftwarePolicy);
-                SelectComboTag(UpdatePowerManagementPolicy, s.UpdatePowerManagementPolicy);
-                SelectComboTag(DisableDualScanPolicy, s.DisableDualScanPolicy);
+                ShowSettings(s);
                 UpdateExperiencePolicySummaryText.Text = new UpdateExperiencePolicyConfiguration().Summarize(s);
             }, UpdateExperiencePolicySummaryText, "Classic update experience policy");
+    }
+
+    /// <summary>
+    /// Shows each property of a settings record in the control named after it: the card's prefix
+    /// and the name, the name alone, or the name with Policy, TextBox or Switch after it.
+    /// </summary>
+    private void ShowSettings(object settings, string prefix = "")
+    {
+        foreach (var property in settings.GetType().GetProperties())
+        {
+            string name = property.Name;
+            object? value = property.GetValue(settings);
+            switch (new[] { prefix + name, name, name + "Policy", name + "TextBox", name + "Switch" }.Select(RootGrid.FindName).FirstOrDefault(found => found != null))
+            {
+                case ComboBox box: SelectComboTag(box, (int?)value); break;
+                case NumberBox box when value is int number: box.Value = number; break;
+                case CheckBox box: box.IsChecked = value is true; break;
+                case ToggleSwitch toggle: toggle.IsOn = value is true; break;
+                case TextBox box: box.Text = value as string ?? ""; break;
+                case TextBlock text: text.Text = value as string ?? ""; break;
+                case DatePicker picker: SetDate(picker, value as string); break;
+                case TimePicker picker when TimeSpan.TryParse(value as string, CultureInfo.InvariantCulture, out TimeSpan time): picker.Time = time; break;
+            }
+        }
     }
 
     /// <summary>The Tag of the selected item as a number; the fallback with no selection or no numeric tag.</summary>
