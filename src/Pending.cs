@@ -17,7 +17,6 @@ namespace SysDiagWinUI3Preview
     public sealed partial class MainWindow
     {
         private static double AssistantTourImageWidth => throw new NotImplementedException("pending");
-        private string sizeFormat => throw new NotImplementedException("pending");
 
         private readonly ObservableCollection<SupportBundleEntryRow> supportBundleEntryRows = [];
         private bool hasLoadedPower;
@@ -33,7 +32,6 @@ namespace SysDiagWinUI3Preview
         private AssistantAnswer BuildAssistantAnswer(string question) => throw new NotImplementedException("pending");
         private string Explain(string message, string examples) => throw new NotImplementedException("pending");
         private void SetAssistantPanelPose(string poseFile) => throw new NotImplementedException("pending");
-        private static string GetStorageUnitText(ulong bytes, string format) => throw new NotImplementedException("pending");
         private Task LoadPluginsAsync() => throw new NotImplementedException("pending");
         private Task LoadEventsAsync() => throw new NotImplementedException("pending");
         private void SetRemoteBusy(bool busy, string message) => throw new NotImplementedException("pending");
@@ -260,29 +258,7 @@ namespace SysDiagWinUI3Preview
             string Message);
 
         public sealed record SupportBundleEntryRow(string Name, string Size);
-
-        public sealed partial class PartitionRow
-        {
-            public ulong HardDiskSizeBytes => throw new NotImplementedException("pending");
-            public ulong PartitionStartBytes => throw new NotImplementedException("pending");
-            public PartitionStorageEntity StorageEntity => throw new NotImplementedException("pending");
-
-            public sealed class PartitionStorageEntity
-            {
-                public ulong Size => throw new NotImplementedException("pending");
-                public PartitionStorageCapacities Capacities => throw new NotImplementedException("pending");
-            }
-
-            public sealed class PartitionStorageCapacities
-            {
-                public ulong MinimumOperationalSize => throw new NotImplementedException("pending");
-            }
-        }
     }
-}
-
-namespace Hardware
-{
 }
 
 namespace SystemServices.Plugins

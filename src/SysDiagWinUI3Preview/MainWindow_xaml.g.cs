@@ -171,14 +171,14 @@ namespace SysDiagWinUI3Preview
 
         private async global::System.Threading.Tasks.Task<global::System.UInt64?> ReviewPartitionHardDiskSizeAsync(global::SysDiagWinUI3Preview.MainWindow.PartitionRow partition)
         {
-            ulong originalHardDiskBytes = partition.HardDiskSizeBytes > 0 ? partition.HardDiskSizeBytes : partition.PartitionStartBytes + partition.StorageEntity.Size;
-            ulong currentSizeBytes = partition.StorageEntity.Size;
+            ulong originalHardDiskBytes = partition.OffsetBytes + partition.SizeBytes;
+            ulong currentSizeBytes = partition.SizeBytes;
             var sizeLabel = new global::Microsoft.UI.Xaml.Controls.TextBlock
             {
                 Text = "Hard-disk size",
                 FontWeight = global::Microsoft.UI.Text.FontWeights.SemiBold
             };
-            double currentMinimumMb = Math.Ceiling(partition.StorageEntity.Capacities.MinimumOperationalSize / (1024d * 1024d));
+            double currentMinimumMb = Math.Ceiling((partition.SupportedSizeMinBytes ?? 0) / (1024d * 1024d));
             double defaultMb = Math.Max(currentMinimumMb, Math.Ceiling(currentSizeBytes / (1024d * 1024d)));
             var sizeBox = new global::Microsoft.UI.Xaml.Controls.NumberBox
             {
@@ -191,7 +191,7 @@ namespace SysDiagWinUI3Preview
             var sizeFormatText = new global::Microsoft.UI.Xaml.Controls.TextBlock
             {
                 Foreground = (global::Microsoft.UI.Xaml.Media.Brush)global::Microsoft.UI.Xaml.Application.Current.Resources["TextFillColorSecondaryBrush"],
-                Text = $"Currently {GetStorageUnitText(currentSizeBytes, sizeFormat)} | {GetStorageUnitText(originalHardDiskBytes, sizeFormat)} hard disk"
+                Text = $"Currently {FormatBytes(currentSizeBytes)} | {FormatBytes(originalHardDiskBytes)} hard disk"
             };
             var warning = new global::Microsoft.UI.Xaml.Controls.TextBlock
             {
@@ -234,9 +234,9 @@ namespace SysDiagWinUI3Preview
                     await ShowDiskManagerResultDialogAsync("Hard-disk size too large", "The requested hard-disk size cannot be represented.");
                     continue;
                 }
-                if (requestedHardDiskBytes < partition.StorageEntity.Capacities.MinimumOperationalSize)
+                if (requestedHardDiskBytes < (partition.SupportedSizeMinBytes ?? 0))
                 {
-                    await ShowDiskManagerResultDialogAsync("Requested size below minimum", GetStorageUnitText(partition.StorageEntity.Capacities.MinimumOperationalSize, sizeFormat) + " is the minimum operational size.");
+                    await ShowDiskManagerResultDialogAsync("Requested size below minimum", FormatBytes(partition.SupportedSizeMinBytes ?? 0) + " is the minimum operational size.");
                     continue;
                 }
                 if (originalHardDiskBytes > currentSizeBytes && requestedHardDiskBytes >= originalHardDiskBytes)
