@@ -117,7 +117,7 @@ public sealed partial class MainWindow : Window
             ? $"Reloaded all errors from the last {ErrorNotificationReader.HistoryDays} days."
             : result.UsedCommittedCutoff || result.ScannedAdjacentDays
                 ? $"Rechecked recent windows with the current log state. Scanned {FormatErrorWindow(result.ScanFrom, result.ScanUntil)}."
-                : "New SysDiag install found. Scanned the last retained 30-day best-effort window because no earlier SysDiag scan was akt.";
+                : "New SysDiag install found. Scanned the last retained 30-day best-effort window because no earlier SysDiag scan was kept.";
 
         // The suffix starts with a space so it joins the sentence. It is empty when every file
         // loaded.
