@@ -170,7 +170,7 @@ public static partial class BugcheckErrorDiagnostics
     [GeneratedRegex(@"0x([0-9a-f]{1,8})\s*\(([^)]*)\)", RegexOptions.IgnoreCase)]
     private static partial Regex StopCodePattern();
 
-    [GeneratedRegex(@"[a-z]:\\[^\r\n]*?\.dmp", RegexOptions.IgnoreCase)]
+    [GeneratedRegex(@"(?:[a-z]:)?[\\/][^\r\n,()]*?\.dmp", RegexOptions.IgnoreCase)]
     private static partial Regex DumpPattern();
 }
 

@@ -149,7 +149,9 @@ public sealed class ErrorNotificationReader
             List<EventDetail> newest = group.OrderByDescending(e => e.Time).ToList();
             EventDetail latest = newest[0];
             ErrorNotificationCategory category = Classify(latest);
-            string? device = category == ErrorNotificationCategory.StorageOrDrive ? StorageErrorDiagnostics.ParseEventDetail(latest).DeviceName : null;
+            string? device = category == ErrorNotificationCategory.StorageOrDrive
+                ? newest.Select(StorageErrorDiagnostics.ParseEventDetail).FirstOrDefault(detail => detail.DeviceName is not null)?.DeviceName
+                : null;
             return new ErrorNotification(category, latest.LogName, latest.Provider, latest.EventId, latest.Message, latest.Time,
                 newest[^1].Time, latest.Time, newest.Count, device, null, newest.Take(MaxDrillDownEvents).ToList());
         })
