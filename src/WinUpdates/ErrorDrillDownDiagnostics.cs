@@ -36,10 +36,7 @@ public static partial class StorageErrorDiagnostics
 {
     public const string UnattributedDeviceName = "Unattributed";
 
-    private static readonly HashSet<string> Drivers = new(StringComparer.OrdinalIgnoreCase)
-    {
-        "storport", "Microsoft-Windows-StorPort", "stornvme", "storahci", "iaStorA", "iaStorAC", "iaStorV", "nvstor"
-    };
+    private static readonly HashSet<string> Drivers = new(["storport", "Microsoft-Windows-StorPort", "stornvme", "storahci", "iaStorA", "iaStorAC", "iaStorV"], StringComparer.OrdinalIgnoreCase);
 
     public static StorageErrorEventDetail ParseEventDetail(EventDetail detail)
     {
@@ -121,11 +118,9 @@ public static partial class BugcheckErrorDiagnostics
 {
     private static readonly Dictionary<uint, string> StopCodeNames = new()
     {
-        [0x0A] = "IRQL_NOT_LESS_OR_EQUAL", [0x1A] = "MEMORY_MANAGEMENT", [0x3B] = "SYSTEM_SERVICE_EXCEPTION",
-        [0x50] = "PAGE_FAULT_IN_NONPAGED_AREA", [0x7A] = "KERNEL_DATA_INPAGE_ERROR", [0x7E] = "SYSTEM_THREAD_EXCEPTION_NOT_HANDLED",
-        [0x9C] = "MACHINE_CHECK_EXCEPTION", [0x9F] = "DRIVER_POWER_STATE_FAILURE", [0xD1] = "DRIVER_IRQL_NOT_LESS_OR_EQUAL",
-        [0xEF] = "CRITICAL_PROCESS_DIED", [0x116] = "VIDEO_TDR_FAILURE", [0x124] = "WHEA_UNCORRECTABLE_ERROR",
-        [0x133] = "DPC_WATCHDOG_VIOLATION", [0x139] = "KERNEL_SECURITY_CHECK_FAILURE"
+        [0x0A] = "IRQL_NOT_LESS_OR_EQUAL", [0x1A] = "MEMORY_MANAGEMENT", [0x3B] = "SYSTEM_SERVICE_EXCEPTION", [0x50] = "PAGE_FAULT_IN_NONPAGED_AREA",
+        [0x7E] = "SYSTEM_THREAD_EXCEPTION_NOT_HANDLED", [0x9F] = "DRIVER_POWER_STATE_FAILURE", [0xD1] = "DRIVER_IRQL_NOT_LESS_OR_EQUAL",
+        [0x116] = "VIDEO_TDR_FAILURE", [0x124] = "WHEA_UNCORRECTABLE_ERROR", [0x133] = "DPC_WATCHDOG_VIOLATION"
     };
 
     /// <summary>

@@ -60,21 +60,13 @@ public sealed class ErrorNotificationReader
     private const int MaxScanEvents = 2000;
     private static readonly string[] Logs = ["System", "Application"];
 
-    private static readonly HashSet<string> StorageProviders = new(StringComparer.OrdinalIgnoreCase)
-    {
-        "disk", "Ntfs", "Microsoft-Windows-Ntfs", "volmgr", "volsnap", "partmgr", "stornvme", "storahci", "storport",
-        "Microsoft-Windows-StorPort", "iaStorA", "iaStorAC", "iaStorV", "nvstor"
-    };
-
-    private static readonly HashSet<string> GraphicsProviders = new(StringComparer.OrdinalIgnoreCase)
-    {
-        "Display", "nvlddmkm", "amdkmdag", "amdkmdap", "igfx", "igfxn", "dxgkrnl", "Microsoft-Windows-DxgKrnl"
-    };
-
-    private static readonly HashSet<string> InstallationProviders = new(StringComparer.OrdinalIgnoreCase)
-    {
-        "Microsoft-Windows-WindowsUpdateClient", "MsiInstaller", "Microsoft-Windows-Servicing", "Microsoft-Windows-UserPnp", "Microsoft-Windows-DeviceSetupManager"
-    };
+    private static readonly HashSet<string> StorageProviders = new(
+        ["disk", "Ntfs", "Microsoft-Windows-Ntfs", "volmgr", "volsnap", "partmgr", "stornvme", "storahci", "storport", "Microsoft-Windows-StorPort", "iaStorA", "iaStorAC", "iaStorV"],
+        StringComparer.OrdinalIgnoreCase);
+    private static readonly HashSet<string> GraphicsProviders = new(
+        ["Display", "nvlddmkm", "amdkmdag", "amdkmdap", "igfx", "igfxn", "dxgkrnl", "Microsoft-Windows-DxgKrnl"], StringComparer.OrdinalIgnoreCase);
+    private static readonly HashSet<string> InstallationProviders = new(
+        ["Microsoft-Windows-WindowsUpdateClient", "MsiInstaller", "Microsoft-Windows-Servicing", "Microsoft-Windows-UserPnp"], StringComparer.OrdinalIgnoreCase);
 
     private readonly SettingsStore settings;
     private readonly Func<string, string, int, List<EventDetail>> read;
@@ -97,36 +89,19 @@ public sealed class ErrorNotificationReader
         (DateTime from, bool usedCutoff, bool adjacent) = GetWindow(scanAll, until);
         string filter = "(Level=1 or Level=2 or (Level=3 and (Provider[@Name='disk'] or Provider[@Name='Microsoft-Windows-WHEA-Logger'])))";
         (List<EventDetail> events, int failed) = ReadLogs($"*[System[{filter} and {EventLogRecords.Since(from)}]]", MaxScanEvents);
-        Dictionary<string, string?> statuses = [];
         List<ErrorNotification> notifications = Merge(events)
-            .Select(n => n.RelatedStorageDeviceName is { } device
-                ? n with { RelatedStorageStatus = statuses.TryGetValue(device, out string? known) ? known : statuses[device] = StorageErrorDiagnostics.ReadDiskHealth(device) }
-                : n)
+            .Select(n => n with { RelatedStorageStatus = StorageErrorDiagnostics.ReadDiskHealth(n.RelatedStorageDeviceName) })
             .ToList();
         return new(notifications, scanAll, usedCutoff, adjacent, from, until, events.Count, failed);
     }
 
     /// <summary>
-    /// The newest events of one provider and ID in the scan window, at most maxEvents; logs that
-    /// cannot be read add nothing.
+    /// The newest events of one provider and ID in the scan window, at most maxEvents.
     /// </summary>
     public List<EventDetail> GetEventDetails(string provider, int eventId, int maxEvents, bool scanAll)
     {
-        DateTime from = GetWindow(scanAll, DateTime.Now).From;
-        string xpath = $"*[System[Provider[@Name='{provider.Replace("'", "")}'] and EventID={eventId} and {EventLogRecords.Since(from)}]]";
-        List<EventDetail> events = [];
-        foreach (string log in Logs)
-        {
-            try
-            {
-                events.AddRange(read(log, xpath, maxEvents));
-            }
-            catch (Exception)
-            {
-            }
-        }
-
-        return events.Where(e => e.Provider == provider && e.EventId == eventId).OrderByDescending(e => e.Time).Take(maxEvents).ToList();
+        string xpath = $"*[System[Provider[@Name='{provider.Replace("'", "")}'] and EventID={eventId} and {EventLogRecords.Since(GetWindow(scanAll, DateTime.Now).From)}]]";
+        return ReadLogs(xpath, maxEvents).Events.Where(e => e.Provider == provider && e.EventId == eventId).Take(maxEvents).ToList();
     }
 
     /// <summary>
