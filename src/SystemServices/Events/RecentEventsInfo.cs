@@ -55,11 +55,6 @@ public sealed class RecentEventsInfo
     public int WarningCount => Events.Count(e => e.Level == "Warning");
 
     /// <summary>
-    /// The recent events, for pages that show them without the counts (the Overview).
-    /// </summary>
-    public static List<EventDetail> ReadRecent() => new RecentEventsInfo().Events;
-
-    /// <summary>
     /// A header line and one CRLF-ended line per event; times are "yyyy-MM-dd HH:mm:ss", and a
     /// field holding a comma, quote or line break is quoted with its quotes doubled.
     /// </summary>
