@@ -21,15 +21,9 @@ namespace SysDiagWinUI3Preview
 
         private readonly ObservableCollection<SupportBundleEntryRow> supportBundleEntryRows = [];
         private bool hasLoadedPower;
-        private bool hasLoadedReliability;
-        private bool hasLoadedTimeline;
         private bool isLoadingPower;
-        private bool isLoadingReliability;
-        private bool isLoadingTimeline;
 
 
-        private void ApplyCorrelationTimeline(SystemServices.Correlation.ProblemCorrelationTimeline timeline) => throw new NotImplementedException("pending");
-        private void ApplyReliabilityHistory(SystemServices.Reliability.ReliabilityHistoryInfo info) => throw new NotImplementedException("pending");
         private AssistantAnswer BuildAssistantAnswer(string question) => throw new NotImplementedException("pending");
         private string Explain(string message, string examples) => throw new NotImplementedException("pending");
         private void SetAssistantPanelPose(string poseFile) => throw new NotImplementedException("pending");
@@ -57,10 +51,6 @@ namespace SysDiagWinUI3Preview
         private void CreateRemotePackageButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void InspectRemoteBundleButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void ExportSupportBundleButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ReliabilityActionButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ReliabilityFilter_Changed(object sender, object e) => throw new NotImplementedException("pending");
-        private void RefreshReliabilityButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RefreshTimelineButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void UpdateAutoRestartDeadlinePolicyControl_Changed(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
         private void SaveAutoRestartDeadlinePolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void ResetAutoRestartDeadlinePolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
@@ -311,15 +301,6 @@ namespace SysDiagWinUI3Preview
             int Id,
             string Message);
 
-        public sealed record ReliabilityRecordRow(
-            DateTime? TimeGenerated,
-            string Severity,
-            string Category,
-            string ProductName,
-            string SourceName,
-            string EventIdText,
-            string Message);
-
         public sealed record SupportBundleEntryRow(string Name, string Size);
 
         public sealed partial class PartitionRow
@@ -350,17 +331,6 @@ namespace SystemServices.Plugins
 {
     public sealed class CustomCollectorPlugin
     {
-    }
-}
-
-namespace SystemServices.Reliability
-{
-    /// <summary>
-    /// Reads the reliability history when constructed.
-    /// </summary>
-    public sealed class ReliabilityHistoryInfo
-    {
-        public ReliabilityHistoryInfo() => throw new NotImplementedException("pending");
     }
 }
 

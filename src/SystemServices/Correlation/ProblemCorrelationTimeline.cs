@@ -45,6 +45,16 @@ public class ProblemCorrelationTimeline
         BuildInsights();
     }
 
+    /// <summary>
+    /// Builds the timeline from items already collected (de-duplicated as collection does),
+    /// reading no source.
+    /// </summary>
+    internal ProblemCorrelationTimeline(IEnumerable<CorrelationTimelineItem> collected)
+    {
+        foreach (CorrelationTimelineItem item in collected) AddItem(item);
+        BuildInsights();
+    }
+
     private void Collect()
     {
         TryCollect("System event log", () => AddEventLogItems("System", MaximumEventLogItemsPerLog));
@@ -346,7 +356,7 @@ public class ProblemCorrelationTimeline
             .FirstOrDefault();
     }
 
-    private static string? ClassifyEvent(string logName, string provider, int eventId, string message)
+    internal static string? ClassifyEvent(string logName, string provider, int eventId, string message)
     {
         // Substring checks on this text can match the provider, the log name or the message body.
         string text = provider + " " + logName + " " + message;
