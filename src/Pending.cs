@@ -20,7 +20,6 @@ namespace SysDiagWinUI3Preview
         private string sizeFormat => throw new NotImplementedException("pending");
         private WinUpdates.UpdateIssueCatalog UpdateIssueCatalog => throw new NotImplementedException("pending");
 
-        private readonly ObservableCollection<SupportBundleEntryRow> supportBundleEntryRows = [];
         private readonly NetworkIpRepairActionService networkIpRepairActionService = new();
         private PerformanceOverlayWindow? performanceOverlayWindow;
         private SystemServices.Performance.PerformanceDiagnosticsInfo? latestPerformanceDiagnostics;
@@ -83,14 +82,12 @@ namespace SysDiagWinUI3Preview
         private Task LoadHardwareAsync() => throw new NotImplementedException("pending");
         private Task LoadGpuAsync() => throw new NotImplementedException("pending");
         private Task LoadDumpsAsync() => throw new NotImplementedException("pending");
-        private Task LoadPluginsAsync() => throw new NotImplementedException("pending");
         private Task LoadEventsAsync() => throw new NotImplementedException("pending");
         private Task LoadPcieDevicesAsync() => throw new NotImplementedException("pending");
         private Task LoadUpdatesAsync() => throw new NotImplementedException("pending");
         private Task ShowUpdateOperationResultAsync(string title, WinUpdates.UpdateOperationResult result) => throw new NotImplementedException("pending");
         private void ShowUpdateSettingsStatus(string message, InfoBarSeverity severity) => throw new NotImplementedException("pending");
         private void SetPcieBusy(bool busy) => throw new NotImplementedException("pending");
-        private void SetRemoteBusy(bool busy, string message) => throw new NotImplementedException("pending");
         private void SetUpdateOperationBusy(bool busy, string? message = null) => throw new NotImplementedException("pending");
         private void UpdateNetworkAdapterActionButtons() => throw new NotImplementedException("pending");
         private void UpdateNetworkDnsActionButtons() => throw new NotImplementedException("pending");
@@ -112,12 +109,6 @@ namespace SysDiagWinUI3Preview
         private void RefreshEventsButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void ExportEventsButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void CopyEventButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void PluginList_SelectionChanged(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
-        private void RefreshPluginsButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RunPluginButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void CreateRemotePackageButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void InspectRemoteBundleButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ExportSupportBundleButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void DumpList_SelectionChanged(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
         private void AnalyzeDumpsButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void RefreshDumpsButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
@@ -487,8 +478,6 @@ namespace SysDiagWinUI3Preview
             string Description,
             string Details);
 
-        public sealed record SupportBundleEntryRow(string Name, string Size);
-
         public sealed partial class PartitionRow
         {
             public ulong HardDiskSizeBytes => throw new NotImplementedException("pending");
@@ -650,13 +639,6 @@ namespace SystemServices.Performance
     public sealed record PerformanceTraceProfile(string Name, string Mode, string Risk, string Description);
 }
 
-namespace SystemServices.Plugins
-{
-    public sealed class CustomCollectorPlugin
-    {
-    }
-}
-
 namespace SystemServices.Reliability
 {
     /// <summary>
@@ -666,19 +648,6 @@ namespace SystemServices.Reliability
     {
         public ReliabilityHistoryInfo() => throw new NotImplementedException("pending");
     }
-}
-
-namespace SystemServices.Remote
-{
-    public sealed class RemoteDiagnosticsPackage
-    {
-        public RemoteCollectorPackageResult CreateCollectorPackage(string path, string baseDirectory) => throw new NotImplementedException("pending");
-    }
-    public static class RemoteCollectorPackageBuilder
-    {
-        public static RemoteCollectorPackageResult create(string path) => throw new NotImplementedException("pending");
-    }
-    public sealed record RemoteCollectorPackageResult(string FilePath, long SizeBytes, IReadOnlyList<string> Entries);
 }
 
 namespace SystemServices.Repair
@@ -721,30 +690,6 @@ namespace SecurityPosture
     public sealed class SecurityPostureInfo
     {
         public SecurityPostureInfo() => throw new NotImplementedException("pending");
-    }
-}
-
-namespace SupportBundle
-{
-    public sealed class SupportBundlePrivacyOptions
-    {
-        public bool RedactUserName { get; init; }
-        public bool RedactMachineName { get; init; }
-        public bool RedactSerialNumbers { get; init; }
-        public bool RedactIpAddresses { get; init; }
-        public bool RedactFilePaths { get; init; }
-        public bool IncludeCrashDumpSummaries { get; init; }
-        public bool IncludeRawLogs { get; init; }
-    }
-    public sealed record SupportBundleEntry(string Name, long SizeBytes);
-    public sealed record SupportBundleResult(IReadOnlyList<SupportBundleEntry> Entries, IReadOnlyList<string> Warnings);
-    public sealed class SupportBundleExporter
-    {
-        public SupportBundleResult Create(string path, SupportBundlePrivacyOptions options) => throw new NotImplementedException("pending");
-    }
-    public static class SupportBundleServices
-    {
-        public static SupportBundleResult Create(string path, SupportBundlePrivacyOptions options) => throw new NotImplementedException("pending");
     }
 }
 

@@ -109,7 +109,7 @@ namespace SysDiagWinUI3Preview
             await LoadServicesAsync();
         }
 
-        private async void CreateRemoteCollectorPackageButton_Click(object sender, RoutedEventArgs e)
+        private async void CreateRemotePackageButton_Click(object sender, RoutedEventArgs e)
         {
             // The name uses local time to the second, so two packages made in the same second get
             // the same default name.
@@ -137,7 +137,7 @@ namespace SysDiagWinUI3Preview
                 // The package is built on the thread pool so the window stays responsive. The code
                 // after the await runs back on the UI thread.
                 RemoteCollectorPackageResult result =
-                    await Task.Run(() => RemoteCollectorPackageBuilder.create(path));
+                    await Task.Run(() => new RemoteCollectorPackageJob { path = path }.Create());
 
                 RemotePackageStatusText.Text = "Package ready";
                 RemotePackageStatusText.Foreground = HealthyBrush;

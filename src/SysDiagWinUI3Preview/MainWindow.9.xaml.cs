@@ -39,7 +39,7 @@ public sealed partial class MainWindow : Window
 	/// The button is disabled for the whole export and re-enabled in the finally block, so a failed
 	/// export still leaves it usable.
 	/// </summary>
-	private async void OnExportSupportBundleClick(object sender, RoutedEventArgs e)
+	private async void ExportSupportBundleButton_Click(object sender, RoutedEventArgs e)
 	{
 		var path = NativeSaveFileDialog.Show(
 			WindowNative.GetWindowHandle(this),
@@ -75,8 +75,9 @@ public sealed partial class MainWindow : Window
 
 			// Bundle collection runs on a worker thread so the UI thread stays responsive; only
 			// the returned result is touched back on the UI thread.
-			var result = await Task.Run(() => SupportBundle.SupportBundleServices.Create(path, options));
+			var result = await Task.Run(() => new SupportBundleJob { path = path, options = options }.Create());
 			var info = new FileInfo(path);
+			SupportBundleEntryList.ItemsSource = supportBundleEntryRows;
 			supportBundleEntryRows.Clear();
 			foreach (var entry in result.Entries.OrderBy(entry => entry.Name))
 				supportBundleEntryRows.Add(new SupportBundleEntryRow(entry.Name, FormatBytes((ulong)Math.Max(0L, entry.SizeBytes))));
