@@ -18,83 +18,31 @@ namespace SysDiagWinUI3Preview
     {
         private static double AssistantTourImageWidth => throw new NotImplementedException("pending");
         private string sizeFormat => throw new NotImplementedException("pending");
-        private WinUpdates.UpdateIssueCatalog UpdateIssueCatalog => throw new NotImplementedException("pending");
 
-        private readonly NetworkIpRepairActionService networkIpRepairActionService = new();
         private PerformanceOverlayWindow? performanceOverlayWindow;
         private SystemServices.Performance.PerformanceDiagnosticsInfo? latestPerformanceDiagnostics;
-        private Dictionary<string, object>? pendingUpdates;
-        private object? updateState;
-        private object? updateErrors;
         private bool performanceLiveEnabled;
-        private bool hasLoadedNetwork;
         private bool hasLoadedPerformance;
         private bool hasLoadedPower;
         private bool hasLoadedReliability;
-        private bool hasLoadedRepair;
-        private bool hasLoadedSecurity;
-        private bool hasLoadedStartup;
         private bool hasLoadedTimeline;
-        private bool isEditingPcie;
-        private bool isLoadingNetwork;
         private bool isLoadingPerformance;
         private bool isLoadingPower;
         private bool isLoadingReliability;
-        private bool isLoadingRepair;
-        private bool isLoadingSecurity;
-        private bool isLoadingStartup;
         private bool isLoadingTimeline;
-        private bool isRunningNetworkAdapterAction;
-        private bool isRunningNetworkDnsAction;
-        private bool isRunningNetworkFirewallAction;
-        private bool isRunningNetworkIpAction;
-        private bool isRunningNetworkProxyAction;
-        private bool isRunningNetworkRepair;
 
-        private sealed record NetworkRepairDescriptor(string Title, string Description, string Warning);
-
-        private sealed partial class PnpPropertyCopyHandlers
-        {
-            internal ComboBox propertyPicker = null!;
-            internal Button copyButton = null!;
-            internal Button copyPropertyButton = null!;
-        }
 
         private void ApplyCorrelationTimeline(SystemServices.Correlation.ProblemCorrelationTimeline timeline) => throw new NotImplementedException("pending");
-        private void ApplyNetworkInfo(NetworkDiagnosticsInfo info) => throw new NotImplementedException("pending");
         private void ApplyPerformanceDiagnostics(SystemServices.Performance.PerformanceDiagnosticsInfo info) => throw new NotImplementedException("pending");
         private void ApplyReliabilityHistory(SystemServices.Reliability.ReliabilityHistoryInfo info) => throw new NotImplementedException("pending");
-        private void ApplyRepairStatus(SystemServices.Repair.RepairCenterInfo info) => throw new NotImplementedException("pending");
-        private void ApplySecurityPosture(SecurityPosture.SecurityPostureInfo info) => throw new NotImplementedException("pending");
-        private void ApplyStartupAutostart(SystemServices.Startup.StartupAutostartInfo info) => throw new NotImplementedException("pending");
         private AssistantAnswer BuildAssistantAnswer(string question) => throw new NotImplementedException("pending");
         private string Explain(string message, string examples) => throw new NotImplementedException("pending");
         private void SetAssistantPanelPose(string poseFile) => throw new NotImplementedException("pending");
-        private static string FormatPcieActionResult(Hardware.PnpDeviceActionResult? result) => throw new NotImplementedException("pending");
-        private static string FormatNetworkAdapterActionResult(NetworkAdapterActionResult result) => throw new NotImplementedException("pending");
-        private static string FormatNetworkRepairResult(NetworkRepairResult result) => throw new NotImplementedException("pending");
         private static string GetStorageUnitText(ulong bytes, string format) => throw new NotImplementedException("pending");
-        private NetworkRepairDescriptor GetNetworkRepairDescriptor(string operation) => throw new NotImplementedException("pending");
-        private UIElement CreatePciePropertiesTabs(PcieRow device, Hardware.PnpDeviceDetails details, ContentDialog dialog) => throw new NotImplementedException("pending");
-        private double GetPciePropertiesDialogWidth() => throw new NotImplementedException("pending");
-        private List<UpdateRow> GetSelectedVisibleUpdates() => throw new NotImplementedException("pending");
         private Task LoadOverviewAsync() => throw new NotImplementedException("pending");
         private Task LoadHardwareAsync() => throw new NotImplementedException("pending");
         private Task LoadGpuAsync() => throw new NotImplementedException("pending");
-        private Task LoadDumpsAsync() => throw new NotImplementedException("pending");
         private Task LoadEventsAsync() => throw new NotImplementedException("pending");
-        private Task LoadPcieDevicesAsync() => throw new NotImplementedException("pending");
-        private Task LoadUpdatesAsync() => throw new NotImplementedException("pending");
-        private Task ShowUpdateOperationResultAsync(string title, WinUpdates.UpdateOperationResult result) => throw new NotImplementedException("pending");
-        private void ShowUpdateSettingsStatus(string message, InfoBarSeverity severity) => throw new NotImplementedException("pending");
-        private void SetPcieBusy(bool busy) => throw new NotImplementedException("pending");
-        private void SetUpdateOperationBusy(bool busy, string? message = null) => throw new NotImplementedException("pending");
-        private void UpdateNetworkAdapterActionButtons() => throw new NotImplementedException("pending");
-        private void UpdateNetworkDnsActionButtons() => throw new NotImplementedException("pending");
-        private void UpdateNetworkFirewallActionButtons() => throw new NotImplementedException("pending");
-        private void UpdateNetworkIpActionButtons() => throw new NotImplementedException("pending");
-        private void UpdateNetworkProxyActionButtons() => throw new NotImplementedException("pending");
-        private void UpdateStartupActionButtons() => throw new NotImplementedException("pending");
         private void AssistantButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void AssistantButton_Tapped(object sender, TappedRoutedEventArgs e) => throw new NotImplementedException("pending");
         private void AssistantTourOverlay_SizeChanged(object sender, SizeChangedEventArgs e) => throw new NotImplementedException("pending");
@@ -109,50 +57,10 @@ namespace SysDiagWinUI3Preview
         private void RefreshEventsButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void ExportEventsButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void CopyEventButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void DumpList_SelectionChanged(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
-        private void AnalyzeDumpsButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RefreshDumpsButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ExportDumpsButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void CopyDumpReportButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void OpenDumpFolderButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void ReliabilityActionButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void ReliabilityFilter_Changed(object sender, object e) => throw new NotImplementedException("pending");
         private void RefreshReliabilityButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void StartupEntryList_SelectionChanged(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
-        private void RefreshStartupButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void EnableStartupEntryButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void DisableStartupEntryButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void CopyStartupCommandButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void OpenStartupFileButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void SecurityActionButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void SecurityActionFilter_Changed(object sender, object e) => throw new NotImplementedException("pending");
-        private void RefreshSecurityButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void NetworkAdapterList_SelectionChanged(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
-        private void SetManualDnsButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void SetDnsDhcpButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void SetStaticIpv4Button_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void SetIpv4DhcpButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RenewAdapterDhcpButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ToggleNetworkAdapterButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ToggleFirewallProfileButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void EnableAllFirewallProfilesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void SaveManualProxyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void DisableManualProxyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ToggleProxyAutoDetectButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ClearUserProxyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void NetworkRepairButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RefreshNetworkButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void RefreshTimelineButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RepairActionButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RepairActionFilter_Changed(object sender, object e) => throw new NotImplementedException("pending");
-        private void RefreshRepairStatusButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void UpdateSelection_Changed(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void UpdateDetailsButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void UpdateTabs_SelectionChanged(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
-        private void ScheduleUpdateRestartButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void CancelUpdateRestartButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void PauseUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ResumeUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void UpdateAutoRestartDeadlinePolicyControl_Changed(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
         private void SaveAutoRestartDeadlinePolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void ResetAutoRestartDeadlinePolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
@@ -166,9 +74,6 @@ namespace SysDiagWinUI3Preview
         private void SaveUpdatePolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void ResetUpdatePolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void UpdatePolicySelection_Changed(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
-        private void ResetUpdateComponentsButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RecheckUpdateServicesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RepairUpdateServicesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void UpdateMaintenanceWindowPolicyControl_Changed(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void SaveMaintenanceWindowPolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void ResetMaintenanceWindowPolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
@@ -180,27 +85,11 @@ namespace SysDiagWinUI3Preview
         private void UpdateServerPolicyControl_Changed(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void SaveUpdateServerPolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void ResetUpdateServerPolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void SaveUpdateSourceButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void SaveUpdateUserPolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void ResetUpdateUserPolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void UpdateUserPolicyControl_Changed(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
         private void SaveUpdateExperiencePolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void ResetUpdateExperiencePolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void SelectAllUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ClearUpdateSelectionButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void UninstallUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void UnhideUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void HideUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ScanUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void DownloadUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void InstallUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RestartForUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void PcieItem_DoubleTapped(object sender, DoubleTappedRoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void PcieItem_RightTapped(object sender, RightTappedRoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void DeviceFilter_Changed(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
-        private void DeviceSearchBox_TextChanged(object sender, TextChangedEventArgs e) => throw new NotImplementedException("pending");
-        private void RefreshPcieButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ScanPcieHardwareButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void RefreshPerformanceTraceStatusButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void StartPerformanceTraceButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void StopPerformanceTraceButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
@@ -211,22 +100,9 @@ namespace SysDiagWinUI3Preview
         private void OpenUpdatesButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
     }
 
-    public static class ComponentStatusText
-    {
-        public static string FormatOperationResult(WinUpdates.UpdateOperationResult result) => throw new NotImplementedException("pending");
-    }
-
     public sealed class PerformanceOverlayWindow : Window
     {
         public void ApplyPerformance(SystemServices.Performance.PerformanceDiagnosticsInfo info) => throw new NotImplementedException("pending");
-    }
-}
-
-namespace NetworkDiagnostics
-{
-    public sealed class NetworkIpRepairActionService
-    {
-        public Task<NetworkAdapterActionResult> ApplyAsync(NetworkIpRepairActionCatalog.NetworkIpAction action) => throw new NotImplementedException("pending");
     }
 }
 
@@ -243,14 +119,12 @@ namespace SysDiagWinUI3Preview
 
         private void CommitApplicationUpdateCheck(SysDiagCatalogAutoUpdateService.CheckResult result) => throw new NotImplementedException("pending");
         private void RefreshApplicationUpdateActionButtons() => throw new NotImplementedException("pending");
-        private void UpdateUpdatesActionButtons() => throw new NotImplementedException("pending");
 
         // Windows Update settings pages.
         private bool updateSettingsLoaded;
         private bool updatePolicyLoaded;
         private bool updateUserPolicyLoaded;
         private bool updateServerPolicyLoaded;
-        private bool updateSourcesLoaded;
         private bool updateExperiencePolicyLoaded;
         private bool updateRestartNotificationPolicyLoaded;
         private bool updateEngagedRestartPolicyLoaded;
@@ -264,7 +138,6 @@ namespace SysDiagWinUI3Preview
         private Task LoadUpdatePolicyAsync() => throw new NotImplementedException("pending");
         private Task LoadUpdateUserPolicyAsync() => throw new NotImplementedException("pending");
         private Task LoadUpdateServerPolicyAsync() => throw new NotImplementedException("pending");
-        private Task LoadUpdateSourcesAsync() => throw new NotImplementedException("pending");
         private Task LoadUpdateExperiencePolicyAsync() => throw new NotImplementedException("pending");
         private Task LoadUpdateRestartNotificationPolicyAsync() => throw new NotImplementedException("pending");
         private Task LoadUpdateEngagedRestartPolicyAsync() => throw new NotImplementedException("pending");
@@ -272,16 +145,12 @@ namespace SysDiagWinUI3Preview
         private Task LoadUpdateMaintenanceSchedulerPolicyAsync() => throw new NotImplementedException("pending");
         private Task LoadUpdateMaintenanceWindowPolicyAsync() => throw new NotImplementedException("pending");
         private Task LoadDeliveryOptimizationAsync() => throw new NotImplementedException("pending");
-        private void ApplyUpdateServiceHealth(IReadOnlyList<UpdateServiceStatus> services) => throw new NotImplementedException("pending");
 
         private static int ReadComboTag(ComboBox comboBox, int fallback) => throw new NotImplementedException("pending");
         private static int ReadNumberBox(NumberBox numberBox, int fallback) => throw new NotImplementedException("pending");
         private static int? ToNullablePolicy(int value) => throw new NotImplementedException("pending");
         private static string FormatDatePickerValue(DatePicker picker) => throw new NotImplementedException("pending");
         private static string FormatTimePickerValue(TimePicker picker) => throw new NotImplementedException("pending");
-
-        // Startup page.
-        private bool isEditingStartup;
 
         // Error notifications.
         private const string ErrorNotificationDatabaseCutoffKey = "ErrorNotificationDatabaseCutoff";
@@ -464,20 +333,6 @@ namespace SysDiagWinUI3Preview
             string EventIdText,
             string Message);
 
-        public sealed record RepairActionRow(
-            string Name,
-            string Area,
-            string Risk,
-            string Description,
-            string Details);
-
-        public sealed record SecurityActionRow(
-            string Name,
-            string Category,
-            string Risk,
-            string Description,
-            string Details);
-
         public sealed partial class PartitionRow
         {
             public ulong HardDiskSizeBytes => throw new NotImplementedException("pending");
@@ -500,21 +355,6 @@ namespace SysDiagWinUI3Preview
 
 namespace Hardware
 {
-    /// <summary>
-    /// PCIe link width and speed of one device, as text.
-    /// </summary>
-    public sealed record PcieLinkInfo(string CurrentLink, string MaximumLink)
-    {
-        /// <summary>
-        /// Carried by every device that is not PCI-enumerated or whose link could not be read.
-        /// </summary>
-        public static PcieLinkInfo Unknown { get; } = new("Unknown", "Unknown");
-    }
-    public sealed class PcieLinkInfoReader : IDisposable
-    {
-        public PcieLinkInfo Read(string deviceId) => throw new NotImplementedException("pending");
-        public void Dispose() => throw new NotImplementedException("pending");
-    }
     public sealed record CpuTelemetryReading(
         string Name,
         float? AverageClockMhz,
@@ -563,68 +403,6 @@ namespace Hardware
     public sealed class GpuSnapshot
     {
     }
-    /// <summary>
-    /// Collects the device inventory when constructed.
-    /// </summary>
-    public sealed class PcieInfo
-    {
-        /// <summary>
-        /// Devices grouped by severity ("Healthy", "Warning", "Critical", "Error").
-        /// </summary>
-        public IReadOnlyDictionary<string, IReadOnlyList<PCIe>> PcieDevices { get; }
-
-        public PcieInfo() => throw new NotImplementedException("pending");
-    }
-    public sealed record PCIe(
-        string DeviceId,
-        string DeviceName,
-        string Service,
-        string Status,
-        string DriverInstallDate,
-        uint ConfigCode,
-        string Code,
-        string CurrentLink,
-        string MaximumLink);
-    public sealed record PnpDeviceActionResult(bool Success);
-    public sealed class PnpDeviceActions
-    {
-        public Task<PnpDeviceActionResult> Enable(string deviceId) => throw new NotImplementedException("pending");
-        public Task<PnpDeviceActionResult> Disable(string deviceId) => throw new NotImplementedException("pending");
-        public Task<PnpDeviceActionResult> Restart(string deviceId) => throw new NotImplementedException("pending");
-        public Task<PnpDeviceActionResult> Remove(string deviceId) => throw new NotImplementedException("pending");
-        public Task<PnpDeviceActionResult> InstallDriver(string infPath) => throw new NotImplementedException("pending");
-        public Task<PnpDeviceActionResult> InstallDriversFromFolder(string folderPath) => throw new NotImplementedException("pending");
-        public Task<PnpDeviceActionResult> ExportDriver(string infName, string destinationFolder) => throw new NotImplementedException("pending");
-        public Task<PnpDeviceActionResult> DeleteDriver(string infName) => throw new NotImplementedException("pending");
-        public Task<PnpDeviceActionResult> ScanForHardwareChanges(string? deviceId) => throw new NotImplementedException("pending");
-    }
-    public sealed record PnpDeviceDetailProperty(string Name, string Key, string Type, string Source, string Value);
-    public sealed record PnpDeviceDetails(string DeviceId, IReadOnlyList<PnpDeviceDetailProperty> Properties);
-    public sealed class PnpDeviceDetailsReader
-    {
-        public Task<PnpDeviceDetails> Read(string deviceId) => throw new NotImplementedException("pending");
-    }
-    public sealed class PnpDriverPackageDetailsReader
-    {
-        public Task<PnpDriverPackageDetails> Read(string infName) => throw new NotImplementedException("pending");
-    }
-}
-
-namespace DumpLogs
-{
-    public static class CrashDumpAnalyzer
-    {
-        public static CrashDumpAnalysis Create(CrashDumpFile dump, string debuggerSummary) => throw new NotImplementedException("pending");
-    }
-    public static class CrashDumpDebugger
-    {
-        public static string? FindDebuggerPath() => throw new NotImplementedException("pending");
-        public static string Analyze(string debuggerPath, string dumpFile) => throw new NotImplementedException("pending");
-    }
-    public static class CrashDumpParser
-    {
-        public static CrashDumpFile Parse(string dumpFile) => throw new NotImplementedException("pending");
-    }
 }
 
 namespace SystemServices.Performance
@@ -650,233 +428,12 @@ namespace SystemServices.Reliability
     }
 }
 
-namespace SystemServices.Repair
-{
-    /// <summary>
-    /// Reads the repair status when constructed.
-    /// </summary>
-    public sealed class RepairCenterInfo
-    {
-        public RepairCenterInfo() => throw new NotImplementedException("pending");
-    }
-}
-
-namespace SystemServices.Startup
-{
-    /// <summary>
-    /// Reads the startup inventory when constructed.
-    /// </summary>
-    public sealed class StartupAutostartInfo
-    {
-        public StartupAutostartInfo() => throw new NotImplementedException("pending");
-    }
-    public static class StartupEntryController
-    {
-        public static StartupEntryControlResult SetEnabled(StartupEntryInfo entry, bool enabled) => throw new NotImplementedException("pending");
-    }
-    public sealed record StartupEntryInfo(string Category);
-    public static class StartupEntryControlService
-    {
-        public static StartupEntryControlResult SetEnabled(StartupEntryInfo entry, bool enabled) => throw new NotImplementedException("pending");
-    }
-    public sealed record StartupEntryControlResult(bool Success, string Operation, string Message);
-}
-
-namespace SecurityPosture
-{
-    /// <summary>
-    /// Reads the security posture when constructed.
-    /// </summary>
-    public sealed class SecurityPostureInfo
-    {
-        public SecurityPostureInfo() => throw new NotImplementedException("pending");
-    }
-}
-
-namespace NetworkDiagnostics
-{
-    public sealed record NetworkAdapterInfo(
-        string Name,
-        string Description,
-        string Type,
-        string Status,
-        string Speed,
-        string MacAddress,
-        string DnsSuffix,
-        bool DhcpEnabled,
-        List<string> Addresses,
-        List<string> Gateways,
-        List<string> DnsServers,
-        List<string> DhcpServers,
-        DateTime? DhcpLeaseObtained,
-        DateTime? DhcpLeaseExpires,
-        bool IsPossibleVpn);
-
-    public sealed record NetworkDnsTestResult(
-        string HostName,
-        bool Succeeded,
-        string Addresses,
-        long ElapsedMilliseconds,
-        string Status);
-
-    public sealed record NetworkPingSummary(
-        string Target,
-        int Sent,
-        int Received,
-        int Failed,
-        long AverageMilliseconds,
-        string Status);
-
-    public sealed record NetworkTraceHop(
-        int Hop,
-        string Address,
-        string Status,
-        long ElapsedMilliseconds);
-
-    public sealed record NetworkEndpointInfo(
-        string Protocol,
-        string Address,
-        int Port);
-
-    public sealed record LocalNetworkDeviceInfo(
-        string IpAddress,
-        string MacAddress,
-        string Type,
-        string Interface);
-
-    public sealed record NetworkRouteInfo(
-        string Family,
-        string Destination,
-        string Mask,
-        string Gateway,
-        string Interface,
-        int Metric,
-        string Kind,
-        bool Published);
-
-    public sealed record NetworkProxyInfo(
-        bool ManualProxyEnabled,
-        string ManualProxyServer,
-        bool AutoDetectEnabled,
-        string AutoConfigurationUrl,
-        string WinHttpProxy,
-        string Status);
-
-    /// <summary>
-    /// Each profile reads "Enabled", "Disabled" or "Unknown"; the registry's StandardProfile is
-    /// the Private profile.
-    /// </summary>
-    public sealed record NetworkFirewallInfo(
-        string DomainProfile,
-        string PrivateProfile,
-        string PublicProfile);
-
-    public sealed record NetworkFirewallActionResult(
-        NetworkFirewallProfile Profile,
-        bool Enabled,
-        bool Success,
-        string Message);
-
-    public sealed class NetworkFirewallActions
-    {
-        public Task<NetworkFirewallActionResult> SetProfileEnabled(NetworkFirewallProfile profile, bool enabled) => throw new NotImplementedException("pending");
-    }
-
-    public enum NetworkFirewallProfile
-    {
-        Domain,
-        Private,
-        Public
-    }
-
-    public sealed class NetworkRepairActions
-    {
-        public Task<NetworkRepairResult> FlushDns() => throw new NotImplementedException("pending");
-        public Task<NetworkRepairResult> RegisterDns() => throw new NotImplementedException("pending");
-        public Task<NetworkRepairResult> ReleaseRenewDhcp() => throw new NotImplementedException("pending");
-        public Task<NetworkRepairResult> ResetWinHttpProxy() => throw new NotImplementedException("pending");
-        public Task<NetworkRepairResult> ResetWinsock() => throw new NotImplementedException("pending");
-        public Task<NetworkRepairResult> ResetTcpIp() => throw new NotImplementedException("pending");
-    }
-
-    public sealed record NetworkRepairResult(
-        string Operation,
-        bool Success,
-        string Message);
-
-    public sealed record NetworkAdapterActionResult(
-        string Operation,
-        bool Success,
-        string Message);
-
-    public static class NetworkIpRepairActionCatalog
-    {
-        public sealed record NetworkIpAction(
-            string Label,
-            string Description);
-    }
-}
-
 namespace WinUpdates
 {
-    /// <summary>
-    /// Outcome of one Windows Update operation. Result is the text shown to the user; ResultCode is
-    /// the Windows Update Agent OperationResultCode, 0 when the operation never reached the agent.
-    /// </summary>
-    public record UpdateOperationResult(
-        bool Success,
-        string Result,
-        bool RestartRequired,
-        int HResult,
-        int ResultCode)
-    {
-        /// <summary>
-        /// A failure that never reached the agent: no restart, HResult 0, result code 0. The text
-        /// reads "operation: message".
-        /// </summary>
-        public static UpdateOperationResult Failure(string operation, string message) =>
-            new(false, $"{operation}: {message}", false, 0, 0);
-    }
-
-    public sealed class AutomaticUpdateConfiguration
-    {
-        public UpdateOperationResult Pause() => throw new NotImplementedException("pending");
-        public UpdateOperationResult Resume() => throw new NotImplementedException("pending");
-    }
-    public sealed class UpdateRestartController
-    {
-        public UpdateOperationResult RestartNow() => throw new NotImplementedException("pending");
-    }
     public sealed class UpdateUserPolicyConfiguration
     {
         public UpdateOperationResult Apply(UpdateUserPolicySettings requested) => throw new NotImplementedException("pending");
         public UpdateOperationResult Reset() => throw new NotImplementedException("pending");
-    }
-    public sealed class UpdateService
-    {
-        public UpdateOperationResult Update() => throw new NotImplementedException("pending");
-    }
-
-    /// <summary>
-    /// State of one service Windows Update depends on (wuauserv, bits, cryptsvc, ...).
-    /// </summary>
-    public sealed record UpdateServiceStatus(
-        string Name,
-        string DisplayName,
-        string Importance,
-        string Detail,
-        string StartMode,
-        string State);
-
-    public sealed class UpdateServices
-    {
-        public IReadOnlyList<UpdateServiceStatus> Services => throw new NotImplementedException("pending");
-        public void CheckStatus() => throw new NotImplementedException("pending");
-        public void EnsureRunning() => throw new NotImplementedException("pending");
-    }
-    public sealed class UpdateComponentRepair
-    {
-        public UpdateOperationResult ResetUpdateCache() => throw new NotImplementedException("pending");
     }
     public sealed class UpdateExperiencePolicyConfiguration
     {
@@ -933,17 +490,6 @@ namespace WinUpdates
         int? HideInstallUpdatesAndShutdownPolicy,
         int? DefaultShutdownUpdateOptionPolicy);
 
-    public static class WinUpdateService
-    {
-        public static UpdateOperationResult InstallSelected(
-            IEnumerable<SysDiagWinUI3Preview.MainWindow.UpdateRow> selected,
-            object pendingUpdates,
-            object updateState,
-            object updateErrors,
-            UpdateIssueCatalog issueCatalog) => throw new NotImplementedException("pending");
-        public static UpdateOperationResult SetHidden(object update, bool hidden) => throw new NotImplementedException("pending");
-    }
-
     /// <summary>
     /// Checks the SysDiag update catalog and downloads and starts the application installer.
     /// </summary>
@@ -979,16 +525,9 @@ namespace WinUpdates
     {
         public static UpdateOperationResult ApplyWindowsUpdatePolicy(UpdateServerPolicySettings requested) => throw new NotImplementedException("pending");
     }
-    public static class UpdateSourceStatusService
-    {
-        public static UpdateOperationResult SetMicrosoftUpdate(bool enabled) => throw new NotImplementedException("pending");
-    }
     public static class UpdateUserPolicyService
     {
         public static UpdateOperationResult ApplyCurrentUserPolicy(UpdateUserPolicySettings requested) => throw new NotImplementedException("pending");
-    }
-    public sealed class UpdateIssueCatalog
-    {
     }
     public sealed class DeliveryOptimizationConfiguration
     {
@@ -1073,23 +612,6 @@ namespace WinUpdates
         bool SupportedOnCurrentOs,
         string SupportText);
 
-    public sealed class DownloadUpdates
-    {
-        public UpdateOperationResult Download(object pendingUpdates, IEnumerable<string> identities, object updateState, object updateErrors) => throw new NotImplementedException("pending");
-    }
-    public sealed class InstallUpdates
-    {
-        public UpdateOperationResult Install(object pendingUpdates, IEnumerable<string> identities, object updateState, object updateErrors) => throw new NotImplementedException("pending");
-    }
-    public sealed class UpdateVisibilityController
-    {
-        public UpdateOperationResult SetHidden(object pendingUpdates, IEnumerable<string> identities, bool hidden) => throw new NotImplementedException("pending");
-    }
-    public sealed class UninstallUpdates
-    {
-        public UpdateOperationResult Uninstall(object pendingUpdates, IEnumerable<string> identities, object updateState, object updateErrors) => throw new NotImplementedException("pending");
-    }
-
     /// <summary>
     /// Classic WindowsUpdate.admx experience policy. A null value means "not configured".
     /// </summary>
@@ -1102,11 +624,6 @@ namespace WinUpdates
         int? FeaturedSoftwarePolicy,
         int? UpdatePowerManagementPolicy,
         int? DisableDualScanPolicy);
-
-    public sealed class UpdateSourceManager
-    {
-        public UpdateOperationResult SetMicrosoftUpdateEnabled(bool enabled) => throw new NotImplementedException("pending");
-    }
 
     /// <summary>
     /// Restart notification policy. A null policy value means "not configured"; the minute and
@@ -1175,22 +692,4 @@ namespace WinUpdates
         string? FeaturePauseStartDate,
         int? QualityDeferralDays,
         int? FeatureDeferralDays);
-
-    public sealed class UpdateHistoryReader
-    {
-        public IReadOnlyList<UpdateHistoryEntry> GetRecent(int count) => throw new NotImplementedException("pending");
-    }
-
-    /// <summary>
-    /// One entry of the Windows Update Agent history. HResult is the raw agent error code.
-    /// </summary>
-    public sealed record UpdateHistoryEntry(
-        DateTime Date,
-        string Title,
-        string Description,
-        string Operation,
-        string Result,
-        int HResult,
-        string ClientApplicationId,
-        string SupportUrl);
 }

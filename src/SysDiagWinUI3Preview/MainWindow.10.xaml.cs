@@ -72,6 +72,7 @@ namespace SysDiagWinUI3Preview
                 UpdateNetworkProxyActionButtons();
                 UpdateNetworkFirewallActionButtons();
                 UpdateNetworkDnsActionButtons();
+                UpdateNetworkIpActionButtons();
                 UpdateNetworkAdapterActionButtons();
             }
         }
@@ -288,7 +289,6 @@ namespace SysDiagWinUI3Preview
                 isLoadingRepair = false;
             }
         }
-
         private async Task RefreshSecurityPage()
         {
             if (isLoadingSecurity)
