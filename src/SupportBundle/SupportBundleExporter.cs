@@ -102,12 +102,15 @@ public sealed class SupportBundleExporter
     private static IEnumerable<SupportBundleSection> DefaultSections(SupportBundlePrivacyOptions options)
     {
         yield return new("system.txt", SystemSummary);
-        yield return new("memory.json", () => new Hardware.RamInfo());
+        yield return new("hardware.json", () => new Hardware.HardwareInfo());
+        yield return new("devices.json", () => new Hardware.PcieInfo());
         yield return new("storage.json", () => new Hardware.StorageInfo());
         yield return new("services.json", () => new Services.ServiceInventory(Services.ServiceTarget.Local).Services);
         yield return new("power.json", () => new SystemServices.Power.PowerDiagnosticsInfo());
         yield return new("network.json", () => new NetworkDiagnostics.NetworkDiagnosticsInfo());
         yield return new("timeline.json", () => new SystemServices.Correlation.ProblemCorrelationTimeline());
+        yield return new("startup.json", () => new SystemServices.Startup.StartupAutostartInfo());
+        yield return new("security.json", () => new SecurityPosture.SecurityPostureInfo());
         if (options.IncludeCrashDumpSummaries)
             yield return new("crash-dumps.json", () => new DumpLogs.DumpLogs().Dumps);
         if (options.IncludeRawLogs)
