@@ -62,7 +62,7 @@ public class PluginsTests
 
         Assert.Equal((-1, true), (result.ExitCode, result.TimedOut));
         Assert.True(result.Duration < TimeSpan.FromSeconds(10));
-        Assert.Equal("Stopped after the 1 s timeout.", result.Summary);
+        Assert.StartsWith("Stopped at its timeout after", result.Summary);
         Assert.Equal("(no output)", new PluginRunResult(0, false, " ", "", TimeSpan.Zero).Text);
     }
 }

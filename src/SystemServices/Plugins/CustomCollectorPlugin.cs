@@ -10,7 +10,7 @@ namespace SystemServices.Plugins;
 public sealed record PluginRunResult(int ExitCode, bool TimedOut, string Output, string Error, TimeSpan Duration)
 {
     public string Summary => TimedOut
-        ? $"Stopped after the {Duration.TotalSeconds:0} s timeout."
+        ? $"Stopped at its timeout after {Duration.TotalSeconds:0.0} s."
         : $"Finished with exit code {ExitCode} in {Duration.TotalSeconds:0.0} s.";
 
     /// <summary>
