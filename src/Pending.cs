@@ -17,28 +17,20 @@ namespace SysDiagWinUI3Preview
     public sealed partial class MainWindow
     {
         private static double AssistantTourImageWidth => throw new NotImplementedException("pending");
-        private string sizeFormat => throw new NotImplementedException("pending");
 
-        private PerformanceOverlayWindow? performanceOverlayWindow;
-        private SystemServices.Performance.PerformanceDiagnosticsInfo? latestPerformanceDiagnostics;
-        private bool performanceLiveEnabled;
-        private bool hasLoadedPerformance;
         private bool hasLoadedPower;
         private bool hasLoadedReliability;
         private bool hasLoadedTimeline;
-        private bool isLoadingPerformance;
         private bool isLoadingPower;
         private bool isLoadingReliability;
         private bool isLoadingTimeline;
 
 
         private void ApplyCorrelationTimeline(SystemServices.Correlation.ProblemCorrelationTimeline timeline) => throw new NotImplementedException("pending");
-        private void ApplyPerformanceDiagnostics(SystemServices.Performance.PerformanceDiagnosticsInfo info) => throw new NotImplementedException("pending");
         private void ApplyReliabilityHistory(SystemServices.Reliability.ReliabilityHistoryInfo info) => throw new NotImplementedException("pending");
         private AssistantAnswer BuildAssistantAnswer(string question) => throw new NotImplementedException("pending");
         private string Explain(string message, string examples) => throw new NotImplementedException("pending");
         private void SetAssistantPanelPose(string poseFile) => throw new NotImplementedException("pending");
-        private static string GetStorageUnitText(ulong bytes, string format) => throw new NotImplementedException("pending");
         private Task LoadEventsAsync() => throw new NotImplementedException("pending");
         private void AssistantButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void AssistantButton_Tapped(object sender, TappedRoutedEventArgs e) => throw new NotImplementedException("pending");
@@ -58,46 +50,6 @@ namespace SysDiagWinUI3Preview
         private void ReliabilityFilter_Changed(object sender, object e) => throw new NotImplementedException("pending");
         private void RefreshReliabilityButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void RefreshTimelineButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void UpdateAutoRestartDeadlinePolicyControl_Changed(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
-        private void SaveAutoRestartDeadlinePolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ResetAutoRestartDeadlinePolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void UpdateEngagedRestartPolicyControl_Changed(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
-        private void SaveEngagedRestartPolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ResetEngagedRestartPolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void SaveRestartNotificationPolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ResetRestartNotificationPolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void UpdateRestartNotificationPolicyControl_Changed(object sender, object e) => throw new NotImplementedException("pending");
-        private void UpdatePolicyControl_Changed(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void SaveUpdatePolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ResetUpdatePolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void UpdatePolicySelection_Changed(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
-        private void UpdateMaintenanceWindowPolicyControl_Changed(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void SaveMaintenanceWindowPolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ResetMaintenanceWindowPolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void UpdateMaintenanceWindowPolicySelection_Changed(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
-        private void SaveMaintenanceWakePolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ResetMaintenanceWakePolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void SaveDeliveryOptimizationButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ResetDeliveryOptimizationButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void UpdateServerPolicyControl_Changed(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void SaveUpdateServerPolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ResetUpdateServerPolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void SaveUpdateUserPolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ResetUpdateUserPolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void UpdateUserPolicyControl_Changed(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
-        private void SaveUpdateExperiencePolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ResetUpdateExperiencePolicyButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RefreshPerformanceTraceStatusButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void StartPerformanceTraceButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void StopPerformanceTraceButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void CancelPerformanceTraceButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void PerformanceTraceProfileComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
-        private void OpenPerformanceOverlayButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-    }
-
-    public sealed class PerformanceOverlayWindow : Window
-    {
-        public void ApplyPerformance(SystemServices.Performance.PerformanceDiagnosticsInfo info) => throw new NotImplementedException("pending");
     }
 }
 
@@ -114,38 +66,6 @@ namespace SysDiagWinUI3Preview
 
         private void CommitApplicationUpdateCheck(SysDiagCatalogAutoUpdateService.CheckResult result) => throw new NotImplementedException("pending");
         private void RefreshApplicationUpdateActionButtons() => throw new NotImplementedException("pending");
-
-        // Windows Update settings pages.
-        private bool updateSettingsLoaded;
-        private bool updatePolicyLoaded;
-        private bool updateUserPolicyLoaded;
-        private bool updateServerPolicyLoaded;
-        private bool updateExperiencePolicyLoaded;
-        private bool updateRestartNotificationPolicyLoaded;
-        private bool updateEngagedRestartPolicyLoaded;
-        private bool updateAutoRestartDeadlinePolicyLoaded;
-        private bool updateMaintenanceSchedulerPolicyLoaded;
-        private bool updateMaintenanceWindowPolicyLoaded;
-        private bool deliveryOptimizationLoaded;
-        private UpdateMaintenanceWindowPolicySettings? updateMaintenanceWindowPolicySettings;
-
-        private Task LoadAutomaticUpdateSettingsAsync() => throw new NotImplementedException("pending");
-        private Task LoadUpdatePolicyAsync() => throw new NotImplementedException("pending");
-        private Task LoadUpdateUserPolicyAsync() => throw new NotImplementedException("pending");
-        private Task LoadUpdateServerPolicyAsync() => throw new NotImplementedException("pending");
-        private Task LoadUpdateExperiencePolicyAsync() => throw new NotImplementedException("pending");
-        private Task LoadUpdateRestartNotificationPolicyAsync() => throw new NotImplementedException("pending");
-        private Task LoadUpdateEngagedRestartPolicyAsync() => throw new NotImplementedException("pending");
-        private Task LoadUpdateAutoRestartDeadlinePolicyAsync() => throw new NotImplementedException("pending");
-        private Task LoadUpdateMaintenanceSchedulerPolicyAsync() => throw new NotImplementedException("pending");
-        private Task LoadUpdateMaintenanceWindowPolicyAsync() => throw new NotImplementedException("pending");
-        private Task LoadDeliveryOptimizationAsync() => throw new NotImplementedException("pending");
-
-        private static int ReadComboTag(ComboBox comboBox, int fallback) => throw new NotImplementedException("pending");
-        private static int ReadNumberBox(NumberBox numberBox, int fallback) => throw new NotImplementedException("pending");
-        private static int? ToNullablePolicy(int value) => throw new NotImplementedException("pending");
-        private static string FormatDatePickerValue(DatePicker picker) => throw new NotImplementedException("pending");
-        private static string FormatTimePickerValue(TimePicker picker) => throw new NotImplementedException("pending");
 
         // Error notifications.
         private const string ErrorNotificationDatabaseCutoffKey = "ErrorNotificationDatabaseCutoff";
@@ -327,41 +247,7 @@ namespace SysDiagWinUI3Preview
             string SourceName,
             string EventIdText,
             string Message);
-
-        public sealed partial class PartitionRow
-        {
-            public ulong HardDiskSizeBytes => throw new NotImplementedException("pending");
-            public ulong PartitionStartBytes => throw new NotImplementedException("pending");
-            public PartitionStorageEntity StorageEntity => throw new NotImplementedException("pending");
-
-            public sealed class PartitionStorageEntity
-            {
-                public ulong Size => throw new NotImplementedException("pending");
-                public PartitionStorageCapacities Capacities => throw new NotImplementedException("pending");
-            }
-
-            public sealed class PartitionStorageCapacities
-            {
-                public ulong MinimumOperationalSize => throw new NotImplementedException("pending");
-            }
-        }
     }
-}
-
-namespace Hardware
-{
-}
-
-namespace SystemServices.Performance
-{
-    /// <summary>
-    /// Collects the performance diagnostics when constructed.
-    /// </summary>
-    public sealed class PerformanceDiagnosticsInfo
-    {
-        public PerformanceDiagnosticsInfo() => throw new NotImplementedException("pending");
-    }
-    public sealed record PerformanceTraceProfile(string Name, string Mode, string Risk, string Description);
 }
 
 namespace SystemServices.Reliability
@@ -377,66 +263,6 @@ namespace SystemServices.Reliability
 
 namespace WinUpdates
 {
-    public sealed class UpdateUserPolicyConfiguration
-    {
-        public UpdateOperationResult Apply(UpdateUserPolicySettings requested) => throw new NotImplementedException("pending");
-        public UpdateOperationResult Reset() => throw new NotImplementedException("pending");
-    }
-    public sealed class UpdateExperiencePolicyConfiguration
-    {
-        public UpdateOperationResult Apply(UpdateExperiencePolicySettings requested) => throw new NotImplementedException("pending");
-        public UpdateOperationResult Reset() => throw new NotImplementedException("pending");
-    }
-    public sealed class UpdatePolicyConfiguration
-    {
-        public UpdateOperationResult Apply(UpdatePolicySettings requested) => throw new NotImplementedException("pending");
-        public UpdateOperationResult Reset() => throw new NotImplementedException("pending");
-    }
-    public sealed class UpdateRestartNotificationPolicyConfiguration
-    {
-        public UpdateOperationResult Apply(UpdateRestartNotificationPolicySettings requested) => throw new NotImplementedException("pending");
-        public UpdateOperationResult Reset() => throw new NotImplementedException("pending");
-    }
-    public sealed class UpdateServerPolicyConfiguration
-    {
-        public UpdateOperationResult Apply(UpdateServerPolicySettings requested) => throw new NotImplementedException("pending");
-        public UpdateOperationResult Reset() => throw new NotImplementedException("pending");
-    }
-
-    /// <summary>
-    /// WSUS server, target group, per-class update source and detection frequency policy. A null
-    /// policy value means "not configured".
-    /// </summary>
-    public sealed record UpdateServerPolicySettings(
-        bool ConfigureWsusServer,
-        string WsusServer,
-        string WsusStatusServer,
-        string WsusAlternateServer,
-        bool WsusFillEmptyContentUrls,
-        bool WsusDoNotEnforceTlsPinning,
-        int WsusProxyBehavior,
-        bool ConfigureWsusTargetGroup,
-        string WsusTargetGroup,
-        int? WsusTrustedPublisherPolicy,
-        int? WsusInternetFallbackPolicy,
-        bool ConfigureUpdateClassSource,
-        int FeatureUpdateSource,
-        int QualityUpdateSource,
-        int DriverUpdateSource,
-        int OtherUpdateSource,
-        bool ConfigureDetectionFrequency,
-        int DetectionFrequencyHours);
-
-    /// <summary>
-    /// Current-user (HKCU) Windows Update policy. A null policy value means "not configured".
-    /// </summary>
-    public sealed record UpdateUserPolicySettings(
-        int? RemoveWindowsUpdateFeaturesPolicy,
-        int? DisableWindowsUpdateAccessPolicy,
-        int DisableWindowsUpdateAccessMode,
-        int? HideInstallUpdatesAndShutdownPolicy,
-        int? DefaultShutdownUpdateOptionPolicy);
-
     /// <summary>
     /// Checks the SysDiag update catalog and downloads and starts the application installer.
     /// </summary>
@@ -468,175 +294,4 @@ namespace WinUpdates
         public DownloadInstallerResult DownloadInstaller(CheckResult update, string? downloadDirectory, IProgress<string?>? progress) => throw new NotImplementedException("pending");
         public static UpdateOperationResult StartInstallerAndPrepareApplicationExit(CheckResult update, IProgress<string?>? progress) => throw new NotImplementedException("pending");
     }
-    public static class UpdateServerPolicyService
-    {
-        public static UpdateOperationResult ApplyWindowsUpdatePolicy(UpdateServerPolicySettings requested) => throw new NotImplementedException("pending");
-    }
-    public static class UpdateUserPolicyService
-    {
-        public static UpdateOperationResult ApplyCurrentUserPolicy(UpdateUserPolicySettings requested) => throw new NotImplementedException("pending");
-    }
-    public sealed class DeliveryOptimizationConfiguration
-    {
-        public UpdateOperationResult Apply(DeliveryOptimizationSettings requested) => throw new NotImplementedException("pending");
-        public UpdateOperationResult Reset() => throw new NotImplementedException("pending");
-    }
-    public sealed class UpdateEngagedRestartPolicyConfiguration
-    {
-        public UpdateOperationResult Apply(UpdateEngagedRestartPolicySettings requested) => throw new NotImplementedException("pending");
-        public UpdateOperationResult Reset() => throw new NotImplementedException("pending");
-    }
-    public sealed class UpdateAutoRestartDeadlinePolicyConfiguration
-    {
-        public UpdateOperationResult Apply(UpdateAutoRestartDeadlinePolicySettings requested) => throw new NotImplementedException("pending");
-        public UpdateOperationResult Reset() => throw new NotImplementedException("pending");
-    }
-    public sealed class UpdateMaintenanceWindowPolicyConfiguration
-    {
-        public UpdateOperationResult Apply(UpdateMaintenanceWindowPolicySettings requested) => throw new NotImplementedException("pending");
-        public UpdateOperationResult Reset() => throw new NotImplementedException("pending");
-    }
-    public sealed class UpdateMaintenanceSchedulerPolicyConfiguration
-    {
-        public UpdateOperationResult Apply(UpdateMaintenanceSchedulerPolicySettings requested) => throw new NotImplementedException("pending");
-        public UpdateOperationResult Reset() => throw new NotImplementedException("pending");
-    }
-
-    /// <summary>
-    /// Legacy auto-restart deadline policy. A null policy value means "not configured".
-    /// </summary>
-    public sealed record UpdateAutoRestartDeadlinePolicySettings(
-        int? AutoRestartDeadlinePolicy,
-        int QualityDeadlineDays,
-        int FeatureDeadlineDays);
-
-    /// <summary>
-    /// DODownloadMode policy; null removes the value.
-    /// </summary>
-    public sealed record DeliveryOptimizationSettings(int? DownloadMode);
-
-    /// <summary>
-    /// Engaged restart schedule for quality and feature updates. A null policy value means "not
-    /// configured".
-    /// </summary>
-    public sealed record UpdateEngagedRestartPolicySettings(
-        int? EngagedRestartPolicy,
-        int QualityTransitionDays,
-        int QualitySnoozeDays,
-        int QualityDeadlineDays,
-        int FeatureTransitionDays,
-        int FeatureSnoozeDays,
-        int FeatureDeadlineDays);
-
-    /// <summary>
-    /// Automatic Maintenance wake-up policy; null removes the value.
-    /// </summary>
-    public sealed record UpdateMaintenanceSchedulerPolicySettings(int? WakeUp);
-
-    /// <summary>
-    /// Windows Update maintenance-window policy. SupportedOnCurrentOs and SupportText describe
-    /// whether this Windows build honours the policy.
-    /// </summary>
-    public sealed record UpdateMaintenanceWindowPolicySettings(
-        bool ConfigurePolicy,
-        bool Enabled,
-        int UpdateActions,
-        string? StartDate,
-        string? StartTime,
-        int DurationHours,
-        int RepeatSchedule,
-        bool WeeklySunday,
-        bool WeeklyMonday,
-        bool WeeklyTuesday,
-        bool WeeklyWednesday,
-        bool WeeklyThursday,
-        bool WeeklyFriday,
-        bool WeeklySaturday,
-        int MonthlySchedule,
-        int MonthlyDay,
-        int MonthlyOccurrence,
-        int MonthlyDayOfWeek,
-        bool SupportedOnCurrentOs,
-        string SupportText);
-
-    /// <summary>
-    /// Classic WindowsUpdate.admx experience policy. A null value means "not configured".
-    /// </summary>
-    public sealed record UpdateExperiencePolicySettings(
-        int? HideInstallUpdatesAndShutdownPolicy,
-        int? DefaultShutdownUpdateOptionPolicy,
-        int? ElevateNonAdminsPolicy,
-        int? AutoInstallMinorUpdatesPolicy,
-        int? RecommendedUpdatesPolicy,
-        int? FeaturedSoftwarePolicy,
-        int? UpdatePowerManagementPolicy,
-        int? DisableDualScanPolicy);
-
-    /// <summary>
-    /// Restart notification policy. A null policy value means "not configured"; the minute and
-    /// hour values apply only when their policy is enabled.
-    /// </summary>
-    public sealed record UpdateRestartNotificationPolicySettings(
-        int? AlwaysAutoRebootPolicy,
-        int AlwaysAutoRebootMinutes,
-        int? RebootRelaunchPolicy,
-        int RebootRelaunchMinutes,
-        int? RebootWarningPolicy,
-        int RebootWarningMinutes,
-        int? RescheduleWaitPolicy,
-        int RescheduleWaitMinutes,
-        int? RequiredRestartDismissalPolicy,
-        int? AutoRestartNotificationSchedulePolicy,
-        int? DisableAutoRestartNotificationsPolicy,
-        bool ConfigureRestartWarningSchedule,
-        int ScheduleRestartWarningHours,
-        int ScheduleImminentRestartWarningMinutes);
-
-    /// <summary>
-    /// Main local Windows Update policy: active hours, notifications, install schedule, target
-    /// release, deadlines, pauses and deferrals. A null value means "not configured"; an empty
-    /// pause start date clears the pause.
-    /// </summary>
-    public sealed record UpdatePolicySettings(
-        bool ConfigureActiveHours,
-        int ActiveHoursStart,
-        int ActiveHoursEnd,
-        int? DriverUpdatePolicy,
-        int? SignedInRestartPolicy,
-        int? OptionalContentPolicy,
-        int? MeteredDownloadPolicy,
-        int? PauseUpdatesAccessPolicy,
-        int? WindowsUpdateUxAccessPolicy,
-        int? UpdateNotificationLevelPolicy,
-        int? ActiveHoursMaxRange,
-        int? NotificationActiveHoursOnlyPolicy,
-        int? EduRestartPolicy,
-        int? TemporaryEnterpriseFeatureControlPolicy,
-        int? AutomaticUpdatePolicy,
-        int? MicrosoftUpdateServicePolicy,
-        int ScheduledInstallDay,
-        int ScheduledInstallTime,
-        bool ScheduledInstallEveryWeek,
-        bool ScheduledInstallFirstWeek,
-        bool ScheduledInstallSecondWeek,
-        bool ScheduledInstallThirdWeek,
-        bool ScheduledInstallFourthWeek,
-        bool ConfigureTargetRelease,
-        string TargetProductVersion,
-        string TargetReleaseVersion,
-        int? DisableSafeguardsPolicy,
-        int? PreviewBuildsPolicy,
-        int? BranchReadinessLevel,
-        bool ConfigureQualityDeadline,
-        int QualityDeadlineDays,
-        int QualityDeadlineGraceDays,
-        bool QualityDeadlineNoAutoReboot,
-        bool ConfigureFeatureDeadline,
-        int FeatureDeadlineDays,
-        int FeatureDeadlineGraceDays,
-        bool FeatureDeadlineNoAutoReboot,
-        string? QualityPauseStartDate,
-        string? FeaturePauseStartDate,
-        int? QualityDeferralDays,
-        int? FeatureDeferralDays);
 }
