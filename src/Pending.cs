@@ -18,7 +18,6 @@ namespace SysDiagWinUI3Preview
     {
         private static double AssistantTourImageWidth => throw new NotImplementedException("pending");
 
-        private readonly ObservableCollection<SupportBundleEntryRow> supportBundleEntryRows = [];
         private bool hasLoadedPower;
         private bool isLoadingPower;
 
@@ -26,8 +25,6 @@ namespace SysDiagWinUI3Preview
         private AssistantAnswer BuildAssistantAnswer(string question) => throw new NotImplementedException("pending");
         private string Explain(string message, string examples) => throw new NotImplementedException("pending");
         private void SetAssistantPanelPose(string poseFile) => throw new NotImplementedException("pending");
-        private Task LoadPluginsAsync() => throw new NotImplementedException("pending");
-        private void SetRemoteBusy(bool busy, string message) => throw new NotImplementedException("pending");
         private void AssistantButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void AssistantButton_Tapped(object sender, TappedRoutedEventArgs e) => throw new NotImplementedException("pending");
         private void AssistantTourOverlay_SizeChanged(object sender, SizeChangedEventArgs e) => throw new NotImplementedException("pending");
@@ -37,12 +34,6 @@ namespace SysDiagWinUI3Preview
         private void AssistantTourRestartButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void AssistantOpenOverviewButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void AssistantClosePanel_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void PluginList_SelectionChanged(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
-        private void RefreshPluginsButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void RunPluginButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void CreateRemotePackageButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void InspectRemoteBundleButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void ExportSupportBundleButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
     }
 }
 
@@ -66,51 +57,6 @@ namespace SysDiagWinUI3Preview
 {
     public sealed partial class MainWindow
     {
-        public sealed record SupportBundleEntryRow(string Name, string Size);
-    }
-}
-
-namespace SystemServices.Plugins
-{
-    public sealed class CustomCollectorPlugin
-    {
-    }
-}
-
-namespace SystemServices.Remote
-{
-    public sealed class RemoteDiagnosticsPackage
-    {
-        public RemoteCollectorPackageResult CreateCollectorPackage(string path, string baseDirectory) => throw new NotImplementedException("pending");
-    }
-    public static class RemoteCollectorPackageBuilder
-    {
-        public static RemoteCollectorPackageResult create(string path) => throw new NotImplementedException("pending");
-    }
-    public sealed record RemoteCollectorPackageResult(string FilePath, long SizeBytes, IReadOnlyList<string> Entries);
-}
-
-namespace SupportBundle
-{
-    public sealed class SupportBundlePrivacyOptions
-    {
-        public bool RedactUserName { get; init; }
-        public bool RedactMachineName { get; init; }
-        public bool RedactSerialNumbers { get; init; }
-        public bool RedactIpAddresses { get; init; }
-        public bool RedactFilePaths { get; init; }
-        public bool IncludeCrashDumpSummaries { get; init; }
-        public bool IncludeRawLogs { get; init; }
-    }
-    public sealed record SupportBundleEntry(string Name, long SizeBytes);
-    public sealed record SupportBundleResult(IReadOnlyList<SupportBundleEntry> Entries, IReadOnlyList<string> Warnings);
-    public sealed class SupportBundleExporter
-    {
-        public SupportBundleResult Create(string path, SupportBundlePrivacyOptions options) => throw new NotImplementedException("pending");
-    }
-    public static class SupportBundleServices
-    {
-        public static SupportBundleResult Create(string path, SupportBundlePrivacyOptions options) => throw new NotImplementedException("pending");
     }
 }
 
