@@ -99,14 +99,6 @@ namespace SysDiagWinUI3Preview
     {
         // Elements the code uses that the view does not connect yet.
 
-        // SysDiag application update.
-        private readonly SysDiagCatalogAutoUpdateService catalogAutoUpdateService = new();
-        private SysDiagCatalogAutoUpdateService.CheckResult? pendingApplicationUpdate;
-        private DateTime? pendingApplicationUpdateCheckTimestamp;
-
-        private void CommitApplicationUpdateCheck(SysDiagCatalogAutoUpdateService.CheckResult result) => throw new NotImplementedException("pending");
-        private void RefreshApplicationUpdateActionButtons() => throw new NotImplementedException("pending");
-
         // Windows Update settings pages.
         private bool updateSettingsLoaded;
         private bool updatePolicyLoaded;
@@ -463,37 +455,6 @@ namespace WinUpdates
         int? HideInstallUpdatesAndShutdownPolicy,
         int? DefaultShutdownUpdateOptionPolicy);
 
-    /// <summary>
-    /// Checks the SysDiag update catalog and downloads and starts the application installer.
-    /// </summary>
-    public sealed class SysDiagCatalogAutoUpdateService
-    {
-        public sealed record CatalogManifest(string ApplicationName, string Version);
-
-        /// <summary>
-        /// Outcome of a catalog check. Manifest is set whenever UpdateAvailable is true.
-        /// </summary>
-        public sealed record CheckResult(
-            bool Success,
-            bool UpdateAvailable,
-            string Message,
-            CatalogManifest? Manifest)
-        {
-            public string? AvailableVersion => Manifest?.Version;
-        }
-
-        public sealed record DownloadInstallerResult(
-            bool Success,
-            string Result,
-            bool RestartRequired,
-            int HResult,
-            string? InstallerPath)
-            : UpdateOperationResult(Success, Result, RestartRequired, HResult, 0);
-
-        public CheckResult CheckForUpdates() => throw new NotImplementedException("pending");
-        public DownloadInstallerResult DownloadInstaller(CheckResult update, string? downloadDirectory, IProgress<string?>? progress) => throw new NotImplementedException("pending");
-        public static UpdateOperationResult StartInstallerAndPrepareApplicationExit(CheckResult update, IProgress<string?>? progress) => throw new NotImplementedException("pending");
-    }
     public static class UpdateServerPolicyService
     {
         public static UpdateOperationResult ApplyWindowsUpdatePolicy(UpdateServerPolicySettings requested) => throw new NotImplementedException("pending");

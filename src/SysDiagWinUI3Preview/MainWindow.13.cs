@@ -7,6 +7,10 @@ namespace SysDiagWinUI3Preview;
 
 public sealed partial class MainWindow : Window
 {
+    private readonly SysDiagCatalogAutoUpdateService catalogAutoUpdateService = new();
+    private SysDiagCatalogAutoUpdateService.CheckResult? pendingApplicationUpdate;
+    private DateTime? pendingApplicationUpdateCheckTimestamp;
+
     private async void CheckForUpdatesButton_OnClick(object sender, RoutedEventArgs e)
     {
         await CheckForApplicationUpdatesAsync("button");
@@ -167,5 +171,24 @@ public sealed partial class MainWindow : Window
             RefreshApplicationUpdateActionButtons();
             UpdateUpdatesActionButtons();
         }
+    }
+
+    /// <summary>
+    /// Keeps the checked update as pending only when it is newer; the check time is kept either way.
+    /// </summary>
+    private void CommitApplicationUpdateCheck(SysDiagCatalogAutoUpdateService.CheckResult result)
+    {
+        pendingApplicationUpdate = result.UpdateAvailable ? result : null;
+        pendingApplicationUpdateCheckTimestamp = DateTime.Now;
+    }
+
+    /// <summary>
+    /// Both buttons are on when no update job runs; the check button tells when the last check ran.
+    /// </summary>
+    private void RefreshApplicationUpdateActionButtons()
+    {
+        CheckForUpdatesButton.IsEnabled = true;
+        DownloadApplicationUpdateButton.IsEnabled = true;
+        ToolTipService.SetToolTip(CheckForUpdatesButton, pendingApplicationUpdateCheckTimestamp is null ? null : $"Last checked {FormatDateTime(pendingApplicationUpdateCheckTimestamp)}");
     }
 }
