@@ -16,7 +16,6 @@ namespace SysDiagWinUI3Preview
 {
     public sealed partial class MainWindow
     {
-        private static double AssistantTourImageWidth => throw new NotImplementedException("pending");
         private string sizeFormat => throw new NotImplementedException("pending");
 
         private readonly ObservableCollection<SupportBundleEntryRow> supportBundleEntryRows = [];
@@ -30,22 +29,10 @@ namespace SysDiagWinUI3Preview
 
         private void ApplyCorrelationTimeline(SystemServices.Correlation.ProblemCorrelationTimeline timeline) => throw new NotImplementedException("pending");
         private void ApplyReliabilityHistory(SystemServices.Reliability.ReliabilityHistoryInfo info) => throw new NotImplementedException("pending");
-        private AssistantAnswer BuildAssistantAnswer(string question) => throw new NotImplementedException("pending");
-        private string Explain(string message, string examples) => throw new NotImplementedException("pending");
-        private void SetAssistantPanelPose(string poseFile) => throw new NotImplementedException("pending");
         private static string GetStorageUnitText(ulong bytes, string format) => throw new NotImplementedException("pending");
         private Task LoadPluginsAsync() => throw new NotImplementedException("pending");
         private Task LoadEventsAsync() => throw new NotImplementedException("pending");
         private void SetRemoteBusy(bool busy, string message) => throw new NotImplementedException("pending");
-        private void AssistantButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void AssistantButton_Tapped(object sender, TappedRoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void AssistantTourOverlay_SizeChanged(object sender, SizeChangedEventArgs e) => throw new NotImplementedException("pending");
-        private void AssistantTourBackButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void AssistantTourSkipButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void AssistantTourNextButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void AssistantTourRestartButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void AssistantOpenOverviewButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
-        private void AssistantClosePanel_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
         private void EventList_SelectionChanged(object sender, SelectionChangedEventArgs e) => throw new NotImplementedException("pending");
         private void EventFilter_Changed(object sender, object e) => throw new NotImplementedException("pending");
         private void RefreshEventsButton_Click(object sender, RoutedEventArgs e) => throw new NotImplementedException("pending");
