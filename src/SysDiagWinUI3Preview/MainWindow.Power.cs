@@ -7,6 +7,9 @@ namespace SysDiagWinUI3Preview;
 
 public sealed partial class MainWindow : Window
 {
+    private bool isLoadingPower;
+    private bool hasLoadedPower;
+
     /// <summary>
     /// The last power scan; the Fast Startup and hibernate buttons act on its state.
     /// </summary>
