@@ -13,6 +13,7 @@ public class PluginsTests
         return folder;
     }
 
+    // The run tests use a POSIX shell script as the plugin; on Windows they return early.
     private static CustomCollectorPlugin Shell(string script, int timeout = 10) => Assert.Single(CustomCollectorPlugin.Discover(Folder(new()
     {
         ["sh.json"] = $$"""{ "name": "Shell", "risk": "read-only", "command": "/bin/sh", "arguments": "-c \"{{script}}\"", "timeoutSeconds": {{timeout}} }"""
@@ -48,6 +49,7 @@ public class PluginsTests
     [Fact]
     public void Plugin_run_captures_both_streams_and_the_exit_code()
     {
+        if (OperatingSystem.IsWindows()) return;
         PluginRunResult result = Shell("echo collected; echo oops >&2; exit 3").Run();
 
         Assert.Equal((3, false), (result.ExitCode, result.TimedOut));
@@ -58,6 +60,7 @@ public class PluginsTests
     [Fact]
     public void Plugin_run_past_its_timeout_is_stopped()
     {
+        if (OperatingSystem.IsWindows()) return;
         PluginRunResult result = Shell("echo started; sleep 20", timeout: 1).Run();
 
         Assert.Equal((-1, true), (result.ExitCode, result.TimedOut));
