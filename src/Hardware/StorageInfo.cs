@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics.Eventing.Reader;
 using System.Linq;
 using System.Management;
 
@@ -510,26 +509,9 @@ public sealed class StorageInfo
     {
         string providers = string.Join(" or ", EventSources.Select(source => $"@Name='{source}'"));
         string xpath = $"*[System[Provider[{providers}] and (Level=1 or Level=2 or Level=3) and TimeCreated[timediff(@SystemTime) <= 2592000000]]]";
-        var events = new List<StorageEvent>();
-        using var reader = new EventLogReader(new EventLogQuery("System", PathType.LogName, xpath) { ReverseDirection = true });
-        while (events.Count < 200 && reader.ReadEvent() is { } record)
-        {
-            using (record)
-            {
-                string message;
-                try
-                {
-                    message = record.FormatDescription() ?? "";
-                }
-                catch (EventLogException)
-                {
-                    message = "";
-                }
-                events.Add(new StorageEvent(record.TimeCreated, record.Level switch { 1 => "Critical", 2 => "Error", _ => "Warning" },
-                    record.ProviderName, record.Id, message.Trim()));
-            }
-        }
-        return events;
+        return WinUpdates.EventLogRecords.Read("System", xpath, 200)
+            .Select(record => new StorageEvent(record.Time, record.Level, record.Provider, record.EventId, record.Message))
+            .ToList();
     }
 
     private static List<T> Section<T>(List<string> warnings, string name, Func<List<T>> read)
