@@ -84,7 +84,7 @@ public sealed partial class MainWindow : Window
             : string.Join(", ", problems.Take(3).Select(device => device.DeviceName)));
 
         OverviewEventValue.Text = info.EventError is null ? $"{info.ErrorCount} errors, {info.WarningCount} warnings" : "Unavailable";
-        OverviewEventMeta.Text = info.EventError ?? $"System log, last {OverviewInfo.EventLookbackDays} days"
+        OverviewEventMeta.Text = info.EventError ?? $"System and Application logs, last {SystemServices.Events.RecentEventsInfo.LookbackDays} days"
             + (info.RecentEvents.FirstOrDefault() is { } latest ? $"; latest: {latest.Provider} ({latest.Id}) at {latest.When}" : "");
         RecentEventsList.ItemsSource = info.RecentEvents;
 

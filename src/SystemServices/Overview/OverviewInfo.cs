@@ -1,10 +1,10 @@
-using System.Diagnostics.Eventing.Reader;
 using Hardware;
+using SystemServices.Events;
 
 namespace SystemServices.Overview;
 
 /// <summary>
-/// One System log error or warning for the Overview's recent events list.
+/// One recent event log error or warning for the Overview's recent events list.
 /// </summary>
 public sealed record RecentEvent(DateTime? Time, string Level, string Provider, int Id, string Message)
 {
@@ -13,14 +13,12 @@ public sealed record RecentEvent(DateTime? Time, string Level, string Provider, 
 
 /// <summary>
 /// Collects the Overview summary when constructed: hardware identity, display adapters, storage
-/// findings, devices with problems and the System log errors and warnings of the last
-/// <see cref="EventLookbackDays"/> days. A part that cannot be read stays empty or null and keeps
+/// findings, devices with problems and the recent event log errors and warnings that the Events
+/// page reads. A part that cannot be read stays empty or null and keeps
 /// its message in the matching error property.
 /// </summary>
 public sealed class OverviewInfo
 {
-    public const int EventLookbackDays = 7;
-    private const int MaximumEvents = 500;
     private const int RecentEventRows = 8;
 
     public HardwareInfo Hardware { get; } = new();
@@ -71,43 +69,16 @@ public sealed class OverviewInfo
 
         try
         {
-            List<RecentEvent> recent = [];
-            long lookback = (long)TimeSpan.FromDays(EventLookbackDays).TotalMilliseconds;
-            EventLogQuery query = new("System", PathType.LogName, $"*[System[(Level=1 or Level=2 or Level=3) and TimeCreated[timediff(@SystemTime) <= {lookback}]]]")
-            {
-                ReverseDirection = true
-            };
-            using EventLogReader reader = new(query);
-            while (ErrorCount + WarningCount < MaximumEvents && reader.ReadEvent() is EventRecord record)
-            {
-                using (record)
-                {
-                    if (record.Level == 3) WarningCount++; else ErrorCount++;
-                    if (recent.Count < RecentEventRows)
-                    {
-                        recent.Add(new RecentEvent(record.TimeCreated, record.Level == 3 ? "Warning" : record.Level == 1 ? "Critical" : "Error",
-                            record.ProviderName ?? "Unknown", record.Id, Describe(record)));
-                    }
-                }
-            }
-
-            RecentEvents = recent;
+            var events = new RecentEventsInfo();
+            ErrorCount = events.CriticalCount + events.ErrorCount;
+            WarningCount = events.WarningCount;
+            RecentEvents = events.Events.Take(RecentEventRows)
+                .Select(record => new RecentEvent(record.Time, record.Level, record.Provider, record.EventId, record.Message))
+                .ToList();
         }
         catch (Exception ex)
         {
             EventError = ex.Message;
-        }
-    }
-
-    private static string Describe(EventRecord record)
-    {
-        try
-        {
-            return record.FormatDescription()?.Trim() is { Length: > 0 } text ? text : "(no description)";
-        }
-        catch (EventLogException)
-        {
-            return "(no description)";
         }
     }
 }
