@@ -33,7 +33,6 @@ public sealed partial class MainWindow : Window
     private readonly SolidColorBrush WarningBrush = new(AppColors.WarningText);
     private readonly SolidColorBrush CriticalBrush = new(AppColors.ErrorText);
 
-    private readonly HashSet<string> shownPages = [];
     private string currentPageTag = "Overview";
     private Task currentPageLoad = Task.CompletedTask;
 
@@ -170,8 +169,8 @@ public sealed partial class MainWindow : Window
     }
 
     /// <summary>
-    /// Shows the grid named after the tag and collapses the others; the page's loader runs the
-    /// first time the page is shown.
+    /// Shows the grid named after the tag and collapses the others; the page's loader runs while
+    /// the page has not loaded yet, so a failed first load is tried again on the next visit.
     /// </summary>
     private async Task ShowPageAsync(string tag)
     {
@@ -182,7 +181,7 @@ public sealed partial class MainWindow : Window
             page.Visibility = page.Name == tag + "Page" ? Visibility.Visible : Visibility.Collapsed;
         }
 
-        if (shownPages.Add(tag))
+        if (!HasLoaded(tag))
         {
             await LoadPageAsync(tag);
         }
@@ -219,6 +218,29 @@ public sealed partial class MainWindow : Window
         "Plugins" => LoadPluginsAsync(),
         "Events" => LoadEventsAsync(),
         _ => Task.CompletedTask
+    };
+
+    private bool HasLoaded(string tag) => tag switch
+    {
+        "Overview" => hasLoadedOverview,
+        "Hardware" => hasLoadedHardware,
+        "Performance" => hasLoadedPerformance,
+        "Power" => hasLoadedPower,
+        "Storage" => hasLoadedStorage,
+        "Gpu" => hasLoadedGpu,
+        "Pcie" => hasLoadedPcie,
+        "Services" => hasLoadedServices,
+        "Updates" => hasLoadedUpdates,
+        "Repair" => hasLoadedRepair,
+        "Timeline" => hasLoadedTimeline,
+        "Network" => hasLoadedNetwork,
+        "Security" => hasLoadedSecurity,
+        "Startup" => hasLoadedStartup,
+        "Reliability" => hasLoadedReliability,
+        "Dumps" => hasLoadedDumps,
+        "Plugins" => hasLoadedPlugins,
+        "Events" => hasLoadedEvents,
+        _ => true
     };
 
     private void SelectNavigationItem(string tag)
