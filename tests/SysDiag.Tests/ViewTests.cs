@@ -29,6 +29,40 @@ public class ViewTests
         Assert.Empty(found.Where(item => !expected.TryGetValue(item.Id, out string? type) || type != item.Type));
     }
 
+    /// <summary>A row record that does not override ToString shows as its type name and all its fields.</summary>
+    [Fact]
+    public void No_item_template_shows_a_row_record_as_a_whole()
+    {
+        var wholeRecord = XDocument.Load(Path.Combine(FindRoot(), "src", "SysDiagWinUI3Preview", "MainWindow.xaml")).Descendants()
+            .Attributes()
+            .Where(attribute => attribute.Name.LocalName != "Tag" && Regex.IsMatch(attribute.Value, @"^\{Binding(\s+\w+=[^}]*)?\}$"))
+            .Select(attribute => attribute.Parent!.Ancestors().Select(element => element.Attribute(Xaml + "Name")?.Value).First(name => name != null));
+
+        Assert.Empty(wholeRecord);
+    }
+
+    /// <summary>
+    /// The code looks up the elements that Connect does not know, and the tour targets, by name
+    /// once the view is loaded; a name missing from the view leaves a field null or a tour step
+    /// without its element.
+    /// </summary>
+    [Fact]
+    public void Every_name_the_code_looks_up_after_loading_stands_in_the_view()
+    {
+        string folder = Path.Combine(FindRoot(), "src", "SysDiagWinUI3Preview");
+        var lookedUp = Directory.GetFiles(folder, "*.cs")
+            .SelectMany(file => Regex.Matches(File.ReadAllText(file), @"Find<\w+>\(nameof\((\w+)\)\)|(?m)^\s*\d+ => ""(\w+)"",?\r?$"))
+            .Select(match => match.Groups[1].Success ? match.Groups[1].Value : match.Groups[2].Value)
+            .ToHashSet();
+        var named = XDocument.Load(Path.Combine(folder, "MainWindow.xaml")).Descendants()
+            .Select(element => element.Attribute(Xaml + "Name")?.Value)
+            .OfType<string>();
+
+        Assert.Contains("NotificationContainer", lookedUp);
+        Assert.Contains("OverviewUpdateCard", lookedUp);
+        Assert.Empty(lookedUp.Except(named));
+    }
+
     private static string FindRoot()
     {
         var directory = new DirectoryInfo(AppContext.BaseDirectory);
