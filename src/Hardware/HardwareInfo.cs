@@ -247,7 +247,7 @@ public sealed class HardwareInfo
             return new MemoryProfile("XMP/EXPO profile active", "High", speed, $"{configured} MT/s is above the modules' rated (SPD) speed of {rated} MT/s.");
         }
 
-        if (configured < rated)
+        if (configured > 0 && configured < rated)
         {
             return new MemoryProfile("Running below rated speed", "Medium", speed,
                 $"The modules are rated {rated} MT/s but run at {configured} MT/s; a memory profile may be off in firmware.");

@@ -57,6 +57,7 @@ public class HardwareTests
     [InlineData("DDR4", 3200, 3200, "JEDEC default")]
     [InlineData("LPDDR5", 6400, 6400, "Fixed (soldered LPDDR)")]
     [InlineData("SDRAM", 133, 133, "Unknown")]
+    [InlineData("DDR4", 0, 3200, "Unknown")]
     public void Memory_profile_compares_configured_speed_with_rated_and_JEDEC_speeds(string type, int configured, int rated, string status)
     {
         StickInfo module = new() { TypeName = type, ConfiguredSpeed = configured, ReportedSpeed = rated };
