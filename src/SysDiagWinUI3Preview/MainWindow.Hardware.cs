@@ -93,16 +93,15 @@ public sealed partial class MainWindow : Window
         OverviewTpmValue.Text = FormatLabelValue("TPM", $"{hardware.Tpm.SpecVersion}, ready: {hardware.Tpm.Ready}");
         OverviewSecureBootValue.Text = FormatLabelValue("Secure Boot", hardware.SecureBoot);
 
-        // The Updates page fills pendingUpdates when it scans; a Windows Update search is too slow
-        // for the overview.
-        OverviewUpdateCount.Text = pendingUpdates is null ? "-" : pendingUpdates.Count.ToString();
-        OverviewUpdateState.Text = pendingUpdates switch
-        {
-            null => "Not scanned yet: open Updates to check.",
-            { Count: 0 } => "Up to date.",
-            _ => $"{pendingUpdates.Count} updates ready to install."
-        };
+        ApplyOverviewUpdates();
     }
+
+    /// <summary>
+    /// The Overview's update card, from the Updates page's last search (a Windows Update search is
+    /// too slow for the overview).
+    /// </summary>
+    private void ApplyOverviewUpdates() =>
+        (OverviewUpdateCount.Text, OverviewUpdateState.Text) = WinUpdates.WindowsUpdateInfo.DescribeOverview(updateItems);
 
     private void OpenUpdatesButton_Click(object sender, RoutedEventArgs e)
     {

@@ -10,6 +10,7 @@ public sealed partial class MainWindow : Window
     // The last search: its COM updates by identity, its agent session and state, and its errors.
     // Download, install, hide and uninstall act on these, so they always match the rows shown.
     private Dictionary<string, object>? pendingUpdates;
+    private List<UpdateItem>? updateItems;
     private UpdateAgentState? updateState;
     private List<string>? updateErrors;
     private List<UpdateRow> updateRows = [];
@@ -73,6 +74,7 @@ public sealed partial class MainWindow : Window
     private void ApplyWindowsUpdateInfo(WindowsUpdateInfo info)
     {
         pendingUpdates = info.Updates;
+        updateItems = info.Items;
         updateState = info.State;
         updateErrors = info.Errors;
         updateRows = info.Items.Select(item => new UpdateRow(
@@ -115,6 +117,7 @@ public sealed partial class MainWindow : Window
                 _ => HealthyBrush
             })).ToList();
         ApplyUpdateServiceHealth(info.Services);
+        ApplyOverviewUpdates();
     }
 
     private List<UpdateRow> RowsOf(WindowsUpdateInfo info, UpdateListKind kind) =>

@@ -172,6 +172,21 @@ public sealed class WindowsUpdateInfo
         return optional == 0 ? text + "." : $"{text}; {optional} optional.";
     }
 
+    /// <summary>
+    /// The Overview card: the count of updates in the Available list, as the Updates page counts
+    /// them, and its line; "-" and "Not scanned yet" while the Updates page has not searched (null).
+    /// </summary>
+    public static (string Count, string State) DescribeOverview(IReadOnlyCollection<UpdateItem>? items)
+    {
+        int? available = items?.Count(item => item.List == UpdateListKind.Available);
+        return (available?.ToString() ?? "-", available switch
+        {
+            null => "Not scanned yet: open Updates to check.",
+            0 => "Up to date.",
+            _ => $"{available} updates ready to install."
+        });
+    }
+
     private T Collect<T>(string part, Func<T> read, T fallback)
     {
         try

@@ -121,6 +121,14 @@ public class UpdatesTests
         Assert.Equal("KB5031356 · Security Updates", UpdateItem.BuildSummary(["KB5031356"], ["", "Security Updates"]));
     }
 
+    [Fact]
+    public void Overview_counts_only_the_available_updates()
+    {
+        Assert.Equal(("-", "Not scanned yet: open Updates to check."), WindowsUpdateInfo.DescribeOverview(null));
+        Assert.Equal("1", WindowsUpdateInfo.DescribeOverview(
+            [Item(), Item(optional: true), Item(hidden: true), Item(installed: true), Item(installed: true), Item(installed: true)]).Count);
+    }
+
     [Theory]
     [InlineData("Failed", "Critical")]
     [InlineData("Aborted", "Critical")]
