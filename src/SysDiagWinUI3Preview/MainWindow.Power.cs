@@ -184,7 +184,7 @@ public sealed partial class MainWindow : Window
             .ToList();
         PowerEventList.ItemsSource = info.Events
             .Select(powerEvent => new PowerEventRow(
-                FormatEventTime(powerEvent.Time),
+                FormatDateTime(powerEvent.Time),
                 powerEvent.EventId.ToString(System.Globalization.CultureInfo.InvariantCulture),
                 powerEvent.Provider,
                 powerEvent.Title,

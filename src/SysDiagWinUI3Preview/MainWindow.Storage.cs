@@ -91,7 +91,7 @@ public sealed partial class MainWindow : Window
         DiskManagerList.ItemsSource = diskManagerRows;
 
         DeepStorageEventList.ItemsSource = info.Events
-            .Select(item => new DeepStorageEventRow(FormatEventTime(item.Time), item.Level, item.Source, item.EventId.ToString(), item.Message,
+            .Select(item => new DeepStorageEventRow(FormatDateTime(item.Time), item.Level, item.Source, item.EventId.ToString(), item.Message,
                 item.Level == "Warning" ? WarningBrush : CriticalBrush))
             .ToList();
         DeepStorageVolumeList.ItemsSource = info.Volumes
@@ -118,7 +118,7 @@ public sealed partial class MainWindow : Window
         StorageHealthEventText.Text = $"{errors} error(s), {info.Events.Count - errors} warning(s)";
         StorageHealthEventMetaText.Text = info.Events.Count == 0
             ? "No storage events in the System log in the last 30 days"
-            : $"System log, last 30 days; latest {FormatEventTime(info.Events[0].Time)}";
+            : $"System log, last 30 days; latest {FormatDateTime(info.Events[0].Time)}";
 
         StorageVolume? fullest = info.Volumes.Where(volume => volume.DriveType == "Fixed" && volume.FreePercent is not null).MinBy(volume => volume.FreePercent);
         StorageHealthVolumeText.Text = $"{info.Volumes.Count} volume(s)";
