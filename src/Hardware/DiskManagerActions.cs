@@ -223,13 +223,14 @@ public sealed class DiskManagerActions
 
     /// <summary>
     /// The partition operations that make sense for a row, in menu order. Unallocated space only
-    /// takes a new volume; protected (boot/system) partitions keep their letter, size and data.
+    /// takes a new volume, and only on an initialized (not RAW) disk; protected (boot/system)
+    /// partitions keep their letter, size and data.
     /// </summary>
-    public static IReadOnlyList<string> AvailablePartitionOperations(bool isUnallocated, bool hasVolume, bool hasDriveLetter, bool isProtected, bool canResize, bool isOfflineOrReadOnly)
+    public static IReadOnlyList<string> AvailablePartitionOperations(bool isUnallocated, bool hasVolume, bool hasDriveLetter, bool isProtected, bool canResize, bool isOfflineOrReadOnly, bool isRawDisk)
     {
         if (isUnallocated)
         {
-            return isOfflineOrReadOnly ? [] : ["CreateSimpleVolume"];
+            return isOfflineOrReadOnly || isRawDisk ? [] : ["CreateSimpleVolume"];
         }
         var operations = new List<string>();
         if (isOfflineOrReadOnly)

@@ -312,7 +312,8 @@ public sealed partial class MainWindow : Window
             partition.DriveLetter != "None",
             IsProtectedPartition(partition),
             partition.SupportedSizeMinBytes is not null,
-            partition.IsOffline || partition.IsReadOnly);
+            partition.IsOffline || partition.IsReadOnly,
+            diskManagerRows.Any(disk => disk.DiskNumber == partition.DiskNumber && disk.PartitionStyle == "RAW"));
         if (operations.Count == 0)
         {
             return;

@@ -114,11 +114,17 @@ public class StorageTests
     [Fact]
     public void Partition_menu_protects_boot_volumes_and_offers_new_volumes_on_free_space()
     {
-        Assert.Equal(["CreateSimpleVolume"], DiskManagerActions.AvailablePartitionOperations(true, false, false, false, false, false));
-        Assert.Equal(["SetLabel", "ResizePartition"], DiskManagerActions.AvailablePartitionOperations(false, true, true, true, true, false));
+        Assert.Equal(["CreateSimpleVolume"], DiskManagerActions.AvailablePartitionOperations(true, false, false, false, false, false, false));
+        Assert.Equal(["SetLabel", "ResizePartition"], DiskManagerActions.AvailablePartitionOperations(false, true, true, true, true, false, false));
         Assert.Equal(["RemoveDriveLetter", "AssignSpecificDriveLetter", "SetLabel", "Format", "DeletePartition"],
-            DiskManagerActions.AvailablePartitionOperations(false, true, true, false, false, false));
-        Assert.Empty(DiskManagerActions.AvailablePartitionOperations(false, true, true, false, true, true));
+            DiskManagerActions.AvailablePartitionOperations(false, true, true, false, false, false, false));
+        Assert.Empty(DiskManagerActions.AvailablePartitionOperations(false, true, true, false, true, true, false));
+    }
+
+    [Fact]
+    public void Free_space_of_an_uninitialised_disk_offers_no_new_volume()
+    {
+        Assert.Empty(DiskManagerActions.AvailablePartitionOperations(true, false, false, false, false, false, isRawDisk: true));
     }
 
     [Fact]
