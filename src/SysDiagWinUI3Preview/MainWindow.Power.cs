@@ -151,10 +151,10 @@ public sealed partial class MainWindow : Window
         PowerWakeTimerText.Text = info.WakeTimers.Count == 0 ? "None" : $"{info.WakeTimers.Count} active";
         PowerWakeTimerMetaText.Text = info.WakeTimers.Count == 0 ? "No wake timer is armed." : info.WakeTimers[0].Detail;
 
-        PowerBlockerText.Text = info.Requests.Blockers.Count == 0 ? "None" : $"{info.Requests.Blockers.Count} request(s)";
-        PowerBlockerMetaText.Text = info.Requests.Blockers.Count == 0
+        PowerBlockerText.Text = info.Requests.Error is not null ? "Unavailable" : info.Requests.Blockers.Count == 0 ? "None" : $"{info.Requests.Blockers.Count} request(s)";
+        PowerBlockerMetaText.Text = info.Requests.Error ?? (info.Requests.Blockers.Count == 0
             ? "Nothing keeps the PC or display awake."
-            : string.Join(", ", info.Requests.Blockers.Select(blocker => blocker.Category).Distinct());
+            : string.Join(", ", info.Requests.Blockers.Select(blocker => blocker.Category).Distinct()));
 
         PowerLastWakeText.Text = info.LastWake;
         PowerFastStartupText.Text = $"Fast Startup: {FormatPowerState(info.FastStartupEnabled)} · Hibernate: {FormatPowerState(info.HibernateEnabled)}";

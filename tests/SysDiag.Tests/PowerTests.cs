@@ -46,6 +46,14 @@ public class PowerTests
     }
 
     [Fact]
+    public void Power_requests_that_cannot_be_read_say_why()
+    {
+        PowerDiagnosticsInfo info = new(arguments => arguments == "/requests" ? new(1, "Access denied.\r\n") : new(0, ""));
+
+        Assert.Equal("Power requests could not be read: Access denied.", info.Requests.Error);
+    }
+
+    [Fact]
     public void Active_plan_without_a_guid_or_from_a_failed_command_is_unknown_with_the_output_kept()
     {
         PowerPlanInfo garbled = PowerDiagnosticsInfo.ParseActivePlan(new CommandResult(0, "no scheme here"));

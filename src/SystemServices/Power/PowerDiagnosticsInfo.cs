@@ -72,7 +72,7 @@ namespace SystemServices.Power
             SleepStates = sleep.ExitCode == 0 ? ParseSleepStates(sleep.Output) : SleepStateInfo.Unknown(sleep.Output);
 
             CommandResult requests = RunChecked(powercfg, "/requests", "Power requests (needs administrator rights)");
-            Requests = requests.ExitCode == 0 ? ParseRequests(requests.Output) : new PowerRequestInfo(requests.Output, new List<PowerRequestBlocker>());
+            Requests = requests.ExitCode == 0 ? ParseRequests(requests.Output) : new PowerRequestInfo(requests.Output, new List<PowerRequestBlocker>(), $"Power requests could not be read: {requests.Output.Trim()}");
 
             CommandResult wakeTimers = RunChecked(powercfg, "/waketimers", "Wake timers");
             WakeTimers = wakeTimers.ExitCode == 0 ? ParseWakeTimers(wakeTimers.Output) : new List<WakeTimerInfo>();

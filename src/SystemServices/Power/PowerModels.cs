@@ -147,11 +147,14 @@ namespace SystemServices.Power
         /// non-null list here as well.
         /// </summary>
         public List<PowerRequestBlocker> Blockers { get; private set; }
+        /// <summary>Why the requests could not be read, with the command's own output; null when they were read.</summary>
+        public string? Error { get; private set; }
 
-        public PowerRequestInfo(string rawOutput, List<PowerRequestBlocker> blockers)
+        public PowerRequestInfo(string rawOutput, List<PowerRequestBlocker> blockers, string? error = null)
         {
             RawOutput = rawOutput;
             Blockers = blockers;
+            Error = error;
         }
     }
 
