@@ -129,7 +129,7 @@ public static partial class WindowsGpuTelemetryReader
         return readings;
     }
 
-    private static string? LuidOf(string instance) =>
+    internal static string? LuidOf(string instance) =>
         LuidPattern().Match(instance) is { Success: true } match ? match.Groups[1].Value.ToUpperInvariant().Replace("0X", "0x") : null;
 
     [GeneratedRegex("luid_(0x[0-9a-f]{8}_0x[0-9a-f]{8})", RegexOptions.IgnoreCase)]

@@ -82,15 +82,16 @@ public class PerformanceTests
     }
 
     [Fact]
-    public void Gpu_engines_add_up_per_engine_type_capped_at_100()
+    public void Gpu_engines_add_up_per_adapter_and_engine_type_and_show_the_busiest_adapter()
     {
         List<PerformanceGpuSample> engines = GroupGpuEngines(new Dictionary<string, double>
         {
-            ["pid_1_luid_0x0_0xC5A0_phys_0_eng_0_engtype_3D"] = 70,
-            ["pid_2_luid_0x0_0xC5A0_phys_0_eng_0_engtype_3D"] = 45,
-            ["pid_2_luid_0x0_0xC5A0_phys_0_eng_4_engtype_VideoDecode"] = 5,
+            ["pid_1_luid_0x00000000_0x0000C5A0_phys_0_eng_0_engtype_3D"] = 20,
+            ["pid_2_luid_0x00000000_0x0000C5A0_phys_0_eng_0_engtype_3D"] = 10,
+            ["pid_2_luid_0x00000000_0x0000D1B2_phys_0_eng_0_engtype_3D"] = 70,
+            ["pid_2_luid_0x00000000_0x0000D1B2_phys_0_eng_4_engtype_VideoDecode"] = 5,
         });
 
-        Assert.Equal([new("3D", 100), new("VideoDecode", 5)], engines);
+        Assert.Equal([new("3D", 70), new("VideoDecode", 5)], engines);
     }
 }

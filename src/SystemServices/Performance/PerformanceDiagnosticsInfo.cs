@@ -135,12 +135,16 @@ namespace SystemServices.Performance
 
         /// <summary>
         /// GPU Engine instances are named "pid_..._luid_..._phys_0_eng_0_engtype_3D": the
-        /// utilizations are added up per engine type, capped at 100, busiest first.
+        /// utilizations are added up per adapter (luid) and engine type, capped at 100, and each
+        /// engine type shows its busiest adapter, busiest first.
         /// </summary>
         internal static List<PerformanceGpuSample> GroupGpuEngines(IReadOnlyDictionary<string, double> utilizations)
             => utilizations
-                .GroupBy(engine => engine.Key.Contains("engtype_") ? engine.Key[(engine.Key.IndexOf("engtype_", StringComparison.Ordinal) + 8)..] : engine.Key)
-                .Select(group => new PerformanceGpuSample(group.Key, Math.Min(100, group.Sum(engine => engine.Value))))
+                .GroupBy(engine => (Adapter: Hardware.WindowsGpuTelemetryReader.LuidOf(engine.Key),
+                    Type: engine.Key.Contains("engtype_") ? engine.Key[(engine.Key.IndexOf("engtype_", StringComparison.Ordinal) + 8)..] : engine.Key))
+                .Select(group => (group.Key.Type, Load: Math.Min(100, group.Sum(engine => engine.Value))))
+                .GroupBy(adapter => adapter.Type)
+                .Select(group => new PerformanceGpuSample(group.Key, group.Max(adapter => adapter.Load)))
                 .OrderByDescending(engine => engine.UtilizationPercent).ThenBy(engine => engine.Engine).ToList();
 
         private static Dictionary<int, ProcessTime> ReadProcessTimes()
