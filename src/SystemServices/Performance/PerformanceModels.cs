@@ -13,7 +13,7 @@ namespace SystemServices.Performance
         public double UtilizationPercent => BandwidthBitsPerSecond > 0 ? BytesPerSecond * 8 * 100 / BandwidthBitsPerSecond : 0;
     }
 
-    /// <summary>One GPU engine type (3D, Copy, VideoDecode...), its instances over all processes added up and capped at 100.</summary>
+    /// <summary>One GPU engine type (3D, Copy, VideoDecode...): the load of its busiest adapter, whose instances over all processes are added up and capped at 100.</summary>
     public sealed record PerformanceGpuSample(string Engine, double UtilizationPercent);
 
     /// <summary>One process: its share of all logical processors over the sample window and its working set.</summary>
