@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics.Eventing.Reader;
 using System.Globalization;
 using System.Linq;
 using System.Management;
@@ -535,40 +534,13 @@ namespace SystemServices.Power
         /// </summary>
         private static List<PowerEventInfo> ReadPowerEvents()
         {
+            string providers = string.Join(" or ", PowerEventTypes.Keys.Select(key => $"@Name='{key.Provider}'").Distinct());
             string ids = string.Join(" or ", PowerEventTypes.Keys.Select(key => key.Id).Distinct().Select(id => $"EventID={id}"));
             long lookback = (long)TimeSpan.FromDays(EventLookbackDays).TotalMilliseconds;
-            EventLogQuery query = new("System", PathType.LogName, $"*[System[({ids}) and TimeCreated[timediff(@SystemTime) <= {lookback}]]]")
-            {
-                ReverseDirection = true
-            };
-
-            List<PowerEventInfo> events = new();
-            using EventLogReader reader = new(query);
-            while (events.Count < MaximumEvents && reader.ReadEvent() is EventRecord record)
-            {
-                using (record)
-                {
-                    string provider = record.ProviderName ?? "";
-                    if (ClassifyPowerEvent(provider, record.Id) is not { } type)
-                    {
-                        continue;
-                    }
-
-                    string detail;
-                    try
-                    {
-                        detail = record.FormatDescription() ?? "";
-                    }
-                    catch (EventLogException)
-                    {
-                        detail = "";
-                    }
-
-                    events.Add(new PowerEventInfo(record.TimeCreated ?? DateTime.MinValue, provider, record.Id, type.Title, detail.Trim(), type.Severity));
-                }
-            }
-
-            return events;
+            return (from record in WinUpdates.EventLogRecords.Read("System", $"*[System[Provider[{providers}] and ({ids}) and TimeCreated[timediff(@SystemTime) <= {lookback}]]]", MaximumEvents)
+                    let type = ClassifyPowerEvent(record.Provider, record.EventId)
+                    where type is not null
+                    select new PowerEventInfo(record.Time ?? DateTime.MinValue, record.Provider, record.EventId, type.Value.Title, record.Message, type.Value.Severity)).ToList();
         }
 
         private static int? ReadLocalMachineDword(string path, string name)
