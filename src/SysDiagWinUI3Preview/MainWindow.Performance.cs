@@ -133,7 +133,7 @@ public sealed partial class MainWindow : Window
             .ToList();
         PerformanceDiskList.ItemsSource = info.Disks
             .Select(disk => new PerformanceDiskRow(disk.Name, $"{disk.LatencyMilliseconds:0.0} ms", $"{FormatBytes((ulong)disk.BytesPerSecond)}/s",
-                PowerSeverityBrush(disk.LatencyMilliseconds >= 50 ? "Critical" : disk.LatencyMilliseconds >= 20 ? "Warning" : "Healthy")))
+                ProblemSeverityBrush(disk.LatencyMilliseconds >= 50 ? "Critical" : disk.LatencyMilliseconds >= 20 ? "Warning" : "Healthy")))
             .ToList();
         PerformanceNetworkList.ItemsSource = info.Networks
             .Select(network => new PerformanceNetworkRow(network.Name, $"{FormatBytes((ulong)network.BytesPerSecond)}/s",
@@ -143,7 +143,7 @@ public sealed partial class MainWindow : Window
             .Select(engine => new PerformanceGpuRow(engine.Engine, $"{engine.UtilizationPercent:0} %"))
             .ToList();
         PerformanceFindingList.ItemsSource = info.Findings
-            .Select(finding => new PerformanceFindingRow(finding.Area, finding.Severity, finding.Title, finding.Detail, PowerSeverityBrush(finding.Severity)))
+            .Select(finding => new PerformanceFindingRow(finding.Area, finding.Severity, finding.Title, finding.Detail, ProblemSeverityBrush(finding.Severity)))
             .ToList();
     }
 

@@ -174,7 +174,7 @@ public sealed partial class MainWindow : Window
                 $"{battery.ChargePercent} % · {battery.BatteryStatus}" + (battery.EstimatedRuntimeMinutes > 0 ? $" · {battery.EstimatedRuntimeMinutes} min left" : ""),
                 battery.HealthPercent is double health ? $"Health {health:0} % ({battery.FullChargeCapacity:N0} of {battery.DesignCapacity:N0} mWh)" : "Health unknown",
                 $"{battery.Chemistry} · {battery.WmiStatus} · {battery.DeviceId}",
-                PowerSeverityBrush(severity));
+                ProblemSeverityBrush(severity));
         }).ToList();
         PowerBlockerList.ItemsSource = info.Requests.Blockers
             .Select(blocker => new PowerBlockerRow(blocker.Category, blocker.Detail, blocker.Category is "DISPLAY" or "SYSTEM" or "AWAYMODE" ? WarningBrush : MutedBrush))
@@ -189,10 +189,10 @@ public sealed partial class MainWindow : Window
                 powerEvent.Provider,
                 powerEvent.Title,
                 powerEvent.Detail,
-                PowerSeverityBrush(powerEvent.Severity)))
+                ProblemSeverityBrush(powerEvent.Severity)))
             .ToList();
         PowerFindingList.ItemsSource = info.Findings
-            .Select(finding => new PowerFindingRow(finding.Area, finding.Severity, finding.Title, finding.Detail, finding.Recommendation, PowerSeverityBrush(finding.Severity)))
+            .Select(finding => new PowerFindingRow(finding.Area, finding.Severity, finding.Title, finding.Detail, finding.Recommendation, ProblemSeverityBrush(finding.Severity)))
             .ToList();
 
         _ = RefreshBatteryUrgentActionStateAsync();
@@ -217,13 +217,5 @@ public sealed partial class MainWindow : Window
         true => "On",
         false => "Off",
         null => "Unknown"
-    };
-
-    private SolidColorBrush PowerSeverityBrush(string severity) => severity switch
-    {
-        "Critical" => CriticalBrush,
-        "Warning" => WarningBrush,
-        "Healthy" => HealthyBrush,
-        _ => MutedBrush
     };
 }

@@ -91,7 +91,7 @@ public sealed partial class MainWindow : Window
             : string.Join(", ", missing.Select(section => section.Name)) + ". An older collector or a failed step leaves sections out; create a fresh package.";
         RemoteHealthPanel.Visibility = Visibility.Visible;
         RemoteHealthTitleText.Text = inspection.Health.Title;
-        RemoteHealthTitleText.Foreground = PowerSeverityBrush(inspection.Health.Severity);
+        RemoteHealthTitleText.Foreground = ProblemSeverityBrush(inspection.Health.Severity);
         RemoteHealthDetailsText.Text = inspection.Health.Details;
         RemoteHealthActionText.Text = inspection.Health.Action;
         RemoteSummaryText.Text = $"Inspected {Path.GetFileName(inspection.FilePath)}.";

@@ -27,13 +27,13 @@ public sealed partial class MainWindow : Window
             .Select(CreateStartupEntryRow)
             .ToList();
         StartupFindingList.ItemsSource = info.Findings
-            .Select(finding => new StartupFindingRow(finding.Severity, finding.Title, finding.Detail, finding.Recommendation, finding.Evidence, GetStartupSeverityBrush(finding.Severity)))
+            .Select(finding => new StartupFindingRow(finding.Severity, finding.Title, finding.Detail, finding.Recommendation, finding.Evidence, ProblemSeverityBrush(finding.Severity)))
             .ToList();
         StartupFindingsTab.Header = $"Findings ({info.Findings.Count})";
         StartupEntriesTab.Header = $"Entries ({info.Entries.Count})";
 
         StartupOverallText.Text = $"{info.OverallStatus}: {info.Entries.Count} startup entries";
-        StartupOverallText.Foreground = GetStartupSeverityBrush(info.OverallStatus == "Needs attention" ? "Warning" : info.OverallStatus);
+        StartupOverallText.Foreground = ProblemSeverityBrush(info.OverallStatus == "Needs attention" ? "Warning" : info.OverallStatus);
         StartupWarningText.Text = info.Warnings.Count == 0
             ? "All startup locations were read."
             : "Some locations could not be read: " + string.Join("; ", info.Warnings);
@@ -67,14 +67,6 @@ public sealed partial class MainWindow : Window
             entry.Impact == "High" ? WarningBrush : MutedBrush,
             entry.CanToggle ? HealthyBrush : MutedBrush);
     }
-
-    private SolidColorBrush GetStartupSeverityBrush(string severity) => severity switch
-    {
-        "Critical" => CriticalBrush,
-        "Warning" => WarningBrush,
-        "Healthy" => HealthyBrush,
-        _ => MutedBrush
-    };
 
     /// <summary>
     /// All off while the page loads or an edit runs. Enable only for a disabled entry that can be

@@ -38,10 +38,12 @@ public sealed partial class MainWindow : Window
         TimelineWarningText.Foreground = timeline.Warnings.Count == 0 ? MutedBrush : WarningBrush;
     }
 
+    /// <summary>The brush of a severity on every page: Critical or Error, Warning, Healthy, anything else muted.</summary>
     private SolidColorBrush ProblemSeverityBrush(string severity) => severity switch
     {
         "Critical" or "Error" => CriticalBrush,
         "Warning" => WarningBrush,
+        "Healthy" => HealthyBrush,
         _ => MutedBrush
     };
 }
