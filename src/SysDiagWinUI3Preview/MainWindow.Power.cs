@@ -151,10 +151,10 @@ public sealed partial class MainWindow : Window
         PowerWakeTimerText.Text = info.WakeTimers.Count == 0 ? "None" : $"{info.WakeTimers.Count} active";
         PowerWakeTimerMetaText.Text = info.WakeTimers.Count == 0 ? "No wake timer is armed." : info.WakeTimers[0].Detail;
 
-        PowerBlockerText.Text = info.Requests.Blockers.Count == 0 ? "None" : $"{info.Requests.Blockers.Count} request(s)";
-        PowerBlockerMetaText.Text = info.Requests.Blockers.Count == 0
+        PowerBlockerText.Text = info.Requests.Error is not null ? "Unavailable" : info.Requests.Blockers.Count == 0 ? "None" : $"{info.Requests.Blockers.Count} request(s)";
+        PowerBlockerMetaText.Text = info.Requests.Error ?? (info.Requests.Blockers.Count == 0
             ? "Nothing keeps the PC or display awake."
-            : string.Join(", ", info.Requests.Blockers.Select(blocker => blocker.Category).Distinct());
+            : string.Join(", ", info.Requests.Blockers.Select(blocker => blocker.Category).Distinct()));
 
         PowerLastWakeText.Text = info.LastWake;
         PowerFastStartupText.Text = $"Fast Startup: {FormatPowerState(info.FastStartupEnabled)} · Hibernate: {FormatPowerState(info.HibernateEnabled)}";
@@ -174,7 +174,7 @@ public sealed partial class MainWindow : Window
                 $"{battery.ChargePercent} % · {battery.BatteryStatus}" + (battery.EstimatedRuntimeMinutes > 0 ? $" · {battery.EstimatedRuntimeMinutes} min left" : ""),
                 battery.HealthPercent is double health ? $"Health {health:0} % ({battery.FullChargeCapacity:N0} of {battery.DesignCapacity:N0} mWh)" : "Health unknown",
                 $"{battery.Chemistry} · {battery.WmiStatus} · {battery.DeviceId}",
-                PowerSeverityBrush(severity));
+                ProblemSeverityBrush(severity));
         }).ToList();
         PowerBlockerList.ItemsSource = info.Requests.Blockers
             .Select(blocker => new PowerBlockerRow(blocker.Category, blocker.Detail, blocker.Category is "DISPLAY" or "SYSTEM" or "AWAYMODE" ? WarningBrush : MutedBrush))
@@ -184,15 +184,15 @@ public sealed partial class MainWindow : Window
             .ToList();
         PowerEventList.ItemsSource = info.Events
             .Select(powerEvent => new PowerEventRow(
-                FormatEventTime(powerEvent.Time),
+                FormatDateTime(powerEvent.Time),
                 powerEvent.EventId.ToString(System.Globalization.CultureInfo.InvariantCulture),
                 powerEvent.Provider,
                 powerEvent.Title,
                 powerEvent.Detail,
-                PowerSeverityBrush(powerEvent.Severity)))
+                ProblemSeverityBrush(powerEvent.Severity)))
             .ToList();
         PowerFindingList.ItemsSource = info.Findings
-            .Select(finding => new PowerFindingRow(finding.Area, finding.Severity, finding.Title, finding.Detail, finding.Recommendation, PowerSeverityBrush(finding.Severity)))
+            .Select(finding => new PowerFindingRow(finding.Area, finding.Severity, finding.Title, finding.Detail, finding.Recommendation, ProblemSeverityBrush(finding.Severity)))
             .ToList();
 
         _ = RefreshBatteryUrgentActionStateAsync();
@@ -217,13 +217,5 @@ public sealed partial class MainWindow : Window
         true => "On",
         false => "Off",
         null => "Unknown"
-    };
-
-    private SolidColorBrush PowerSeverityBrush(string severity) => severity switch
-    {
-        "Critical" => CriticalBrush,
-        "Warning" => WarningBrush,
-        "Healthy" => HealthyBrush,
-        _ => MutedBrush
     };
 }
