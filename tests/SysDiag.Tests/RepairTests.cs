@@ -107,6 +107,20 @@ public class RepairTests
     }
 
     [Fact]
+    public void Cbs_log_counts_only_the_last_sfc_run()
+    {
+        string[] log =
+        [
+            "2024-05-01 10:01:00, Info  CSI  00000001 [SR] Verifying 100 components",
+            "2024-05-01 10:03:00, Info  CSI  00000002 [SR] Cannot repair member file [l:10]\"b.dll\"",
+            "2024-05-02 09:00:00, Info  CSI  00000003 [SR] Verifying 100 components",
+            "2024-05-02 09:05:00, Info  CSI  00000004 [SR] Verify complete",
+        ];
+
+        Assert.Equal("No corruption logged", RepairCenterInfo.ParseCbsLog(log).Status);
+    }
+
+    [Fact]
     public void Every_fixed_button_names_a_catalogue_action_and_every_area_has_a_filter_entry()
     {
         XElement page = ViewPage("RepairPage");
