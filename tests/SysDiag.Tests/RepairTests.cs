@@ -76,6 +76,18 @@ public class RepairTests
         Assert.Equal("OK\r\n[=====100%=====]", ToolProcess.CleanOutput("O\0K\0\r\n\r\n[==10%  ]\r[=====100%=====]\r\n").Replace(Environment.NewLine, "\r\n"));
     }
 
+    [Fact]
+    public void A_tool_run_keeps_only_the_last_progress_state_of_its_output()
+    {
+        string path = Path.GetTempFileName();
+        File.WriteAllText(path, "[==10%  ]\r[=====100%=====]\r\nDone\r\n");
+
+        ToolRunResult run = OperatingSystem.IsWindows() ? ToolProcess.Run("cmd.exe", $"/c type \"{path}\"") : ToolProcess.Run("cat", path);
+
+        File.Delete(path);
+        Assert.Equal("[=====100%=====]" + Environment.NewLine + "Done", run.Output);
+    }
+
     [Theory]
     [InlineData("No component store corruption detected.\nThe operation completed successfully.", 0, RepairHealthLevel.Healthy)]
     [InlineData("The component store is repairable.", 0, RepairHealthLevel.Warning)]

@@ -36,15 +36,12 @@ namespace SystemServices.Repair
                         CreateNoWindow = true,
                     },
                 };
-                StringBuilder output = new();
-                StringBuilder error = new();
-                process.OutputDataReceived += (_, e) => { if (e.Data is not null) output.AppendLine(e.Data); };
-                process.ErrorDataReceived += (_, e) => { if (e.Data is not null) error.AppendLine(e.Data); };
                 process.Start();
-                process.BeginOutputReadLine();
-                process.BeginErrorReadLine();
+                // Read whole, not by line events: those split at a bare carriage return as well.
+                Task<string> output = process.StandardOutput.ReadToEndAsync();
+                Task<string> error = process.StandardError.ReadToEndAsync();
                 process.WaitForExit();
-                return new ToolRunResult(process.ExitCode, CleanOutput(output.ToString() + error), command);
+                return new ToolRunResult(process.ExitCode, CleanOutput(output.Result + Environment.NewLine + error.Result), command);
             }
             catch (Exception exception)
             {
