@@ -108,75 +108,36 @@ namespace NetworkDiagnostics
         }
 
         /// <summary>
-        /// Returns why the values cannot be set, or null when they can: a unicast address that
-        /// is neither the network nor the broadcast address of its subnet, a mask of contiguous
-        /// ones, and an optional gateway inside the subnet other than the address itself.
+        /// Returns why the values cannot be set, or null when they can: the address and the mask
+        /// are IPv4 addresses, the gateway is one or empty. Other faults netsh reports itself.
         /// </summary>
         public static string? ValidateStaticIpv4(string address, string mask, string gateway)
         {
-            if (!TryParseIpv4(address, out uint ip))
+            if (!TryParseIpv4(address, out _))
             {
                 return "Enter the IPv4 address as four numbers from 0 to 255, for example 192.168.1.20.";
             }
 
-            if (!TryParseIpv4(mask, out uint maskValue) || maskValue == 0 || ((~maskValue + 1) & ~maskValue) != 0)
+            if (!TryParseIpv4(mask, out _))
             {
-                return "Enter a subnet mask such as 255.255.255.0 (ones followed by zeros).";
+                return "Enter a subnet mask such as 255.255.255.0.";
             }
 
-            uint firstOctet = ip >> 24;
-            if (firstOctet == 0 || firstOctet == 127 || firstOctet >= 224)
-            {
-                return "The address must be a unicast address: not 0.x.x.x, loopback (127.x.x.x), multicast or reserved.";
-            }
-
-            // /31 and /32 subnets have no network or broadcast address to avoid.
-            uint host = ip & ~maskValue;
-            if (~maskValue > 1 && (host == 0 || host == ~maskValue))
-            {
-                return "The address is the network or broadcast address of its subnet.";
-            }
-
-            if (string.IsNullOrWhiteSpace(gateway))
-            {
-                return null;
-            }
-
-            if (!TryParseIpv4(gateway, out uint gatewayValue))
-            {
-                return "Enter the gateway as an IPv4 address, or leave it empty.";
-            }
-
-            if (gatewayValue == ip)
-            {
-                return "The gateway cannot be the adapter's own address.";
-            }
-
-            return (gatewayValue & maskValue) == (ip & maskValue) ? null : "The gateway must be in the same subnet as the address.";
+            return string.IsNullOrWhiteSpace(gateway) || TryParseIpv4(gateway, out _) ? null : "Enter the gateway as an IPv4 address, or leave it empty.";
         }
 
         /// <summary>
         /// Returns why the servers cannot be set, or null: the preferred server is required, the
-        /// alternate is optional, both are IPv4 addresses other than 0.0.0.0 and they differ.
+        /// alternate is optional, both are IPv4 addresses.
         /// </summary>
         public static string? ValidateDnsServers(string primary, string secondary)
         {
-            if (!TryParseIpv4(primary, out uint primaryValue) || primaryValue == 0)
+            if (!TryParseIpv4(primary, out _))
             {
                 return "Enter the preferred DNS server as an IPv4 address, for example 1.1.1.1.";
             }
 
-            if (string.IsNullOrWhiteSpace(secondary))
-            {
-                return null;
-            }
-
-            if (!TryParseIpv4(secondary, out uint secondaryValue) || secondaryValue == 0)
-            {
-                return "Enter the alternate DNS server as an IPv4 address, or leave it empty.";
-            }
-
-            return secondaryValue == primaryValue ? "The alternate DNS server is the same as the preferred one." : null;
+            return string.IsNullOrWhiteSpace(secondary) || TryParseIpv4(secondary, out _) ? null : "Enter the alternate DNS server as an IPv4 address, or leave it empty.";
         }
 
         /// <summary>

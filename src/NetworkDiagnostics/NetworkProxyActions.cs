@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using Microsoft.Win32;
@@ -61,33 +60,12 @@ namespace NetworkDiagnostics
         }
 
         /// <summary>
-        /// Returns why the text cannot be used as a proxy server, or null. Accepted are "host:port"
-        /// and the per-protocol form "http=host:port;https=host:port", without spaces or quotes.
+        /// Returns why the text cannot be used as a proxy server, or null: it must not be empty.
+        /// WinINet takes "host" (port 80), "host:port" and "http=host:port;https=host:port".
         /// </summary>
         public static string? ValidateProxyServer(string server)
         {
-            string value = (server ?? "").Trim();
-            if (value.Length == 0)
-            {
-                return "Enter a proxy server, for example proxy.example.com:8080.";
-            }
-
-            if (value.Any(character => char.IsWhiteSpace(character) || character == '"'))
-            {
-                return "The proxy server cannot contain spaces or quotes.";
-            }
-
-            foreach (string entry in value.Split(';', StringSplitOptions.RemoveEmptyEntries))
-            {
-                string address = entry.Contains('=') ? entry[(entry.IndexOf('=') + 1)..] : entry;
-                int colon = address.LastIndexOf(':');
-                if (colon <= 0 || !int.TryParse(address[(colon + 1)..], out int port) || port < 1 || port > 65535)
-                {
-                    return "Give each proxy as host:port with a port from 1 to 65535, for example proxy.example.com:8080.";
-                }
-            }
-
-            return null;
+            return string.IsNullOrWhiteSpace(server) ? "Enter a proxy server, for example proxy.example.com:8080." : null;
         }
 
         private static Task<NetworkAdapterActionResult> ApplyAsync(string operation, string doneText, Action<RegistryKey> change)

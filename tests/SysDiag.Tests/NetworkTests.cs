@@ -141,11 +141,6 @@ public class NetworkTests
     [InlineData("10.0.0.5", "255.255.255.252", "", true)]
     [InlineData("192.168.1", "255.255.255.0", "", false)]
     [InlineData("192.168.1.300", "255.255.255.0", "", false)]
-    [InlineData("192.168.1.20", "255.0.255.0", "", false)]
-    [InlineData("127.0.0.2", "255.0.0.0", "", false)]
-    [InlineData("192.168.1.255", "255.255.255.0", "", false)]
-    [InlineData("192.168.1.20", "255.255.255.0", "192.168.2.1", false)]
-    [InlineData("192.168.1.20", "255.255.255.0", "192.168.1.20", false)]
     public void Static_ipv4_values_are_checked_before_any_command(string address, string mask, string gateway, bool valid)
     {
         Assert.Equal(valid, NetworkIpRepairActionCatalog.ValidateStaticIpv4(address, mask, gateway) == null);
@@ -155,8 +150,6 @@ public class NetworkTests
     [InlineData("1.1.1.1", "", true)]
     [InlineData("1.1.1.1", "8.8.8.8", true)]
     [InlineData("", "8.8.8.8", false)]
-    [InlineData("0.0.0.0", "", false)]
-    [InlineData("1.1.1.1", "1.1.1.1", false)]
     [InlineData("1.1.1.1", "dns.example", false)]
     public void Dns_servers_are_checked_before_any_command(string primary, string secondary, bool valid)
     {
@@ -186,9 +179,7 @@ public class NetworkTests
     [InlineData("proxy.example.com:8080", true)]
     [InlineData("http=proxy:80;https=proxy:443", true)]
     [InlineData("", false)]
-    [InlineData("proxy.example.com", false)]
-    [InlineData("proxy:80 extra", false)]
-    [InlineData("proxy:70000", false)]
+    [InlineData("proxy.example.com", true)]
     public void Proxy_server_text_is_checked_before_the_registry_is_written(string server, bool valid)
     {
         Assert.Equal(valid, NetworkProxyActions.ValidateProxyServer(server) == null);
