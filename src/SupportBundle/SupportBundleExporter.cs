@@ -128,7 +128,7 @@ public sealed class SupportBundleExporter
         $"OS: {RuntimeInformation.OSDescription} ({Environment.OSVersion.Version}, {RuntimeInformation.OSArchitecture})",
         $"Processors: {Environment.ProcessorCount}",
         $"Up time: {TimeSpan.FromMilliseconds(Environment.TickCount64):d\\.hh\\:mm}",
-        $"SysDiag: {typeof(SupportBundleExporter).Assembly.GetName().Version}");
+        $"SysDiag: {typeof(SupportBundleExporter).Assembly.GetName().Version?.ToString(3)}");
 
     /// <summary>
     /// The last maxBytes of a log, read while Windows may still be writing it.

@@ -18,8 +18,9 @@ internal sealed partial class SupportBundleRedactor(SupportBundlePrivacyOptions 
     [GeneratedRegex(@"(?i)(\bserial\s*(?:number)?\s*[:=]\s*)[^\s,;""]+")]
     private static partial Regex TextSerial();
 
-    // A drive letter, then folders ending in a single or JSON-escaped backslash.
-    [GeneratedRegex(@"(?i)\b[a-z]:(?:\\{1,2}[^\\""\r\n<>|*?]+)*(\\{1,2})")]
+    // A drive letter, then folders ending in a single or JSON-escaped backslash; no folder name
+    // holds a colon, so a match ends inside one path.
+    [GeneratedRegex(@"(?i)\b[a-z]:(?:\\{1,2}[^\\"":\r\n<>|*?]+)*(\\{1,2})")]
     private static partial Regex DrivePath();
 
     [GeneratedRegex(@"(?<![\d.])(?:(?:25[0-5]|2[0-4]\d|1\d\d|[1-9]?\d)\.){3}(?:25[0-5]|2[0-4]\d|1\d\d|[1-9]?\d)(?!\.?\d)")]

@@ -43,6 +43,7 @@ public class SupportTests
         const string text = """
             {"serialnumber": "XYZ9", "Path": "C:\\Users\\jdoe\\dump.dmp"}
             Serial Number: 12345 at D:\Program Files\App\app.exe
+            Moved C:\Temp\a.txt and D:\Backup\b.txt
             PC-7 jdoe jdoe2 10.0.0.1 fe80::1%12 at 11:33:10 driver 10.0.19041.1
             """;
 
@@ -51,8 +52,17 @@ public class SupportTests
         Assert.Equal("""
             {"serialnumber": "<serial>", "Path": "<path>\\dump.dmp"}
             Serial Number: <serial> at <path>\app.exe
+            Moved <path>\a.txt and <path>\b.txt
             <machine> <user> jdoe2 <ip> <ip> at 11:33:10 driver 10.0.19041.1
             """, redacted);
         Assert.Equal(text, new SupportBundleRedactor(new SupportBundlePrivacyOptions(), "jdoe", "pc-7").Redact(text));
+    }
+
+    [Fact]
+    public void System_summary_writes_the_app_version_so_that_it_is_no_address()
+    {
+        string summary = (string)new SupportBundleExporter().Sections(RedactAll).First().Collect();
+
+        Assert.Matches(@"SysDiag: \d+\.\d+\.\d+$", new SupportBundleRedactor(RedactAll, "", "").Redact(summary));
     }
 }
