@@ -5,17 +5,19 @@ using SystemServices.Reliability;
 namespace SysDiagWinUI3Preview;
 
 /// <summary>
-/// The Reliability page: the stability index, the findings, and the records grouped by category,
-/// product, source and event id, filtered, with the raw records of a group a click away.
+/// The Reliability page: the stability index, the findings, and the records filtered, then grouped
+/// by category, product, source and event id, with the raw records of a group a click away.
 /// </summary>
 public sealed partial class MainWindow : Window
 {
     private bool hasLoadedReliability;
     private bool isLoadingReliability;
+    private List<ReliabilityRecordInfo> reliabilityRecords = [];
     private List<ReliabilityRecordRow> reliabilityRecordRows = [];
 
     /// <summary>
-    /// The records of one group, newest first; time, severity and message are the newest one's.
+    /// The matching records of one group, newest first; time, severity and message are the newest
+    /// one's.
     /// </summary>
     public sealed record ReliabilityRecordRow(
         DateTime? TimeGenerated,
@@ -29,6 +31,18 @@ public sealed partial class MainWindow : Window
     {
         public string Heading => $"{Records.Count}× {Category}: {(ProductName.Length > 0 ? ProductName : SourceName)}";
         public string Meta => $"{Severity} · {SourceName} event {EventIdText} · latest {FormatDateTime(TimeGenerated)}";
+
+        /// <summary>
+        /// Filters the records (newest first), each as a row of its own, then groups the matching
+        /// ones by category, product, source and event id, so a group counts only matching records.
+        /// </summary>
+        internal static List<ReliabilityRecordRow> Group(IEnumerable<ReliabilityRecordInfo> records, Func<ReliabilityRecordRow, bool> matches) => records
+            .Select(record => new ReliabilityRecordRow(record.TimeGenerated, record.Severity, record.Category, record.ProductName, record.SourceName,
+                record.EventIdentifier.ToString(), record.Message, [record]))
+            .Where(matches)
+            .GroupBy(row => (row.Category, row.ProductName, row.SourceName, row.EventIdText))
+            .Select(group => group.First() with { Records = group.SelectMany(row => row.Records).ToList() })
+            .ToList();
     }
 
     private async void RefreshReliabilityButton_Click(object sender, RoutedEventArgs e) => await RefreshReliabilityPage();
@@ -53,7 +67,7 @@ public sealed partial class MainWindow : Window
             earliest = days > 0 ? DateTime.Now.AddDays(-days) : null,
             search = ReliabilitySearchBox.Text.Trim()
         };
-        List<ReliabilityRecordRow> shown = reliabilityRecordRows.Where(filter.Matches).ToList();
+        List<ReliabilityRecordRow> shown = ReliabilityRecordRow.Group(reliabilityRecords, filter.Matches);
         ReliabilityRecordList.ItemsSource = shown;
         ReliabilityRecordCountText.Text = $"{shown.Count} of {reliabilityRecordRows.Count} groups shown, {shown.Sum(row => row.Records.Count)} records";
     }
@@ -89,15 +103,8 @@ public sealed partial class MainWindow : Window
         ReliabilityFindingList.ItemsSource = info.Findings.Select(finding => new ReliabilityFindingRow(finding.Severity, finding.Title, finding.Detail,
             finding.Recommendation, finding.Evidence, ProblemSeverityBrush(finding.Severity))).ToList();
         ReliabilityFindingsTab.Header = $"Findings ({info.Findings.Count})";
-        reliabilityRecordRows = records
-            .GroupBy(record => (record.Category, record.ProductName, record.SourceName, record.EventIdentifier))
-            .Select(group =>
-            {
-                ReliabilityRecordInfo newest = group.First();
-                return new ReliabilityRecordRow(newest.TimeGenerated, newest.Severity, newest.Category, newest.ProductName, newest.SourceName,
-                    newest.EventIdentifier.ToString(), newest.Message, group.ToList());
-            })
-            .ToList();
+        reliabilityRecords = records;
+        reliabilityRecordRows = ReliabilityRecordRow.Group(records, _ => true);
         ReliabilityRecordsTab.Header = $"Records ({reliabilityRecordRows.Count} groups)";
         ApplyReliabilityFilter();
     }

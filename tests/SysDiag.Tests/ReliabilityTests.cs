@@ -1,4 +1,5 @@
 using SystemServices.Reliability;
+using SysDiagWinUI3Preview;
 
 namespace SysDiag.Tests;
 
@@ -66,5 +67,15 @@ public class ReliabilityTests
     {
         Assert.Equal("No failures recorded", ReliabilityHistoryInfo.BuildFindings([Record(0, "MsiInstaller", 11707)], [Sample(0, 9)]).Single().Title);
         Assert.Empty(ReliabilityHistoryInfo.BuildFindings([], []));
+    }
+
+    [Fact]
+    public void A_date_filter_keeps_only_the_records_of_a_group_in_range()
+    {
+        var filter = new MainWindow.ReliabilityFilter { severity = "All severities", category = "All categories", earliest = T0.AddDays(-7), search = "" };
+
+        List<MainWindow.ReliabilityRecordRow> rows = MainWindow.ReliabilityRecordRow.Group([Record(0, "Application Hang", 1002), Record(-40, "Application Hang", 1002)], filter.Matches);
+
+        Assert.Equal(T0, Assert.Single(Assert.Single(rows).Records).TimeGenerated);
     }
 }
