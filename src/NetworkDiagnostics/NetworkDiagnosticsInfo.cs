@@ -126,6 +126,19 @@ namespace NetworkDiagnostics
                     IsPossibleVpnAdapter(networkInterface)));
             }
 
+            // NetworkInterface leaves disabled adapters out; WMI lists them, last, under the
+            // connection name that netsh takes.
+            using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(
+                "SELECT NetConnectionID, Name, AdapterType, MACAddress FROM Win32_NetworkAdapter WHERE NetEnabled = FALSE AND NetConnectionID IS NOT NULL"))
+            {
+                foreach (ManagementObject item in searcher.Get().Cast<ManagementObject>().OrderBy(adapter => (string)adapter["NetConnectionID"]))
+                {
+                    string mac = (item["MACAddress"]?.ToString() ?? "").Replace(':', '-');
+                    adapters.Add(new NetworkAdapterInfo((string)item["NetConnectionID"], item["Name"]?.ToString() ?? "", item["AdapterType"]?.ToString() ?? "Unknown",
+                        "Disabled", "Unknown", mac, "", false, new List<string>(), new List<string>(), new List<string>(), new List<string>(), null, null, false));
+                }
+            }
+
             return adapters;
         }
 

@@ -4,8 +4,9 @@ using System.Collections.Generic;
 namespace NetworkDiagnostics
 {
     /// <summary>
-    /// One network interface as NetworkInterface reports it. Addresses are "address/prefix" text
-    /// (IPv4 and IPv6); the lease dates come from WMI and are null when no DHCP lease is known.
+    /// One network interface as NetworkInterface reports it, or a disabled one from WMI with
+    /// Status "Disabled". Addresses are "address/prefix" text (IPv4 and IPv6); the lease dates come
+    /// from WMI and are null when no DHCP lease is known.
     /// </summary>
     public sealed record NetworkAdapterInfo(
         string Name,

@@ -70,7 +70,7 @@ public sealed partial class MainWindow : Window
         NetworkProxyDetailsText.Text = string.Join(Environment.NewLine,
             FormatLabelValue("Manual proxy", proxy.ManualProxyEnabled ? proxy.ManualProxyServer : "Off"),
             FormatLabelValue("Auto-detect", proxy.AutoDetectEnabled ? "On" : "Off"),
-            FormatLabelValue("Setup script", FormatEmptyLabel(proxy.AutoConfigurationUrl)),
+            FormatLabelValue("Setup script", NetworkAdapterRow.OrNone(proxy.AutoConfigurationUrl)),
             FormatLabelValue("WinHTTP", proxy.WinHttpProxy));
         NetworkProxyServerBox.Text = proxy.ManualProxyServer;
         ToggleProxyAutoDetectButtonText.Text = proxy.AutoDetectEnabled ? "Turn off auto-detect" : "Turn on auto-detect";
@@ -91,7 +91,7 @@ public sealed partial class MainWindow : Window
             ? "All network checks completed."
             : string.Join(Environment.NewLine, info.Warnings);
 
-        List<NetworkAdapterRow> adapterRows = info.Adapters.Select(CreateNetworkAdapterRow).ToList();
+        List<NetworkAdapterRow> adapterRows = info.Adapters.Select(adapter => NetworkAdapterRow.Create(adapter) with { StatusBrush = adapter.Status == "Up" ? HealthyBrush : MutedBrush }).ToList();
         NetworkAdapterList.ItemsSource = adapterRows;
         NetworkAdapterList.SelectedItem = adapterRows.FirstOrDefault(row => row.InterfaceName == selectedName);
         if (NetworkAdapterList.SelectedItem == null)
@@ -126,31 +126,45 @@ public sealed partial class MainWindow : Window
         }
     }
 
-    private NetworkAdapterRow CreateNetworkAdapterRow(NetworkAdapterInfo adapter)
+    public sealed partial record NetworkAdapterRow
     {
-        return new NetworkAdapterRow
+        /// <summary>
+        /// The row of one adapter without its status brush, which the window adds; an empty MAC,
+        /// address, gateway or DNS list reads "None".
+        /// </summary>
+        internal static NetworkAdapterRow Create(NetworkAdapterInfo adapter)
         {
-            Name = adapter.Name,
-            Detail = $"{adapter.Description} | {adapter.Type} | {adapter.Status} | {adapter.Speed} | MAC {FormatEmptyLabel(adapter.MacAddress)}"
-                + (adapter.IsPossibleVpn ? " | possible VPN" : ""),
-            Addresses = FormatEmptyLabel(string.Join(", ", adapter.Addresses)),
-            Gateways = FormatEmptyLabel(string.Join(", ", adapter.Gateways)),
-            DnsServers = FormatEmptyLabel(string.Join(", ", adapter.DnsServers)),
-            Dhcp = adapter.DhcpEnabled
-                ? "DHCP on" + (adapter.DhcpServers.Count > 0 ? " (" + string.Join(", ", adapter.DhcpServers) + ")" : "")
-                : "DHCP off",
-            Lease = adapter.DhcpLeaseObtained == null && adapter.DhcpLeaseExpires == null
-                ? "No lease"
-                : $"Obtained {FormatDateTime(adapter.DhcpLeaseObtained)}, expires {FormatDateTime(adapter.DhcpLeaseExpires)}",
-            StatusBrush = adapter.Status == "Up" ? HealthyBrush : MutedBrush,
-            InterfaceName = adapter.Name,
-            Description = adapter.Description,
-            RawDnsServers = adapter.DnsServers,
-            Status = adapter.Status,
-            RawIpAddresses = adapter.Addresses,
-            RawGateways = adapter.Gateways,
-            DhcpEnabled = adapter.DhcpEnabled
-        };
+            return new NetworkAdapterRow
+            {
+                Name = adapter.Name,
+                Detail = $"{adapter.Description} | {adapter.Type} | {adapter.Status} | {adapter.Speed} | MAC {OrNone(adapter.MacAddress)}"
+                    + (adapter.IsPossibleVpn ? " | possible VPN" : ""),
+                Addresses = OrNone(string.Join(", ", adapter.Addresses)),
+                Gateways = OrNone(string.Join(", ", adapter.Gateways)),
+                DnsServers = OrNone(string.Join(", ", adapter.DnsServers)),
+                Dhcp = adapter.DhcpEnabled
+                    ? "DHCP on" + (adapter.DhcpServers.Count > 0 ? " (" + string.Join(", ", adapter.DhcpServers) + ")" : "")
+                    : "DHCP off",
+                Lease = adapter.DhcpLeaseObtained == null && adapter.DhcpLeaseExpires == null
+                    ? "No lease"
+                    : $"Obtained {FormatDateTime(adapter.DhcpLeaseObtained)}, expires {FormatDateTime(adapter.DhcpLeaseExpires)}",
+                InterfaceName = adapter.Name,
+                Description = adapter.Description,
+                RawDnsServers = adapter.DnsServers,
+                Status = adapter.Status,
+                RawIpAddresses = adapter.Addresses,
+                RawGateways = adapter.Gateways,
+                DhcpEnabled = adapter.DhcpEnabled
+            };
+        }
+
+        internal static string OrNone(string value) => string.IsNullOrEmpty(value) ? "None" : value;
+
+        /// <summary>
+        /// Enables an adapter the scan read as disabled and disables any other, a disconnected one
+        /// too; its Label names the toggle button.
+        /// </summary>
+        internal NetworkIpRepairActionCatalog.NetworkIpAction ToggleAction => NetworkIpRepairActionCatalog.SetAdapterEnabled(InterfaceName, Status == "Disabled");
     }
 
     /// <summary>
@@ -171,7 +185,7 @@ public sealed partial class MainWindow : Window
             NetworkIpv4AddressBox.Text = ipv4?.Address ?? "";
             NetworkIpv4SubnetMaskBox.Text = ipv4?.Mask ?? "";
             NetworkIpv4GatewayBox.Text = adapter.RawGateways.FirstOrDefault(gateway => gateway.Contains('.')) ?? "";
-            ToggleNetworkAdapterButtonText.Text = adapter.IsUp ? "Disable adapter" : "Enable adapter";
+            ToggleNetworkAdapterButtonText.Text = adapter.ToggleAction.Label;
         }
 
         UpdateNetworkProxyActionButtons();
@@ -243,7 +257,7 @@ public sealed partial class MainWindow : Window
     {
         if (SelectedNetworkAdapter is NetworkAdapterRow adapter)
         {
-            await ApplyNetworkIpActionAsync(NetworkIpRepairActionCatalog.SetAdapterEnabled(adapter.InterfaceName, !adapter.IsUp));
+            await ApplyNetworkIpActionAsync(adapter.ToggleAction);
         }
     }
 

@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using NetworkDiagnostics;
+using SysDiagWinUI3Preview;
 
 namespace SysDiag.Tests;
 
@@ -183,5 +184,23 @@ public class NetworkTests
     public void Proxy_server_text_is_checked_before_the_registry_is_written(string server, bool valid)
     {
         Assert.Equal(valid, NetworkProxyActions.ValidateProxyServer(server) == null);
+    }
+
+    private static NetworkAdapterInfo Adapter(string status) => new("Wi-Fi", "Wi-Fi card", "Wireless80211", status, "Unknown", "", "", false, [], [], [], [], null, null, false);
+
+    [Fact]
+    public void An_adapter_row_shows_None_for_an_empty_mac_address_gateway_and_dns_list()
+    {
+        MainWindow.NetworkAdapterRow row = MainWindow.NetworkAdapterRow.Create(Adapter("Down"));
+
+        Assert.EndsWith("MAC None", row.Detail);
+        Assert.Equal(["None", "None", "None"], [row.Addresses, row.Gateways, row.DnsServers]);
+    }
+
+    [Fact]
+    public void The_adapter_toggle_enables_a_disabled_adapter_and_disables_a_disconnected_one()
+    {
+        Assert.Equal("interface set interface name=\"Wi-Fi\" admin=enabled", MainWindow.NetworkAdapterRow.Create(Adapter("Disabled")).ToggleAction.Commands.Single().Arguments);
+        Assert.Equal("Disable adapter", MainWindow.NetworkAdapterRow.Create(Adapter("Down")).ToggleAction.Label);
     }
 }
