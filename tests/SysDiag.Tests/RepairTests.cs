@@ -76,6 +76,18 @@ public class RepairTests
         Assert.Equal("OK\r\n[=====100%=====]", ToolProcess.CleanOutput("O\0K\0\r\n\r\n[==10%  ]\r[=====100%=====]\r\n").Replace(Environment.NewLine, "\r\n"));
     }
 
+    [Fact]
+    public void A_tool_run_keeps_only_the_last_progress_state_of_its_output()
+    {
+        string path = Path.GetTempFileName();
+        File.WriteAllText(path, "[==10%  ]\r[=====100%=====]\r\nDone\r\n");
+
+        ToolRunResult run = OperatingSystem.IsWindows() ? ToolProcess.Run("cmd.exe", $"/c type \"{path}\"") : ToolProcess.Run("cat", path);
+
+        File.Delete(path);
+        Assert.Equal("[=====100%=====]" + Environment.NewLine + "Done", run.Output);
+    }
+
     [Theory]
     [InlineData("No component store corruption detected.\nThe operation completed successfully.", 0, RepairHealthLevel.Healthy)]
     [InlineData("The component store is repairable.", 0, RepairHealthLevel.Warning)]
@@ -104,6 +116,20 @@ public class RepairTests
         Assert.Equal(RepairHealthLevel.Warning, RepairCenterInfo.ParseCbsLog(log[..3]).Level);
         Assert.Equal(RepairHealthLevel.Healthy, RepairCenterInfo.ParseCbsLog(log[..2]).Level);
         Assert.Equal(RepairHealthLevel.Unknown, RepairCenterInfo.ParseCbsLog(log[..1]).Level);
+    }
+
+    [Fact]
+    public void Cbs_log_counts_only_the_last_sfc_run()
+    {
+        string[] log =
+        [
+            "2024-05-01 10:01:00, Info  CSI  00000001 [SR] Verifying 100 components",
+            "2024-05-01 10:03:00, Info  CSI  00000002 [SR] Cannot repair member file [l:10]\"b.dll\"",
+            "2024-05-02 09:00:00, Info  CSI  00000003 [SR] Verifying 100 components",
+            "2024-05-02 09:05:00, Info  CSI  00000004 [SR] Verify complete",
+        ];
+
+        Assert.Equal("No corruption logged", RepairCenterInfo.ParseCbsLog(log).Status);
     }
 
     [Fact]
