@@ -109,7 +109,7 @@ namespace NetworkDiagnostics
 
         /// <summary>
         /// Returns why the values cannot be set, or null when they can: the address and the mask
-        /// are IPv4 addresses, the gateway is one or empty. Other faults netsh reports itself.
+        /// are IPv4 addresses. Other faults netsh reports itself.
         /// </summary>
         public static string? ValidateStaticIpv4(string address, string mask, string gateway)
         {
@@ -118,26 +118,16 @@ namespace NetworkDiagnostics
                 return "Enter the IPv4 address as four numbers from 0 to 255, for example 192.168.1.20.";
             }
 
-            if (!TryParseIpv4(mask, out _))
-            {
-                return "Enter a subnet mask such as 255.255.255.0.";
-            }
-
-            return string.IsNullOrWhiteSpace(gateway) || TryParseIpv4(gateway, out _) ? null : "Enter the gateway as an IPv4 address, or leave it empty.";
+            return TryParseIpv4(mask, out _) ? null : "Enter a subnet mask such as 255.255.255.0.";
         }
 
         /// <summary>
-        /// Returns why the servers cannot be set, or null: the preferred server is required, the
-        /// alternate is optional, both are IPv4 addresses.
+        /// Returns why the servers cannot be set, or null: the preferred server is a required IPv4
+        /// address; the optional alternate netsh checks itself.
         /// </summary>
         public static string? ValidateDnsServers(string primary, string secondary)
         {
-            if (!TryParseIpv4(primary, out _))
-            {
-                return "Enter the preferred DNS server as an IPv4 address, for example 1.1.1.1.";
-            }
-
-            return string.IsNullOrWhiteSpace(secondary) || TryParseIpv4(secondary, out _) ? null : "Enter the alternate DNS server as an IPv4 address, or leave it empty.";
+            return TryParseIpv4(primary, out _) ? null : "Enter the preferred DNS server as an IPv4 address, for example 1.1.1.1.";
         }
 
         /// <summary>

@@ -151,7 +151,6 @@ public class NetworkTests
     [InlineData("1.1.1.1", "", true)]
     [InlineData("1.1.1.1", "8.8.8.8", true)]
     [InlineData("", "8.8.8.8", false)]
-    [InlineData("1.1.1.1", "dns.example", false)]
     public void Dns_servers_are_checked_before_any_command(string primary, string secondary, bool valid)
     {
         Assert.Equal(valid, NetworkIpRepairActionCatalog.ValidateDnsServers(primary, secondary) == null);

@@ -125,11 +125,15 @@ public class RepairTests
         [
             "2024-05-01 10:01:00, Info  CSI  00000001 [SR] Verifying 100 components",
             "2024-05-01 10:03:00, Info  CSI  00000002 [SR] Cannot repair member file [l:10]\"b.dll\"",
-            "2024-05-02 09:00:00, Info  CSI  00000003 [SR] Verifying 100 components",
-            "2024-05-02 09:05:00, Info  CSI  00000004 [SR] Verify complete",
+            "2024-05-01 10:04:00, Info  CSI  00000003 [SR] Repair complete",
+            "2024-05-02 09:00:00, Info  CSI  00000004 [SR] Verifying 100 components",
+            "2024-05-02 09:01:00, Info  CSI  00000005 [SR] Cannot repair member file [l:10]\"c.dll\"",
+            "2024-05-02 09:02:00, Info  CSI  00000006 [SR] Verifying 100 components",
+            "2024-05-02 09:05:00, Info  CSI  00000007 [SR] Repair complete",
         ];
 
-        Assert.Equal("No corruption logged", RepairCenterInfo.ParseCbsLog(log).Status);
+        Assert.Equal("No corruption logged", RepairCenterInfo.ParseCbsLog(log.Where((_, index) => index != 4)).Status);
+        Assert.Equal("1 file(s) not repaired", RepairCenterInfo.ParseCbsLog(log).Status);
     }
 
     [Fact]
