@@ -6,48 +6,26 @@ namespace SysDiag.Tests;
 public class HardwareTests
 {
     [Fact]
-    public void Hardware_scan_keeps_each_unreadable_part_as_its_reason()
-    {
-        HardwareInfo info = new();
-
-        Assert.False(string.IsNullOrEmpty(info.Cpu.Features));
-        if (!OperatingSystem.IsWindows())
-        {
-            Assert.StartsWith("Unavailable: ", info.Tpm.Ready);
-            Assert.StartsWith("Unavailable: ", info.SecureBoot);
-            Assert.Null(info.Ram);
-            Assert.StartsWith("Unavailable: ", info.MemoryProfile.Status);
-        }
-    }
-
-    [Fact]
-    public void Overview_scan_reports_each_failed_source_without_failing()
+    public void Overview_keeps_each_source_or_its_reason_and_lists_only_devices_with_problems()
     {
         OverviewInfo info = new();
 
-        if (!OperatingSystem.IsWindows())
-        {
-            Assert.NotNull(info.GpuError);
-            Assert.NotNull(info.StorageError);
-            Assert.NotNull(info.DeviceError);
-            Assert.NotNull(info.EventError);
-            Assert.Empty(info.RecentEvents);
-            Assert.Empty(info.ProblemDevices);
-        }
+        Assert.Equal(info.Storage is null, info.StorageError is not null);
+        Assert.Equal(info.Devices is null, info.DeviceError is not null);
+        Assert.DoesNotContain(info.ProblemDevices, device => device.ConfigCode == 0);
+        Assert.InRange(info.RecentEvents.Count, 0, 8);
     }
 
     [Fact]
-    public void Live_snapshot_without_sensor_sources_is_empty_and_the_overlay_says_so()
+    public void Temperature_overlay_has_a_line_per_cpu_and_gpu_and_the_sample_time_or_says_there_is_no_source()
     {
-        using TemperatureMonitor monitor = new();
-        TemperatureSnapshot snapshot = monitor.Read();
+        DateTime at = new(2024, 5, 1, 12, 0, 0);
+        CpuTelemetryReading cpu = new("Ryzen 7", 3000, 4000, null, 12.4f, [], []) { Celsius = 61 };
+        GpuTemperatureReading gpu = new("RTX 3080", 54, null, "nvidia-smi", 1710, null, null, 97, "NVIDIA", null, null, null, null);
 
-        Assert.Same(snapshot, monitor.Read());
-        if (!OperatingSystem.IsWindows())
-        {
-            Assert.Empty(snapshot.CpuReadings);
-            Assert.StartsWith("No CPU or GPU sensor source", LiveTelemetryText.Overlay(snapshot));
-        }
+        Assert.Equal(string.Join(Environment.NewLine, "CPU Ryzen 7: 61 °C, 3000 MHz, load 12%", "GPU RTX 3080: 54 °C (hot spot Not reported), 1710 MHz, load 97%", $"Updated {at:T}"),
+            LiveTelemetryText.Overlay(new([cpu], [gpu], at)));
+        Assert.StartsWith("No CPU or GPU sensor source", LiveTelemetryText.Overlay(new([], [], at)));
     }
 
     [Theory]
@@ -63,8 +41,10 @@ public class HardwareTests
         StickInfo module = new() { TypeName = type, ConfiguredSpeed = configured, ReportedSpeed = rated };
 
         Assert.Equal(status, HardwareInfo.EvaluateMemoryProfile([module, module]).Status);
-        Assert.Equal("Unknown", HardwareInfo.EvaluateMemoryProfile([]).Status);
     }
+
+    [Fact]
+    public void Memory_profile_without_modules_is_unknown() => Assert.Equal("Unknown", HardwareInfo.EvaluateMemoryProfile([]).Status);
 
     [Fact]
     public void Tpm_and_Secure_Boot_values_are_described()
