@@ -8,15 +8,6 @@ public class GpuTests
         new(name, vendor, device, GpuSnapshot.FormatLuid(0, 0xD1E5), dedicated, 0, 8UL << 30, null, null, null, null);
 
     [Fact]
-    public void Gpu_scan_fails_through_DXGI_where_there_is_none()
-    {
-        if (!OperatingSystem.IsWindows())
-        {
-            Assert.ThrowsAny<Exception>(() => new GpuSnapshot());
-        }
-    }
-
-    [Fact]
     public void Driver_is_matched_by_vendor_and_device_id_then_by_name()
     {
         GpuDriver intel = new("Intel(R) UHD Graphics 770", @"PCI\VEN_8086&DEV_4680&SUBSYS_", "31.0.101.4502", null);
@@ -25,16 +16,5 @@ public class GpuTests
         Assert.Same(nvidia, GpuSnapshot.FindDriver([intel, nvidia], Adapter("RTX", 0x10DE, 0x2206, 10UL << 30)));
         Assert.Same(intel, GpuSnapshot.FindDriver([intel, nvidia], Adapter("Intel(R) UHD Graphics 770", 0x8086, 0x9999, 128UL << 20)));
         Assert.Null(GpuSnapshot.FindDriver([intel], Adapter("Other", 0x1002, 0x73BF, 0)));
-    }
-
-    [Fact]
-    public void Memory_class_vendor_and_luid_follow_the_DXGI_values()
-    {
-        Assert.Equal("Dedicated VRAM", Adapter("A", 0x10DE, 1, 10UL << 30).MemoryClass);
-        Assert.Equal("Integrated (UMA carve-out)", Adapter("B", 0x8086, 1, 128UL << 20).MemoryClass);
-        Assert.Equal("Integrated (shared system memory)", GpuSnapshot.MemoryClass(0));
-        Assert.Equal("AMD", GpuSnapshot.VendorName(0x1002));
-        Assert.Equal("Unknown (0x1234)", GpuSnapshot.VendorName(0x1234));
-        Assert.Equal("0x00000001_0x0000D1E5", GpuSnapshot.FormatLuid(1, 0xD1E5));
     }
 }

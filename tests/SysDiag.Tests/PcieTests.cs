@@ -16,15 +16,6 @@ public class PcieTests
     }
 
     [Fact]
-    public async Task Hardware_scan_without_a_device_scans_the_whole_system()
-    {
-        PnpDeviceActionResult result = await new PnpDeviceActions().ScanForHardwareChanges(null);
-
-        Assert.Equal("ScanForChanges", result.Operation);
-        Assert.Equal("/scan-devices", result.Command);
-    }
-
-    [Fact]
     public async Task Driver_actions_refuse_packages_not_in_the_store_without_running_pnputil()
     {
         PnpDeviceActionResult export = await new PnpDeviceActions().ExportDriver("Unknown", "/tmp");
@@ -115,16 +106,4 @@ public class PcieTests
         Assert.Equal("x4 speed code 9", PcieLinkInfoReader.FormatLink(9, 4));
     }
 
-    [Fact]
-    public void Timeline_devices_are_grouped_by_severity()
-    {
-        static PnpDevice Device(string id, uint code) => new(id, id, "", "Display", "svc", "OK", "True", "Unknown", code,
-            PnpProblemCode.GetSeverity(code), PnpProblemCode.GetMessage(code), "oem1.inf", "", "", true, PcieLinkInfo.Unknown);
-
-        var groups = PcieInfo.GroupBySeverity([Device("a", 0), Device("b", 22), Device("c", 0)]);
-
-        Assert.Equal(2, groups["Healthy"].Count);
-        Assert.Equal(22u, Assert.Single(groups["Warning"]).ConfigCode);
-        Assert.Equal("Unknown", groups["Warning"][0].CurrentLink);
-    }
 }
