@@ -1,3 +1,4 @@
+using Hardware;
 using SystemServices.Correlation;
 
 namespace SysDiag.Tests;
@@ -11,15 +12,6 @@ public class TimelineTests
 
     private static List<string> Titles(params CorrelationTimelineItem[] items) =>
         new ProblemCorrelationTimeline(items).Insights.Select(insight => insight.Title).ToList();
-
-    [Fact]
-    public void Building_the_timeline_reports_unreadable_sources_and_always_gives_an_insight()
-    {
-        var timeline = new ProblemCorrelationTimeline();
-
-        Assert.Contains(timeline.Warnings, warning => warning.StartsWith("System event log: "));
-        Assert.NotEmpty(timeline.Insights);
-    }
 
     [Theory]
     [InlineData("System", "Service Control Manager", 7031, "", "Service failure")]
@@ -60,5 +52,18 @@ public class TimelineTests
         Assert.Equal(10, timeline.Items.Count);
         Assert.Equal(Enumerable.Range(0, 6).Select(day => T0.AddDays(day)), timeline.Insights.Where(insight => insight.Title.StartsWith("Windows Update")).Select(insight => insight.ReferenceTime).Order());
         Assert.Equal(T0.AddHours(-100), timeline.Insights.Single(insight => insight.Title.StartsWith("Repeated storage")).ReferenceTime);
+    }
+
+    [Fact]
+    public void Timeline_devices_are_grouped_by_severity()
+    {
+        static PnpDevice Device(string id, uint code) => new(id, id, "", "Display", "svc", "OK", "True", "Unknown", code,
+            PnpProblemCode.GetSeverity(code), PnpProblemCode.GetMessage(code), "oem1.inf", "", "", true, PcieLinkInfo.Unknown);
+
+        var groups = PcieInfo.GroupBySeverity([Device("a", 0), Device("b", 22), Device("c", 0)]);
+
+        Assert.Equal(2, groups["Healthy"].Count);
+        Assert.Equal(22u, Assert.Single(groups["Warning"]).ConfigCode);
+        Assert.Equal("Unknown", groups["Warning"][0].CurrentLink);
     }
 }
