@@ -178,7 +178,7 @@ public sealed partial class MainWindow : Window
     /// Unallocated ranges become rows of Type "Unallocated" with partition number 0; they inherit
     /// the disk's offline and read-only state.
     /// </summary>
-    private static PartitionRow CreatePartitionRow(StorageDisk disk, StorageSegment segment)
+    internal static PartitionRow CreatePartitionRow(StorageDisk disk, StorageSegment segment)
     {
         if (segment.Partition is not { } partition)
         {
@@ -454,12 +454,12 @@ public sealed partial class MainWindow : Window
 
     private static string FormatPartitionStyleName(ushort partitionStyle) => DiskManagerActions.PartitionStyleName(partitionStyle);
 
-    private static bool HasVolume(PartitionRow partition) => !string.IsNullOrEmpty(partition.VolumePath);
+    internal static bool HasVolume(PartitionRow partition) => !string.IsNullOrEmpty(partition.VolumePath);
 
     /// <summary>
     /// Boot and system partitions, and the EFI, reserved and recovery partitions Windows needs.
     /// </summary>
-    private static bool IsProtectedPartition(PartitionRow partition) =>
+    internal static bool IsProtectedPartition(PartitionRow partition) =>
         partition.IsBoot || partition.IsSystem || partition.Type is "System" or "Reserved" or "Recovery";
 
     /// <summary>

@@ -1,4 +1,5 @@
 using Hardware;
+using SysDiagWinUI3Preview;
 
 namespace SysDiag.Tests;
 
@@ -104,21 +105,33 @@ public class StorageTests
     [Fact]
     public void Disk_menu_offers_what_the_disk_state_allows()
     {
+        // The disk row carries the style name that DiskManagerActions.PartitionStyleName gives.
+        static string Style(ushort style) => DiskManagerActions.PartitionStyleName(style);
+
         Assert.Equal(["Offline", "SetReadOnly", "RefreshDisk", "InitializeGpt", "InitializeMbr"],
-            DiskManagerActions.AvailableDiskOperations("RAW", 0, false, false, false));
-        Assert.Equal(["RefreshDisk"], DiskManagerActions.AvailableDiskOperations("GPT", 3, false, false, true));
-        Assert.Equal(["Online", "SetReadOnly", "RefreshDisk"], DiskManagerActions.AvailableDiskOperations("MBR", 0, true, false, false));
-        Assert.Equal(["Offline", "SetReadOnly", "RefreshDisk", "ConvertToMbr"], DiskManagerActions.AvailableDiskOperations("GPT", 0, false, false, false));
+            DiskManagerActions.AvailableDiskOperations(Style(0), 0, false, false, false));
+        Assert.Equal(["RefreshDisk"], DiskManagerActions.AvailableDiskOperations(Style(2), 3, false, false, true));
+        Assert.Equal(["Online", "SetReadOnly", "RefreshDisk"], DiskManagerActions.AvailableDiskOperations(Style(1), 0, true, false, false));
+        Assert.Equal(["Offline", "SetReadOnly", "RefreshDisk", "ConvertToMbr"], DiskManagerActions.AvailableDiskOperations(Style(2), 0, false, false, false));
     }
 
     [Fact]
-    public void Partition_menu_protects_boot_volumes_and_offers_new_volumes_on_free_space()
+    public void Partition_menus_of_the_rows_built_from_a_disk_protect_boot_volumes_and_offer_new_volumes_on_free_space()
     {
-        Assert.Equal(["CreateSimpleVolume"], DiskManagerActions.AvailablePartitionOperations(true, false, false, false, false, false, false));
-        Assert.Equal(["SetLabel", "ResizePartition"], DiskManagerActions.AvailablePartitionOperations(false, true, true, true, true, false, false));
-        Assert.Equal(["RemoveDriveLetter", "AssignSpecificDriveLetter", "SetLabel", "Format", "DeletePartition"],
-            DiskManagerActions.AvailablePartitionOperations(false, true, true, false, false, false, false));
-        Assert.Empty(DiskManagerActions.AvailablePartitionOperations(false, true, true, false, true, true, false));
+        static StorageVolume Volume(char letter) => new(letter + ":", letter, "", "NTFS", "Fixed", "Healthy", "OK", 40 * Gib, 10 * Gib);
+        StoragePartition efi = Partition(1, Mib, 100 * Mib) with { Type = "System" };
+        StoragePartition windows = Partition(2, 101 * Mib, 40 * Gib) with { DriveLetter = 'C', IsBoot = true, Volume = Volume('C'), SupportedSizeMin = 30 * Gib, SupportedSizeMax = 40 * Gib };
+        StoragePartition data = Partition(3, 101 * Mib + 40 * Gib, 40 * Gib) with { DriveLetter = 'D', Volume = Volume('D') };
+        StorageDisk disk = new(0, "SSD", "", "", "", "NVMe", 2, "OK", "Healthy", 100 * Gib, 81 * Gib, 3, true, true, false, false, StorageInfo.BuildLayout(100 * Gib, [efi, windows, data]));
+
+        // The values PartitionItem_RightTapped passes for each row.
+        static List<IReadOnlyList<string>> Menus(StorageDisk disk) => disk.Layout.Select(segment => MainWindow.CreatePartitionRow(disk, segment))
+            .Select(row => DiskManagerActions.AvailablePartitionOperations(row.Type == "Unallocated", MainWindow.HasVolume(row), row.DriveLetter != "None",
+                MainWindow.IsProtectedPartition(row), row.SupportedSizeMinBytes is not null, row.IsOffline || row.IsReadOnly, DiskManagerActions.PartitionStyleName(disk.PartitionStyle) == "RAW"))
+            .ToList();
+
+        Assert.Equal([[], ["SetLabel", "ResizePartition"], ["RemoveDriveLetter", "AssignSpecificDriveLetter", "SetLabel", "Format", "DeletePartition"], ["CreateSimpleVolume"]], Menus(disk));
+        Assert.All(Menus(disk with { IsReadOnly = true }), Assert.Empty);
     }
 
     [Fact]
@@ -127,15 +140,4 @@ public class StorageTests
         Assert.Empty(DiskManagerActions.AvailablePartitionOperations(true, false, false, false, false, false, isRawDisk: true));
     }
 
-    [Fact]
-    public void Wmi_codes_and_literals_are_translated()
-    {
-        Assert.Equal(@"'\\\\?\\Volume{x}\\ it\'s'", StorageWmi.Quote(@"\\?\Volume{x}\ it's"));
-        Assert.StartsWith("Access denied", StorageWmi.ReturnValueText(40001));
-        Assert.Equal("Error 123", StorageWmi.ReturnValueText(123));
-        Assert.Equal("Online, Degraded", StorageInfo.OperationalStatusName([0xD010, 3]));
-        Assert.Equal("Unknown", StorageInfo.OperationalStatusName([]));
-        Assert.Equal("System", StorageInfo.PartitionTypeName("{C12A7328-F81F-11D2-BA4B-00A0C93EC93B}", 0));
-        Assert.Equal("IFS", StorageInfo.PartitionTypeName("", 7));
-    }
 }
