@@ -145,12 +145,19 @@ public class PowerTests
     }
 
     [Fact]
-    public void Command_that_cannot_start_gives_exit_code_minus_one_with_the_reason()
+    public void Battery_report_succeeds_only_when_its_file_is_written()
     {
-        CommandResult result = PowerCommandRunner.Run("sysdiag-no-such-command", "/x");
+        string path = Path.Combine(Path.GetTempPath(), $"sysdiag battery report {Guid.NewGuid():N}.html");
+        try
+        {
+            CommandResult result = PowerActions.CreateBatteryReport(path);
 
-        Assert.Equal(-1, result.ExitCode);
-        Assert.StartsWith("sysdiag-no-such-command /x:", result.Output);
+            Assert.Equal(result.ExitCode == 0, File.Exists(path));
+        }
+        finally
+        {
+            File.Delete(path);
+        }
     }
 
     [Fact]
