@@ -77,6 +77,32 @@ public class DumpsTests : IDisposable
     }
 
     [Fact]
+    public void Kernel_32_bit_dump_header_gives_its_fields_and_leaves_the_PAGE_filled_ones_empty()
+    {
+        byte[] data = new byte[0x1000];
+        for (int offset = 0; offset < data.Length; offset += 4)
+            Encoding.ASCII.GetBytes("PAGE").CopyTo(data, offset); // Windows fills unused header fields with "PAGE"
+        Encoding.ASCII.GetBytes("DUMP").CopyTo(data, 4);
+        Put32(data, 0x0C, 2600);
+        Put32(data, 0x20, 0x14C);
+        Put32(data, 0x24, 2);
+        Put32(data, 0x28, 0xD1);
+        Put32(data, 0x2C, 0x1C); Put32(data, 0x30, 2); Put32(data, 0x34, 0); Put32(data, 0x38, 0x8A2B3C4D);
+        Put32(data, 0xF88, 4);
+        Put64(data, 0xFC0, (ulong)new DateTime(2024, 5, 1, 12, 0, 0, DateTimeKind.Utc).ToFileTimeUtc());
+
+        CrashDumpFile dump = CrashDumpParser.Parse(Write("Mini32.dmp", data));
+
+        Assert.Equal(("Small memory dump (PAGEDUMP)", true, true), (dump.DumpFormat, dump.IsKernelDump, dump.IsMinidump));
+        Assert.Equal(("x86", 2, "Windows build 2600"), (dump.ProcessorArchitecture, dump.ProcessorCount, dump.OperatingSystem));
+        Assert.Equal("Bugcheck 0xD1", dump.CrashCodeText);
+        Assert.Equal((0x1CUL, 0x8A2B3C4DUL), (dump.BugCheckParameter1!.Value, dump.BugCheckParameter4!.Value));
+        Assert.Null(dump.ExceptionCode);
+        Assert.Equal(new DateTime(2024, 5, 1, 12, 0, 0, DateTimeKind.Utc).ToLocalTime(), dump.DumpTime);
+        Assert.StartsWith("Parsed", dump.ParserStatus);
+    }
+
+    [Fact]
     public void Truncated_unknown_and_missing_files_are_reported_not_thrown()
     {
         CrashDumpFile truncated = CrashDumpParser.Parse(Write("cut.dmp", KernelDump(0x40)));
