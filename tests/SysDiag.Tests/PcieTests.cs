@@ -105,5 +105,4 @@ public class PcieTests
         Assert.Equal("Not reported", empty.LinkStatus);
         Assert.Equal("x4 speed code 9", PcieLinkInfoReader.FormatLink(9, 4));
     }
-
 }

@@ -139,5 +139,4 @@ public class StorageTests
     {
         Assert.Empty(DiskManagerActions.AvailablePartitionOperations(true, false, false, false, false, false, isRawDisk: true));
     }
-
 }
