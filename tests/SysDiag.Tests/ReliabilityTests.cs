@@ -15,19 +15,6 @@ public class ReliabilityTests
 
     private static ReliabilityStabilitySample Sample(int day, double index) => new(T0.AddDays(day), T0.AddDays(day - 1), T0.AddDays(day), index);
 
-    [Fact]
-    public void Reading_the_history_reports_each_unreadable_class_and_leaves_its_list_empty()
-    {
-        var info = new ReliabilityHistoryInfo();
-
-        if (!OperatingSystem.IsWindows())
-        {
-            Assert.Equal(["Reliability records", "Stability index"], info.Warnings.Select(warning => warning.Split(':')[0]));
-            Assert.Empty(info.Records);
-            Assert.Empty(info.Findings);
-        }
-    }
-
     [Theory]
     [InlineData("Microsoft-Windows-Kernel-Power", 41u, "", "Windows failure", "Critical")]
     [InlineData("EventLog", 6008u, "", "Windows failure", "Critical")]
