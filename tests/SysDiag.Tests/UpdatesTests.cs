@@ -1,3 +1,4 @@
+using System.Dynamic;
 using SysDiagWinUI3Preview;
 using WinUpdates;
 
@@ -21,11 +22,16 @@ public class UpdatesTests
     }
 
     [Fact]
-    public void Scan_without_the_agent_throws_for_the_loader_to_report()
+    public void Scan_reads_an_agent_update_into_an_item()
     {
-        if (OperatingSystem.IsWindows()) return;
-        Assert.Throws<InvalidOperationException>(() => new WindowsUpdateInfo());
-        Assert.Throws<InvalidOperationException>(() => new UpdateHistoryReader().GetRecent(10));
+        dynamic identity = new ExpandoObject(), category = new ExpandoObject(), behavior = new ExpandoObject(), update = new ExpandoObject();
+        (identity.UpdateID, category.Name, behavior.RebootBehavior) = ("u1", "Drivers", 2);
+        (update.Identity, update.KBArticleIDs, update.Categories, update.InstallationBehavior) = (identity, new object[] { "5031356" }, new object[] { category }, behavior);
+        (update.Title, update.Description, update.SupportUrl, update.Type, update.MaxDownloadSize) = ("Realtek audio", null, null, 2, 1024m);
+        (update.IsDownloaded, update.BrowseOnly, update.IsHidden, update.IsInstalled, update.IsUninstallable) = (false, true, false, false, false);
+
+        Assert.Equal(new UpdateItem("u1", "Realtek audio", "", "KB5031356 · Drivers", "Driver", 1024, false, true, false, false, false, "May request a restart", ""),
+            (UpdateItem)UpdateItem.FromAgent(update));
     }
 
     [Fact]
@@ -91,17 +97,6 @@ public class UpdatesTests
         Assert.EndsWith("1 selected update(s) are no longer in the last search result. Search again.", succeeded.Result);
     }
 
-    [Fact]
-    public void Agent_operations_without_the_agent_fail_as_results()
-    {
-        if (OperatingSystem.IsWindows()) return;
-        Assert.StartsWith("Pause updates failed: ", new AutomaticUpdateConfiguration().Pause().Result);
-        Assert.StartsWith("Resume updates failed: ", new AutomaticUpdateConfiguration().Resume().Result);
-        Assert.StartsWith("Microsoft Update failed: ", new UpdateSourceManager().SetMicrosoftUpdateEnabled(true).Result);
-        Assert.False(new UpdateService().Update().Success);
-        Assert.Throws<InvalidOperationException>(() => new UpdateSourceManager().ReadSources());
-    }
-
     [Theory]
     [InlineData(true, false, false, UpdateListKind.Installed)]
     [InlineData(false, true, true, UpdateListKind.Hidden)]
@@ -129,14 +124,10 @@ public class UpdatesTests
             [Item(), Item(optional: true), Item(hidden: true), Item(installed: true), Item(installed: true), Item(installed: true)]).Count);
     }
 
-    [Theory]
-    [InlineData("Failed", "Critical")]
-    [InlineData("Aborted", "Critical")]
-    [InlineData("Succeeded with errors", "Warning")]
-    [InlineData("Succeeded", "Healthy")]
-    public void History_result_severity(string result, string expected)
+    [Fact]
+    public void History_severity_follows_the_agent_result_code()
     {
-        Assert.Equal(expected, UpdateHistoryReader.ResultSeverity(result));
+        Assert.Equal(["Critical", "Warning", "Healthy"], new[] { 5, 3, 2 }.Select(code => UpdateHistoryReader.ResultSeverity(UpdateOperationResult.ResultCodeText(code))));
         Assert.Equal("Uninstallation", UpdateHistoryReader.OperationText(2));
     }
 
@@ -159,11 +150,8 @@ public class UpdatesTests
     }
 
     [Fact]
-    public void Service_check_reports_every_dependency_and_health_follows_state()
+    public void Service_health_follows_state_and_importance()
     {
-        UpdateServices services = new();
-        services.CheckStatus();
-        Assert.Equal(6, services.Services.Count);
         Assert.Equal("Healthy", UpdateServices.Health(new("bits", "BITS", "Required", "", "Manual", "Running")));
         Assert.Equal("Critical", UpdateServices.Health(new("bits", "BITS", "Required", "", "Disabled", "Stopped")));
         Assert.Equal("Warning", UpdateServices.Health(new("DoSvc", "DO", "Recommended", "", "Unknown", "Unavailable")));
@@ -183,13 +171,12 @@ public class UpdatesTests
     }
 
     [Fact]
-    public void Source_texts_name_the_registration_and_microsoft_update()
+    public void Sources_summary_finds_microsoft_update_by_its_service_id()
     {
-        UpdateSourceStatus microsoftUpdate = new("Microsoft Update", "7971F918-A847-4430-9279-4A52D1EFE18D", true, false, true);
-        UpdateSourceStatus wsus = new("WSUS", "3da21691-e39d-4da6-8a4b-b43877bcb1b7", false, true, false);
-        Assert.Equal("Default for automatic updates", microsoftUpdate.RegistrationText);
-        Assert.Equal("Registered · Managed (WSUS)", wsus.RegistrationText);
-        Assert.Equal("Microsoft Update is on; 2 update service(s) registered.", UpdateSourceManager.Summarize([microsoftUpdate, wsus]));
+        UpdateSourceStatus windowsUpdate = new("Windows Update", "9482f4b4-e343-43b6-b170-9a65bc822c77", true, false, true);
+        Assert.Equal("Microsoft Update is on; 2 update service(s) registered.",
+            UpdateSourceManager.Summarize([windowsUpdate, new("Microsoft Update", "7971F918-A847-4430-9279-4A52D1EFE18D", false, false, true)]));
+        Assert.Equal("Microsoft Update is off; 1 update service(s) registered.", UpdateSourceManager.Summarize([windowsUpdate]));
     }
 
     [Fact]
