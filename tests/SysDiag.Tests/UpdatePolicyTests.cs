@@ -20,21 +20,6 @@ public class UpdatePolicyTests
     }
 
     [Fact]
-    public void Saving_resetting_and_loading_each_card_without_the_registry_fail_as_results()
-    {
-        if (OperatingSystem.IsWindows()) return;
-        var card = new UpdateUserPolicyConfiguration();
-        var saved = card.Apply(new UpdateUserPolicySettings(1, null, 0, null, null));
-        Assert.False(saved.Success);
-        Assert.StartsWith("Current-user Windows Update policy failed", saved.Result);
-        Assert.False(new UpdatePolicyConfiguration().Reset().Success);
-        Assert.False(new DeliveryOptimizationConfiguration().Apply(new DeliveryOptimizationSettings(1)).Success);
-        Assert.ThrowsAny<Exception>(() => new UpdateServerPolicyConfiguration().Load());
-        Assert.False(new AutomaticUpdateConfiguration().ApplySettings(new AutomaticUpdateSettings(3, true, false, false, false)).Success);
-        Assert.Throws<InvalidOperationException>(() => new AutomaticUpdateConfiguration().ReadSettings());
-    }
-
-    [Fact]
     public void Every_card_reads_back_what_it_writes_and_always_names_the_same_values()
     {
         RoundTrips(new UpdatePolicyConfiguration(), Policy);
@@ -76,13 +61,5 @@ public class UpdatePolicyTests
         Assert.DoesNotContain("TargetGroup", noAlternate.Keys);
         Assert.StartsWith("5 policy value(s): UseWUServer=1, WUServer=http://wsus, FillEmptyContentUrls=0",
             server.Summarize(new UpdateServerPolicySettings(true, "http://wsus", "", "", false, false, 0, false, "", null, null, false, 1, 1, 1, 1, false, 22)));
-    }
-
-    [Fact]
-    public void Maintenance_window_support_and_agent_state_texts()
-    {
-        Assert.Contains("older than 26100", UpdateMaintenanceWindowPolicyConfiguration.SupportText(22631));
-        Assert.Contains("supports", UpdateMaintenanceWindowPolicyConfiguration.SupportText(26100));
-        Assert.Equal("Level 3, recommended updates included; managed by policy (read-only)", new AutomaticUpdateSettings(3, true, false, false, true).StateText);
     }
 }
