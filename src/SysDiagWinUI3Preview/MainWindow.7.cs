@@ -56,7 +56,7 @@ namespace SysDiagWinUI3Preview
         /// that begins with it. State and the "All states"/"All startup types" sentinels are exact,
         /// case-sensitive comparisons.
         /// </summary>
-        private sealed class ServiceFilter { public string state; public string startMode; public string search; public ServiceFilter() { } internal bool Matches(ServiceRow service) { return (state == "All states" || service.State == state) && (startMode == "All startup types" || service.StartMode.StartsWith(startMode, System.StringComparison.OrdinalIgnoreCase)) && (search.Length == 0 || service.DisplayName.Contains(search, System.StringComparison.OrdinalIgnoreCase) || service.Name.Contains(search, System.StringComparison.OrdinalIgnoreCase) || service.Description.Contains(search, System.StringComparison.OrdinalIgnoreCase) || service.DependencyText.Contains(search, System.StringComparison.OrdinalIgnoreCase) || service.ServiceHint.Contains(search, System.StringComparison.OrdinalIgnoreCase)); } }
+        internal sealed class ServiceFilter { public string state; public string startMode; public string search; public ServiceFilter() { } internal bool Matches(ServiceRow service) { return (state == "All states" || service.State == state) && (startMode == "All startup types" || service.StartMode.StartsWith(startMode, System.StringComparison.OrdinalIgnoreCase)) && (search.Length == 0 || service.DisplayName.Contains(search, System.StringComparison.OrdinalIgnoreCase) || service.Name.Contains(search, System.StringComparison.OrdinalIgnoreCase) || service.Description.Contains(search, System.StringComparison.OrdinalIgnoreCase) || service.DependencyText.Contains(search, System.StringComparison.OrdinalIgnoreCase) || service.ServiceHint.Contains(search, System.StringComparison.OrdinalIgnoreCase)); } }
         /// <summary>
         /// Both controllers are built for the same target even though only one is used per call. An
         /// unrecognised operation throws before touching the service; startMode is read only for
@@ -108,6 +108,6 @@ namespace SysDiagWinUI3Preview
         /// Event IDs are matched as text, so searching "10" also finds 100 or 1010. Severity uses
         /// the exact "All severities" sentinel, and search must be non-null.
         /// </summary>
-        private sealed class EventFilter { public string severity; public string search; public EventFilter() { } internal bool Matches(EventRow entry) { return (severity == "All severities" || entry.Level == severity) && (search.Length == 0 || entry.Provider.Contains(search, System.StringComparison.OrdinalIgnoreCase) || entry.Message.Contains(search, System.StringComparison.OrdinalIgnoreCase) || entry.Id.ToString().Contains(search, System.StringComparison.OrdinalIgnoreCase)); } }
+        internal sealed class EventFilter { public string severity; public string search; public EventFilter() { } internal bool Matches(EventRow entry) { return (severity == "All severities" || entry.Level == severity) && (search.Length == 0 || entry.Provider.Contains(search, System.StringComparison.OrdinalIgnoreCase) || entry.Message.Contains(search, System.StringComparison.OrdinalIgnoreCase) || entry.Id.ToString().Contains(search, System.StringComparison.OrdinalIgnoreCase)); } }
     }
 }

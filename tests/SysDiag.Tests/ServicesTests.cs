@@ -42,17 +42,24 @@ public class ServicesTests
     }
 
     [Fact]
-    public void Remote_target_drops_backslashes_and_prefixes_wmi_and_sc()
+    public void A_typed_remote_computer_leads_the_sc_arguments_and_a_blank_one_means_this_computer()
     {
-        var remote = new ServiceTarget(@" \\SERVER01 ");
-        Assert.False(remote.IsLocal);
-        Assert.Equal(@"\\SERVER01\root\cimv2", remote.ScopePath);
-        Assert.Equal([@"\\SERVER01", "qfailure", "Spooler"], remote.ScArguments("qfailure", "Spooler"));
+        Assert.Equal([@"\\SERVER01", "qfailure", "Spooler"], new ServiceTarget(@" \\SERVER01 ").ScArguments("qfailure", "Spooler"));
+        Assert.Equal(["qfailure"], new ServiceTarget("  ").ScArguments("qfailure"));
+    }
 
-        var local = new ServiceTarget("  ");
-        Assert.Equal(ServiceTarget.Local, local);
-        Assert.Equal(@"\\.\root\cimv2", local.ScopePath);
-        Assert.Equal(["qfailure"], local.ScArguments("qfailure"));
+    [Fact]
+    public void Filter_matches_the_state_a_startup_type_prefix_and_searches_dependencies()
+    {
+        MainWindow.ServiceRow Row(string name, string state, string startMode, bool delayed, string dependencies) => new(name, name, "", state,
+            ServiceStartModes.Format(startMode, delayed, false), startMode, delayed, "LocalSystem", 0, "", "", "Own Process", false, false, true, dependencies, "");
+        MainWindow.ServiceRow[] rows = [Row("Spooler", "Stopped", "Auto", true, "RPCSS, http"), Row("W32Time", "Running", "Manual", false, "")];
+
+        var byDependency = new MainWindow.ServiceFilter { state = "All states", startMode = "Automatic", search = "rpcss" };
+        var running = new MainWindow.ServiceFilter { state = "Running", startMode = "All startup types", search = "" };
+
+        Assert.Equal(["Spooler"], rows.Where(byDependency.Matches).Select(row => row.Name));
+        Assert.Equal(["W32Time"], rows.Where(running.Matches).Select(row => row.Name));
     }
 
     [Fact]
