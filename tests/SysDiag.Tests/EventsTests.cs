@@ -25,6 +25,17 @@ public class EventsTests
     }
 
     [Fact]
+    public void Filter_keeps_the_chosen_severity_and_searches_event_ids_and_messages()
+    {
+        List<MainWindow.EventRow> rows = [new(Ev("disk", 7, "Bad block")), new(Ev("Kernel-Power", 41, level: "Critical")), new(Ev("Service Control Manager", 7000, "Print Spooler did not start"))];
+        List<int> Shown(string severity, string search) => rows.Where(new MainWindow.EventFilter { severity = severity, search = search }.Matches).Select(row => row.Id).ToList();
+
+        Assert.Equal([7, 7000], Shown("Error", ""));
+        Assert.Equal([41], Shown("All severities", "41"));
+        Assert.Equal([7000], Shown("Error", "SPOOLER"));
+    }
+
+    [Fact]
     public void Export_quotes_fields_and_copy_text_names_log_and_time()
     {
         EventDetail e = Ev("Application Error", 1000, "Faulting app \"x\", crashed", log: "Application");
