@@ -27,7 +27,8 @@ public class EventsTests
     [Fact]
     public void Filter_keeps_the_chosen_severity_and_searches_event_ids_and_messages()
     {
-        List<MainWindow.EventRow> rows = [new(Ev("disk", 7, "Bad block")), new(Ev("Kernel-Power", 41, level: "Critical")), new(Ev("Service Control Manager", 7000, "Print Spooler did not start"))];
+        List<MainWindow.EventRow> rows = [new(Ev("disk", 7, "Bad block", EventLogRecords.LevelName(2))), new(Ev("Kernel-Power", 41, level: EventLogRecords.LevelName(1))),
+            new(Ev("Service Control Manager", 7000, "Print Spooler did not start", EventLogRecords.LevelName(2)))];
         List<int> Shown(string severity, string search) => rows.Where(new MainWindow.EventFilter { severity = severity, search = search }.Matches).Select(row => row.Id).ToList();
 
         Assert.Equal([7, 7000], Shown("Error", ""));
@@ -75,6 +76,21 @@ public class EventsTests
         Assert.Contains(EventLogRecords.Since(since.ScanFrom), queries[3]);
         Assert.Equal((false, true), (old.UsedCommittedCutoff, old.ScannedAdjacentDays));
         Assert.Throws<InvalidOperationException>(() => new ErrorNotificationReader(store, (_, _, _) => throw new IOException("no")).FindErrorsSinceCutoff(true));
+    }
+
+    [Fact]
+    public void Drill_downs_read_the_notifications_own_events_and_the_ten_minutes_before()
+    {
+        List<string> queries = [];
+        ErrorNotificationReader reader = new(null, (log, xpath, max) =>
+        {
+            queries.Add(xpath);
+            return log == "System" ? [Ev("Kernel-Power", 41), Ev("Kernel-Power", 41, minutes: 2), Ev("Kernel-Power", 42, minutes: 3)] : [];
+        });
+
+        Assert.Equal([T0.AddMinutes(2)], reader.GetEventDetails("Kernel-Power", 41, 1, scanAll: true).Select(e => e.Time));
+        reader.ReadContextBefore(new DateTime(2024, 5, 1, 8, 0, 0, DateTimeKind.Utc));
+        Assert.Contains("TimeCreated[@SystemTime>='2024-05-01T07:50:00.000Z'] and TimeCreated[@SystemTime<'2024-05-01T08:00:00.000Z']", queries[^1]);
     }
 
     [Theory]
