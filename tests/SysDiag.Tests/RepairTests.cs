@@ -1,4 +1,5 @@
 using System.Xml.Linq;
+using SysDiagWinUI3Preview;
 using SystemServices.Repair;
 
 namespace SysDiag.Tests;
@@ -8,11 +9,10 @@ public class RepairTests
     private static readonly RepairAction MissingTool = new("test", "Test tool", "Storage", "Low", "", "sysdiag-missing-tool.exe", "/x", true, false, false, false);
 
     [Fact]
-    public void Status_reads_every_card_and_offers_the_catalogue()
+    public void Status_reads_every_card_and_checks_the_component_store_only_when_elevated()
     {
         var info = new RepairCenterInfo();
 
-        Assert.Same(RepairActionCatalog.Actions, info.Actions);
         Assert.NotEmpty(info.Cbs.Status);
         if (!info.IsAdministrator)
         {
@@ -148,6 +148,18 @@ public class RepairTests
         Assert.All(tags, tag => Assert.NotNull(RepairActionCatalog.Find(tag)));
         Assert.All(RepairActionCatalog.Actions, action => Assert.Contains(action.Area, categories));
         Assert.All(RepairActionCatalog.Actions, action => Assert.Contains(action.Risk, FilterEntries(page, "RepairRiskFilter")));
+    }
+
+    [Fact]
+    public void Action_filter_keeps_the_rows_of_the_chosen_area_and_risk_that_hold_the_search_text()
+    {
+        var rows = RepairActionCatalog.Actions.Select(action => new MainWindow.RepairActionRow(action.Name, action.Area, action.Risk, action.Description, action.Details, action.Id)).ToList();
+
+        var byArea = new MainWindow.RepairActionFilter { category = "Component store", risk = "All risks", search = "" };
+        var byRiskAndText = new MainWindow.RepairActionFilter { category = "All categories", risk = "Low", search = "PNPUTIL" };
+
+        Assert.Equal(["dism-check", "dism-scan", "dism-restore", "dism-cleanup"], rows.Where(byArea.Matches).Select(row => row.Id));
+        Assert.Equal("pnp-scan", Assert.Single(rows, byRiskAndText.Matches).Id);
     }
 
     internal static XElement ViewPage(string name)

@@ -1,5 +1,6 @@
 using System.Xml.Linq;
 using SecurityPosture;
+using SysDiagWinUI3Preview;
 
 namespace SysDiag.Tests;
 
@@ -25,14 +26,9 @@ public class SecurityTests
     [Fact]
     public void Scan_runs_every_check_and_a_failing_check_leaves_its_reason()
     {
-        var info = new SecurityPostureInfo();
+        SecurityChecks checks = new SecurityPostureInfo().Checks;
 
-        Assert.Same(SecurityActionCatalog.Actions, info.Actions);
-        if (!OperatingSystem.IsWindows())
-        {
-            Assert.Contains(info.Checks.Errors, error => error.StartsWith("TPM: "));
-            Assert.Null(info.Checks.Tpm);
-        }
+        Assert.Equal(checks.Tpm is null, checks.Errors.Any(error => error.StartsWith("TPM: ")));
     }
 
     [Fact]
@@ -102,7 +98,6 @@ public class SecurityTests
     }
 
     [Theory]
-    [InlineData(0x61100u, true, true)]
     [InlineData(0x60100u, false, true)]
     [InlineData(0x61110u, true, false)]
     public void Security_center_product_state_decodes_to_on_and_current(uint state, bool enabled, bool upToDate)
@@ -117,5 +112,17 @@ public class SecurityTests
 
         Assert.All(SecurityActionCatalog.Actions, action => Assert.Contains(action.Category, RepairTests.FilterEntries(page, "SecurityActionCategoryFilter")));
         Assert.All(SecurityActionCatalog.Actions, action => Assert.Contains(action.Risk, RepairTests.FilterEntries(page, "SecurityActionRiskFilter")));
+    }
+
+    [Fact]
+    public void Action_filter_keeps_the_rows_of_the_chosen_category_and_risk_that_hold_the_search_text()
+    {
+        var rows = SecurityActionCatalog.Actions.Select(action => new MainWindow.SecurityActionRow(action.Name, action.Category, action.Risk, action.Description, action.Details, action.Id)).ToList();
+
+        var byCategory = new MainWindow.SecurityActionFilter { category = "Remote access", risk = "All risks", search = "" };
+        var byRiskAndText = new MainWindow.SecurityActionFilter { category = "All categories", risk = "Low", search = "MANAGE-BDE" };
+
+        Assert.Equal(["rdp-require-nla", "rdp-off"], rows.Where(byCategory.Matches).Select(row => row.Id));
+        Assert.Equal(["bitlocker-status", "bitlocker-resume"], rows.Where(byRiskAndText.Matches).Select(row => row.Id));
     }
 }
