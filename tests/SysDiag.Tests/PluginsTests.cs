@@ -13,10 +13,10 @@ public class PluginsTests
         return folder;
     }
 
-    // The run tests use a POSIX shell script as the plugin; on Windows they return early.
+    // The run tests use a shell script as the plugin: cmd.exe on Windows, /bin/sh elsewhere.
     private static CustomCollectorPlugin Shell(string script, int timeout = 10) => Assert.Single(CustomCollectorPlugin.Discover(Folder(new()
     {
-        ["sh.json"] = $$"""{ "name": "Shell", "risk": "read-only", "command": "/bin/sh", "arguments": "-c \"{{script}}\"", "timeoutSeconds": {{timeout}} }"""
+        ["sh.json"] = $$"""{ "name": "Shell", "risk": "read-only", "command": "{{(OperatingSystem.IsWindows() ? "cmd.exe" : "/bin/sh")}}", "arguments": "{{(OperatingSystem.IsWindows() ? "/c" : "-c")}} \"{{script}}\"", "timeoutSeconds": {{timeout}} }"""
     })));
 
     [Fact]
@@ -49,8 +49,7 @@ public class PluginsTests
     [Fact]
     public void Plugin_run_captures_both_streams_and_the_exit_code()
     {
-        if (OperatingSystem.IsWindows()) return;
-        PluginRunResult result = Shell("echo collected; echo oops >&2; exit 3").Run();
+        PluginRunResult result = Shell("echo collected && echo oops >&2 && exit 3").Run();
 
         Assert.Equal((3, false), (result.ExitCode, result.TimedOut));
         Assert.Equal("collected\n\nErrors:\noops", result.Text);
@@ -60,12 +59,11 @@ public class PluginsTests
     [Fact]
     public void Plugin_run_past_its_timeout_is_stopped()
     {
-        if (OperatingSystem.IsWindows()) return;
-        PluginRunResult result = Shell("echo started; sleep 20", timeout: 1).Run();
+        PluginRunResult result = Shell(OperatingSystem.IsWindows() ? "ping -n 20 localhost >nul" : "sleep 20", timeout: 1).Run();
 
         Assert.Equal((-1, true), (result.ExitCode, result.TimedOut));
         Assert.True(result.Duration < TimeSpan.FromSeconds(10));
         Assert.StartsWith("Stopped at its timeout after", result.Summary);
-        Assert.Equal("(no output)", new PluginRunResult(0, false, " ", "", TimeSpan.Zero).Text);
+        Assert.Equal("(no output)", result.Text);
     }
 }
