@@ -33,7 +33,7 @@ public sealed partial class MainWindow : Window
     /// message and hint with the target named in the matching Target member, so adding a step means
     /// adding all four.
     /// </summary>
-    private sealed record AssistantPageTourNarrative(
+    internal sealed record AssistantPageTourNarrative(
         string StartTitle,
         string StartMessage,
         string StartHint,

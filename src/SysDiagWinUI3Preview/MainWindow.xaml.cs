@@ -32,7 +32,7 @@ public sealed partial class MainWindow : Window
     /// the whole page element. These strings have to match the element names on the pages, so
     /// renaming an element means updating the matching string here as well.
     /// </summary>
-    private static string GetAssistantTourTargetElementName(string navigationTag, int stepIndex)
+    internal static string GetAssistantTourTargetElementName(string navigationTag, int stepIndex)
     {
         // Matching is exact and case-sensitive. For a tag not listed here, "Page" is appended to
         // it, so "Foo" resolves to "FooPage". That only works if the page element follows that
@@ -189,7 +189,7 @@ public sealed partial class MainWindow : Window
     /// Reordering arguments within a page moves text into the wrong slot without any compile error,
     /// because every argument is a string.
     /// </summary>
-    private static AssistantPageTourNarrative GetAssistantPageTourNarrative(string navigationTag)
+    internal static AssistantPageTourNarrative GetAssistantPageTourNarrative(string navigationTag)
     {
         // The keys are the same navigation tags used for the tour targets. A tag that is not
         // listed here gets the generic narrative at the end, but it still gets its own page

@@ -4,19 +4,28 @@ namespace SysDiag.Tests;
 
 public class AssistantTests
 {
+    /// <summary>
+    /// What the panel gives the matcher: each page of the window (in the order of its page list)
+    /// that has a narrative of its own, named by its tag and tour targets.
+    /// </summary>
     private static readonly AssistantPageText[] Pages =
     [
-        new("Dumps", "Dumps DumpList AnalyzeDumpsButton", "Crash dumps are crash evidence. After a blue screen Windows can write a dump file."),
-        new("Events", "Events EventList", "Windows records warnings, errors, crashes, update events and driver messages."),
-        new("Updates", "Updates UpdateSummaryGrid UpdateTabs", "Windows Update shows what installed, what failed and what is waiting."),
+        .. "Overview Hardware Performance Power Storage Gpu Pcie Services Updates Repair Timeline Network Security Startup Reliability Dumps Support Remote Plugins About Events".Split(' ')
+            .Select(tag => (Tag: tag, Text: MainWindow.GetAssistantPageTourNarrative(tag)))
+            .Where(page => page.Text != MainWindow.GetAssistantPageTourNarrative(""))
+            .Select(page => new AssistantPageText(
+                page.Tag,
+                string.Join(" ", page.Tag, MainWindow.GetAssistantTourTargetElementName(page.Tag, 0), MainWindow.GetAssistantTourTargetElementName(page.Tag, 1), MainWindow.GetAssistantTourTargetElementName(page.Tag, 2)),
+                string.Join(" ", page.Text.StartTitle, page.Text.StartMessage, page.Text.StartHint, page.Text.DetailTitle, page.Text.DetailMessage, page.Text.DetailHint,
+                    page.Text.ActionTitle, page.Text.ActionMessage, page.Text.ActionHint, page.Text.StartTarget, page.Text.DetailTarget, page.Text.ActionTarget)))
     ];
 
-    [Theory]
-    [InlineData("how do crash dumps work?", "Dumps")]
-    [InlineData("why would Windows Update fail?", "Updates")]
-    [InlineData("EVENTLIST?", "Events")]
-    [InlineData("hello", null)]
-    [InlineData("", null)]
-    public void Question_goes_to_the_page_whose_texts_share_its_rarest_words(string question, string? page) =>
-        Assert.Equal(page, AssistantQuestionMatcher.FindPage(question, Pages));
+    /// <summary>The examples the panel offers for an empty question lead to their pages.</summary>
+    [Fact]
+    public void Questions_go_to_the_page_whose_texts_share_their_rarest_words_and_others_to_none()
+    {
+        string[] questions = ["how do crash dumps work?", "why would Windows Update fail?", "what does services.msc do?", "how does disk manager decide what is safe?", "hello"];
+
+        Assert.Equal(["Dumps", "Updates", "Services", "Storage", null], questions.Select(question => AssistantQuestionMatcher.FindPage(question, Pages)));
+    }
 }
