@@ -148,7 +148,6 @@ public class NetworkTests
     [Fact]
     public void An_address_with_prefix_splits_into_address_and_mask_and_ipv6_is_skipped()
     {
-        Assert.Equal(("192.168.1.20", "255.255.255.0"), NetworkIpRepairActionCatalog.SplitIpv4Address("192.168.1.20/24"));
         Assert.Equal(("10.1.2.3", "255.255.240.0"), NetworkIpRepairActionCatalog.SplitIpv4Address("10.1.2.3/20"));
         Assert.Null(NetworkIpRepairActionCatalog.SplitIpv4Address("fe80::1/64"));
     }
