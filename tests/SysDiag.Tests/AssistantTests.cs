@@ -20,12 +20,15 @@ public class AssistantTests
                     page.Text.ActionTitle, page.Text.ActionMessage, page.Text.ActionHint, page.Text.StartTarget, page.Text.DetailTarget, page.Text.ActionTarget)))
     ];
 
-    /// <summary>The examples the panel offers for an empty question lead to their pages.</summary>
+    /// <summary>
+    /// The examples the panel offers for an empty question lead to their pages, and so does a
+    /// question whose common words weigh more on another page.
+    /// </summary>
     [Fact]
     public void Questions_go_to_the_page_whose_texts_share_their_rarest_words_and_others_to_none()
     {
-        string[] questions = ["how do crash dumps work?", "why would Windows Update fail?", "what does services.msc do?", "how does disk manager decide what is safe?", "hello"];
+        string[] questions = ["how do crash dumps work?", "why would Windows Update fail?", "what does services.msc do?", "how does disk manager decide what is safe?", "why does Windows show a blue screen?", "hello"];
 
-        Assert.Equal(["Dumps", "Updates", "Services", "Storage", null], questions.Select(question => AssistantQuestionMatcher.FindPage(question, Pages)));
+        Assert.Equal(["Dumps", "Updates", "Services", "Storage", "Dumps", null], questions.Select(question => AssistantQuestionMatcher.FindPage(question, Pages)));
     }
 }
