@@ -90,7 +90,7 @@ public class NetworkTests
     [Fact]
     public void A_command_that_outlives_its_timeout_is_stopped_and_reported_failed()
     {
-        (string file, string arguments) = OperatingSystem.IsWindows() ? ("ping.exe", "-n 10 127.0.0.1") : ("sleep", "10");
+        (string file, string arguments) = OperatingSystem.IsWindows() ? ("ping.exe", "-n 10 localhost") : ("sleep", "10");
         Stopwatch watch = Stopwatch.StartNew();
 
         NetworkDiagnosticsInfo.CommandResult result = NetworkDiagnosticsInfo.RunCommand(file, arguments, 300);
