@@ -14,9 +14,10 @@ public class PnpDeviceInventory
 		// Signed drivers are read once into a map keyed by device ID, so each entity below needs
 		// only a dictionary lookup rather than its own WMI query.
 		Dictionary<string, PnpDriverPackage> signedDrivers = ReadSignedDrivers();
-		ManagementObjectSearcher searcher = new("SELECT * FROM Win32_PnPEntity");
+		using ManagementObjectSearcher searcher = new("SELECT * FROM Win32_PnPEntity");
+		using ManagementObjectCollection entities = searcher.Get();
 		using PcieLinkInfoReader linkInfoReader = new();
-		foreach (ManagementObject obj in searcher.Get())
+		foreach (ManagementObject obj in entities)
 		{
 			// A null ConfigManagerErrorCode is treated as 0, which GetSeverity rates "Healthy".
 			uint configCode = Convert.ToUInt32(obj["ConfigManagerErrorCode"] ?? 0);
@@ -60,8 +61,9 @@ public class PnpDeviceInventory
 	private static Dictionary<string, PnpDriverPackage> ReadSignedDrivers()
 	{
 		Dictionary<string, PnpDriverPackage> drivers = new(StringComparer.OrdinalIgnoreCase);
-		ManagementObjectSearcher searcher = new("SELECT DeviceID, InfName, DriverProviderName, DriverVersion FROM Win32_PnPSignedDriver");
-		foreach (ManagementObject obj in searcher.Get())
+		using ManagementObjectSearcher searcher = new("SELECT DeviceID, InfName, DriverProviderName, DriverVersion FROM Win32_PnPSignedDriver");
+		using ManagementObjectCollection results = searcher.Get();
+		foreach (ManagementObject obj in results)
 		{
 			string deviceId = obj["DeviceID"]?.ToString() ?? "";
 			// A row with a blank DeviceID can never match an entity, so it is skipped.

@@ -13,12 +13,14 @@ namespace Hardware;
         /// </summary>
         public RamInfo()
         {
-            var searcher = new ManagementObjectSearcher("SELECT * FROM Win32_PhysicalMemory");
+            using var searcher = new ManagementObjectSearcher("SELECT * FROM Win32_PhysicalMemory");
+            using ManagementObjectCollection modules = searcher.Get();
 
             int ramStickId=0;
             double TotalRamSizeInBites=0;
-            foreach (ManagementObject obj in searcher.Get())
+            foreach (ManagementObject module in modules)
             {
+                using var obj = module;
                 // Incremented before use, so modules are numbered from 1 in WMI enumeration order.
                 ramStickId ++;
                 var EachRamStick=new StickInfo{

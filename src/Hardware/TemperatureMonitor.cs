@@ -39,9 +39,10 @@ public sealed class TemperatureMonitor : IDisposable
             // or throws.
             ObjectDisposedException.ThrowIf(disposed, this);
 
-            // Read returns the cached snapshot while it is under 500 ms old. Callers polling
-            // faster than that get the same object, and the hardware is not updated again.
-            if (lastSnapshot is not null && DateTime.Now - lastSnapshot.SampleTime < TimeSpan.FromMilliseconds(500))
+            // Read returns the cached snapshot while its sample time is within 500 ms of the clock.
+            // Callers polling faster than that get the same object, and the hardware is not
+            // updated again; a clock set back (daylight saving time ending) reads it again.
+            if (lastSnapshot is not null && (DateTime.Now - lastSnapshot.SampleTime).Duration() < TimeSpan.FromMilliseconds(500))
             {
                 return lastSnapshot;
             }
@@ -261,9 +262,11 @@ public sealed class TemperatureMonitor : IDisposable
             using var searcher = new System.Management.ManagementObjectSearcher(
                 "root\\CIMV2",
                 "SELECT DeviceID, Name, SocketDesignation, CurrentClockSpeed, MaxClockSpeed, LoadPercentage FROM Win32_Processor");
+            using var processors = searcher.Get();
             var index = 0;
-            foreach (System.Management.ManagementObject processor in searcher.Get())
+            foreach (System.Management.ManagementObject item in processors)
             {
+                using var processor = item;
                 index++;
                 var name = processor["Name"]?.ToString() ?? $"CPU {index}";
                 // The fallback DeviceID is zero-based, so the first processor gets "CPU0" while
@@ -350,8 +353,10 @@ public sealed class TemperatureMonitor : IDisposable
             using var searcher = new System.Management.ManagementObjectSearcher(
                 "root\\CIMV2",
                 "SELECT * FROM Win32_PerfFormattedData_Counters_ProcessorInformation");
-            foreach (System.Management.ManagementObject counter in searcher.Get())
+            using var results = searcher.Get();
+            foreach (System.Management.ManagementObject item in results)
             {
+                using var counter = item;
                 var instance = TryReadStringProperty(counter, "Name") ?? "";
                 // Total instances are skipped, both the overall "_Total" and per-group names
                 // ending in ",_Total", so only individual logical processors are collected.
