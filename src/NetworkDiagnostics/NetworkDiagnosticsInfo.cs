@@ -126,12 +126,18 @@ namespace NetworkDiagnostics
                     IsPossibleVpnAdapter(networkInterface)));
             }
 
+            foreach (ManagementObject configuration in configurationByMac.Values)
+            {
+                configuration.Dispose();
+            }
+
             // NetworkInterface leaves disabled adapters out; WMI lists them, last, under the
             // connection name that netsh takes.
             using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(
                 "SELECT NetConnectionID, Name, AdapterType, MACAddress FROM Win32_NetworkAdapter WHERE NetEnabled = FALSE AND NetConnectionID IS NOT NULL"))
+            using (ManagementObjectCollection items = searcher.Get())
             {
-                foreach (ManagementObject item in searcher.Get().Cast<ManagementObject>().OrderBy(adapter => (string)adapter["NetConnectionID"]))
+                foreach (ManagementObject item in items.Cast<ManagementObject>().OrderBy(adapter => (string)adapter["NetConnectionID"]))
                 {
                     string mac = (item["MACAddress"]?.ToString() ?? "").Replace(':', '-');
                     adapters.Add(new NetworkAdapterInfo((string)item["NetConnectionID"], item["Name"]?.ToString() ?? "", item["AdapterType"]?.ToString() ?? "Unknown",
@@ -149,8 +155,9 @@ namespace NetworkDiagnostics
             Dictionary<string, ManagementObject> result = new Dictionary<string, ManagementObject>(StringComparer.OrdinalIgnoreCase);
 
             using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * FROM Win32_NetworkAdapterConfiguration"))
+            using (ManagementObjectCollection items = searcher.Get())
             {
-                foreach (ManagementObject item in searcher.Get())
+                foreach (ManagementObject item in items)
                 {
                     string mac = item["MACAddress"]?.ToString() ?? "";
                     if (string.IsNullOrWhiteSpace(mac))
