@@ -98,12 +98,14 @@ public sealed partial class MainWindow : Window
         }
 
         // Same order as refresh: busy state off, then the result dialog, then the status, then the
-        // reload.
+        // reload of the list and of the automatic-update settings card.
         SetUpdateOperationBusy(true, "Resuming automatic updates...");
         UpdateOperationResult result = await Task.Run(() => new AutomaticUpdateConfiguration().Resume());
         SetUpdateOperationBusy(false);
         await ShowUpdateOperationResultAsync("Resume updates", result);
         ShowUpdateSettingsStatus(result.Result, result.Success ? InfoBarSeverity.Success : InfoBarSeverity.Error);
         await LoadUpdatesAsync();
+        updateSettingsLoaded = false;
+        await LoadAutomaticUpdateSettingsAsync();
     }
 }

@@ -166,9 +166,9 @@ public sealed partial class MainWindow : Window
         }
         catch (Exception ex)
         {
-            // An exception becomes a failed result carrying its HResult, so it is reported like
-            // any other failure.
-            result = new UpdateOperationResult(false, ex.Message, false, ex.HResult, 0);
+            // An exception from the reset becomes a failed result carrying its HResult, so it is
+            // reported like any other failure; one from the status refresh keeps the reset's result.
+            result ??= new UpdateOperationResult(false, ex.Message, false, ex.HResult, 0);
         }
         finally
         {

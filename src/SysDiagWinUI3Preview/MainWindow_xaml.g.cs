@@ -118,6 +118,8 @@ namespace SysDiagWinUI3Preview
             await ShowUpdateOperationResultAsync("Pause updates", result);
             ShowUpdateSettingsStatus(result.Result, result.Success ? global::Microsoft.UI.Xaml.Controls.InfoBarSeverity.Success : global::Microsoft.UI.Xaml.Controls.InfoBarSeverity.Error);
             await LoadUpdatesAsync();
+            updateSettingsLoaded = false;
+            await LoadAutomaticUpdateSettingsAsync();
         }
 
         private async global::System.Threading.Tasks.Task<string> PickFolderAsync()
@@ -219,6 +221,8 @@ namespace SysDiagWinUI3Preview
                 {
                     return null;
                 }
+                // The closed dialog lets go of the panel, so the next pass can show it again.
+                dialog.Content = null;
                 if (sizeBox.Value <= 0)
                 {
                     await ShowDiskManagerResultDialogAsync("Invalid hard-disk size", "The hard-disk size must be greater than zero.");
