@@ -1,12 +1,10 @@
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Media;
-using UI = Microsoft.UI.Xaml.Controls.Control;
-using WindowsAppSDKWindow = Microsoft.UI.Xaml.Window;
 
 namespace SysDiagWinUI3Preview
 {
-    public sealed partial class MainWindow : WindowsAppSDKWindow
+    public sealed partial class MainWindow : Window
     {
         #region Network Diagnostics Page and Logic Handling
 

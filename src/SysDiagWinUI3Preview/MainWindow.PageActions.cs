@@ -28,7 +28,6 @@ using Microsoft.UI.Xaml.Input;
 using System.Collections.Concurrent;
 using Microsoft.UI.Xaml.Data;
 using Microsoft.UI.Xaml.Media;
-using WinUpdateOperationResult = WinUpdates.UpdateOperationResult;
 
 namespace SysDiagWinUI3Preview;
 

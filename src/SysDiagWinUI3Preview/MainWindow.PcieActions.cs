@@ -5,12 +5,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using UI = Microsoft.UI.Xaml.Controls.Control;
-using WindowsAppSDKWindow = Microsoft.UI.Xaml.Window;
 
 namespace SysDiagWinUI3Preview
 {
-    public sealed partial class MainWindow : WindowsAppSDKWindow
+    public sealed partial class MainWindow : Window
     {
         #region Hardware Page and Logic Handling
 

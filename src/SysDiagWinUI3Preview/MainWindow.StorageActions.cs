@@ -6,12 +6,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Management;
-using UI = Microsoft.UI.Xaml.Controls.Control;
-using WindowsAppSDKWindow = Microsoft.UI.Xaml.Window;
 
 namespace SysDiagWinUI3Preview
 {
-    public sealed partial class MainWindow : WindowsAppSDKWindow
+    public sealed partial class MainWindow : Window
     {
         #region Components Page and Logic Handling
 

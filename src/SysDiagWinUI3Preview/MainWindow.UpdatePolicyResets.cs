@@ -25,7 +25,6 @@ using Microsoft.UI.Xaml.Media;
 using DXGI = Vortice.DXGI;
 using WinRT.Interop;
 using Windows.Graphics;
-using UiListView = Microsoft.UI.Xaml.Controls.ListView;
 using Point = Windows.Foundation.Point;
 using WinUpdates;
 
