@@ -10,7 +10,7 @@ namespace SysDiagWinUI3Preview
 {
     public sealed partial class MainWindow : Window
     {
-        #region Hardware Page and Logic Handling
+        #region PCIe Devices Page and Logic Handling
 
         /// <summary>
         /// Drops blank classes and the "Unknown" placeholder; each class appears once.

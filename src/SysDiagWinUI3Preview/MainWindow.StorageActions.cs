@@ -11,7 +11,7 @@ namespace SysDiagWinUI3Preview
 {
     public sealed partial class MainWindow : Window
     {
-        #region Components Page and Logic Handling
+        #region Storage Page and Logic Handling
 
         /// <summary>
         /// The disk number and offset come from the row. Size, file system, label and letter come

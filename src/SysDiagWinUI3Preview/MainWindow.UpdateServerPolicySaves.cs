@@ -9,7 +9,7 @@ namespace SysDiagWinUI3Preview;
 
 public sealed partial class MainWindow : Window
 {
-    #region Windows Update server policy / update source owner
+    #region Windows Update source, user and server policy
     private async void SaveUpdateSourceButton_Click(object sender, RoutedEventArgs e)
     {
         // IsOn already holds the requested new state, and the dialog text and the service call

@@ -103,8 +103,8 @@ namespace SystemServices.Power
         {
             get
             {
-                // Summary relies on AvailableStates being non-null. Both the constructor callers
-                // shown here and Unknown pass a list, and an empty list gives this fixed text.
+                // Summary relies on AvailableStates being non-null. ParseSleepStates and Unknown
+                // both pass a list, and an empty list gives this fixed text.
                 if (AvailableStates.Count == 0) return "No sleep states parsed";
                 // States are joined in list order, e.g. "Standby (S3) | Hibernate".
                 return string.Join(" | ", AvailableStates);
