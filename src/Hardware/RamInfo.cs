@@ -17,7 +17,7 @@ namespace Hardware;
             using ManagementObjectCollection modules = searcher.Get();
 
             int ramStickId=0;
-            double TotalRamSizeInBites=0;
+            double TotalRamSizeInBytes=0;
             foreach (ManagementObject module in modules)
             {
                 using var obj = module;
@@ -87,11 +87,11 @@ namespace Hardware;
                 EachRamStick.Slot = "Slot: " + (obj["DeviceLocator"]?.ToString() ?? "Unknown");
                 
                 RamModules.Add(EachRamStick);
-                TotalRamSizeInBites += Convert.ToInt64(obj["Capacity"]);
+                TotalRamSizeInBytes += Convert.ToInt64(obj["Capacity"]);
             }
             // Floating division, so fractions survive. 25769803776 bytes gives "24 GB" and
             // 26843545600 gives "25 GB".
-            Capacity = "TotalCapacity: " + (TotalRamSizeInBites / 1073741824.0).ToString() + " GB";
+            Capacity = "TotalCapacity: " + (TotalRamSizeInBytes / 1073741824.0).ToString() + " GB";
         }
 
     }

@@ -57,7 +57,7 @@ public sealed partial class MainWindow : Window
 
         // True means the success path already re-enabled the button, so the finally block leaves
         // it alone.
-        bool restoreButtonState = false;
+        bool buttonRestored = false;
         try
         {
             BatteryUrgentApplyButton.IsEnabled = false;
@@ -115,7 +115,7 @@ public sealed partial class MainWindow : Window
 
             // Waits one second after a successful change before the policy state is read back.
             await Task.Delay(1000);
-            restoreButtonState = true;
+            buttonRestored = true;
             BatteryUrgentApplyButton.IsEnabled = true;
 
             batteryUrgentState = await Task.Run(GetBatteryUrgentActionState);
@@ -133,7 +133,7 @@ public sealed partial class MainWindow : Window
         {
             BatteryUrgentProgress.IsActive = false;
             BatteryUrgentProgress.Visibility = Visibility.Collapsed;
-            if (!restoreButtonState)
+            if (!buttonRestored)
             {
                 BatteryUrgentApplyButton.IsEnabled = true;
             }

@@ -91,13 +91,13 @@ public sealed partial class MainWindow : Window
             // the UI thread for this callback to run there.
             Progress = new Progress<string?>(value =>
             {
-                if (value is string target && int.TryParse(target, out int target_val))
+                if (value is string text && int.TryParse(text, out int percent))
                 {
                     if (ProgressBar.IsIndeterminate)
                     {
                         ProgressBar.IsIndeterminate = false;
                     }
-                    ProgressBar.Value = target_val;
+                    ProgressBar.Value = percent;
                 }
                 else if (value != null && value.Contains("Staging cached Installer", StringComparison.OrdinalIgnoreCase))
                 {

@@ -329,7 +329,7 @@ public sealed partial class MainWindow : Window
     {
         UpdateErrorFilterColumnsVisibility();
         ApplyErrorNotificationFilter();
-        await RefreshKernelMirrorSavedCrashCountAsync();
+        await RefreshSavedCrashDumpCountAsync();
     }
 
     private ErrorNotificationCategory? GetVisibleErrorFilterCategory()

@@ -122,7 +122,7 @@ public sealed partial class MainWindow : Window
             return null;
         }
 
-        var selectedType = new ComboBox
+        var fileSystemBox = new ComboBox
         {
             Header = "File system",
             Width = 260
@@ -130,7 +130,7 @@ public sealed partial class MainWindow : Window
 
         foreach (var item in new[] { "NTFS", "exFAT", "FAT32", "ReFS" })
         {
-            selectedType.Items.Add(new ComboBoxItem { Content = item });
+            fileSystemBox.Items.Add(new ComboBoxItem { Content = item });
         }
 
         var defaultFileSystem = GuessCurrentFileSystem(partition);
@@ -138,7 +138,7 @@ public sealed partial class MainWindow : Window
         // used directly as SelectedIndex.
         var selectedIndex = Array.FindIndex(new[] { "NTFS", "exFAT", "FAT32", "ReFS" }, item => item.Equals(defaultFileSystem, StringComparison.OrdinalIgnoreCase));
         // An unknown current file system, or one not in the list, falls back to the first entry.
-        selectedType.SelectedIndex = selectedIndex >= 0 ? selectedIndex : 0;
+        fileSystemBox.SelectedIndex = selectedIndex >= 0 ? selectedIndex : 0;
 
         var labelBox = new TextBox
         {
@@ -161,7 +161,7 @@ public sealed partial class MainWindow : Window
             Text = $"Target: Disk {partition.DiskNumber}, Partition {partition.PartitionNumber}\nDrive letter: {partition.DriveLetter}\nSize: {partition.SizeText}\nCurrent volume: {partition.VolumeName}",
             TextWrapping = TextWrapping.Wrap
         });
-        content.Children.Add(selectedType);
+        content.Children.Add(fileSystemBox);
         content.Children.Add(labelBox);
         content.Children.Add(quickFormat);
         content.Children.Add(new TextBlock
@@ -189,7 +189,7 @@ public sealed partial class MainWindow : Window
             return null;
         }
 
-        var selectedFileSystem = (selectedType.SelectedItem as ComboBoxItem)?.Content?.ToString() ?? "NTFS";
+        var selectedFileSystem = (fileSystemBox.SelectedItem as ComboBoxItem)?.Content?.ToString() ?? "NTFS";
         var label = labelBox.Text.Trim();
         var quick = quickFormat.IsChecked ?? false;
 

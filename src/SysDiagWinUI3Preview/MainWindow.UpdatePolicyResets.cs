@@ -155,13 +155,13 @@ public sealed partial class MainWindow : Window
             result = await Task.Run(() => new UpdateComponentRepair().ResetUpdateCache());
             // The service status is read after the reset, off the UI thread, so the health display
             // reflects the restarted services.
-            var status = await Task.Run(() =>
+            var services = await Task.Run(() =>
             {
-                var updated = new UpdateServices();
-                updated.CheckStatus();
-                return updated;
+                var manager = new UpdateServices();
+                manager.CheckStatus();
+                return manager;
             });
-            ApplyUpdateServiceHealth(status.Services);
+            ApplyUpdateServiceHealth(services.Services);
         }
         catch (Exception ex)
         {

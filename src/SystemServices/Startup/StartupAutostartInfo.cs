@@ -351,11 +351,11 @@ public sealed class StartupAutostartInfo
                 string.Join("; ", once.Select(entry => entry.Location).Distinct())));
         }
 
-        List<StartupEntryInfo> unsigned = entries.Where(entry => entry.FileExists && entry.Publisher.Length == 0).ToList();
-        if (unsigned.Count > 0)
+        List<StartupEntryInfo> withoutPublisher = entries.Where(entry => entry.FileExists && entry.Publisher.Length == 0).ToList();
+        if (withoutPublisher.Count > 0)
         {
             findings.Add(new StartupFindingInfo("Info", "Startup files without a publisher",
-                $"{unsigned.Count} file(s) name no company: " + string.Join(", ", unsigned.Select(entry => entry.Name)) + ".",
+                $"{withoutPublisher.Count} file(s) name no company: " + string.Join(", ", withoutPublisher.Select(entry => entry.Name)) + ".",
                 "Check that you know where these programs come from.", "File version information has no CompanyName."));
         }
 
