@@ -59,8 +59,7 @@ public partial class App : Application
         SafeFileHandle stdError = PInvoke.GetStdHandle_SafeHandle(STD_HANDLE.STD_ERROR_HANDLE);
         if (!stdError.IsInvalid)
         {
-            FileStream fileStream = new FileStream(stdError, FileAccess.Write, 4096, false);
-            StreamWriter standardError = new StreamWriter(fileStream, System.Text.Encoding.ASCII, 4096)
+            StreamWriter standardError = new StreamWriter(new FileStream(stdError, FileAccess.Write, 4096, false), System.Text.Encoding.ASCII, 4096)
             {
                 AutoFlush = true
             };
@@ -82,8 +81,7 @@ public partial class App : Application
     {
         // CloseMainWindow returns false when there is no main window to signal; the process then
         // exits with code 1.
-        var processResult = Process.GetCurrentProcess().CloseMainWindow();
-        if (!processResult)
+        if (!Process.GetCurrentProcess().CloseMainWindow())
         {
             Environment.Exit(1);
         }

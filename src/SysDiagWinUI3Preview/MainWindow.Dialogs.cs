@@ -77,8 +77,7 @@ public sealed partial class MainWindow : Window
             confirmDialog.PrimaryButtonStyle.Setters.Add(new Microsoft.UI.Xaml.Setter(Button.BorderBrushProperty, redBrush));
         }
 
-        ContentDialogResult result = await confirmDialog.ShowAsync();
         // Cancel, Escape and light dismiss all count as not confirmed.
-        return new ConfirmDialogResult(result == ContentDialogResult.Primary, optionCheckBox?.IsChecked == true);
+        return new ConfirmDialogResult(await confirmDialog.ShowAsync() == ContentDialogResult.Primary, optionCheckBox?.IsChecked == true);
     }
 }

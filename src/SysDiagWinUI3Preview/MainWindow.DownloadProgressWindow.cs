@@ -63,12 +63,11 @@ public sealed partial class MainWindow : Window
                 // Turn off WS_EX_APPWINDOW so it no longer appears as a standalone
                 // taskbar button.
                 HWND hwnd = (HWND)WindowNative.GetWindowHandle(this);
-                const int GWL_EXSTYLE = -20;
                 const int WS_EX_APPWINDOW = 0x00040000;
 
-                nint exStyle = PInvoke.GetWindowLongPtr((Windows.Win32.Foundation.HWND)hwnd, (Windows.Win32.UI.WindowsAndMessaging.WINDOW_LONG_PTR_INDEX)GWL_EXSTYLE);
+                nint exStyle = PInvoke.GetWindowLongPtr(hwnd, Windows.Win32.UI.WindowsAndMessaging.WINDOW_LONG_PTR_INDEX.GWL_EXSTYLE);
                 exStyle &= ~new nint(WS_EX_APPWINDOW);
-                PInvoke.SetWindowLongPtr((Windows.Win32.Foundation.HWND)hwnd, (Windows.Win32.UI.WindowsAndMessaging.WINDOW_LONG_PTR_INDEX)GWL_EXSTYLE, exStyle);
+                PInvoke.SetWindowLongPtr(hwnd, Windows.Win32.UI.WindowsAndMessaging.WINDOW_LONG_PTR_INDEX.GWL_EXSTYLE, exStyle);
             }
 
             // The style is cleared on every activation, not once. Failures are swallowed so the

@@ -56,8 +56,7 @@ public sealed partial class MainWindow : Window
             DefaultButton = ContentDialogButton.Close
         };
 
-        ContentDialogResult confirmResult = await confirmDialog.ShowAsync();
-        if (confirmResult != ContentDialogResult.Primary)
+        if (await confirmDialog.ShowAsync() != ContentDialogResult.Primary)
         {
             return;
         }

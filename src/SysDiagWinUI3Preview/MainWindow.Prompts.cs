@@ -180,8 +180,8 @@ namespace SysDiagWinUI3Preview
                 Text = "Hard-disk size",
                 FontWeight = global::Microsoft.UI.Text.FontWeights.SemiBold
             };
-            double currentMinimumMb = Math.Ceiling((partition.SupportedSizeMinBytes ?? 0) / (1024d * 1024d));
-            double defaultMb = Math.Max(currentMinimumMb, Math.Ceiling(currentSizeBytes / (1024d * 1024d)));
+            double currentMinimumMb = Math.Ceiling((partition.SupportedSizeMinBytes ?? 0) / BytesPerMib);
+            double defaultMb = Math.Max(currentMinimumMb, Math.Ceiling(currentSizeBytes / BytesPerMib));
             var sizeBox = new global::Microsoft.UI.Xaml.Controls.NumberBox
             {
                 PlaceholderText = "Size in MB",
@@ -231,7 +231,7 @@ namespace SysDiagWinUI3Preview
                 ulong requestedHardDiskBytes;
                 try
                 {
-                    requestedHardDiskBytes = checked((ulong)Math.Round(sizeBox.Value * 1024 * 1024));
+                    requestedHardDiskBytes = checked((ulong)Math.Round(sizeBox.Value * BytesPerMib));
                 }
                 catch (OverflowException)
                 {

@@ -241,8 +241,7 @@ namespace SysDiagWinUI3Preview
         {
             // The target is captured before any await so the apply callbacks act on the machine
             // this dialog was opened for, even if serviceTarget changes while the dialog is open.
-            var target = serviceTarget;
-            var context = new ServicePropertiesContext { service = service, owner = this, target = target };
+            var context = new ServicePropertiesContext { service = service, owner = this, target = serviceTarget };
             Services.ServiceDependencies dependencies;
             Services.ServiceRecoverySettings recovery;
 

@@ -179,7 +179,7 @@ public class ProblemCorrelationTimeline
                 AddItem(new CorrelationTimelineItem(
                     time,
                     "Device Manager",
-                    group.Key == "Error" ? "Error" : group.Key,
+                    group.Key,
                     "Device issue: " + device.DeviceName,
                     device.Code + " Status: " + device.Status + ". Link: " + device.CurrentLink + " / " + device.MaximumLink + ".",
                     device.Service,
